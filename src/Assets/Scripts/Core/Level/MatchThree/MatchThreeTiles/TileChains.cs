@@ -1,0 +1,36 @@
+using UnityEngine;
+using Assets.Scripts.System.Application;
+
+namespace Assets.Scripts.Core.Level.MatchThree.MatchThreeTiles {
+    public class TileChains : MatchThreeTile {
+
+        public override void Initialize(Sprite sprite)
+        {
+            base.Initialize(sprite);
+			Priority = ApplicationContainer.Instance.GlobalConst.MATCHTHREE_CHAINS_PRIORITY;
+        }
+
+        /// <summary>
+        /// Same erase flow as the other tiles: spend the eraser, then erase this cell.
+        /// </summary>
+        public override void OnClick() {
+            base.OnClick();
+            if (IsReadyForErase)
+            {
+                ApplicationContainer.Instance.AudioController.PlaySound(@"m3/use_hint");
+                ApplicationContainer.Instance.AudioController.PlaySound(@"m3/hint_chips_kill");
+                ApplicationContainer.Instance.EventHolder.OnEraseDeactivate();
+                ApplicationContainer.Instance.EventHolder.OnEraseCell(CurrentCell);
+            }
+        }
+
+        public override void OnMouseEnter() {
+            base.OnMouseEnter();
+        }
+
+        public override void OnMouseExit() {
+            base.OnMouseExit();
+
+        }
+    }
+}

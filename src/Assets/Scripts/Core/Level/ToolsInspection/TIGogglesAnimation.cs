@@ -1,0 +1,19 @@
+using Assets.Scripts.System.Application;
+using Assets.Scripts.System.Handlers;
+using Assets.Scripts.System.ObjectController;
+using UnityEngine;
+
+namespace Assets.Scripts.Core.Level.ToolsInspection
+{
+	/// <summary>
+	/// Called from an animation event; it scales only the first tool in the preset, so the Tools
+	/// list must not be empty.
+	/// </summary>
+	public class TIGogglesAnimation : MonoBehaviour
+	{
+		public void ScaleTool()
+		{
+			ApplicationContainer.Instance.ToolsInspectionController.ToolInspectionPreset.Tools[0].ToolScale();
+		}
+	}
+}
