@@ -179,7 +179,7 @@ namespace Assets.Scripts.UI
         }
 
         // показывает окно с вопросом Да/Нет
-        public void ShowYesNoDialog(string message, Action yes, Action no)
+        public void ShowYesNoDialog(string message, Action yes, Action no = null)
         {
             if (m_yesNoDialog == null)
             {
@@ -299,7 +299,7 @@ namespace Assets.Scripts.UI
         }
 
         // показываем панельку с ответом
-        public void ShowTips(string message, Action onFinish)
+        public void ShowTips(string message, Action onFinish = null)
         {
             if (m_tips == null)
             {
@@ -313,7 +313,7 @@ namespace Assets.Scripts.UI
         /// The cached tips instance is cast to TipsWithIcon, so this throws if the plain tips
         /// prefab was created first by the other overload.
         /// </summary>
-        public void ShowTips(string message, Sprite icon, Action onFinish)
+        public void ShowTips(string message, Sprite icon, Action onFinish = null)
         {
             if (m_tips == null)
             {

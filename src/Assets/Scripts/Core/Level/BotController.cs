@@ -1,6 +1,5 @@
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.Level;
-using Assets.Scripts.System.Logging;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.DataTools;
-using Assets.Scripts.IntegratedPlugins.Core;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.Level;
 using Assets.Scripts.System.Tools;
@@ -31,6 +30,15 @@ namespace Assets.Scripts.Core.Level
         [SerializeField]
         protected Sprite[] m_bgImages;
         protected LevelData m_levelData = new LevelData();
+
+        /// <summary>
+        /// The level's model, as the level classes read and write it.
+        /// </summary>
+        protected LevelModel ur
+        {
+            get { return m_levelModel; }
+            set { m_levelModel = value; }
+        }
 
         public int HintCount
         {

@@ -329,12 +329,12 @@ namespace Assets.Scripts.Core.Level
             var newAngle = transform.localRotation.eulerAngles + angle;
             StartCoroutine(Rotate(newAngle, time, onFinish));
         }
-        public void FadeOut(float time, Action onFinish)
+        public void FadeOut(float time, Action onFinish = null)
         {
             m_fadeCoroutine = StartCoroutine(Fade(1, time, onFinish, 0f));
         }
 
-        public void FadeIn(float time, Action onFinish)
+        public void FadeIn(float time, Action onFinish = null)
         {
             m_fadeCoroutine = StartCoroutine(Fade(-1, time, onFinish, 0f));
         }

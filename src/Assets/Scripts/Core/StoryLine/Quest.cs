@@ -10,7 +10,7 @@ namespace Assets.Scripts.Core.Storyline
     public class Quest: IQuest
     {
         private string m_questID = string.Empty;
-        private QuestType m_type = QuestType.MAIN;
+        private QuestType m_type = QuestType.Common;
         private bool m_isComplete = false;
 
         private List<IStoryCondition> m_conditions;

@@ -1,10 +1,7 @@
 using Assets.Scripts.DataTools;
-using Assets.Scripts.Minigames.DecryptionPuzzle;
-using Assets.Scripts.Storyline;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.Data.LevelInformation;
 using Assets.Scripts.System.Tools;
-using Assets.Scripts.Utils.UIUtils.I2.Loc;
+using I2.Loc;
 using DG.Tweening;
 using System;
 using System.Collections.Generic;
@@ -1128,7 +1125,7 @@ namespace Assets.Scripts.Core.Storyline
                             break;
                         }
                     }
-                    else if (item.Type == StoryConditionType.CostVariable)
+                    else if (item.Type == StoryConditionType.PaidByCurrency)
                     {
                         if (ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(string.Format("condition_{0}_of_{1}_payed", conditions.IndexOf(item), listId)))
                         {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text;
-using Assets.Scripts.Core.Application;
 using Assets.Scripts.Core.Storyline;
 using UnityEngine;
 

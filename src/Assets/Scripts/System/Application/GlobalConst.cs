@@ -1,7 +1,5 @@
-using Scripts.System.Db;
 using System.Collections.Generic;
 using UnityEngine;
-using Scripts.System.Match3;
 
 
 namespace Assets.Scripts.System.Application

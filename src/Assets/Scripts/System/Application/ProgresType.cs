@@ -7,6 +7,8 @@ namespace Assets.Scripts.System.Application
 		/// </summary>
 		HiddenObject,
 		None,
-		All
+		All,
+		Story,
+		Substitute
 	}
 }

@@ -4,7 +4,6 @@ using DG.Tweening;
 
 namespace Assets.Scripts.System.Tools {
     using Assets.Scripts.System.Application;
-    using Assets.Scripts.System.View;
     using global::System.Linq;
 
     /// <summary>

@@ -3,7 +3,6 @@ using DG.Tweening;
 
 namespace Assets.Scripts.System.Tools {
     using Assets.Scripts.System.Application;
-    using Assets.Scripts.System.View;
     using global::System.Linq;
     /// <summary>
     /// Sets the Animator's "Play" bool each time the object is enabled. A nonzero delay defers this

@@ -1240,7 +1240,7 @@ namespace Assets.Scripts.System.Tools
                 OnEraseCellEvent(cell);
         }
 
-        public void OnBombCollaps(MatchThreeCell Acell, MatchThreeCell Bcell)
+        public void OnBombCollaps(MatchThreeCell Acell, MatchThreeCell Bcell = null)
         {
             if (OnBombCollapsEvent != null)
                 OnBombCollapsEvent(Acell, Bcell);
@@ -1271,7 +1271,7 @@ namespace Assets.Scripts.System.Tools
                 OnSetTaskMatchThreeEvent(counts, sprites);
         }
 
-        public void OnM3CollectTaskItem(ItemData itemData, int currentCounter, Vector3 gnomeScale)
+        public void OnM3CollectTaskItem(ItemData itemData, int currentCounter, Vector3 gnomeScale = default(Vector3))
         {
             if (OnM3CollectTaskItemEvent != null)
                 OnM3CollectTaskItemEvent(itemData, currentCounter, gnomeScale);
@@ -1363,7 +1363,7 @@ namespace Assets.Scripts.System.Tools
         /// The loading-screen continuation runs only through a subscriber. With none, the action
         /// passed in is dropped.
         /// </summary>
-        public void OnShowLoadingScreen(Action invock)
+        public void OnShowLoadingScreen(Action invock = null)
         {
             if (OnShowLoadingScreenEvent != null)
                 OnShowLoadingScreenEvent(invock);
@@ -1495,7 +1495,7 @@ namespace Assets.Scripts.System.Tools
                 OnRestartBotEvent();
         }
 
-        public void OnChangeSiluetItems(List<Sprite> sprites, bool isFirstTime, int firstBigSmallPair)
+        public void OnChangeSiluetItems(List<Sprite> sprites, bool isFirstTime, int firstBigSmallPair = -1)
         {
             if (OnChangeSiluetItemsEvent != null)
                 OnChangeSiluetItemsEvent(sprites, isFirstTime, firstBigSmallPair);
@@ -2339,7 +2339,7 @@ namespace Assets.Scripts.System.Tools
         /// OnFinish is never called here. Without a subscriber, the hint animation's continuation
         /// is lost.
         /// </summary>
-        public void OnShowHintAnimation(Vector3 animationPosition, int layerIndex, Action OnFinish)
+        public void OnShowHintAnimation(Vector3 animationPosition, int layerIndex, Action OnFinish = null)
         {
             if (OnShowHintAnimationEvent != null)
             {
@@ -2571,7 +2571,7 @@ namespace Assets.Scripts.System.Tools
             }
         }
 
-        public void OnCreateTutorialArrow(Vector3 arrowPosition, string playAnimation, Transform currentParent)
+        public void OnCreateTutorialArrow(Vector3 arrowPosition, string playAnimation, Transform currentParent = null)
         {
             if (OnCreateTutorialArrowEvent != null)
             {

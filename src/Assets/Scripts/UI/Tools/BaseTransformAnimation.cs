@@ -30,7 +30,7 @@ namespace Assets.Scripts.UI.Tools
         /// <param name="duration"></param>
         /// <param name="onFinish"></param>
         /// <returns></returns>
-        public IEnumerator SinusMove(Transform objTransform, Vector3 start, Vector3 end, float duration, Action onFinish)
+        public IEnumerator SinusMove(Transform objTransform, Vector3 start, Vector3 end, float duration, Action onFinish = null)
         {
             float movingTime = 0f;
 
@@ -141,7 +141,7 @@ namespace Assets.Scripts.UI.Tools
         /// <param name="duration"></param>
         /// <param name="onFinish"></param>
         /// <returns></returns>
-        public IEnumerator SinusScale(Transform objTransform, Vector3 start, Vector3 end, float duration, Action onFinish)
+        public IEnumerator SinusScale(Transform objTransform, Vector3 start, Vector3 end, float duration, Action onFinish = null)
         {
             float movingTime = 0f;
 
@@ -232,7 +232,7 @@ namespace Assets.Scripts.UI.Tools
         /// <param name="duration"></param>
         /// <param name="onFinish"></param>
         /// <returns></returns>
-        public IEnumerator Fade(Graphic image, byte direction, float duration, Action onFinish)
+        public IEnumerator Fade(Graphic image, byte direction, float duration = 1f, Action onFinish = null)
         {
             float movingTime = 0f;
 
@@ -265,7 +265,7 @@ namespace Assets.Scripts.UI.Tools
         /// <param name="duration"></param>
         /// <param name="onFinish"></param>
         /// <returns></returns>
-        public IEnumerator Fade(SpriteRenderer image, byte direction, float duration, Action onFinish)
+        public IEnumerator Fade(SpriteRenderer image, byte direction, float duration, Action onFinish = null)
         {
             float movingTime = 0f;
 
@@ -366,7 +366,7 @@ namespace Assets.Scripts.UI.Tools
         /// <param name="duration"></param>
         /// <param name="onFinish"></param>
         /// <returns></returns>
-        public IEnumerator Rotate(Transform objTransform, Vector3 axis, float angle, float duration, Action onFinish)
+        public IEnumerator Rotate(Transform objTransform, Vector3 axis, float angle, float duration, Action onFinish = null)
         {
             float movingTime = 0f;
 

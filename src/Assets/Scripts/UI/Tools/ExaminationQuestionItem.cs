@@ -101,7 +101,7 @@ namespace Assets.Scripts.UI.Tools
 
                 // Star cost is the value of a Var condition named goldStar; a missing or
                 // unparsable value leaves stars at -1 or 0.
-                var starCondition = data.Conditions.Find(x => x.Type == StoryConditionType.Var && x.Name == "goldStar");
+                var starCondition = data.Conditions.Find(x => x.Type == StoryConditionType.PaidByCurrency && x.Name == "goldStar");
                 int stars = -1;
 
                 if (starCondition != null)

@@ -5,7 +5,7 @@ namespace Assets.Scripts.UI.Tools
 {
   internal class TipsWithIcon : Tips
   {
-    public void Initialize(string message, Sprite sprite, System.Action onFinish)
+    public void Initialize(string message, Sprite sprite, global::System.Action onFinish)
     {
       // The base call starts the timer first; the icon is set in the same frame, so it appears
       // before the first redraw.

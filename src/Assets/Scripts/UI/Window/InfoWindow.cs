@@ -1,7 +1,7 @@
 namespace Assets.Scripts.UI.Window
 {
-    using System;
-    using System.Collections;
+    using global::System;
+    using global::System.Collections;
 
     using UnityEngine;
     using UnityEngine.UI;

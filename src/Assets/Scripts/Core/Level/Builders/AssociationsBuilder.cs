@@ -1,12 +1,8 @@
 using Assets.Scripts.Core.Level.Associations;
 using Assets.Scripts.Core.Level.HO;
-using Assets.Scripts.Core.Level.HO.Factory;
-using Assets.Scripts.System.Account;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase;
-using Assets.Scripts.System.DataBase.Models.BuildData;
 using Assets.Scripts.System.DataBase.Models.Level;
-using Assets.Scripts.System.Logging;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -321,7 +321,7 @@ namespace Assets.Scripts.Core.Level.Builders
             {
                 var cristal = GameObject.Instantiate(prefab, parent).GetComponent<HO_Element>();
 
-                cristal.Initialize(m_getCristal(), ElementType.Cristal, BoxType.none);
+                cristal.Initialize(m_getCristal(), ElementType.Cristal, BoxType.none, isDrugble: false);
 
                 float rotation = UnityEngine.Random.Range(0, 361);
 

@@ -1,4 +1,3 @@
-using Assets.Scripts.Core.Characters;
 using Assets.Scripts.System.Application;
 using DG.Tweening;
 using System;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.Util;
 using UnityEngine;
 
 namespace Assets.Scripts.Core.Level.HO

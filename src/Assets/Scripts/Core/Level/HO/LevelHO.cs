@@ -1,9 +1,7 @@
 using Assets.Scripts.Core.Level.Builders;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.Level;
-using Assets.Scripts.System.DataBase.Models.Profiele;
 using Assets.Scripts.System.Tools;
-using Assets.Scripts.Windows.Application;
 using Assets.Scripts.DataTools;
 using DG.Tweening;
 using I2.Loc;
@@ -11,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Assets.Scripts.Core.Level.Board;
 
 namespace Assets.Scripts.Core.Level.HO
 {

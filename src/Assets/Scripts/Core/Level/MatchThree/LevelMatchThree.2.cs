@@ -4,20 +4,15 @@ using UnityEngine;
 using I2.Loc;
 using DG.Tweening;
 
-using Assets.Scripts.Core.Graph;
 using Assets.Scripts.Core.Level.MatchThree;
 using Random = System.Random;
-using Assets.Scripts.Core.AI;
 using Assets.Scripts.DataTools;
 using Assets.Scripts.Core.Level.MatchThree;
 using System;
 using UnityEngine.UI;
-using Assets.Scripts.Core.Layouts;
 
 using Assets.Scripts.Core.Level.MatchThree.MatchThreeTiles;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.Utility;
-using Assets.Scripts.Core.Level.Logic;
 
 
 namespace Assets.Scripts.Core.Level.MatchThree

@@ -1,28 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Core.Items.AnimationClassesForBerakingDeck;
-using Assets.Scripts.Core.Items.ItemLogic.ItemBehaviors;
-using Assets.Scripts.Core.Level.MapLevel;
-using Assets.Scripts.Core.Level.MatchThree.MatchThreeModel;
-using Assets.Scripts.Core.Level.MatchThree.MatchThreeSprites;
 using Assets.Scripts.Core.Level.MatchThree.MatchThreeTiles;
-using Assets.Scripts.Core.Level.MatchThree.Spawner.IceSpreader;
-using Assets.Scripts.Core.Level.MatchThree.Spawner.MorfingSpawner;
-using Assets.Scripts.Core.Level.MatchThree.Spawner.MusicalSpawner;
-using Assets.Scripts.Core.Level.MatchThree.Spawner.PortalSpawner;
-using Assets.Scripts.Core.Level.MatchThree.SpecialSkillsCreatore;
-using Assets.Scripts.Core.Level.MatchThree.StarSystem;
-using Assets.Scripts.Core.Level.UISystem;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.LocaleSystem;
 using Assets.Scripts.System.Tools;
-using Assets.Scripts.System.Vibration;
-using Assets.Scripts.UI.Controller;
-using Assets.Scripts.UI.PopUpTypes;
-using Assets.Scripts.UI.PopUpTypes.Missions.MissionAttention;
-using Assets.Scripts.UI.QueueShowingPopUps;
-using Assets.Scripts.UI.Rewards;
 using DG.Tweening;
 using MorfingSystem.Scripts;
 using UnityEngine;
@@ -189,7 +170,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 if (temp != null)
                 {
                     if (cellToSet != null)
-                        SwapCollapse(cellToSet);
+                        SwapCollapse(cellToSet, null);
 
                     moveModel.StartSpeed = speed;
                     moveModel.EndPosition = temp.transform.position;
@@ -288,10 +269,10 @@ namespace Assets.Scripts.Core.Level.MatchThree
                         List<MatchThreeCell> temporaryList = m_matchThreeAnalyzer.GetMatchesVertically(moveModel.ItemToMove.CurrentCell, FieldCellsArray, false);
 
                         if (temporaryList.Count <= 0)
-                            SwapCollapse(moveModel.ItemToMove.CurrentCell);
+                            SwapCollapse(moveModel.ItemToMove.CurrentCell, null);
                     }
                     else
-                        SwapCollapse(moveModel.ItemToMove.CurrentCell);
+                        SwapCollapse(moveModel.ItemToMove.CurrentCell, null);
                 }
             },
             moveModel.StartSpeed, 1.1f);

@@ -1,43 +1,18 @@
 using Assets.Scripts.Core.Level.MatchThree.MatchThreeItems;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.Effects.ParticleController;
-using Assets.Scripts.System.Level;
 using Assets.Scripts.System.Tools;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DifferenceEngine;
 using UnityEngine;
-using Assets.Scripts.System.Level.Transition;
-using Assets.Scripts.System.Json.DataBaseHolder;
 using Assets.Scripts.Core.Level.MatchThree;
-using Assets.Scripts.System.Analytics;
-using Assets.Scripts.System.MultipleResolution;
 using System;
 using DG.Tweening;
 
 namespace Assets.Scripts.Core.Level.MatchThree
 {
-    public class LevelMatchThree : LevelBase
+    public partial class LevelMatchThree : LevelBase
     {
-        [SerializeField] protected GameObject m_itemsParent;
-        private bool m_eraseActive;
-        private bool m_eraseMove;
-        private MatchThreeCell[,] m_fieldCellsArray;
-        private int m_taskOneCounter;
-        private int m_taskTwoCounter;
-
-        private IEnumerator m_AnalysisCoroutine;
-
-        private bool m_destroyedSlime;
-        private int m_rainbowWhenMoveEnd;
-        private bool m_blockedTileDestroyed;
-        private bool m_boostBeOnCloud;
-        private Vector3 m_itemPosCorrection;
-
-        private MatchThreeElementType m_taskOneType;
-        private MatchThreeElementType m_taskTwoType;
-
 
         /// <summary>
         /// Applies one match hit to the highest-priority tile on the cell, either removing it or

@@ -1,18 +1,13 @@
 using Assets.Scripts.Core.Level;
-using Assets.Scripts.Core.Match_3;
 using Assets.Scripts.System.Application;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Core.GameObjectBehaviours;
 using Assets.Scripts.DataTools;
 using DG.Tweening;
 using I2.Loc;
-using Match3;
 using UnityEngine;
-using Assets.Scripts.Core.Balloons.Tools;
-using Assets.Scripts.Data.SettingsData.ContainerPack.Configs;
 using Assets.Scripts.System.Tools;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
@@ -161,7 +156,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
             }
         }
         /// <summary>
-        /// Collects the four orthogonal neighbours that exist and are not Cell_NotEmty, then
+        /// Collects the four orthogonal neighbours that exist and are not Cell_Absent, then
         /// damages their tiles. Cells destroyed by a bomb skip this, so a bomb blast does not also
         /// chip the adjacent crates.
         /// </summary>
@@ -172,7 +167,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
             {
                 if (cell.Column != 0)
                 {
-                    if (m_fieldCellsArray[cell.Row, cell.Column - 1] != null && m_fieldCellsArray[cell.Row, cell.Column - 1].CellModel.CellType != TypeOfCell.Cell_NotEmty)
+                    if (m_fieldCellsArray[cell.Row, cell.Column - 1] != null && m_fieldCellsArray[cell.Row, cell.Column - 1].CellModel.CellType != TypeOfCell.Cell_Absent)
                     {
                         neighborCell.Add(m_fieldCellsArray[cell.Row, cell.Column - 1]);
                     }
@@ -181,21 +176,21 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 // indexed as [row, column].
                 if (cell.Column != ur.columnsCount - 1)
                 {
-                    if (m_fieldCellsArray[cell.Row, cell.Column + 1] != null && m_fieldCellsArray[cell.Row, cell.Column + 1].CellModel.CellType != TypeOfCell.Cell_NotEmty)
+                    if (m_fieldCellsArray[cell.Row, cell.Column + 1] != null && m_fieldCellsArray[cell.Row, cell.Column + 1].CellModel.CellType != TypeOfCell.Cell_Absent)
                     {
                         neighborCell.Add(m_fieldCellsArray[cell.Row, cell.Column + 1]);
                     }
                 }
                 if (cell.Row != ur.rowsCount - 1)
                 {
-                    if (m_fieldCellsArray[cell.Row + 1, cell.Column] != null && m_fieldCellsArray[cell.Row + 1, cell.Column].CellModel.CellType != TypeOfCell.Cell_NotEmty)
+                    if (m_fieldCellsArray[cell.Row + 1, cell.Column] != null && m_fieldCellsArray[cell.Row + 1, cell.Column].CellModel.CellType != TypeOfCell.Cell_Absent)
                     {
                         neighborCell.Add(m_fieldCellsArray[cell.Row + 1, cell.Column]);
                     }
                 }
                 if (cell.Row != 0)
                 {
-                    if (m_fieldCellsArray[cell.Row - 1, cell.Column] != null && m_fieldCellsArray[cell.Row - 1, cell.Column].CellModel.CellType != TypeOfCell.Cell_NotEmty)
+                    if (m_fieldCellsArray[cell.Row - 1, cell.Column] != null && m_fieldCellsArray[cell.Row - 1, cell.Column].CellModel.CellType != TypeOfCell.Cell_Absent)
                     {
                         neighborCell.Add(m_fieldCellsArray[cell.Row - 1, cell.Column]);
                     }
@@ -244,7 +239,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     {
                         b = i.TileDestroyAction(GetSprite(MatchThreeElementType.M3_Emty_Item));
                         CreateDestroyAnimation(Singleton<ApplicationContainer>.Instance.GlobalConst.CartonBox_1_DestroyAnimPath, cell);
-                        SwapCollapse(cell);
+                        SwapCollapse(cell, null);
                     }
                     else if (i.CurrentMatchThreeType == MatchThreeElementType.M3_Carton_Box_2)
                     {
@@ -358,7 +353,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                         {
                             IncreaseFactoryrequest();
                         }
-                        SwapCollapse(cell);
+                        SwapCollapse(cell, null);
                         break;
                     // Ore_1 is removed without any task update and does not reset ItemHoldType.
                     // Ore_2 does both. There is no Ore_3 case, so that tile is left untouched

@@ -161,12 +161,12 @@ namespace Assets.Scripts.Core.Level.MatchThree
             List<List<MatchThreeItem>> allPotentionalMatchesList = new List<List<MatchThreeItem>>();
             List<MatchThreeItem> potentialMatchesList = new List<MatchThreeItem>();
 
-            MatchThreeCell[,] tempFieldCellsArray = new MatchThreeCell[MatchThreeCell.rowsCount, MatchThreeCell.columnsCount];
+            MatchThreeCell[,] tempFieldCellsArray = new MatchThreeCell[m_levelModel.rowsCount, m_levelModel.columnsCount];
             Array.Copy(this.m_fieldCellsArray, tempFieldCellsArray, this.m_fieldCellsArray.Length);
 
-            for (int row = 0; row < MatchThreeCell.rowsCount; row++)
+            for (int row = 0; row < m_levelModel.rowsCount; row++)
             {
-                for (int col = 0; col < MatchThreeCell.columnsCount; col++)
+                for (int col = 0; col < m_levelModel.columnsCount; col++)
                 { 
                     // Cells under ice cannot be moved, so they are never the source of a swap.
                     if (tempFieldCellsArray[row, col].CellModel.IceOnCell == null)
@@ -213,7 +213,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                                     #region Second swap
                                     // Swap with the cell one row down, unless this is the last
                                     // row.
-                                    if (row != MatchThreeCell.rowsCount - 1 &&
+                                    if (row != m_levelModel.rowsCount - 1 &&
                                         tempFieldCellsArray[row + 1, col].CellModel.IceOnCell == null &&
                                         tempFieldCellsArray[row + 1, col].CellModel.CellType == TypeOfCell.Cell_Full &&
                                         tempFieldCellsArray[row, col].CellModel.ItemOnCell.CurrentMatchThreeType != tempFieldCellsArray[row + 1, col].CellModel.ItemOnCell.CurrentMatchThreeType)
@@ -271,7 +271,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                                     #region Fourth swap
                                     // Swap with the cell one column right, unless this is the last
                                     // column.
-                                    if (col != MatchThreeCell.columnsCount - 1 &&
+                                    if (col != m_levelModel.columnsCount - 1 &&
                                         tempFieldCellsArray[row, col + 1].CellModel.IceOnCell == null &&
                                         tempFieldCellsArray[row, col + 1].CellModel.CellType == TypeOfCell.Cell_Full &&
                                         tempFieldCellsArray[row, col].CellModel.ItemOnCell.CurrentMatchThreeType != tempFieldCellsArray[row, col + 1].CellModel.ItemOnCell.CurrentMatchThreeType)
@@ -406,9 +406,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
         {
             List<List<MatchThreeItem>> allPotentionalMatchesList = new List<List<MatchThreeItem>>();
 
-            for (int row = 0; row < MatchThreeCell.rowsCount; row++)
+            for (int row = 0; row < m_levelModel.rowsCount; row++)
             {
-                for (int col = 0; col < MatchThreeCell.columnsCount; col++)
+                for (int col = 0; col < m_levelModel.columnsCount; col++)
                 {
                     if (this.m_fieldCellsArray[row, col] != null && this.m_fieldCellsArray[row, col].CellModel.CellType == TypeOfCell.Cell_Full)
                     {
@@ -480,9 +480,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
             bool shuffleComplete = false;
             List <MatchThreeItem> tempCellList = new List<MatchThreeItem>();
 
-            for (int row = 1; row < MatchThreeCell.rowsCount; row++)
+            for (int row = 1; row < m_levelModel.rowsCount; row++)
             {
-                for (int col = 0; col < MatchThreeCell.columnsCount; col++)
+                for (int col = 0; col < m_levelModel.columnsCount; col++)
                 {
                     if (m_fieldCellsArray[row, col].CellModel.CellType == TypeOfCell.Cell_Full)
                     {
@@ -495,7 +495,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 }
             }
 
-            MatchThreeCell[,] tempArr = new MatchThreeCell[MatchThreeCell.rowsCount, MatchThreeCell.columnsCount];
+            MatchThreeCell[,] tempArr = new MatchThreeCell[m_levelModel.rowsCount, m_levelModel.columnsCount];
             // Clone is shallow. tempArr holds the same cell objects as m_fieldCellsArray, so
             // filling tempArr fills the live field, and the display loop below reads the result
             // from m_fieldCellsArray.
@@ -513,9 +513,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 int row = 1;
                 int count = 0;
 
-                for (; row < MatchThreeCell.rowsCount; row++)
+                for (; row < m_levelModel.rowsCount; row++)
                 {
-                    for (int col = 0; col < MatchThreeCell.columnsCount; col++)
+                    for (int col = 0; col < m_levelModel.columnsCount; col++)
                     {
                         if (tempArr[row, col].CellModel.CellType == TypeOfCell.Cell_Full && tempArr[row, col].CellModel.ItemOnCell == null)
                         {
@@ -554,9 +554,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
             // seconds, and fades it in. Each completion removes the item from tempTempList, and
             // the colliders come back once that list is empty. Only reshuffled chips are in the
             // list, so completions for other items remove nothing.
-            for (int row1 = 1; row1 < MatchThreeCell.rowsCount; row1++)
+            for (int row1 = 1; row1 < m_levelModel.rowsCount; row1++)
             {
-                for (int col1 = 0; col1 < MatchThreeCell.columnsCount; col1++)
+                for (int col1 = 0; col1 < m_levelModel.columnsCount; col1++)
                 {
                     if (this.m_fieldCellsArray[row1, col1].CellModel.CellType == TypeOfCell.Cell_Full) 
                     {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.Debug;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,9 +10,6 @@ using I2.Loc;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.System.Tools;
-using Assets.Scripts.System.Tools.UI;
-using Assets.Scripts.DataBase.Profiles;
-using Assets.Scripts.DataBase.Profiles.Statistic;
 using Assets.Scripts.System;
 using Assets.Scripts.Core.Level.MatchThree.MatchThreeTiles;
 
@@ -306,7 +302,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
         {
             // Row 0 is skipped by the condition i > 0. Factory and absent cells keep the link they
             // already have.
-            for (int i = m_levelType.rowsCount - 1; i > 0; i--)
+            for (int i = m_levelModel.rowsCount - 1; i > 0; i--)
             {
                 MatchThreeCell tempCell = m_fieldCellsArray[i, column];
                 if (tempCell.CellModel.CellType != TypeOfCell.Cell_Absent && tempCell.CellModel.CellType != TypeOfCell.Cell_Factory)
@@ -351,14 +347,14 @@ namespace Assets.Scripts.Core.Level.MatchThree
             m_matchThreeAnalyzer.GetCellsArray(m_fieldCellsArray);
             while (true)
             {
-                for (int i = 0; i < m_levelType.columnsCount; i++)
+                for (int i = 0; i < m_levelModel.columnsCount; i++)
                 {
                     bool tempBool = ApplicationContainer.Instance.EventHolder.OnAnalyzAllCellsInColumn(m_fieldCellsArray[0, i]);
                     // tempNum rises by columnsCount on each pass, so the check below is always
                     // true. The end-of-move checks therefore run on every pass.
                     tempNum++;
                 }
-                if (tempNum >= m_levelType.columnsCount)
+                if (tempNum >= m_levelModel.columnsCount)
                 {
                     tempNum = 0;
                     // No end-of-move handling happens while items are still falling from a
@@ -428,7 +424,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     {
                         case MatchThreeElementType.M3_Darkness:
                             currentCell.CellModel.ItemOnCell.SetCollider(false);
-                            (tempTile as TileDarkness).Initialize(GenerateTiledSprites(new Vector2(currentCell.Row, currentCell.Column), "Darkness", tileType, m_levelType));
+                            (tempTile as TileDarkness).Initialize(GenerateTiledSprites(new Vector2(currentCell.Row, currentCell.Column), "Darkness", tileType, m_levelModel));
                             tempTile.transform.position = currentCell.transform.position + ApplicationContainer.Instance.GlobalConst.MATCHTHREE_TILE_POS_OVER;
                             CreateTileMoveAnimation(tempTile, tempTile.transform.position, tempCellList[rnd].Value);
                             // Darkness hides the item and turns the cell into a hold cell. The
@@ -439,7 +435,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                             ChangeFactoryConnectOnColumn(currentCell.Column);
                             break;
                         case MatchThreeElementType.M3_Slim:
-                            (tempTile as TileSlime).Initialize(GenerateTiledSprites(new Vector2(currentCell.Row, currentCell.Column), "Slime", tileType, m_levelType));
+                            (tempTile as TileSlime).Initialize(GenerateTiledSprites(new Vector2(currentCell.Row, currentCell.Column), "Slime", tileType, m_levelModel));
                             tempTile.transform.position = currentCell.transform.position + ApplicationContainer.Instance.GlobalConst.MATCHTHREE_TILE_POS_UNDER;
                             CreateTileMoveAnimation(tempTile, tempTile.transform.position, tempCellList[rnd].Value);
                             // Slime lets the item only move diagonally.
@@ -484,7 +480,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 switch (tileType)
                 {
                     case MatchThreeElementType.M3_Clouds:
-                        (tempTile as TileClouds).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "RaysOfGoodness", tileType, m_levelType));
+                        (tempTile as TileClouds).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "RaysOfGoodness", tileType, m_levelModel));
                         tempTile.transform.position = cell.transform.position + ApplicationContainer.Instance.GlobalConst.MATCHTHREE_TILE_POS_UNDER;
                         CreateTileScaleAnimation(tempTile);
                         break;
@@ -528,35 +524,35 @@ namespace Assets.Scripts.Core.Level.MatchThree
         /// </summary>
         private void ReloadTileOnNeighbours(MatchThreeCell cell, MatchThreeElementType tileType, bool needAngles = true)
         {
-            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, ApplicationContainer.Instance.GlobalConst.MATCHTHREE_DIAGONAL_TOP_LEFT, m_fieldCellsArray, false, m_levelType))
+            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, ApplicationContainer.Instance.GlobalConst.MATCHTHREE_DIAGONAL_TOP_LEFT, m_fieldCellsArray, false, m_levelModel))
             {
                 ReloadTileOnCell(m_fieldCellsArray[cell.Row - 1, cell.Column - 1], tileType, needAngles);
             }
-            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, ApplicationContainer.Instance.GlobalConst.MATCHTHREE_DIAGONAL_TOP_RIGHT, m_fieldCellsArray, false, m_levelType))
+            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, ApplicationContainer.Instance.GlobalConst.MATCHTHREE_DIAGONAL_TOP_RIGHT, m_fieldCellsArray, false, m_levelModel))
             {
                 ReloadTileOnCell(m_fieldCellsArray[cell.Row - 1, cell.Column + 1], tileType, needAngles);
             }
-            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, ApplicationContainer.Instance.GlobalConst.MATCHTHREE_DIAGONAL_BOTTOM_LEFT, m_fieldCellsArray, false, m_levelType))
+            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, ApplicationContainer.Instance.GlobalConst.MATCHTHREE_DIAGONAL_BOTTOM_LEFT, m_fieldCellsArray, false, m_levelModel))
             {
                 ReloadTileOnCell(m_fieldCellsArray[cell.Row + 1, cell.Column - 1], tileType, needAngles);
             }
-            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, ApplicationContainer.Instance.GlobalConst.MATCHTHREE_DIAGONAL_BOTTOM_RIGHT, m_fieldCellsArray, false, m_levelType))
+            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, ApplicationContainer.Instance.GlobalConst.MATCHTHREE_DIAGONAL_BOTTOM_RIGHT, m_fieldCellsArray, false, m_levelModel))
             {
                 ReloadTileOnCell(m_fieldCellsArray[cell.Row + 1, cell.Column + 1], tileType, needAngles);
             }
-            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, Vector2.left, m_fieldCellsArray, false, m_levelType))
+            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, Vector2.left, m_fieldCellsArray, false, m_levelModel))
             {
                 ReloadTileOnCell(m_fieldCellsArray[cell.Row, cell.Column - 1], tileType, needAngles);
             }
-            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, Vector2.right, m_fieldCellsArray, false, m_levelType))
+            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, Vector2.right, m_fieldCellsArray, false, m_levelModel))
             {
                 ReloadTileOnCell(m_fieldCellsArray[cell.Row, cell.Column + 1], tileType, needAngles);
             }
-            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, Vector2.up, m_fieldCellsArray, false, m_levelType))
+            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, Vector2.up, m_fieldCellsArray, false, m_levelModel))
             {
                 ReloadTileOnCell(m_fieldCellsArray[cell.Row - 1, cell.Column], tileType, needAngles);
             }
-            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, Vector2.down, m_fieldCellsArray, false, m_levelType))
+            if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType, Vector2.down, m_fieldCellsArray, false, m_levelModel))
             {
                 ReloadTileOnCell(m_fieldCellsArray[cell.Row + 1, cell.Column], tileType, needAngles);
             }
@@ -596,24 +592,24 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 {
                     case MatchThreeElementType.M3_Darkness:
                         (tempTile as TileDarkness).DestroyQuarters();
-                        (tempTile as TileDarkness).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Darkness", tileType, m_levelType));
+                        (tempTile as TileDarkness).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Darkness", tileType, m_levelModel));
                         tempTile.transform.localPosition = cell.transform.localPosition + ApplicationContainer.Instance.GlobalConst.MATCHTHREE_TILE_POS_OVER;
                         break;
                     case MatchThreeElementType.M3_Slim:
                         (tempTile as TileSlime).DestroyQuarters();
-                        (tempTile as TileSlime).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Slime", tileType, m_levelType));
+                        (tempTile as TileSlime).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Slime", tileType, m_levelModel));
                         tempTile.transform.localPosition = cell.transform.localPosition + ApplicationContainer.Instance.GlobalConst.MATCHTHREE_TILE_POS_UNDER;
                         break;
                     case MatchThreeElementType.M3_Clouds:
                         (tempTile as TileClouds).DestroyQuarters();
-                        (tempTile as TileClouds).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "RaysOfGoodness", tileType, m_levelType));
+                        (tempTile as TileClouds).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "RaysOfGoodness", tileType, m_levelModel));
                         tempTile.transform.localPosition = cell.transform.localPosition + ApplicationContainer.Instance.GlobalConst.MATCHTHREE_TILE_POS_UNDER;
                         break;
                     case MatchThreeElementType.M3_Rock_Ore_1:
                     case MatchThreeElementType.M3_Rock_Ore_2:
                     case MatchThreeElementType.M3_Rock_Ore_3:
                         (tempTile as TileOre).DestroyQuarters();
-                        (tempTile as TileOre).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Ore", tileType, m_levelType), GetSprite(tileType), false, needAngles);
+                        (tempTile as TileOre).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Ore", tileType, m_levelModel), GetSprite(tileType), false, needAngles);
                         // Ore is placed at the over offset on its own, not relative to the cell,
                         // unlike the other tiles.
                         tempTile.transform.localPosition = ApplicationContainer.Instance.GlobalConst.MATCHTHREE_TILE_POS_OVER;
@@ -655,14 +651,14 @@ namespace Assets.Scripts.Core.Level.MatchThree
                         neiborList.Add(m_fieldCellsArray[cell.Row, cell.Column - 1]);//left
                     }
                 }
-                if (cell.Column != m_levelType.columnsCount - 1)
+                if (cell.Column != m_levelModel.columnsCount - 1)
                 {
                     if (m_fieldCellsArray[cell.Row, cell.Column + 1] != null && m_fieldCellsArray[cell.Row, cell.Column + 1].CellModel.CellType != TypeOfCell.Cell_Absent)
                     {
                         neiborList.Add(m_fieldCellsArray[cell.Row, cell.Column + 1]);//rigth
                     }
                 }
-                if (cell.Row != m_levelType.rowsCount - 1)
+                if (cell.Row != m_levelModel.rowsCount - 1)
                 {
                     if (m_fieldCellsArray[cell.Row + 1, cell.Column] != null && m_fieldCellsArray[cell.Row + 1, cell.Column].CellModel.CellType != TypeOfCell.Cell_Absent)
                     {

@@ -6,12 +6,11 @@ using TMPro;
 using UnityEngine;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.Level;
-using Assets.Scripts.System.Models;
 using Random = System.Random;
 
 namespace Assets.Scripts.Core.Level.MatchThree
 {
-    public class LevelMatchThree : LevelBase
+    public partial class LevelMatchThree : LevelBase
     {
         #region Managers
 
@@ -19,35 +18,6 @@ namespace Assets.Scripts.Core.Level.MatchThree
 
         #region Properties/Components/GLoabal setting
         
-        [Header("Generator")] 
-        [SerializeField] 
-        protected List<Sprite> m_generatorIcons;
-
-        
-        private bool m_eraseMove;
-        
-        private MatchThreeCell[,] m_fieldCellsArray;
-
-        private int m_taskOneCounter;
-        private int m_taskTwoCounter;
-        
-        private LevelModel m_levelModel;
-
-        private bool m_collapsedSomething;
-        
-        private int m_coinsCount;
-
-        private int _anchorsForBorn;
-        private bool _balloonsStartMove;
-        private bool _balloonsEndMove;
-
-        private MatchThreeElementType m_taskOneType;
-        private MatchThreeElementType m_taskTwoType;
-      
-
-        private int _movesToAnotherAnchor;
-
-        private List<MatchThreeItem> _balloonsMoving;
         #endregion
         
         #region Level Settings
@@ -655,7 +625,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 }
             }
 
-            if (matchThreeCell.Column == ActiveLevel.ModelForMatchTree.ColumnsCount -1 &&
+            if (matchThreeCell.Column == m_levelModel.ModelForMatchTree.ColumnsCount -1 &&
                 m_fieldCellsArray[matchThreeCell.Row, matchThreeCell.Column - 1] != null &&
                 m_fieldCellsArray[matchThreeCell.Row, matchThreeCell.Column - 1].CellModel.ItemOnCell != null)
             {
@@ -666,7 +636,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 }
             }
 
-            if (matchThreeCell.Column > 0 && matchThreeCell.Column < ActiveLevel.ModelForMatchTree.ColumnsCount -1)
+            if (matchThreeCell.Column > 0 && matchThreeCell.Column < m_levelModel.ModelForMatchTree.ColumnsCount -1)
             {
                 if (m_fieldCellsArray[matchThreeCell.Row, matchThreeCell.Column + 1] != null &&
                     m_fieldCellsArray[matchThreeCell.Row, matchThreeCell.Column + 1].CellModel.ItemOnCell != null &&

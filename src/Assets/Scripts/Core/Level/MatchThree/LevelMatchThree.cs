@@ -4,11 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Core.Level.Builders;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.DataBase.Data.Boosts;
-using Assets.Scripts.System.DataBase.Models.Commands;
 using Assets.Scripts.System.DataBase.Models.Level;
-using Assets.Scripts.System.DataBase.Models.Localization;
-using Assets.Scripts.System.DataBase.Models.UI.Tutorials;
 using Assets.Scripts.System.Tools;
 using UnityEngine;
 using UnityEngine.U2D;
@@ -159,9 +155,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
         private void serviceDebug(int column, string tempStr)
         {
             Debug.Log("Service_Check= " + tempStr);
-            for (int i = User.rowsCount - 1; i >= 0; i--)
+            for (int i = m_levelModel.rowsCount - 1; i >= 0; i--)
             {
-                if (m_fieldCellsArray[i, column].CellModel.CellType != TypeOfCell.Cell_Empty &&
+                if (m_fieldCellsArray[i, column].CellModel.CellType != TypeOfCell.Cell_Emty &&
                     (m_fieldCellsArray[i, column].CellModel.CellType != TypeOfCell.Cell_Factory))
                 {
                     Debug.Log("r= " + i + "c= " + column + " CellType= " + m_fieldCellsArray[i, column].CellModel.CellType +
@@ -534,7 +530,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
             }
 
             Singleton<ApplicationContainer>.Instance.EventHolder.OnShowLevelBegin(
-                User.Type,
+                m_levelModel.Type,
                 taskTypes,
                 () =>
                 {

@@ -1,6 +1,5 @@
 namespace Assets.Scripts.Core.Level.MatchThree
 {
-    using Assets.Scripts.DataBases.ApplicationDataBases;
     using global::System.Collections.Generic;
     using Assets.Scripts.System.Application;
     using MatchThree.MatchThreeItems;
@@ -9,18 +8,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
     using UnityEngine;
     using global::System.Linq;
     using DG.Tweening;
-    using Assets.Scripts.Menu.Controllers;
     using global::System.Collections;
     using Assets.Scripts.System.DataBase.Models.Level;
-    using Assets.Scripts.DataBases.LevelDataBases;
-    using Assets.Scripts.System.DataBase.Models.Common;
-    using Scripts.System.DataBase.Models.Common;
-    using Menu.Controllers;
     using global::System.Text.RegularExpressions;
-    using Scripts.Core.Controllers;
-    using Scripts.Menu.Controllers;
-    using Scripts.Utils;
-    using Star;
     using Assets.Scripts.DataTools;
 
     public partial class LevelMatchThree : LevelBase

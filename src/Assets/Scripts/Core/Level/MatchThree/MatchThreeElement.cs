@@ -1,15 +1,7 @@
 using System;
 
 using Assets.Scripts.Core.Level.MatchThree;
-using Assets.Scripts.Core.UI.Basic;
-using Assets.Scripts.Core.UI.Basic.AudioSounds;
-using Assets.Scripts.Core.UI.Popup;
-using Assets.Scripts.Core.UI.Popup.Windows;
-using Assets.Scripts.Core.UI.Popup.Windows.Core;
-using Assets.Scripts.Core.UI.Popup.Windows.LocalReward;
-using Assets.Scripts.Core.UI.Tools;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.DataBase.DataProviders.Level;
 using Assets.Scripts.System.DataBase.Models.Level;
 using Assets.Scripts.System.Tools;
 using DG.Tweening;

@@ -1,6 +1,4 @@
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.Handlers;
-using Assets.Scripts.System.ObjectController;
 using UnityEngine;
 
 namespace Assets.Scripts.Core.Level.ToolsInspection

@@ -8,7 +8,7 @@ namespace Assets.Scripts.System.DataBase.Tools
 		/// <summary>
 		/// Set int value to variable.
 		/// </summary>
-		void SetState( string key , int value );
+		void SetState( string key , int value = 1 );
 		/// <summary>
 		/// Set float value to variable.
 		/// </summary>

@@ -1,16 +1,9 @@
 using System;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Dialog;
 using Assets.Scripts.Core.Level.LocationOverview;
 using Assets.Scripts.DataTools;
-using Assets.Scripts.Match3;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.Application.Controller;
 using Assets.Scripts.System.DataBase.Models.Level;
-using Assets.Scripts.System.Localization;
-using Assets.Scripts.System.Settings;
-using Assets.Scripts.UI.Panel.IngamePanel.View;
-using Assets.Scripts.UI.Task;
 using Assets.Scripts.UI.Tools;
 using DG.Tweening;
 using I2.Loc;

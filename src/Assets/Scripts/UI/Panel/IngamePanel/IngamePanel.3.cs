@@ -1,7 +1,5 @@
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.DataBase.Models.Boxes;
 using Assets.Scripts.System.DataBase.Models.Level;
-using Assets.Scripts.System.Others;
 using DG.Tweening;
 using I2.Loc;
 using System;

@@ -1,5 +1,4 @@
 using Assets.Scripts.System.Application;
-using Assets.Scripts.UI.Panel.FingerprintComparison;
 using Assets.Scripts.UI.Tools;
 using DG.Tweening;
 using System;

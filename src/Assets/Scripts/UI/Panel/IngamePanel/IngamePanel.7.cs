@@ -144,7 +144,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 			}
 		}
 
-		private void InitialazeLocationOverview(System.Collections.Generic.List<Assets.Scripts.Core.Level.LocationOverview.LocationOverviewToolBase> toolsList)
+		private void InitialazeLocationOverview(global::System.Collections.Generic.List<Assets.Scripts.Core.Level.LocationOverview.LocationOverviewToolBase> toolsList)
 		{
 			if (toolsList == null)
 			{
@@ -192,7 +192,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 			// exist in both lists.
 			TMPro.TextMeshProUGUI toolWordObject = this.m_wordsList.Find((TMPro.TextMeshProUGUI n) => n.name == toolName);
 			Assets.Scripts.Core.Level.LocationOverview.LocationOverviewToolBase tool = this.m_toolsListLocOver.Find((Assets.Scripts.Core.Level.LocationOverview.LocationOverviewToolBase n) => n.name == toolName);
-			System.Action onFinish = delegate()
+			global::System.Action onFinish = delegate()
 			{
 				// A tool counts as collected only when GameState has a key with its name. Without
 				// that key, no cross line is drawn, but the all-collected check still runs.
@@ -248,7 +248,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 			}
 		}
 
-		private void ScaleMoveToolToWord(Assets.Scripts.Core.Level.LocationOverview.LocationOverviewToolBase toolObject, UnityEngine.GameObject toolWordObject, System.Action OnFinish)
+		private void ScaleMoveToolToWord(Assets.Scripts.Core.Level.LocationOverview.LocationOverviewToolBase toolObject, UnityEngine.GameObject toolWordObject, global::System.Action OnFinish)
 		{
 			// Sorting order 110 draws the tool above the scene while it flies. Reparenting it to
 			// the word makes the zero targets below the word's own origin.
@@ -392,7 +392,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 				tutData.Step = num;
 				tutData.IsHidPanel = true;
 				Assets.Scripts.DataTools.TutorialData tutorialData = tutData;
-				System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
+				global::System.Collections.Generic.List<string> list = new global::System.Collections.Generic.List<string>();
 				list.Add(I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", num), true, 0, true, false, null, null));
 				tutorialData.Texts = list;
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutData);
@@ -418,7 +418,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 				tutData2.Step = num2;
 				tutData2.IsHidPanel = true;
 				Assets.Scripts.DataTools.TutorialData tutorialData2 = tutData2;
-				System.Collections.Generic.List<string> list2 = new System.Collections.Generic.List<string>();
+				global::System.Collections.Generic.List<string> list2 = new global::System.Collections.Generic.List<string>();
 				list2.Add(I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", num2), true, 0, true, false, null, null));
 				tutorialData2.Texts = list2;
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutData2);
@@ -435,7 +435,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 				tutData3.Step = num3;
 				tutData3.IsHidPanel = true;
 				Assets.Scripts.DataTools.TutorialData tutorialData3 = tutData3;
-				System.Collections.Generic.List<string> list3 = new System.Collections.Generic.List<string>();
+				global::System.Collections.Generic.List<string> list3 = new global::System.Collections.Generic.List<string>();
 				list3.Add(I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", num3), true, 0, true, false, null, null));
 				tutorialData3.Texts = list3;
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutData3);

@@ -17,9 +17,9 @@ namespace Assets.Scripts.UI.Window.BotDifficulty
         private Slider m_troubleSlider;
 
         private LevelModel m_currentLevelModel;
-        private System.Action m_onFinish;
+        private global::System.Action m_onFinish;
 
-        public void Initialize(LevelModel levelModel, System.Action onFinish)
+        public void Initialize(LevelModel levelModel, global::System.Action onFinish)
         {
             base.Initialize();
 

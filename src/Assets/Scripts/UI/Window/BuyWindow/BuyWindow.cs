@@ -38,14 +38,14 @@ namespace Assets.Scripts.UI.Window.BuyWindow
         private int m_fragmentForBuy;
         private int m_chapterNumber;
         private TutorialPanelUI m_panelTutorial;
-        private System.Action m_onFinish;
+        private global::System.Action m_onFinish;
 
         public override void Initialize()
         {
             base.Initialize();
         }
 
-        public void SetData(int chapter, int maxChapterFragments, System.Action onFinish)
+        public void SetData(int chapter, int maxChapterFragments, global::System.Action onFinish)
         {
             m_chapterNumber = chapter;
             m_textPartCount.text = "0";
@@ -86,7 +86,7 @@ namespace Assets.Scripts.UI.Window.BuyWindow
                 {
                     I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}",15)),
                 };
-                InitTutorialPanel(ShowTutorialWindow.Panel, listText, delegate ()
+                InitTutorialPanel(ShowTutorialWindow.Bottom, listText, delegate ()
                 {
                     Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 15, 1);
                     m_progres.interactable = true;
@@ -167,7 +167,7 @@ namespace Assets.Scripts.UI.Window.BuyWindow
         /// <summary>
         /// Reuses one panel per window; an arrow index of -1 means no arrow.
         /// </summary>
-        private void InitTutorialPanel(ShowTutorialWindow type, List<string> texts, System.Action onFinish,
+        private void InitTutorialPanel(ShowTutorialWindow type, List<string> texts, global::System.Action onFinish,
          bool isHidPanel = false, int indexArrow = -1, bool needOkBtn = false, bool isDialog = false, int indexAvatar = -1)
         {
             if (m_panelTutorial == null)
@@ -209,7 +209,7 @@ namespace Assets.Scripts.UI.Window.BuyWindow
                 {
                     I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}",16))
                 };
-                InitTutorialPanel(ShowTutorialWindow.Panel, listtexts, delegate ()
+                InitTutorialPanel(ShowTutorialWindow.Bottom, listtexts, delegate ()
                 {
                     Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 16, 1);
                     ClosePanelTutorial();
@@ -222,7 +222,7 @@ namespace Assets.Scripts.UI.Window.BuyWindow
                 {
                     I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}",17))
                 };
-                InitTutorialPanel(ShowTutorialWindow.Panel, listtexts, delegate ()
+                InitTutorialPanel(ShowTutorialWindow.Bottom, listtexts, delegate ()
                 {
                     Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 17, 1);
                     ClosePanelTutorial();

@@ -49,7 +49,7 @@ namespace Assets.Scripts.UI.Window.BuyWindow
         /// <summary>
         /// Uses the inspector's start and end scales; a null sprite keeps the current image.
         /// </summary>
-        public void Initialize(Sprite sprite, Vector3 startPosition, Vector3 endPosition, System.Action onFlyFinish, System.Action onFlyMiddle = null)
+        public void Initialize(Sprite sprite, Vector3 startPosition, Vector3 endPosition, global::System.Action onFlyFinish, global::System.Action onFlyMiddle = null)
         {
             if (sprite != null)
             {
@@ -69,7 +69,7 @@ namespace Assets.Scripts.UI.Window.BuyWindow
             StartCoroutine(MoveTo(startPosition, middlePosition, endPosition, startScale, endScale, onFlyFinish, onFlyMiddle));
         }
 
-        public void Initialize(Sprite sprite, Vector3 startPosition, Vector3 endPosition, Vector3 startScale, Vector3 endScale, System.Action onFlyFinish, System.Action onFlyMiddle = null)
+        public void Initialize(Sprite sprite, Vector3 startPosition, Vector3 endPosition, Vector3 startScale, Vector3 endScale, global::System.Action onFlyFinish, global::System.Action onFlyMiddle = null)
         {
             if (sprite != null)
             {
@@ -89,7 +89,7 @@ namespace Assets.Scripts.UI.Window.BuyWindow
         /// Quadratic Bezier over m_flyTime seconds. At t = 0.5 the point is 0.25 start + 0.5 middle
         /// + 0.25 end.
         /// </summary>
-        private IEnumerator MoveTo(Vector3 startPosition, Vector3 middlePosition, Vector3 endPosition, Vector3 startScale, Vector3 endScale, System.Action onFlyFinish, System.Action onFlyMiddle)
+        private IEnumerator MoveTo(Vector3 startPosition, Vector3 middlePosition, Vector3 endPosition, Vector3 startScale, Vector3 endScale, global::System.Action onFlyFinish, global::System.Action onFlyMiddle)
         {
             m_isMoving = true;
             float startTime = Time.time;

@@ -4,7 +4,6 @@ using Assets.Scripts.Core.Level.TutorialCore;
 using Assets.Scripts.DataTools;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.StarBuilding;
-using Assets.Scripts.System.Events;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;

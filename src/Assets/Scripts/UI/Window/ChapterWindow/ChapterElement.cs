@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.Level;
-using Assets.Scripts.UI.Managers;
 using I2.Loc;
 using TMPro;
 using UnityEngine;

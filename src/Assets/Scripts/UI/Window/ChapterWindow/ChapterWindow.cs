@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Assets.Scripts.DataTools;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.Level;
-using Assets.Scripts.UI.Managers;
 using Assets.Scripts.UI.Tools;
 using I2.Loc;
 using UnityEngine;

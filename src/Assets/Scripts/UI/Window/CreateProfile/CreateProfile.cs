@@ -1,7 +1,7 @@
 namespace Assets.Scripts.UI.Window.CreateProfile
 {
-    using System;
-    using System.Text.RegularExpressions;
+    using global::System;
+    using global::System.Text.RegularExpressions;
 
     using UnityEngine;
     using UnityEngine.UI;

@@ -38,7 +38,7 @@ namespace Assets.Scripts.UI.Window.Difficulty
 		{
 			// The label texts depend on the progress type: HO uses one set of keys and every other
 			// type uses the M3 set.
-			if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.LevelDataController.CurrentProgresType == Assets.Scripts.System.Application.ProfileProgresType.HO)
+			if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.LevelDataController.CurrentProgresType == ProgresType.HiddenObject)
 			{
 				this.m_lableEase.text = I2.Loc.ScriptLocalization.Difficulty.Difficulty_Easy;
 				this.m_discriptionEase.text = I2.Loc.ScriptLocalization.Difficulty.Difficulty_easyl_description;

@@ -1,7 +1,7 @@
 namespace Assets.Scripts.UI.Window.DocumentsWindow
 {
-    using System;
-    using System.Collections.Generic;
+    using global::System;
+    using global::System.Collections.Generic;
 
     using UnityEngine;
     using UnityEngine.UI;

@@ -1,6 +1,6 @@
 namespace Assets.Scripts.UI.Window.MessageWindow
 {
-	using System;
+	using global::System;
 
 	using UnityEngine;
 	using UnityEngine.UI;

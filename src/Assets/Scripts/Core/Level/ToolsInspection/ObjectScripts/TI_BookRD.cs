@@ -1,5 +1,4 @@
 using Assets.Scripts.DataTools;
-using Assets.Scripts.Inventory;
 using Assets.Scripts.System.Tools;
 using UnityEngine;
 using Assets.Scripts.System.Application;

@@ -1,5 +1,4 @@
 using Assets.Scripts.DataTools;
-using Assets.Scripts.Inventory;
 using DG.Tweening;
 using Assets.Scripts.System.Tools;
 using UnityEngine;

@@ -3,7 +3,6 @@ using Assets.Scripts.System.DataBase;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Security.Policy;
-using Assets.Scripts.Core.Saves_and_Load;
 using Assets.Scripts.System.DataBase.Tools;
 
 namespace Assets.Scripts.System.DataBase.Models.Level
@@ -120,7 +119,7 @@ namespace Assets.Scripts.System.DataBase.Models.Level
         /// ProgresType.None means "use the current type"; if no argument is given, the lookup
         /// defaults to HiddenObject, not the current type.
         /// </summary>
-        private LevelModel GetLevelModel(int levelNumber, ProgresType modeType = ProgresType.HiddenObject)
+        public LevelModel GetLevelModel(int levelNumber, ProgresType modeType = ProgresType.HiddenObject)
         {
             if (modeType == ProgresType.None)
             {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.System.DataBase.Tools.XMLReader;
 using I2.Loc;
 using UnityEngine;
 

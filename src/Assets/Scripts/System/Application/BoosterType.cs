@@ -1,0 +1,10 @@
+namespace Assets.Scripts.System.Application
+{
+	public enum BoosterType
+	{
+		DoubleRocket,
+		DoubleBomb,
+		Rainbow,
+		RainbowAndDynamite
+	}
+}

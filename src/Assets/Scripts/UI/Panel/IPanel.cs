@@ -1,0 +1,6 @@
+namespace Assets.Scripts.UI.Panel
+{
+	public interface IPanel : IUIElement
+	{
+	}
+}
