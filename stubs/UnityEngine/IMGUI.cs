@@ -32,6 +32,16 @@ namespace UnityEngine
     {
         public delegate void WindowFunction(int id);
 
+        /// <summary>
+        /// Raised with the text of each label drawn: the host shows it.
+        /// </summary>
+        public static event Action<string> LabelDrawn;
+
+        internal static void DrawLabel(string text)
+        {
+            LabelDrawn?.Invoke(text);
+        }
+
         public static string FocusedControl { get; private set; } = string.Empty;
         private static string s_nextControlName = string.Empty;
 
@@ -94,6 +104,7 @@ namespace UnityEngine
 
         public static void Label(string text, params GUILayoutOption[] options)
         {
+            GUI.DrawLabel(text);
         }
 
         public static bool Button(string text, params GUILayoutOption[] options)

@@ -1,0 +1,370 @@
+// The host's part: what Unity's player does for this game. It builds the scene the game's scene
+// file would hold (the ApplicationContainer with its prefabs, the world camera, the audio), fills
+// every serialized object reference the scene and prefabs would carry with a blank object of its
+// declared type, registers blank prefabs for the paths the game loads through Resources, and runs
+// frames.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Assets.Scripts.System.Application;
+using Assets.Scripts.System.Tools;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Start
+{
+    public static class Scene
+    {
+        /// <summary>
+        /// Length of a frame, in seconds of game time.
+        /// </summary>
+        public const float FrameTime = 1f / 30f;
+
+        /// <summary>
+        /// How many blank elements a serialized list of assets (sprites, sounds...) gets, and a
+        /// list of objects.
+        /// </summary>
+        private const int AssetListLength = 12;
+        private const int ObjectListLength = 4;
+
+        private const int MaxDepth = 4;
+
+        private static readonly Assembly s_game = typeof(ApplicationContainer).Assembly;
+        private static Dictionary<FieldInfo, Type> s_prefabFields;
+        private static readonly Dictionary<Type, GameObject> s_prefabs = new Dictionary<Type, GameObject>();
+        private static readonly Dictionary<Type, FieldInfo[]> s_fields = new Dictionary<Type, FieldInfo[]>();
+
+        /// <summary>
+        /// The game's Assets folder (src/Assets), found from where the program runs.
+        /// </summary>
+        public static string AssetsPath
+        {
+            get
+            {
+                for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+                {
+                    string candidate = Path.Combine(dir.FullName, "src", "Assets");
+                    if (Directory.Exists(Path.Combine(candidate, "Resources")))
+                        return candidate;
+                }
+                throw new DirectoryNotFoundException("src/Assets not found above " + AppContext.BaseDirectory);
+            }
+        }
+
+        /// <summary>
+        /// Starts the game as at program start: a fresh engine, the scene built and loaded. Start
+        /// runs with the first frame.
+        /// </summary>
+        public static ApplicationContainer Boot(string persistentDataPath, bool debug)
+        {
+            Engine.Reset();
+            s_prefabs.Clear();
+            ResetStatics();
+            UnityEngine.Application.dataPath = AssetsPath;
+            UnityEngine.Application.persistentDataPath = persistentDataPath;
+            Directory.CreateDirectory(persistentDataPath);
+            if (s_prefabFields == null)
+                s_prefabFields = PrefabScan.Scan(s_game);
+
+            RegisterResources();
+            Configure();
+
+            GameObject cameraObject = Engine.CreatePrefab("Main Camera");
+            cameraObject.tag = "MainCamera";
+            Camera camera = cameraObject.AddComponent<Camera>();
+            camera.orthographicSize = 5.4f;
+            cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+            CameraController cameraController = cameraObject.AddComponent<CameraController>();
+
+            GameObject audioObject = Engine.CreatePrefab("Audio");
+            AudioController audio = audioObject.AddComponent<AudioController>();
+
+            GameObject containerObject = Engine.CreatePrefab("ApplicationContainer");
+            ApplicationContainer container = containerObject.AddComponent<ApplicationContainer>();
+            Set(container, "m_worldCamera", camera);
+            Set(container, "m_worldCameraController", cameraController);
+            Set(container, "m_audioController", audio);
+            Set(container, "m_isDebugMode", debug);
+
+            GameObject handlerObject = Engine.CreatePrefab("DialogActionHandler");
+            handlerObject.AddComponent(s_game.GetType("Assets.Scripts.Core.StoryLine.DialogS.DialogActionHandler"));
+
+            List<GameObject> roots = new List<GameObject> { cameraObject, audioObject, containerObject, handlerObject };
+            if (debug)
+            {
+                GameObject consoleObject = Engine.CreatePrefab("Console");
+                consoleObject.AddComponent<Assets.Scripts.System.Application.Console>();
+                roots.Add(consoleObject);
+            }
+            foreach (GameObject root in roots)
+                FillTree(root, 0);
+
+            // Loading the scene: its objects come alive (Awake, OnEnable) with their fields set and
+            // their references to each other kept.
+            GameObject scene = Engine.CreatePrefab("Scene");
+            foreach (GameObject root in roots)
+                root.transform.SetParent(scene.transform, false);
+            GameObject loaded = Object.Instantiate(scene);
+            foreach (Transform root in loaded.transform)
+                root.SetParent(null, false);
+            Object.DestroyImmediate(loaded);
+            if (debug)
+                Assets.Scripts.System.Application.Console.visible = true;
+            return Object.FindObjectOfType<ApplicationContainer>();
+        }
+
+        /// <summary>
+        /// Runs frames of game time.
+        /// </summary>
+        public static void Frames(int count)
+        {
+            for (int i = 0; i < count && !UnityEngine.Application.IsQuitting; i++)
+                Engine.Frame(FrameTime);
+        }
+
+        /// <summary>
+        /// Runs frames until the condition holds (or the limit is reached); true if it holds.
+        /// </summary>
+        public static bool FramesUntil(Func<bool> condition, int limit = 3000)
+        {
+            for (int i = 0; i < limit; i++)
+            {
+                if (condition())
+                    return true;
+                Engine.Frame(FrameTime);
+            }
+            return condition();
+        }
+
+        /// <summary>
+        /// Static state that a new program starts without (the console's command table).
+        /// </summary>
+        private static void ResetStatics()
+        {
+            FieldInfo commands = typeof(Assets.Scripts.System.Application.Console).GetField("m_registeredCommands", BindingFlags.Static | BindingFlags.NonPublic);
+            ((IDictionary)commands.GetValue(null)).Clear();
+        }
+
+        private static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        }
+
+        // ---- The values the game's prefabs hold ----
+
+        /// <summary>
+        /// Values (not object references) that the prefabs carry and the game's data expects.
+        /// </summary>
+        private static void Configure()
+        {
+            // Star building: the two locations of Scenario/starbuilding, with their items.
+            Component starBuilding = PrefabFor(typeof(Assets.Scripts.Core.Level.StarBuildingController)).GetComponent<Assets.Scripts.Core.Level.StarBuildingController>();
+            Set(starBuilding, "m_locationNames", new List<string> { "Town", "Harbor" });
+            Set(starBuilding, "m_location_1", StarBuildingItems(starBuilding, "Mill", "Well"));
+            Set(starBuilding, "m_location_2", StarBuildingItems(starBuilding, "Pier"));
+        }
+
+        private static List<Assets.Scripts.Core.Level.StarBuildingItem> StarBuildingItems(Component controller, params string[] names)
+        {
+            List<Assets.Scripts.Core.Level.StarBuildingItem> items = new List<Assets.Scripts.Core.Level.StarBuildingItem>();
+            foreach (string name in names)
+            {
+                Assets.Scripts.Core.Level.StarBuildingItem item = Child(controller.gameObject, name).AddComponent<Assets.Scripts.Core.Level.StarBuildingItem>();
+                Fill(item, 1);
+                Set(item, "m_itemName", name);
+                items.Add(item);
+            }
+            return items;
+        }
+
+        // ---- Resources ----
+
+        /// <summary>
+        /// Prefabs the game loads by path, each with the component its caller asks for.
+        /// </summary>
+        private static void RegisterResources()
+        {
+            GlobalConst constants = new GlobalConst();
+            Register(constants.UILoadingScreenPath, typeof(Assets.Scripts.UI.Panel.LoadingScreen.LoadingScreen));
+        }
+
+        private static void Register(string path, Type component)
+        {
+            Resources.Register(path, PrefabFor(component));
+        }
+
+        // ---- The filler ----
+
+        /// <summary>
+        /// The prefab that carries a component of that type (one per type, filled once).
+        /// </summary>
+        private static GameObject PrefabFor(Type component)
+        {
+            if (component == null || component.IsAbstract || component.IsInterface)
+                return Engine.CreatePrefab("Blank");
+            if (s_prefabs.TryGetValue(component, out GameObject prefab))
+                return prefab;
+            prefab = Engine.CreatePrefab(component.Name);
+            s_prefabs[component] = prefab;
+            Fill(prefab.AddComponent(component), 0);
+            return prefab;
+        }
+
+        private static void FillTree(GameObject root, int depth)
+        {
+            foreach (Component c in root.GetComponentsInChildren<Component>(true))
+                Fill(c, depth);
+        }
+
+        /// <summary>
+        /// The fields Unity serializes on a game script: public or [SerializeField], not static,
+        /// readonly or [NonSerialized].
+        /// </summary>
+        private static FieldInfo[] SerializedFields(Type type)
+        {
+            if (s_fields.TryGetValue(type, out FieldInfo[] cached))
+                return cached;
+            List<FieldInfo> fields = new List<FieldInfo>();
+            for (Type t = type; t != null && t.Assembly == s_game; t = t.BaseType)
+            {
+                fields.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(f => !f.IsNotSerialized && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType)
+                        && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null)));
+            }
+            s_fields[type] = fields.ToArray();
+            return s_fields[type];
+        }
+
+        private static void Fill(object target, int depth, GameObject owner = null)
+        {
+            if (target == null || target.GetType().Assembly != s_game)
+                return;
+            owner = owner ?? (target as Component)?.gameObject;
+            foreach (FieldInfo field in SerializedFields(target.GetType()))
+            {
+                object value = field.GetValue(target);
+                Type type = field.FieldType;
+                Type element = PrefabScan.ElementType(type);
+                if (element != null)
+                {
+                    IList list = value as IList;
+                    if (list == null || list.Count == 0)
+                        field.SetValue(target, BlankList(type, element, field, owner, depth));
+                }
+                else if (value == null || value is Object && !(Object)value)
+                {
+                    object blank = Blank(type, field, field.Name, owner, depth);
+                    if (blank != null)
+                        field.SetValue(target, blank);
+                }
+                else if (!(value is Object) && !type.IsValueType && type != typeof(string) && depth < MaxDepth)
+                {
+                    Fill(value, depth + 1, owner);
+                }
+            }
+        }
+
+        private static IList BlankList(Type listType, Type element, FieldInfo field, GameObject owner, int depth)
+        {
+            int count = IsAsset(element) ? AssetListLength
+                : depth < MaxDepth && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element)) ? ObjectListLength : 0;
+            IList items = new List<object>();
+            for (int i = 0; i < count; i++)
+                items.Add(Blank(element, field, field.Name.TrimStart('m', '_') + "_" + i, owner, depth));
+            if (listType.IsArray)
+            {
+                Array array = Array.CreateInstance(element, count);
+                for (int i = 0; i < count; i++)
+                    array.SetValue(items[i], i);
+                return array;
+            }
+            IList list = (IList)Activator.CreateInstance(listType);
+            foreach (object item in items)
+                list.Add(item);
+            return list;
+        }
+
+        private static bool IsAsset(Type type)
+        {
+            return typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && !type.IsAbstract;
+        }
+
+        private static Type Concrete(Type type)
+        {
+            if (type == typeof(UnityEngine.UI.Graphic) || type == typeof(UnityEngine.UI.MaskableGraphic))
+                return typeof(UnityEngine.UI.Image);
+            if (type == typeof(TMPro.TMP_Text))
+                return typeof(TMPro.TextMeshProUGUI);
+            if (type == typeof(Renderer))
+                return typeof(SpriteRenderer);
+            if (type == typeof(Collider2D))
+                return typeof(BoxCollider2D);
+            if (type == typeof(UnityEngine.UI.Selectable))
+                return typeof(UnityEngine.UI.Button);
+            if (type.IsAbstract || type.IsInterface || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
+                return null;
+            return type;
+        }
+
+        /// <summary>
+        /// A blank object of the declared type: a prefab for what the scripts instantiate, a child
+        /// object with the component for a scene reference, a blank asset, an empty string, a new
+        /// serializable object.
+        /// </summary>
+        /// <summary>
+        /// What a script instantiates: found in its code, or named a prefab.
+        /// </summary>
+        private static bool IsPrefab(FieldInfo field)
+        {
+            return s_prefabFields.ContainsKey(field) || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        private static object Blank(Type type, FieldInfo field, string name, GameObject owner, int depth)
+        {
+            if (type == typeof(string))
+                return string.Empty;
+            if (type == typeof(GameObject))
+            {
+                if (IsPrefab(field))
+                    return PrefabFor(s_prefabFields.TryGetValue(field, out Type component) ? component : null);
+                return Child(owner, name);
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                Type concrete = Concrete(type);
+                if (concrete == null || depth >= MaxDepth && concrete.Assembly == s_game)
+                    return null;
+                if (IsPrefab(field))
+                    return PrefabFor(concrete).GetComponent(concrete);
+                if (concrete == typeof(Transform) || concrete == typeof(RectTransform))
+                    return Child(owner, name).transform;
+                Component c = Child(owner, name).AddComponent(concrete);
+                Fill(c, depth + 1);
+                return c;
+            }
+            if (IsAsset(type))
+            {
+                Object asset = (Object)Activator.CreateInstance(type, true);
+                asset.name = name;
+                return asset;
+            }
+            if (type.IsClass && !type.IsAbstract && type.Assembly == s_game && type.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth)
+            {
+                object value = Activator.CreateInstance(type);
+                Fill(value, depth + 1, owner);
+                return value;
+            }
+            return null;
+        }
+
+        private static GameObject Child(GameObject owner, string name)
+        {
+            GameObject child = new GameObject(name);
+            child.transform.SetParent(owner.transform, false);
+            return child;
+        }
+    }
+}
