@@ -165,6 +165,18 @@ namespace Start
             Set(starBuilding, "m_locationNames", new List<string> { "Town", "Harbor" });
             Set(starBuilding, "m_location_1", StarBuildingItems(starBuilding, "Mill", "Well"));
             Set(starBuilding, "m_location_2", StarBuildingItems(starBuilding, "Pier"));
+            // The level controller's prefab holds no current level: each load instantiates one.
+            Set(PrefabFor(typeof(Assets.Scripts.Core.Level.LevelController)).GetComponent<Assets.Scripts.Core.Level.LevelController>(), "m_currentLevel", null);
+
+            // Hidden-object level: the item prefabs it hands to its builders, and sprite pools
+            // large enough for the data's layouts (a third of m_listSprits per group, 31 symbols
+            // for six-item cards against a bot).
+            Component ho = PrefabFor(typeof(Assets.Scripts.Core.Level.HO.LevelHO)).GetComponent<Assets.Scripts.Core.Level.HO.LevelHO>();
+            Set(ho, "m_levelItemObj", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.HO_Element)));
+            Set(ho, "m_halvesObj", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.HO_Halves)));
+            Set(ho, "m_cardObject", PrefabFor(typeof(Assets.Scripts.Core.Level.Card)));
+            Set(ho, "m_leaves", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.LeavesHO)).GetComponent<Assets.Scripts.Core.Level.HO.LeavesHO>());
+            Set(ho, "m_listSprits", Enumerable.Range(0, 60).Select(i => new Sprite { name = "listSprits_" + i }).ToList());
         }
 
         private static List<Assets.Scripts.Core.Level.StarBuildingItem> StarBuildingItems(Component controller, params string[] names)

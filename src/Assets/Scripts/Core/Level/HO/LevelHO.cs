@@ -1155,9 +1155,9 @@ namespace Assets.Scripts.Core.Level.HO
     }
 
     /// <summary>
-    /// Decides whether the active items of one group form a match. Crystals must all be active.
-    /// Other elements match once two different element types are active, and two of the same type
-    /// do not match. A negative key never matches.
+    /// Decides whether the active items of one group form a match. Plain items must all be active.
+    /// Big and small elements match once two different element types are active, and two of the
+    /// same type do not match. A negative key never matches.
     /// </summary>
     private bool CheckItem(int key)
     {
@@ -1176,7 +1176,7 @@ namespace Assets.Scripts.Core.Level.HO
       ElementType storedType = ElementType.Cristal;
       foreach (HO_Element item in itemsToCheck)
       {
-        if (item.CurrentType == ElementType.Cristal)
+        if (item.CurrentType == ElementType.HoElement)
         {
           if (!item.IsActive)
           {

@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Assets.Scripts.Core.Level;
+using Assets.Scripts.Core.Level.HO;
+using Assets.Scripts.System.Application;
+using Assets.Scripts.UI.Panel.IngamePanel;
+using Assets.Scripts.UI.Panel.MainMenu;
+using Assets.Scripts.UI.Window.CreateProfile;
+using Assets.Scripts.UI.Window.Difficulty;
+using Assets.Scripts.UI.Window.LevelBegin;
+using Assets.Scripts.UI.Window.LevelComplete;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Game.Tests
+{
+    public class HiddenObjectTests
+    {
+        private readonly ITestOutputHelper m_out;
+        public HiddenObjectTests(ITestOutputHelper output) { m_out = output; }
+
+        [Fact]
+        public void PairsAreFoundUntilTheLevelIsWonAndSaved()
+        {
+            LevelHO level = Enter(0);
+            IngamePanel hud = Game.Shown<IngamePanel>();
+            string time = Field<Text>(hud, "m_time").text;
+            Game.Frames(40);
+            Assert.NotEqual(time, Field<Text>(hud, "m_time").text);
+
+            List<List<HO_Element>> pairs = Groups();
+            Assert.Equal(5, pairs.Count);
+            Tap(pairs[0][0]);
+            Game.Frames(5);
+            Assert.Equal(5, Groups().Count);
+            Tap(pairs[0][1]);
+            Tap(pairs[1][0]);
+            Tap(pairs[1][1]);
+            Assert.NotNull(Game.Shown<Assets.Scripts.UI.Tools.ComboTips>());
+            Assert.Equal("3", Field<Text>(hud, "m_currentMatchesCount").text);
+            Assert.True(Game.Until(() => Groups().Count == 3));
+            foreach (List<HO_Element> pair in Groups())
+                pair.ForEach(Tap);
+            Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
+            Assert.True(ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetScore(0) > 0);
+            Assert.True(ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetStarCount() > 0);
+        }
+
+        /// <summary>
+        /// A new player's way in (profile, play, difficulty), then straight to the level, until its
+        /// begin window has closed.
+        /// </summary>
+        private static LevelHO Enter(int levelIndex)
+        {
+            Game.Boot();
+            Assert.True(Game.Until(() => Game.Shown<CreateProfile>() != null));
+            CreateProfile profile = Game.Shown<CreateProfile>();
+            profile.OnTextChange("Tester");
+            profile.OnButtonOkClick();
+            Game.Shown<MainMenu>().OnPlayButtonClick();
+            Game.Shown<Difficulty>().OnOkButtonClick();
+            ApplicationContainer.Instance.EventHolder.OnLevelLoad(levelIndex, null);
+            Assert.True(Game.Until(() => Game.Shown<LevelBegin>() != null));
+            Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null));
+            return (LevelHO)ApplicationContainer.Instance.LevelController.CurrentLevel;
+        }
+
+        private static void Tap(Component item)
+        {
+            Engine.Call(item, "OnMouseDown", null);
+            Engine.Call(item, "OnMouseUp", null);
+        }
+
+        /// <summary>
+        /// The items still to find, by group.
+        /// </summary>
+        private static List<List<HO_Element>> Groups()
+        {
+            return Object.FindObjectsOfType<HO_Element>().Where(e => e.KeyPair >= 0 && e.CurrentType != ElementType.Cristal && !e.IsMatchItem)
+                .GroupBy(e => e.KeyPair).OrderBy(g => g.Key).Select(g => g.ToList()).ToList();
+        }
+
+        private static T Field<T>(object target, string name)
+        {
+            for (System.Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (field != null)
+                    return (T)field.GetValue(target);
+            }
+            throw new System.MissingFieldException(name);
+        }
+    }
+}
