@@ -85,6 +85,10 @@ namespace UnityEngine
         {
             foreach (GameObject go in s_objects.ToList())
             {
+                // Assets (prefabs) are not part of the scene: what a script has cached of them
+                // stays usable, as in Unity.
+                if (go.IsAsset)
+                    continue;
                 go.m_destroyed = true;
                 foreach (Component c in go.m_components)
                     c.m_destroyed = true;

@@ -6,11 +6,10 @@ using Assets.Scripts.Core.Level;
 using Assets.Scripts.Core.Level.HO;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.UI.Panel.IngamePanel;
-using Assets.Scripts.UI.Panel.MainMenu;
 using Assets.Scripts.UI.Window.CreateProfile;
-using Assets.Scripts.UI.Window.Difficulty;
 using Assets.Scripts.UI.Window.LevelBegin;
 using Assets.Scripts.UI.Window.LevelComplete;
+using Assets.Scripts.UI.Window.MessageWindow;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -50,9 +49,45 @@ namespace Game.Tests
             Assert.True(ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetStarCount() > 0);
         }
 
+        [Fact]
+        public void TriplesMatchOnlyWhenAllThreeAreFound()
+        {
+            Enter(20);
+            List<List<HO_Element>> triples = Groups();
+            Assert.Equal(new[] { 3, 3, 3 }, triples.Select(t => t.Count));
+            Tap(triples[0][0]);
+            Tap(triples[0][1]);
+            Game.Frames(30);
+            Assert.Equal(3, Groups().Count);
+            Tap(triples[0][2]);
+            Assert.True(Game.Until(() => Groups().Count == 2));
+        }
+
+        [Fact]
+        public void WhenTheTimeRunsOutTheLevelIsLostAndStartsAgain()
+        {
+            Enter(20);
+            Tap(Groups()[0][0]);
+            Assert.True(Game.Until(() => Game.Shown<MessageWindow>() != null, 900));
+            IngamePanel hud = Game.Shown<IngamePanel>();
+            Assert.Equal("0:00", Field<Text>(hud, "m_time").text);
+            Tap(Groups()[0][1]);
+            Tap(Groups()[0][2]);
+            Game.Frames(30);
+            Assert.Equal(3, Groups().Count);
+
+            Game.Shown<MessageWindow>().OnButtonClick();
+            Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null));
+            Game.Frames(30);
+            Assert.Equal("0:19", Field<Text>(hud, "m_time").text);
+            Assert.Null(Game.Shown<LevelComplete>());
+            Assert.True(ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetScore(20) <= 0);
+        }
+
         /// <summary>
-        /// A new player's way in (profile, play, difficulty), then straight to the level, until its
-        /// begin window has closed.
+        /// A new profile in timed mode with the first avatar (what the difficulty and avatar windows
+        /// set), Play as for a returning player, then straight to the level, until its begin window
+        /// has closed.
         /// </summary>
         private static LevelHO Enter(int levelIndex)
         {
@@ -61,8 +96,9 @@ namespace Game.Tests
             CreateProfile profile = Game.Shown<CreateProfile>();
             profile.OnTextChange("Tester");
             profile.OnButtonOkClick();
-            Game.Shown<MainMenu>().OnPlayButtonClick();
-            Game.Shown<Difficulty>().OnOkButtonClick();
+            ApplicationContainer.Instance.EventHolder.OnSetMode(1);
+            ApplicationContainer.Instance.EventHolder.OnSetAvatarIndex(0);
+            ApplicationContainer.Instance.EventHolder.OnPlayButtonClick();
             ApplicationContainer.Instance.EventHolder.OnLevelLoad(levelIndex, null);
             Assert.True(Game.Until(() => Game.Shown<LevelBegin>() != null));
             Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null));
