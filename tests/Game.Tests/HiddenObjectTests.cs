@@ -63,6 +63,38 @@ namespace Game.Tests
             Assert.True(Game.Until(() => Groups().Count == 2));
         }
 
+        [Theory]
+        [InlineData(21)]
+        [InlineData(23)]
+        public void HeapAndHomonymPairsLeaveWhenBothAreFound(int levelIndex)
+        {
+            Enter(levelIndex);
+            List<List<HO_Element>> pairs = Groups();
+            Assert.Equal(3, pairs.Count);
+            Tap(pairs[1][0]);
+            Tap(pairs[0][0]);
+            Tap(pairs[0][1]);
+            Assert.True(Game.Until(() => Groups().Count == 2));
+            Assert.Equal("2", Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
+        }
+
+        [Fact]
+        public void BigAndSmallMatchOnlyAsABigAndASmall()
+        {
+            Enter(22);
+            List<HO_Element> group = Groups()[0];
+            Assert.Equal(4, group.Count);
+            HO_Element[] small = group.Where(e => e.CurrentType == ElementType.HoElementSmol).ToArray();
+            HO_Element[] big = group.Where(e => e.CurrentType == ElementType.HoElementBig).ToArray();
+            Tap(small[0]);
+            Tap(small[1]);
+            Game.Frames(30);
+            Assert.Equal(4, Groups()[0].Count);
+            Tap(big[0]);
+            Assert.True(Game.Until(() => Groups()[0].Count == 2));
+            Assert.Equal("3", Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
+        }
+
         [Fact]
         public void WhenTheTimeRunsOutTheLevelIsLostAndStartsAgain()
         {
