@@ -165,18 +165,34 @@ namespace Start
             Set(starBuilding, "m_locationNames", new List<string> { "Town", "Harbor" });
             Set(starBuilding, "m_location_1", StarBuildingItems(starBuilding, "Mill", "Well"));
             Set(starBuilding, "m_location_2", StarBuildingItems(starBuilding, "Pier"));
-            // The level controller's prefab holds no current level: each load instantiates one.
-            Set(PrefabFor(typeof(Assets.Scripts.Core.Level.LevelController)).GetComponent<Assets.Scripts.Core.Level.LevelController>(), "m_currentLevel", null);
+            // The level controller's prefab holds no current level: each load instantiates one. Its
+            // hint circle's clip plays when the circle is shown and ends with OnFinishAnim.
+            Component levelController = PrefabFor(typeof(Assets.Scripts.Core.Level.LevelController)).GetComponent<Assets.Scripts.Core.Level.LevelController>();
+            Set(levelController, "m_currentLevel", null);
+            GameObject hintCircle = Engine.CreatePrefab("HintCircle");
+            hintCircle.AddComponent<AnimationEventHolder>();
+            hintCircle.AddComponent<ClipEvent>().EventName = "OnFinishAnim";
+            Set(levelController, "m_hintCircleObject", hintCircle);
 
             // Hidden-object level: the item prefabs it hands to its builders, and sprite pools
             // large enough for the data's layouts (a third of m_listSprits per group, 31 symbols
             // for six-item cards against a bot).
             Component ho = PrefabFor(typeof(Assets.Scripts.Core.Level.HO.LevelHO)).GetComponent<Assets.Scripts.Core.Level.HO.LevelHO>();
-            Set(ho, "m_levelItemObj", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.HO_Element)));
-            Set(ho, "m_halvesObj", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.HO_Halves)));
-            Set(ho, "m_cardObject", PrefabFor(typeof(Assets.Scripts.Core.Level.Card)));
-            Set(ho, "m_leaves", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.LeavesHO)).GetComponent<Assets.Scripts.Core.Level.HO.LeavesHO>());
+            SetPrefab(ho, "m_levelItemObj", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.HO_Element)));
+            SetPrefab(ho, "m_halvesObj", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.HO_Halves)));
+            SetPrefab(ho, "m_cardObject", PrefabFor(typeof(Assets.Scripts.Core.Level.Card)));
+            SetPrefab(ho, "m_leaves", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.LeavesHO)).GetComponent<Assets.Scripts.Core.Level.HO.LeavesHO>());
             Set(ho, "m_listSprits", Enumerable.Range(0, 60).Select(i => new Sprite { name = "listSprits_" + i }).ToList());
+        }
+
+        /// <summary>
+        /// A prefab where the filler put a blank child: the child goes.
+        /// </summary>
+        private static void SetPrefab(Component target, string field, Object prefab)
+        {
+            Object blank = (Object)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+            Object.DestroyImmediate(blank is Component ? ((Component)blank).gameObject : blank);
+            Set(target, field, prefab);
         }
 
         private static List<Assets.Scripts.Core.Level.StarBuildingItem> StarBuildingItems(Component controller, params string[] names)

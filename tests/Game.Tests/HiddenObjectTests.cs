@@ -4,7 +4,9 @@ using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Core.Level;
 using Assets.Scripts.Core.Level.HO;
+using Assets.Scripts.DataTools;
 using Assets.Scripts.System.Application;
+using Assets.Scripts.System.Tools;
 using Assets.Scripts.UI.Panel.IngamePanel;
 using Assets.Scripts.UI.Window.CreateProfile;
 using Assets.Scripts.UI.Window.LevelBegin;
@@ -25,7 +27,10 @@ namespace Game.Tests
         [Fact]
         public void PairsAreFoundUntilTheLevelIsWonAndSaved()
         {
-            LevelHO level = Enter(0);
+            Enter(0);
+            LevelData won = Won();
+            float score = 0;
+            ApplicationContainer.Instance.EventHolder.OnAddScoreEvent += (value, bonus) => score = value;
             IngamePanel hud = Game.Shown<IngamePanel>();
             string time = Field<Text>(hud, "m_time").text;
             Game.Frames(40);
@@ -45,8 +50,11 @@ namespace Game.Tests
             foreach (List<HO_Element> pair in Groups())
                 pair.ForEach(Tap);
             Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
-            Assert.True(ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetScore(0) > 0);
-            Assert.True(ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetStarCount() > 0);
+            // Only the free hint of a first entry was used: the no-hint bonus is kept.
+            Assert.Equal(score + (int)(won.TimeLeft * 10) + 500, won.Score);
+            Assert.Equal(won.Score, ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetScore(0));
+            Assert.Equal(won.StarCount, ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetStarCount());
+            Assert.True(won.StarCount > 0);
         }
 
         [Fact]
@@ -116,6 +124,85 @@ namespace Game.Tests
             Assert.True(ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetScore(20) <= 0);
         }
 
+        [Fact]
+        public void TheHintButtonShowsAPairSpendsAHintAndCancelsTheNoHintBonus()
+        {
+            Enter(24);
+            LevelData won = Won();
+            IngamePanel hud = Game.Shown<IngamePanel>();
+            // The first entry into a level kind shows a hint for free.
+            Assert.NotEmpty(HintCircles());
+            Assert.Equal("5", Field<Text>(hud, "m_hintCount").text);
+            Assert.True(Game.Until(() => HintCircles().Count == 0));
+
+            hud.OnHintButtonClick();
+            Assert.Equal("4", Field<Text>(hud, "m_hintCount").text);
+            List<HO_Element> hinted = Groups().Last();
+            Assert.Equal(hinted.Select(e => (Vector2)e.transform.position).OrderBy(p => p.x),
+                HintCircles().Select(c => (Vector2)c.transform.position).OrderBy(p => p.x));
+
+            float score = 0;
+            ApplicationContainer.Instance.EventHolder.OnAddScoreEvent += (value, bonus) => score = value;
+            Groups().ForEach(pair => pair.ForEach(Tap));
+            Assert.True(Game.Until(() => won.LevelNumber == 24));
+            Assert.Equal(score + (int)(won.TimeLeft * 50), won.Score);
+        }
+
+        [Fact]
+        public void EveryTenthCrystalAddsAHint()
+        {
+            Enter(24);
+            IngamePanel hud = Game.Shown<IngamePanel>();
+            List<HO_Element> crystals = Object.FindObjectsOfType<HO_Element>().Where(e => e.CurrentType == ElementType.Cristal).ToList();
+            Assert.Equal(10, crystals.Count);
+            crystals.Take(9).ToList().ForEach(Tap);
+            Assert.Equal("5", Field<Text>(hud, "m_hintCount").text);
+            Tap(crystals[9]);
+            Assert.Equal("6", Field<Text>(hud, "m_hintCount").text);
+            Assert.True(Game.Until(() => Object.FindObjectsOfType<HO_Element>().All(e => e.CurrentType != ElementType.Cristal)));
+        }
+
+        [Fact]
+        public void ABombScattersTheOtherItems()
+        {
+            Enter(24);
+            HO_Element bomb = Object.FindObjectsOfType<HO_Element>().Single(e => e.CurrentType == ElementType.Bomb);
+            List<HO_Element> pair = Groups()[0];
+            Vector3[] before = pair.Select(e => e.transform.localPosition).ToArray();
+            Tap(bomb);
+            Game.Frames(1);
+            Assert.All(pair, e => Assert.False(e.IsAvailableForClick));
+            Assert.True(Game.Until(() => pair.All(e => e.IsAvailableForClick)));
+            Assert.False(bomb);
+            Assert.NotEqual(before, pair.Select(e => e.transform.localPosition).ToArray());
+            pair.ForEach(Tap);
+            Assert.True(Game.Until(() => Groups().Count == 18));
+        }
+
+        [Fact]
+        public void ALeafDraggedAsideSettlesOnTheNearestFreeCell()
+        {
+            LevelHO level = Enter(24);
+            // The first hint may move leaves away from the hinted pair: they settle first.
+            Game.Frames(40);
+            LeavesHO[] leaves = Object.FindObjectsOfType<LeavesHO>();
+            Assert.Equal(2, leaves.Length);
+            LeavesHO leaf = leaves[0];
+            Vector3 other = leaves[1].transform.localPosition;
+            Camera camera = Camera.main;
+            Input.mousePosition = camera.WorldToScreenPoint(leaf.transform.position);
+            Engine.Call(leaf, "OnMouseDown", null);
+            Input.mousePosition = camera.WorldToScreenPoint(other + new Vector3(0.3f, 0.2f, 0));
+            Game.Frames(5);
+            Assert.Equal(other.x + 0.3f, leaf.transform.localPosition.x, 3);
+            Vector2 drop = leaf.transform.localPosition;
+            Engine.Call(leaf, "OnMouseUp", null);
+            Game.Frames(60);
+            // The cell under the drop is the other leaf's: the leaf settles on the nearest free one.
+            Vector2 expected = Field<List<Vector2>>(level, "m_gridPos").Where(c => c != (Vector2)other).OrderBy(c => Vector2.Distance(c, drop)).First();
+            Assert.Equal(expected, (Vector2)leaf.transform.localPosition);
+        }
+
         /// <summary>
         /// A new profile in timed mode with the first avatar (what the difficulty and avatar windows
         /// set), Play as for a returning player, then straight to the level, until its begin window
@@ -135,6 +222,27 @@ namespace Game.Tests
             Assert.True(Game.Until(() => Game.Shown<LevelBegin>() != null));
             Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null));
             return (LevelHO)ApplicationContainer.Instance.LevelController.CurrentLevel;
+        }
+
+        /// <summary>
+        /// The data of the level's win, once it is won.
+        /// </summary>
+        private static LevelData Won()
+        {
+            LevelData won = new LevelData { LevelNumber = -1 };
+            ApplicationContainer.Instance.EventHolder.OnLevelCompleteEvent += data =>
+            {
+                won.LevelNumber = data.LevelNumber;
+                won.Score = data.Score;
+                won.TimeLeft = data.TimeLeft;
+                won.StarCount = data.StarCount;
+            };
+            return won;
+        }
+
+        private static List<AnimationEventHolder> HintCircles()
+        {
+            return ApplicationContainer.Instance.LevelController.GetComponentsInChildren<AnimationEventHolder>().ToList();
         }
 
         private static void Tap(Component item)
