@@ -182,7 +182,27 @@ namespace Start
             SetPrefab(ho, "m_halvesObj", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.HO_Halves)));
             SetPrefab(ho, "m_cardObject", PrefabFor(typeof(Assets.Scripts.Core.Level.Card)));
             SetPrefab(ho, "m_leaves", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.LeavesHO)).GetComponent<Assets.Scripts.Core.Level.HO.LeavesHO>());
-            Set(ho, "m_listSprits", Enumerable.Range(0, 60).Select(i => new Sprite { name = "listSprits_" + i }).ToList());
+            Set(ho, "m_listSprits", Sprites("listSprits", 60));
+            // A sprite pool for each kind of sorting box, in the order of BoxType.
+            FieldInfo boxes = ho.GetType().GetField("m_sortingBoxSpritesList", BindingFlags.Instance | BindingFlags.NonPublic);
+            IList pools = (IList)Activator.CreateInstance(boxes.FieldType);
+            foreach (BoxType type in Enum.GetValues(typeof(BoxType)))
+            {
+                object pool = Activator.CreateInstance(PrefabScan.ElementType(boxes.FieldType));
+                Set(pool, "Type", type);
+                Set(pool, "Sprites", Sprites(type.ToString(), AssetListLength));
+                pools.Add(pool);
+            }
+            boxes.SetValue(ho, pools);
+            // The level-begin window: one icon for each of its level types and features.
+            Component levelBegin = PrefabFor(typeof(Assets.Scripts.UI.Window.LevelBegin.LevelBegin)).GetComponent<Assets.Scripts.UI.Window.LevelBegin.LevelBegin>();
+            Set(levelBegin, "m_listMainImage", Sprites("listMainImage", 13));
+            Set(levelBegin, "m_subModsImage", Sprites("subModsImage", 31));
+        }
+
+        private static List<Sprite> Sprites(string name, int count)
+        {
+            return Enumerable.Range(0, count).Select(i => new Sprite { name = name + "_" + i }).ToList();
         }
 
         /// <summary>

@@ -203,6 +203,66 @@ namespace Game.Tests
             Assert.Equal(expected, (Vector2)leaf.transform.localPosition);
         }
 
+        [Fact]
+        public void SilhouettesShowWhatToFindAndFoundItemsFlyToTheirSlot()
+        {
+            Enter(25);
+            IngamePanel hud = Game.Shown<IngamePanel>();
+            List<Image> slots = Field<List<Image>>(hud, "m_siluetImages");
+            List<List<HO_Element>> pairs = Groups();
+            Assert.Equal(new[] { pairs[2][0].SpriteRenderer.sprite, pairs[1][0].SpriteRenderer.sprite }, slots.Take(2).Select(i => i.sprite));
+            pairs[0].ForEach(Tap);
+            Game.Frames(30);
+            Assert.Equal(3, Groups().Count);
+
+            pairs[2].ForEach(Tap);
+            Vector3 slot = slots[0].transform.position;
+            Assert.True(Game.Until(() => pairs[2].All(e => !e || (Vector2)e.transform.position == (Vector2)slot)));
+            Assert.True(Game.Until(() => slots[0].sprite == pairs[0][0].SpriteRenderer.sprite));
+            pairs[0].ForEach(Tap);
+            pairs[1].ForEach(Tap);
+            Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
+        }
+
+        [Fact]
+        public void WordsNameWhatToFindAndFoundItemsFlyToTheirWord()
+        {
+            Enter(26);
+            List<Text> words = Field<List<Text>>(Game.Shown<IngamePanel>(), "m_wordsMesh");
+            List<List<HO_Element>> pairs = Groups();
+            string Word(int group) => "Tools/" + pairs[group][0].SpriteRenderer.sprite.name;
+            Assert.Equal(new[] { Word(2), Word(1) }, words.Take(2).Select(w => w.text));
+
+            pairs[2].ForEach(Tap);
+            Vector3 slot = words[0].transform.position;
+            Assert.True(Game.Until(() => pairs[2].All(e => !e || (Vector2)e.transform.position == (Vector2)slot)));
+            Assert.True(Game.Until(() => words[0].text == Word(0)));
+            pairs[0].ForEach(Tap);
+            pairs[1].ForEach(Tap);
+            Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
+        }
+
+        [Fact]
+        public void FoundItemsGoIntoTheBoxOfTheirKind()
+        {
+            Enter(27);
+            IngamePanel hud = Game.Shown<IngamePanel>();
+            List<Text> counters = Field<List<Text>>(hud, "m_boxCounters");
+            Assert.Equal(new[] { "1", "2" }, counters.Take(2).Select(c => c.text));
+            List<HO_Element> pair = Groups().First(g => g[0].BoxType == BoxType.Wood);
+            pair.ForEach(Tap);
+            hud.OnBoxClick(0);
+            Game.Frames(30);
+            Assert.Equal(3, Groups().Count);
+
+            pair.ForEach(Tap);
+            hud.OnBoxClick(1);
+            Assert.Equal("1", counters[1].text);
+            Vector3 box = Field<List<Image>>(hud, "m_boxImages")[1].transform.position;
+            Assert.True(Game.Until(() => pair.All(e => !e || (Vector2)e.transform.position == (Vector2)box)));
+            Assert.Equal(2, Groups().Count);
+        }
+
         /// <summary>
         /// A new profile in timed mode with the first avatar (what the difficulty and avatar windows
         /// set), Play as for a returning player, then straight to the level, until its begin window
