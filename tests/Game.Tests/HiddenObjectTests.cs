@@ -263,6 +263,97 @@ namespace Game.Tests
             Assert.Equal(2, Groups().Count);
         }
 
+        [Fact]
+        public void AfterTheCountdownTheBotFindsPairsAndWinsFirstToTheTarget()
+        {
+            Enter(1);
+            IngamePanel hud = Game.Shown<IngamePanel>();
+            Assert.True(Field<GameObject>(hud, "m_battleCountPanel").activeSelf);
+            Assert.Null(Object.FindObjectOfType<BotController>());
+            Assert.True(Game.Until(() => Object.FindObjectOfType<BotController>() != null));
+            Assert.False(Field<GameObject>(hud, "m_battleCountPanel").activeSelf);
+
+            Assert.True(Game.Until(() => Groups().Count == 4));
+            Assert.Equal(0.5f, Field<Image>(hud, "m_botScore").fillAmount);
+            Assert.True(Game.Until(() => Game.Shown<MessageWindow>() != null));
+            Assert.Equal(3, Groups().Count);
+            Assert.Null(Game.Shown<LevelComplete>());
+        }
+
+        [Fact]
+        public void APlayerFasterThanTheBotWins()
+        {
+            Enter(1);
+            Assert.True(Game.Until(() => Object.FindObjectOfType<BotController>() != null));
+            List<List<HO_Element>> pairs = Groups();
+            pairs[0].ForEach(Tap);
+            pairs[1].ForEach(Tap);
+            Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
+            Assert.Equal(3, Groups().Count);
+            Assert.Equal(1f, Field<Image>(Game.Shown<IngamePanel>(), "m_playerScore").fillAmount);
+        }
+
+        [Fact]
+        public void CardPairsAreFoundUntilTheStackIsDealt()
+        {
+            Enter(2);
+            for (int found = 0; found < 2; found++)
+            {
+                Assert.True(Game.Until(() => OpenPair() != null));
+                OpenPair().ForEach(Tap);
+            }
+            Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
+            Assert.Equal("0", Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
+        }
+
+        [Fact]
+        public void AFalseCardIsSkippedForTheTrueOne()
+        {
+            LevelHO level = Enter(28);
+            Assert.True(Game.Until(() => OpenPair() != null));
+            OpenPair().ForEach(Tap);
+            Assert.True(Game.Until(() => level.CardsController.IsFalseCard));
+            Game.Frames(60);
+            Assert.Null(OpenPair());
+
+            Game.Shown<IngamePanel>().OnSkipCardButtonClick();
+            Assert.True(Game.Until(() => OpenPair() != null));
+            Assert.False(level.CardsController.IsFalseCard);
+            OpenPair().ForEach(Tap);
+            Assert.True(Game.Until(() => OpenPair() != null));
+            OpenPair().ForEach(Tap);
+            Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
+        }
+
+        [Fact]
+        public void TheBotLaysItsCardsOnTheCentralCardAndWins()
+        {
+            Enter(29);
+            IngamePanel hud = Game.Shown<IngamePanel>();
+            Assert.True(Game.Until(() => Object.FindObjectOfType<BotController>() != null));
+            Assert.True(Game.Until(() => Field<Image>(hud, "m_botScore").fillAmount == 0.5f));
+            Assert.True(Game.Until(() => Game.Shown<MessageWindow>() != null));
+            Assert.Equal(1f, Field<Image>(hud, "m_botScore").fillAmount);
+            Assert.Null(Game.Shown<LevelComplete>());
+        }
+
+        [Fact]
+        public void AHintWhileACardMovesShowsNothingAndTheNextOneShowsAPair()
+        {
+            Enter(29);
+            IngamePanel hud = Game.Shown<IngamePanel>();
+            Assert.True(Game.Until(() => Object.FindObjectOfType<BotController>() != null && OpenPair() != null && HintCircles().Count == 0));
+            OpenPair().ForEach(Tap);
+            hud.OnHintButtonClick();
+            Assert.Empty(HintCircles());
+
+            Assert.True(Game.Until(() => OpenPair() != null));
+            List<HO_Element> pair = OpenPair();
+            hud.OnHintButtonClick();
+            Assert.Equal(pair.Select(e => (Vector2)e.transform.position).OrderBy(p => p.x),
+                HintCircles().Select(c => (Vector2)c.transform.position).OrderBy(p => p.x));
+        }
+
         /// <summary>
         /// A new profile in timed mode with the first avatar (what the difficulty and avatar windows
         /// set), Play as for a returning player, then straight to the level, until its begin window
@@ -318,6 +409,14 @@ namespace Game.Tests
         {
             return Object.FindObjectsOfType<HO_Element>().Where(e => e.KeyPair >= 0 && e.CurrentType != ElementType.Cristal && !e.IsMatchItem)
                 .GroupBy(e => e.KeyPair).OrderBy(g => g.Key).Select(g => g.ToList()).ToList();
+        }
+
+        /// <summary>
+        /// The two items of a pair that the player can tap on the open cards, or null.
+        /// </summary>
+        private static List<HO_Element> OpenPair()
+        {
+            return Groups().Select(g => g.Where(e => e.IsAvailableForPlayer).ToList()).FirstOrDefault(g => g.Count == 2);
         }
 
         private static T Field<T>(object target, string name)

@@ -240,7 +240,12 @@ namespace Assets.Scripts.Core.Level
                     // The list is replaced on each hint, so UnloadLevel can only destroy circles
                     // from the latest hint.
                     m_hintObjects = new List<AnimationEventHolder>();
-                    foreach (Vector2 coord in m_currentLevel.OnHint())
+                    // Against a bot, OnHint returns null when no pair is open to the player (a card
+                    // on the move, or every pair taken by the bot): no circle is shown, so none will
+                    // end the hint.
+                    List<Vector2> hintPositions = m_currentLevel.OnHint();
+                    m_isHintInProgress = hintPositions != null;
+                    foreach (Vector2 coord in hintPositions ?? new List<Vector2>())
                     {
                         AnimationEventHolder hintObejct = Instantiate(m_hintCircleObject, transform).GetComponent<AnimationEventHolder>();
                         hintObejct.OnFinish += HideHint;

@@ -202,7 +202,7 @@ namespace Assets.Scripts.Core.Level.Builders
                 {
                     for (int i = 0; i < levelModel.CardSpot; i++)
                     {
-                        cardItems.Clear();
+                        cardItems = new List<LevelItem>();
                         //Заполняем список первый элемент + фэйки((общее_кол-во_элементов_в_карточке - 1) - 1(тк первый элемент)) или
                         //                               элемент из предыдущего + фэйки(общее_кол-во_элементов_в_карточке - 2)
                         if (i == 0)
@@ -273,7 +273,7 @@ namespace Assets.Scripts.Core.Level.Builders
 
                     for (int i = 0; i < levelModel.CardSpot; i++)
                     {
-                        cardItems.Clear();
+                        cardItems = new List<LevelItem>();
                         // k picks which of the two pair items (colour or black-and-white) goes on
                         // this card. The partner card must then take item 1 - k, which is why k is
                         // carried over as previousK.
