@@ -183,6 +183,8 @@ namespace Start
             SetPrefab(ho, "m_cardObject", PrefabFor(typeof(Assets.Scripts.Core.Level.Card)));
             SetPrefab(ho, "m_leaves", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.LeavesHO)).GetComponent<Assets.Scripts.Core.Level.HO.LeavesHO>());
             Set(ho, "m_listSprits", Sprites("listSprits", 60));
+            // A halves piece lists its two halves when it is laid out, not before.
+            Set(PrefabFor(typeof(Assets.Scripts.Core.Level.HO.HO_Halves)).GetComponent<Assets.Scripts.Core.Level.HO.HO_Halves>(), "spriteTransforms", new List<Transform>());
             // A sprite pool for each kind of sorting box, in the order of BoxType.
             FieldInfo boxes = ho.GetType().GetField("m_sortingBoxSpritesList", BindingFlags.Instance | BindingFlags.NonPublic);
             IList pools = (IList)Activator.CreateInstance(boxes.FieldType);

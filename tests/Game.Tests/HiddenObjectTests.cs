@@ -354,6 +354,26 @@ namespace Game.Tests
                 HintCircles().Select(c => (Vector2)c.transform.position).OrderBy(p => p.x));
         }
 
+        [Fact]
+        public void TheTwoHalvesOfAnItemAreJoined()
+        {
+            Enter(30);
+            List<HO_Halves> pieces = Object.FindObjectsOfType<HO_Halves>().ToList();
+            Assert.Equal(3, pieces.Count);
+            TapHalf(pieces[0], 0);
+            Assert.True(pieces[0].IsActive_1);
+            TapHalf(pieces[1], 1);
+            Assert.False(pieces[0].IsActive_1);
+
+            TapHalf(pieces[0], 0);
+            TapHalf(pieces[0], 1);
+            Assert.True(pieces[0].IsActive);
+            Assert.Equal("2", Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
+            Assert.True(Game.Until(() => !pieces[0]));
+            pieces.Skip(1).ToList().ForEach(piece => { TapHalf(piece, 0); TapHalf(piece, 1); });
+            Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
+        }
+
         /// <summary>
         /// A new profile in timed mode with the first avatar (what the difficulty and avatar windows
         /// set), Play as for a returning player, then straight to the level, until its begin window
@@ -400,6 +420,15 @@ namespace Game.Tests
         {
             Engine.Call(item, "OnMouseDown", null);
             Engine.Call(item, "OnMouseUp", null);
+        }
+
+        /// <summary>
+        /// A tap on one half of a piece: Unity sends it to the object whose collider was hit.
+        /// </summary>
+        private static void TapHalf(HO_Halves piece, int half)
+        {
+            piece.spriteTransforms[half].gameObject.SendMessage("OnMouseDown");
+            piece.spriteTransforms[half].gameObject.SendMessage("OnMouseUp");
         }
 
         /// <summary>

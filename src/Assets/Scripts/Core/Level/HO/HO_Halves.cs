@@ -62,9 +62,11 @@ namespace Assets.Scripts.Core.Level.HO
             
             m_sprite_1.sprite = sprite_1;
             m_sprite_1.gameObject.AddComponent<PolygonCollider2D>();
+            m_sprite_1.gameObject.AddComponent<HalvesPart>().Index = 1;
             
             m_sprite_2.sprite = sprite_2;
             m_sprite_2.gameObject.AddComponent<PolygonCollider2D>();
+            m_sprite_2.gameObject.AddComponent<HalvesPart>().Index = 2;
             
             m_currentType = ElementType.HoElement;
             
