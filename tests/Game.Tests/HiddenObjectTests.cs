@@ -9,9 +9,11 @@ using Assets.Scripts.System.Application;
 using Assets.Scripts.System.Tools;
 using Assets.Scripts.UI.Panel.IngamePanel;
 using Assets.Scripts.UI.Window.CreateProfile;
+using Assets.Scripts.UI.Window.IngameMenu;
 using Assets.Scripts.UI.Window.LevelBegin;
 using Assets.Scripts.UI.Window.LevelComplete;
 using Assets.Scripts.UI.Window.MessageWindow;
+using Assets.Scripts.UI.Window.YesNoDialog;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -372,6 +374,50 @@ namespace Game.Tests
             Assert.True(Game.Until(() => !pieces[0]));
             pieces.Skip(1).ToList().ForEach(piece => { TapHalf(piece, 0); TapHalf(piece, 1); });
             Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
+        }
+
+        [Fact]
+        public void TheReloadButtonAsksAndStartsTheLevelAgain()
+        {
+            Enter(0);
+            IngamePanel hud = Game.Shown<IngamePanel>();
+            Groups()[0].ForEach(Tap);
+            Assert.True(Game.Until(() => Groups().Count == 4));
+
+            hud.OnReloadButtonClick();
+            Game.Shown<YesNoDialog>().OnNoButtonClick();
+            Game.Frames(30);
+            Assert.Equal(4, Groups().Count);
+            Assert.Equal("4", Field<Text>(hud, "m_currentMatchesCount").text);
+
+            hud.OnReloadButtonClick();
+            Game.Shown<YesNoDialog>().OnYesButtonClick();
+            Game.Frames(1);
+            Assert.Equal(5, Groups().Count);
+            Assert.Equal("5", Field<Text>(hud, "m_currentMatchesCount").text);
+            Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null));
+            float score = -1;
+            ApplicationContainer.Instance.EventHolder.OnAddScoreEvent += (value, bonus) => score = value;
+            Groups()[0].ForEach(Tap);
+            Assert.Equal(5f, score);
+        }
+
+        [Fact]
+        public void TheMenuUnloadsTheLevelForTheMap()
+        {
+            Enter(1);
+            Assert.True(Game.Until(() => Object.FindObjectOfType<BotController>() != null));
+            Game.Shown<IngamePanel>().OnMenuButtonClick();
+            Game.Shown<IngameMenu>().OnMapClick();
+            Game.Frames(1);
+            Assert.Null(ApplicationContainer.Instance.LevelController.CurrentLevel);
+            Assert.Empty(Object.FindObjectsOfType<LevelItem>());
+            Assert.Null(Object.FindObjectOfType<BotController>());
+            Assert.Null(ApplicationContainer.Instance.EventHolder.OnChangeImageInSiluetEvent);
+            Assert.Null(ApplicationContainer.Instance.EventHolder.OnBotClickEvent);
+
+            ApplicationContainer.Instance.EventHolder.OnLevelLoad(20, null);
+            Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null && Groups().Count == 3));
         }
 
         /// <summary>
