@@ -403,6 +403,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARestartedHeapLevelHasItsCrystalsOnce()
+        {
+            Enter(21);
+            int crystals = Object.FindObjectsOfType<HO_Element>().Count(e => e.CurrentType == ElementType.Cristal);
+            Assert.Equal(2, crystals);
+            Game.Shown<IngamePanel>().OnReloadButtonClick();
+            Game.Shown<YesNoDialog>().OnYesButtonClick();
+            Game.Frames(1);
+            Assert.Equal(crystals, Object.FindObjectsOfType<HO_Element>().Count(e => e.CurrentType == ElementType.Cristal));
+        }
+
+        [Fact]
         public void TheMenuUnloadsTheLevelForTheMap()
         {
             Enter(1);

@@ -775,7 +775,7 @@ namespace Assets.Scripts.Core.Level.Builders
                             if (i % 2 == 0)
                             {
                                 var cristal = UnityEngine.Object.Instantiate(itemobject, parent).GetComponent<HO_Element>();
-                                cristal.Initialize(m_getCristal.Invoke(), ElementType.Cristal, false);
+                                cristal.Initialize(m_getCristal.Invoke(), ElementType.Cristal, BoxType.none, false, false);
                                 cristal.transform.localPosition = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, obj.transform.localPosition.z - m_stepZ);
                                 cristal.transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
                                 cristal.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
@@ -798,7 +798,7 @@ namespace Assets.Scripts.Core.Level.Builders
                         if (i % 2 == 0 && j == 0)
                         {
                             var cristal = UnityEngine.Object.Instantiate(itemobject, parent).GetComponent<HO_Element>();
-                            cristal.Initialize(m_getCristal.Invoke(), ElementType.Cristal, false);
+                            cristal.Initialize(m_getCristal.Invoke(), ElementType.Cristal, BoxType.none, false, false);
                             cristal.transform.localPosition = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, obj.transform.localPosition.z - m_stepZ);
                             cristal.transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
                             cristal.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
