@@ -93,7 +93,7 @@ namespace Assets.Scripts.System.DataBase.Tools {
             if (!string.IsNullOrEmpty(profileName)) {
                 return new Profile(profileName,
                     PlayerPrefs.GetInt(profileName + this.m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PROFILE_AVATAR, -1),
-                    PlayerPrefs.GetInt(profileName + this.m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PROFILE_SCORE, 0),
+                    PlayerPrefs.GetFloat(profileName + this.m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PROFILE_SCORE, 0f),
                     (byte)PlayerPrefs.GetInt(profileName + this.m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PROFILE_MODE, 1),
                     PlayerPrefs.GetInt(profileName + this.m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PLAYER_WOTCH_COUNT, 0),
                     PlayerPrefs.GetInt(profileName + this.m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PLAYER_HINT_COUNT, 5),
@@ -109,10 +109,6 @@ namespace Assets.Scripts.System.DataBase.Tools {
             return new Profile();
         }
 
-        /// <summary>
-        /// Score is written with SetFloat here but read with GetInt in GetProfile. Changing either
-        /// side changes which stored value is seen.
-        /// </summary>
         public void SetProfile(Profile profile) {
             PlayerPrefs.SetInt(profile.ProfileName + this.m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PROFILE_AVATAR, profile.AvatarIndex);
             PlayerPrefs.SetFloat(profile.ProfileName + this.m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PROFILE_SCORE, profile.Score);

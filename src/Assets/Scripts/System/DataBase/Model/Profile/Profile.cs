@@ -23,10 +23,9 @@ namespace Assets.Scripts.System.DataBase.Model.Profile
 		private List<string> m_stateKeys;
 
 		/// <summary>
-		/// The score is taken as an int and stored as a float. The list of state keys is kept as
-		/// the same reference the caller passed in, not copied.
+		/// The list of state keys is kept as the same reference the caller passed in, not copied.
 		/// </summary>
-		public Profile(string name, int inderxAvatar, int score, byte mode,
+		public Profile(string name, int inderxAvatar, float score, byte mode,
 			int wotchCount, int hintCount, int eraseCount, float musicVolume, float soundVolume, float vSDifficulty,
 			bool isFullScreen, bool isSystemCursor, List<string> satateKes)
 		{
