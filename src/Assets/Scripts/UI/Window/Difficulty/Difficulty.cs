@@ -86,8 +86,7 @@ namespace Assets.Scripts.UI.Window.Difficulty
 			}
 
 			// A mode change during a running level asks for confirmation first. On Yes the mode is
-			// set, the level reloads and all windows close. The dialog is asynchronous, so the
-			// checks below still run right away.
+			// set and saved, the level reloads and all windows close; on No nothing changes.
 			if (Singleton<ApplicationContainer>.Instance.LevelController != null
 				&& Singleton<ApplicationContainer>.Instance.LevelController.CurrentLevel != null
 				&& Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode != this.m_isMod)
@@ -96,6 +95,7 @@ namespace Assets.Scripts.UI.Window.Difficulty
 					delegate()
 				{
 					Singleton<ApplicationContainer>.Instance.EventHolder.OnSetMode(this.m_isMod);
+					Singleton<ApplicationContainer>.Instance.EventHolder.OnSaveProfile();
 					Singleton<ApplicationContainer>.Instance.EventHolder.OnReloadButtonClick();
 					Singleton<ApplicationContainer>.Instance.EventHolder.OnCloseAllWindows();
 				},  () => 
@@ -103,11 +103,11 @@ namespace Assets.Scripts.UI.Window.Difficulty
 						Singleton<ApplicationContainer>.Instance.EventHolder.OnWindowClose(this);
 					}
 				);
+				return;
 			}
 
 			// When it is not the first entry and the mode has changed, the mode is applied and the
-			// window closes immediately. While a level is loaded this also happens before the
-			// dialog above is answered.
+			// window closes immediately.
 			if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_ENTER) && Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode != this.m_isMod)
 			{
 				Singleton<ApplicationContainer>.Instance.EventHolder.OnSetMode(this.m_isMod);
@@ -115,12 +115,14 @@ namespace Assets.Scripts.UI.Window.Difficulty
 				return;
 			}
 
-			// On the very first entry the mode is set, the avatar is reset to 0, the intro scene
-			// starts, and after a 5 second black screen the intro dialog is shown.
+			// On the very first entry the mode is set, the avatar is reset to 0 and offered for
+			// choice, the intro scene starts, and after a 5 second black screen the intro dialog
+			// is shown.
 			if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_ENTER))
 			{
 				Singleton<ApplicationContainer>.Instance.EventHolder.OnSetMode(this.m_isMod);
 				Singleton<ApplicationContainer>.Instance.EventHolder.OnSetAvatarIndex(0);
+				Singleton<ApplicationContainer>.Instance.EventHolder.OnShowChoiceAvatarWindow();
 				Singleton<ApplicationContainer>.Instance.ApplicationController.IsPlaying = true;
 				Singleton<ApplicationContainer>.Instance.EventHolder.OnFirstPlay();
 				Singleton<ApplicationContainer>.Instance.EventHolder.OnShowIngamePanel();
