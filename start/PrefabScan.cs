@@ -17,6 +17,12 @@ namespace Start
             .ToDictionary(o => o.Value);
 
         /// <summary>
+        /// The fields that hold what a script instantiated (a level, a window...): the prefab
+        /// leaves them empty.
+        /// </summary>
+        public static readonly HashSet<FieldInfo> Instances = new HashSet<FieldInfo>();
+
+        /// <summary>
         /// The fields that scripts instantiate (prefabs), each with the component its users ask
         /// the instance for (null when they ask for none).
         /// </summary>
@@ -64,6 +70,7 @@ namespace Start
             Module module = method.Module;
             FieldInfo candidate = null;
             bool instantiated = false;
+            bool instance = false;
             int pos = 0;
             while (pos < il.Length)
             {
@@ -95,7 +102,14 @@ namespace Start
                         pos += 4;
                         break;
                 }
-                if (op == OpCodes.Ldfld || op == OpCodes.Ldsfld)
+                if (op == OpCodes.Stfld && instance)
+                {
+                    FieldInfo field = module.ResolveField(token, method.DeclaringType?.GetGenericArguments(), method.IsGenericMethod ? method.GetGenericArguments() : null);
+                    if (IsObjectOrList(field.FieldType))
+                        Instances.Add(field);
+                    instance = false;
+                }
+                else if (op == OpCodes.Ldfld || op == OpCodes.Ldsfld)
                 {
                     // The first object field loaded since the last call is what a call to
                     // Instantiate receives first.
@@ -109,6 +123,8 @@ namespace Start
                 else if (op == OpCodes.Call || op == OpCodes.Callvirt || op == OpCodes.Newobj)
                 {
                     MethodBase called = module.ResolveMethod(token, method.DeclaringType?.GetGenericArguments(), method.IsGenericMethod ? method.GetGenericArguments() : null);
+                    // An instance, or its component, goes on to the next field stored.
+                    instance = called.Name == "Instantiate" || instance && called.Name == "GetComponent";
                     if (candidate != null && called.Name == "Instantiate")
                     {
                         instantiated = true;

@@ -146,6 +146,12 @@ namespace Start
         {
             FieldInfo commands = typeof(Assets.Scripts.System.Application.Console).GetField("m_registeredCommands", BindingFlags.Static | BindingFlags.NonPublic);
             ((IDictionary)commands.GetValue(null)).Clear();
+            // ObjectCreator<T> keeps, per T, the prefabs it loaded through Resources.
+            foreach (Type type in s_game.GetTypes().Concat(typeof(Object).Assembly.GetTypes()).Where(t => typeof(Object).IsAssignableFrom(t) && !t.ContainsGenericParameters))
+            {
+                FieldInfo pool = typeof(ObjectCreator<>).MakeGenericType(type).GetField("m_poolObject", BindingFlags.Static | BindingFlags.NonPublic);
+                ((IDictionary)pool.GetValue(null)).Clear();
+            }
         }
 
         private static void Set(object target, string field, object value)
@@ -165,6 +171,11 @@ namespace Start
             Set(starBuilding, "m_locationNames", new List<string> { "Town", "Harbor" });
             Set(starBuilding, "m_location_1", StarBuildingItems(starBuilding, "Mill", "Well"));
             Set(starBuilding, "m_location_2", StarBuildingItems(starBuilding, "Pier"));
+
+            // Story backgrounds: the storyline names each background's prefab; "HotelRoom" is the
+            // one the hub shows before any dialog has set one.
+            Component storyline = PrefabFor(typeof(Assets.Scripts.Core.Storyline.StorylineController)).GetComponent<Assets.Scripts.Core.Storyline.StorylineController>();
+            Set(storyline, "m_listPrefabs", new List<Assets.Scripts.Core.Storyline.KeyNamePrefabs> { new Assets.Scripts.Core.Storyline.KeyNamePrefabs { key = "HotelRoom", namePrefab = "HotelRoom" } });
         }
 
         private static List<Assets.Scripts.Core.Level.StarBuildingItem> StarBuildingItems(Component controller, params string[] names)
@@ -189,6 +200,8 @@ namespace Start
         {
             GlobalConst constants = new GlobalConst();
             Register(constants.UILoadingScreenPath, typeof(Assets.Scripts.UI.Panel.LoadingScreen.LoadingScreen));
+            Register(constants.PlayerTogleObject, typeof(Assets.Scripts.UI.Tools.ToggleTool));
+            Register("Prefabs/DialogBack/HotelRoom", typeof(Assets.Scripts.Core.Storyline.StoryBackgraund));
         }
 
         private static void Register(string path, Type component)
@@ -254,7 +267,7 @@ namespace Start
                     if (list == null || list.Count == 0)
                         field.SetValue(target, BlankList(type, element, field, owner, depth));
                 }
-                else if (value == null || value is Object && !(Object)value)
+                else if ((value == null || value is Object && !(Object)value) && !PrefabScan.Instances.Contains(field))
                 {
                     object blank = Blank(type, field, field.Name, owner, depth);
                     if (blank != null)
