@@ -78,9 +78,15 @@ namespace Start
             camera.orthographicSize = 5.4f;
             cameraObject.transform.position = new Vector3(0f, 0f, -10f);
             CameraController cameraController = cameraObject.AddComponent<CameraController>();
+            // The scene's camera controller drives the camera on its own object.
+            Set(cameraController, "m_camera", camera);
 
             GameObject audioObject = Engine.CreatePrefab("Audio");
             AudioController audio = audioObject.AddComponent<AudioController>();
+            // The scene's music source loops: the game plays a track until it stops or changes it.
+            AudioSource music = Child(audioObject, "Music").AddComponent<AudioSource>();
+            music.loop = true;
+            Set(audio, "m_musikSource", music);
 
             GameObject containerObject = Engine.CreatePrefab("ApplicationContainer");
             ApplicationContainer container = containerObject.AddComponent<ApplicationContainer>();
