@@ -171,7 +171,16 @@ namespace Start
             Set(starBuilding, "m_locationNames", new List<string> { "Town", "Harbor" });
             Set(starBuilding, "m_location_1", StarBuildingItems(starBuilding, "Mill", "Well"));
             Set(starBuilding, "m_location_2", StarBuildingItems(starBuilding, "Pier"));
+
+            // Storyline: the hub's background, which it falls back to when no dialog has set one.
+            Component storyline = PrefabFor(typeof(Assets.Scripts.Core.Storyline.StorylineController)).GetComponent<Assets.Scripts.Core.Storyline.StorylineController>();
+            Set(storyline, "m_listPrefabs", new List<Assets.Scripts.Core.Storyline.KeyNamePrefabs>
+            {
+                new Assets.Scripts.Core.Storyline.KeyNamePrefabs { key = HubBackground, namePrefab = HubBackground }
+            });
         }
+
+        private const string HubBackground = "HotelRoom";
 
         private static List<Assets.Scripts.Core.Level.StarBuildingItem> StarBuildingItems(Component controller, params string[] names)
         {
@@ -195,6 +204,7 @@ namespace Start
         {
             GlobalConst constants = new GlobalConst();
             Register(constants.UILoadingScreenPath, typeof(Assets.Scripts.UI.Panel.LoadingScreen.LoadingScreen));
+            Register("Prefabs/DialogBack/" + HubBackground, s_game.GetType("Assets.Scripts.System.Tools.DialogBackground"));
         }
 
         private static void Register(string path, Type component)
