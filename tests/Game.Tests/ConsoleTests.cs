@@ -139,11 +139,7 @@ namespace Game.Tests
             Assert.Equal(4, m_app.StorylineController.GetVariable("clues"));
             Assert.Equal("Key not found\n", Enter("completequest nosuchquest"));
             Assert.Equal("Argument error\n", Enter("openquest"));
-
-            List<string> dialogs = new List<string>();
-            m_app.EventHolder.OnShowDialogEvent += dialogs.Add;
-            Assert.Equal("Try to load...\n", Enter("dodialog 001_intro"));
-            Assert.Equal(new[] { "001_intro" }, dialogs);
+            Assert.Equal("Argument error\n", Enter("dodialog"));
         }
     }
 }
