@@ -78,9 +78,15 @@ namespace Start
             camera.orthographicSize = 5.4f;
             cameraObject.transform.position = new Vector3(0f, 0f, -10f);
             CameraController cameraController = cameraObject.AddComponent<CameraController>();
+            // The scene's camera controller drives the camera on its own object.
+            Set(cameraController, "m_camera", camera);
 
             GameObject audioObject = Engine.CreatePrefab("Audio");
             AudioController audio = audioObject.AddComponent<AudioController>();
+            // The scene's music source loops: the game plays a track until it stops or changes it.
+            AudioSource music = Child(audioObject, "Music").AddComponent<AudioSource>();
+            music.loop = true;
+            Set(audio, "m_musikSource", music);
 
             GameObject containerObject = Engine.CreatePrefab("ApplicationContainer");
             ApplicationContainer container = containerObject.AddComponent<ApplicationContainer>();
@@ -172,11 +178,15 @@ namespace Start
             Set(starBuilding, "m_location_1", StarBuildingItems(starBuilding, "Mill", "Well"));
             Set(starBuilding, "m_location_2", StarBuildingItems(starBuilding, "Pier"));
 
-            // Story backgrounds: the storyline names each background's prefab; "HotelRoom" is the
-            // one the hub shows before any dialog has set one.
+            // Storyline: the hub's background, which it falls back to when no dialog has set one.
             Component storyline = PrefabFor(typeof(Assets.Scripts.Core.Storyline.StorylineController)).GetComponent<Assets.Scripts.Core.Storyline.StorylineController>();
-            Set(storyline, "m_listPrefabs", new List<Assets.Scripts.Core.Storyline.KeyNamePrefabs> { new Assets.Scripts.Core.Storyline.KeyNamePrefabs { key = "HotelRoom", namePrefab = "HotelRoom" } });
+            Set(storyline, "m_listPrefabs", new List<Assets.Scripts.Core.Storyline.KeyNamePrefabs>
+            {
+                new Assets.Scripts.Core.Storyline.KeyNamePrefabs { key = HubBackground, namePrefab = HubBackground }
+            });
         }
+
+        private const string HubBackground = "HotelRoom";
 
         private static List<Assets.Scripts.Core.Level.StarBuildingItem> StarBuildingItems(Component controller, params string[] names)
         {
@@ -201,7 +211,7 @@ namespace Start
             GlobalConst constants = new GlobalConst();
             Register(constants.UILoadingScreenPath, typeof(Assets.Scripts.UI.Panel.LoadingScreen.LoadingScreen));
             Register(constants.PlayerTogleObject, typeof(Assets.Scripts.UI.Tools.ToggleTool));
-            Register("Prefabs/DialogBack/HotelRoom", typeof(Assets.Scripts.Core.Storyline.StoryBackgraund));
+            Register("Prefabs/DialogBack/" + HubBackground, s_game.GetType("Assets.Scripts.System.Tools.DialogBackground"));
         }
 
         private static void Register(string path, Type component)
