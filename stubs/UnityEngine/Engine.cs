@@ -96,6 +96,7 @@ namespace UnityEngine
             Time.ResetClock();
             Input.ResetState();
             Application.ResetState();
+            Screen.ResetState();
             PlayerPrefs.Reload();
             Resources.ResetState();
             ResetHook?.Invoke();
@@ -252,7 +253,7 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
                 if (RethrowExceptions)
-                    throw e.InnerException;
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 return null;
             }
         }
@@ -277,7 +278,7 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
                 if (RethrowExceptions)
-                    throw e.InnerException;
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
             }
             return true;
         }

@@ -258,6 +258,13 @@ namespace UnityEngine
             }
         }
 
+        internal static void ResetState()
+        {
+            width = 1920;
+            height = 1080;
+            fullScreen = true;
+        }
+
         public static void SetResolution(int w, int h, bool full)
         {
             width = w;
