@@ -338,6 +338,11 @@ namespace UnityEngine
             return hash;
         }
 
+        /// <summary>
+        /// Like Unity's, it starts its default state (named "") when it is enabled.
+        /// </summary>
+        private void OnEnable() { Enter(string.Empty); }
+
         public void Play(string stateName) { Enter(stateName); }
         public void Play(string stateName, int layer) { Enter(stateName); }
         public void Play(string stateName, int layer, float normalizedTime) { Enter(stateName); m_stateStart = Time.time - normalizedTime; }

@@ -84,7 +84,12 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in s_objects.ToList())
+            {
                 go.m_destroyed = true;
+                // Its components are gone with it (a singleton's cached instance too).
+                foreach (Component c in go.m_components)
+                    c.m_destroyed = true;
+            }
             s_objects.Clear();
             s_coroutines.Clear();
             s_invokes.Clear();
@@ -185,7 +190,7 @@ namespace UnityEngine
                         if (enabled && !c.m_enableCalled && go.activeInHierarchy && !c.m_destroyed)
                         {
                             c.m_enableCalled = true;
-                            if (c is MonoBehaviour)
+                            if (c is MonoBehaviour || c is Animator)
                                 Call(c, "OnEnable", null);
                         }
                         else if (!enabled && c.m_enableCalled)
