@@ -51,6 +51,7 @@ namespace Assets.Scripts.Core
             }
 
             InitStarBuilding();
+            Singleton<ApplicationContainer>.Instance.InitializeMapController();
             InitStorylineController();
             InitHistoryProgress();
             InitLocationOverview();

@@ -440,6 +440,7 @@ namespace Assets.Scripts.UI
             Singleton<ApplicationContainer>.Instance.EventHolder.OnShowDocumentsWindowEvent += ShowDocumentsWindow;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnShowCharactersPanelEvent += ShowCharactersPanel;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnShowCharacterProfileWindowEvent += ShowCharacterProfileWindow;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnLOadMirrorRoomEvent += ShowMirrorRoom;
         }
 
         // открытие игровой панели
@@ -529,6 +530,24 @@ namespace Assets.Scripts.UI
             // The callback is handed over after Show so the screen is visible before it starts
             // working with the callback.
             m_loadingScren.SetData(invock);
+        }
+
+        // открываем зал зеркал
+        private void ShowMirrorRoom()
+        {
+            CloseAllPanel();
+            if (m_mirrorRoom == null)
+            {
+                m_mirrorRoom = ObjectCreator<MirrorsHallWhitch>.Create(Singleton<ApplicationContainer>.Instance.GlobalConst.UIMirrorsHallWhitchPath, m_panel.transform);
+            }
+
+            if (!m_poolPanel.Contains(m_mirrorRoom))
+            {
+                m_poolPanel.Add(m_mirrorRoom);
+                m_mirrorRoom.Initialize();
+            }
+
+            m_mirrorRoom.Show();
         }
 
         private void ShowLevelComplete(LevelData data)

@@ -185,11 +185,13 @@ namespace Assets.Scripts.Core.Level
 
         /// <summary>
         /// Completion callback for a finished building with a puzzle reward. It also raises the
-        /// "new_sbtask_opened" flag and then does the same as ActivateControls.
+        /// "new_sbtask_opened" flag, shows the puzzles won and then does the same as
+        /// ActivateControls.
         /// </summary>
         private void OnFinishUpgrade()
         {
             ApplicationContainer.Instance.DataBaseHolder.GameState.SetState("new_sbtask_opened", 1);
+            ApplicationContainer.Instance.EventHolder.OnShowPuzzleWindow(m_currentPuzzleReward);
 
             // The task window opens only once the tutorial key built from TUTORIAL_STEP_NUMBER and
             // 200 exists.

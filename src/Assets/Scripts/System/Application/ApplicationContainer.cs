@@ -79,6 +79,8 @@ namespace Assets.Scripts.System.Application
     [SerializeField]
     private GameObject m_fingerprintingObject;
     [SerializeField]
+    private GameObject m_mapControllerObject;
+    [SerializeField]
     private bool m_isDebugMode;
     [SerializeField]
     private bool m_isSurvey;
@@ -217,6 +219,15 @@ namespace Assets.Scripts.System.Application
         m_starBuildingController.Initialize();
       }
 
+    }
+
+    public void InitializeMapController()
+    {
+      if (m_mapController == null)
+      {
+        m_mapController = Instantiate(m_mapControllerObject).GetComponent<MapController>();
+        m_mapController.Initialize();
+      }
     }
 
     public void InitializeStorylineController()
