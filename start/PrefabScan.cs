@@ -17,6 +17,11 @@ namespace Start
             .ToDictionary(o => o.Value);
 
         /// <summary>
+        /// The game's generic classes as its code uses them (each has its own statics).
+        /// </summary>
+        public static readonly HashSet<Type> Generics = new HashSet<Type>();
+
+        /// <summary>
         /// The fields that scripts instantiate (prefabs), each with the component its users ask
         /// the instance for (null when they ask for none).
         /// </summary>
@@ -109,6 +114,8 @@ namespace Start
                 else if (op == OpCodes.Call || op == OpCodes.Callvirt || op == OpCodes.Newobj)
                 {
                     MethodBase called = module.ResolveMethod(token, method.DeclaringType?.GetGenericArguments(), method.IsGenericMethod ? method.GetGenericArguments() : null);
+                    if (called.DeclaringType != null && called.DeclaringType.IsConstructedGenericType && !called.DeclaringType.ContainsGenericParameters && called.DeclaringType.Assembly == module.Assembly)
+                        Generics.Add(called.DeclaringType);
                     if (candidate != null && called.Name == "Instantiate")
                     {
                         instantiated = true;

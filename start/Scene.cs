@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Assets.Scripts.Core.Level.MapHub;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.Tools;
 using UnityEngine;
@@ -71,6 +72,8 @@ namespace Start
 
             RegisterResources();
             Configure();
+            Animator.Played -= SendAnimationEvents;
+            Animator.Played += SendAnimationEvents;
 
             GameObject cameraObject = Engine.CreatePrefab("Main Camera");
             cameraObject.tag = "MainCamera";
@@ -92,7 +95,16 @@ namespace Start
             GameObject handlerObject = Engine.CreatePrefab("DialogActionHandler");
             handlerObject.AddComponent(s_game.GetType("Assets.Scripts.Core.StoryLine.DialogS.DialogActionHandler"));
 
-            List<GameObject> roots = new List<GameObject> { cameraObject, audioObject, containerObject, handlerObject };
+            // The world map's chapter pins (a scene object that starts itself). The prologue's pin
+            // opens the levels of block chapter_1; pins start hidden until the controller shows them.
+            GameObject mapHubObject = Engine.CreatePrefab("MapHub");
+            MapHubItem pin = Child(mapHubObject, "prolog").AddComponent<MapHubItem>();
+            Set(pin, "m_pinId", "prolog");
+            Set(pin, "m_blockId", "chapter_1");
+            pin.gameObject.SetActive(false);
+            Set(mapHubObject.AddComponent<MapHubController>(), "m_chapters", new List<MapHubItem> { pin });
+
+            List<GameObject> roots = new List<GameObject> { cameraObject, audioObject, containerObject, handlerObject, mapHubObject };
             if (debug)
             {
                 GameObject consoleObject = Engine.CreatePrefab("Console");
@@ -140,12 +152,16 @@ namespace Start
         }
 
         /// <summary>
-        /// Static state that a new program starts without (the console's command table).
+        /// Static state that a new program starts without (the console's command table, the
+        /// prefab caches).
         /// </summary>
         private static void ResetStatics()
         {
             FieldInfo commands = typeof(Assets.Scripts.System.Application.Console).GetField("m_registeredCommands", BindingFlags.Static | BindingFlags.NonPublic);
             ((IDictionary)commands.GetValue(null)).Clear();
+            // The prefabs that ObjectCreator<T> keeps by path, one cache per T.
+            foreach (Type creator in PrefabScan.Generics.Where(t => t.GetGenericTypeDefinition() == typeof(ObjectCreator<>)))
+                ((IDictionary)creator.GetField("m_poolObject", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         }
 
         private static void Set(object target, string field, object value)
@@ -165,6 +181,50 @@ namespace Start
             Set(starBuilding, "m_locationNames", new List<string> { "Town", "Harbor" });
             Set(starBuilding, "m_location_1", StarBuildingItems(starBuilding, "Mill", "Well"));
             Set(starBuilding, "m_location_2", StarBuildingItems(starBuilding, "Pier"));
+
+            // Slots that a script fills with what it instantiates are empty in its prefab: the
+            // running level, the buy window's star flight.
+            Set(PrefabFor(typeof(Assets.Scripts.Core.Level.LevelController)).GetComponent<Assets.Scripts.Core.Level.LevelController>(), "m_currentLevel", null);
+            Set(PrefabFor(typeof(Assets.Scripts.UI.Window.BuyWindow.BuyWindow)).GetComponent<Assets.Scripts.UI.Window.BuyWindow.BuyWindow>(), "m_animStarFly", null);
+
+            // The hub's background before any dialog set one (StorylineController.SetLastBack).
+            Set(PrefabFor(typeof(Assets.Scripts.Core.Storyline.StorylineController)).GetComponent<Assets.Scripts.Core.Storyline.StorylineController>(), "m_listPrefabs",
+                new List<Assets.Scripts.Core.Storyline.KeyNamePrefabs> { new Assets.Scripts.Core.Storyline.KeyNamePrefabs { key = "HotelRoom", namePrefab = "HotelRoom" } });
+
+            // The level preview's pictures of the level modes and modifiers: 25, as it indexes them.
+            Set(PrefabFor(typeof(Assets.Scripts.UI.Window.LevelPreviewWindow.LevelPreviewWindow)).GetComponent<Assets.Scripts.UI.Window.LevelPreviewWindow.LevelPreviewWindow>(), "m_listMainImage",
+                Enumerable.Range(0, 25).Select(i => new Sprite { name = "listMainImage_" + i }).ToList());
+
+            // The level-complete rating card is animated (MoveUp, MoveBack, MoveDown) by its Animator.
+            PrefabFor(typeof(Assets.Scripts.UI.Window.LevelComplete.PlayerInRating)).AddComponent<Animator>();
+
+            // The hub's chapter window has a button for each level of a block (ten: 210 levels).
+            Parts(s_game.GetType("Assets.Scripts.UI.Window.ChapterWindow.ChapterWindow"), "m_levelsObj", 10);
+
+            // The tutorial text panel's arrows (its users point at arrows 0 to 12).
+            Parts(typeof(Assets.Scripts.Core.Level.TutorialCore.TutorialPanelUI), "m_arrows", 13);
+
+            // The mirrors of the mirror hall are the chapters 0, 1, 2...; a chapter's map has a node
+            // for each of its levels (the eight of chapter_1).
+            IList mirrors = Parts(typeof(Assets.Scripts.UI.Panel.MirrorsHallWhitch.MirrorsHallWhitch), "m_listChapters", ObjectListLength);
+            for (int i = 0; i < mirrors.Count; i++)
+                Set(mirrors[i], "m_chapterNumber", i);
+            IList nodes = Parts(typeof(Assets.Scripts.Core.Map.Chapter), "m_levelsObj", 8);
+            for (int i = 0; i < nodes.Count; i++)
+                Set(nodes[i], "m_levelNumber", i);
+        }
+
+        /// <summary>
+        /// A prefab's list of parts (components on child objects), made that long with blank parts.
+        /// </summary>
+        private static IList Parts(Type prefab, string field, int count)
+        {
+            Component owner = PrefabFor(prefab).GetComponent(prefab);
+            FieldInfo info = prefab.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            IList parts = (IList)info.GetValue(owner);
+            while (parts.Count < count)
+                parts.Add(Blank(PrefabScan.ElementType(info.FieldType), info, field.TrimStart('m', '_') + "_" + parts.Count, owner.gameObject, 0));
+            return parts;
         }
 
         private static List<Assets.Scripts.Core.Level.StarBuildingItem> StarBuildingItems(Component controller, params string[] names)
@@ -175,6 +235,9 @@ namespace Start
                 Assets.Scripts.Core.Level.StarBuildingItem item = Child(controller.gameObject, name).AddComponent<Assets.Scripts.Core.Level.StarBuildingItem>();
                 Fill(item, 1);
                 Set(item, "m_itemName", name);
+                // Each stage's magic effect has a scale for each of its anchors.
+                foreach (Assets.Scripts.System.Tools.SpriteRendererGroup stage in item.ProgressItems)
+                    Set(stage, "m_animationScales", Enumerable.Repeat(Vector3.one, ObjectListLength).ToList());
                 items.Add(item);
             }
             return items;
@@ -189,6 +252,8 @@ namespace Start
         {
             GlobalConst constants = new GlobalConst();
             Register(constants.UILoadingScreenPath, typeof(Assets.Scripts.UI.Panel.LoadingScreen.LoadingScreen));
+            Register("Prefabs/DialogBack/HotelRoom", typeof(Assets.Scripts.Core.Storyline.StoryBackgraund));
+            Register(constants.UIMirrorsHallWhitchPath, typeof(Assets.Scripts.UI.Panel.MirrorsHallWhitch.MirrorsHallWhitch));
         }
 
         private static void Register(string path, Type component)
@@ -209,7 +274,7 @@ namespace Start
                 return prefab;
             prefab = Engine.CreatePrefab(component.Name);
             s_prefabs[component] = prefab;
-            Fill(prefab.AddComponent(component), 0);
+            Fill(Attach(prefab.AddComponent(component)), 0);
             return prefab;
         }
 
@@ -341,7 +406,7 @@ namespace Start
                     return PrefabFor(concrete).GetComponent(concrete);
                 if (concrete == typeof(Transform) || concrete == typeof(RectTransform))
                     return Child(owner, name).transform;
-                Component c = Child(owner, name).AddComponent(concrete);
+                Component c = Attach(Child(owner, name).AddComponent(concrete));
                 Fill(c, depth + 1);
                 return c;
             }
@@ -358,6 +423,41 @@ namespace Start
                 return value;
             }
             return null;
+        }
+
+        /// <summary>
+        /// What Unity puts with a component: a UI control's Image (its target graphic), the
+        /// Animator whose clips send an AnimationEventHolder its events.
+        /// </summary>
+        private static Component Attach(Component c)
+        {
+            if (c is UnityEngine.UI.Selectable selectable)
+                selectable.targetGraphic = c.gameObject.AddComponent<UnityEngine.UI.Image>();
+            if (c is AnimationEventHolder && c.GetComponent<Animator>() == null)
+                c.gameObject.AddComponent<Animator>();
+            return c;
+        }
+
+        // ---- Animation events ----
+
+        /// <summary>
+        /// The clips are art and absent, so the host sends the event that ends one: a state an
+        /// Animator is told to play, or the first state of an instantiated effect (the prefab's
+        /// root holds the AnimationEventHolder), ends one clip length (1 s) later with
+        /// OnFinishAnim on the AnimationEventHolder beside the Animator, unless it moved on.
+        /// </summary>
+        private static void SendAnimationEvents(Animator animator, string state)
+        {
+            AnimationEventHolder holder = animator.GetComponent<AnimationEventHolder>();
+            if (holder != null && holder.gameObject.activeInHierarchy && (state != string.Empty || animator.name.EndsWith("(Clone)")))
+                holder.StartCoroutine(ClipEnd(animator, holder, state));
+        }
+
+        private static IEnumerator ClipEnd(Animator animator, AnimationEventHolder holder, string state)
+        {
+            yield return new WaitForSeconds(1f);
+            if (animator && animator.CurrentState == state)
+                holder.OnFinishAnim();
         }
 
         private static GameObject Child(GameObject owner, string name)
