@@ -24,9 +24,9 @@ namespace Game.Tests
         /// <summary>
         /// A player who made a profile and chose the timed mode, then came back with the first
         /// levels of chapter_1 done, some stars and the map's pins shown (what the intro, those
-        /// levels and the tutorial leave saved), and pressed Play: the hub.
+        /// levels (each with that score) and the tutorial leave saved), and pressed Play: the hub.
         /// </summary>
-        internal static ApplicationContainer ReturningPlayer(int levelsDone, int stars = 0)
+        internal static ApplicationContainer ReturningPlayer(int levelsDone, int stars = 0, float score = 900)
         {
             ApplicationContainer game = Game.Boot();
             Assert.True(Game.Until(() => Game.Shown<CreateProfile>() != null));
@@ -38,7 +38,7 @@ namespace Game.Tests
             game.DataBaseHolder.GameState.SetState(game.GlobalConst.FIRST_ENTER, 1);
             game.DataBaseHolder.GameState.SetState(game.GlobalConst.TUTORIAL_STEP_NUMBER + 148, 1);
             for (int level = 0; level < levelsDone; level++)
-                game.DataBaseHolder.LevelDataController.SetScore(level, "chapter_1", 900);
+                game.DataBaseHolder.LevelDataController.SetScore(level, "chapter_1", score);
             game.DataBaseHolder.GameState.SetState(game.GlobalConst.LAST_COMPLETE_LEVEL_NUMBER, levelsDone - 1);
             game.DataBaseHolder.LevelDataController.SetStarCount(stars);
 
@@ -60,7 +60,7 @@ namespace Game.Tests
         /// <summary>
         /// The level a chapter window's button or a map's node stands for.
         /// </summary>
-        private static int LevelOf(MonoBehaviour element)
+        internal static int LevelOf(MonoBehaviour element)
         {
             return (int)element.GetType().GetField("m_levelNumber", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(element);
         }

@@ -1,3 +1,5 @@
+using System.Linq;
+using Assets.Scripts.Core.Level.MapHub;
 using Assets.Scripts.Core.Level.Memory;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.UI.Panel.IngamePanel;
@@ -52,6 +54,28 @@ namespace Game.Tests
             Game.Shown<IngamePanel>().OnPlayButtonClick();
             Game.Frames(2);
             Assert.Equal(6, Game.Shown<LevelPreviewWindow>().LevelNumber);
+        }
+
+        [Fact]
+        public void ReplayingALevelAddsOnlyTheStarsItGains()
+        {
+            // Level 5 was done with one star (300 of 1000).
+            ApplicationContainer game = HubTests.ReturningPlayer(6, 1, 300);
+            Game.Shown<MapHubItem>().OnClick();
+            Game.Frames(2);
+            MonoBehaviour level5 = HubTests.Shown("ChapterWindow").GetComponentsInChildren<MonoBehaviour>().Single(m => m.GetType().Name == "ChapterElement" && HubTests.LevelOf(m) == 5);
+            Engine.Call(level5, "OnClick", null);
+            Game.Frames(2);
+            Game.Shown<LevelPreviewWindow>().OkButtonClick();
+            Game.Frames(2);
+
+            // A win with three stars.
+            game.EventHolder.OnWinLevelCommand();
+            Game.Frames(2);
+            Assert.NotNull(Game.Shown<LevelComplete>());
+            Assert.Equal(3, game.DataBaseHolder.LevelDataController.GetStarCount());
+            Assert.Equal(6, game.DataBaseHolder.LevelDataController.GetLevelCountComplete());
+            Assert.True(game.DataBaseHolder.LevelDataController.GetScore(5) > 800);
         }
 
         /// <summary>
