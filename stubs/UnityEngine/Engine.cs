@@ -85,11 +85,8 @@ namespace UnityEngine
         {
             foreach (GameObject go in s_objects.ToList())
             {
-                // Assets (prefabs) are not part of the scene: what a script has cached of them
-                // stays usable, as in Unity.
-                if (go.IsAsset)
-                    continue;
                 go.m_destroyed = true;
+                // Its components are gone with it (a singleton's cached instance too).
                 foreach (Component c in go.m_components)
                     c.m_destroyed = true;
             }
@@ -100,6 +97,7 @@ namespace UnityEngine
             Time.ResetClock();
             Input.ResetState();
             Application.ResetState();
+            Screen.ResetState();
             PlayerPrefs.Reload();
             Resources.ResetState();
             ResetHook?.Invoke();
@@ -193,7 +191,7 @@ namespace UnityEngine
                         if (enabled && !c.m_enableCalled && go.activeInHierarchy && !c.m_destroyed)
                         {
                             c.m_enableCalled = true;
-                            if (c is MonoBehaviour)
+                            if (c is MonoBehaviour || c is Animator)
                                 Call(c, "OnEnable", null);
                         }
                         else if (!enabled && c.m_enableCalled)
@@ -256,7 +254,7 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
                 if (RethrowExceptions)
-                    throw e.InnerException;
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 return null;
             }
         }
@@ -281,7 +279,7 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
                 if (RethrowExceptions)
-                    throw e.InnerException;
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
             }
             return true;
         }
