@@ -5,7 +5,8 @@
 //     <action id="1" target="GameObjectName" method="Method" param="value" pause="false" next="2"/>
 //   </dialogue>
 // Next() follows the chosen comment (commentIndex); an action node calls its method on the
-// scene's object of that name and goes on unless it pauses; next="-1" (or none) ends.
+// scene's object of that name and goes on unless it pauses (then nodeData keeps the last dialogue
+// node's data with pausedAction set); next="-1" (or none) ends.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -121,6 +122,7 @@ namespace VIDE_Data
         {
             if (!isActive || nodeData == null)
                 return nodeData;
+            NodeData last = nodeData;
             NodeData next = Read(Target(nodeData, nodeData.m_isAction ? 0 : nodeData.commentIndex));
             while (next.m_isAction)
             {
@@ -130,8 +132,20 @@ namespace VIDE_Data
                     Debug.LogError("VIDE: no object named " + next.m_target);
                 else
                     target.SendMessage(next.m_method, next.m_param, SendMessageOptions.RequireReceiver);
-                if (!isActive || next.pausedAction)
+                if (!isActive)
                     return nodeData;
+                if (next.pausedAction)
+                {
+                    // Paused on the action: the data stays the last dialogue node's, flagged as
+                    // paused; the next Next() goes on from the action.
+                    nodeData = new NodeData
+                    {
+                        nodeID = last.nodeID, tag = last.tag, isPlayer = last.isPlayer, pausedAction = true,
+                        comments = last.comments, extraData = last.extraData, extraVars = last.extraVars,
+                        m_next = next.m_next, m_isAction = true
+                    };
+                    return nodeData;
+                }
                 next = Read(next.m_next[0]);
             }
             nodeData = next;
