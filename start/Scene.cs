@@ -165,6 +165,61 @@ namespace Start
             Set(starBuilding, "m_locationNames", new List<string> { "Town", "Harbor" });
             Set(starBuilding, "m_location_1", StarBuildingItems(starBuilding, "Mill", "Well"));
             Set(starBuilding, "m_location_2", StarBuildingItems(starBuilding, "Pier"));
+
+            // Dialogs: the panel's speaker container holds a portrait prefab for each character,
+            // keyed by its id, as the speeches' tags name them.
+            Component dialogPanel = PrefabFor(typeof(Assets.Scripts.UI.Panel.DialogPanel.DialogPanel)).GetComponent<Assets.Scripts.UI.Panel.DialogPanel.DialogPanel>();
+            IList speakers = (IList)Get(Get(dialogPanel, "m_speakerContainer"), "m_list");
+            foreach (CharacterId id in Enum.GetValues(typeof(CharacterId)))
+            {
+                GameObject portrait = Engine.CreatePrefab(id.ToString());
+                Fill(portrait.AddComponent(s_game.GetType("Assets.Scripts.Core.Storyline.Speaker")), 0);
+                Set(portrait.GetComponent<MonoBehaviour>(), "m_speakerId", id);
+                speakers.Add(Node(PrefabScan.ElementType(speakers.GetType()), id.ToString(), portrait));
+            }
+
+            // The characters panel: a portrait and a fingerprint card for each character.
+            Type charactersPanel = s_game.GetType("Assets.Scripts.UI.Panel.CharactersPanel.CharactersPanel");
+            IList portraits = (IList)Get(Get(PrefabFor(charactersPanel).GetComponent(charactersPanel), "m_characterSprite"), "m_list");
+            foreach (CharacterId id in Enum.GetValues(typeof(CharacterId)))
+            {
+                foreach (string key in new[] { id.ToString(), "characterInfo_" + id + "_fingerprint" })
+                    portraits.Add(Node(PrefabScan.ElementType(portraits.GetType()), key, Blank(typeof(Sprite), null, key, null, 0)));
+            }
+
+            // Story backgrounds and dialog zooms: the storyline's lists name a prefab for each key
+            // the game and its dialogs show (RegisterResources puts the prefabs under those names).
+            Component storyline = PrefabFor(typeof(Assets.Scripts.Core.Storyline.StorylineController)).GetComponent<Assets.Scripts.Core.Storyline.StorylineController>();
+            Set(storyline, "m_listPrefabs", KeyNames(StoryBackgrounds));
+            Set(storyline, "m_listPrefabsZoom", KeyNames(DialogZooms));
+        }
+
+        /// <summary>
+        /// The keys of the story backgrounds and dialog zooms: the hub's default background and
+        /// those the dialogs name.
+        /// </summary>
+        private static readonly string[] StoryBackgrounds = { "HotelRoom", "Study" };
+        private static readonly string[] DialogZooms = { "photo" };
+
+        private static List<Assets.Scripts.Core.Storyline.KeyNamePrefabs> KeyNames(string[] keys)
+        {
+            return keys.Select(k => new Assets.Scripts.Core.Storyline.KeyNamePrefabs { key = k, namePrefab = k }).ToList();
+        }
+
+        private static object Get(object target, string field)
+        {
+            return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        }
+
+        /// <summary>
+        /// A key-value entry (m_key, m_value) of a container's serialized list.
+        /// </summary>
+        private static object Node(Type nodeType, string key, object value)
+        {
+            object node = Activator.CreateInstance(nodeType, true);
+            Set(node, "m_key", key);
+            Set(node, "m_value", value);
+            return node;
         }
 
         private static List<Assets.Scripts.Core.Level.StarBuildingItem> StarBuildingItems(Component controller, params string[] names)
@@ -175,6 +230,9 @@ namespace Start
                 Assets.Scripts.Core.Level.StarBuildingItem item = Child(controller.gameObject, name).AddComponent<Assets.Scripts.Core.Level.StarBuildingItem>();
                 Fill(item, 1);
                 Set(item, "m_itemName", name);
+                // Each stage's magic effect has a scale for each of its anchors.
+                foreach (Assets.Scripts.System.Tools.SpriteRendererGroup stage in item.ProgressItems)
+                    Set(stage, "m_animationScales", Enumerable.Repeat(Vector3.one, ((IList)Get(stage, "m_animationAnchors")).Count).ToList());
                 items.Add(item);
             }
             return items;
@@ -189,6 +247,11 @@ namespace Start
         {
             GlobalConst constants = new GlobalConst();
             Register(constants.UILoadingScreenPath, typeof(Assets.Scripts.UI.Panel.LoadingScreen.LoadingScreen));
+            Register(constants.Shake_animation, typeof(Assets.Scripts.Core.Storyline.MapTownDestroy));
+            foreach (string back in StoryBackgrounds)
+                Register("Prefabs/DialogBack/" + back, s_game.GetType("Assets.Scripts.System.Tools.DialogBackground"));
+            foreach (string zoom in DialogZooms)
+                Register("Prefabs/DialogZoom/" + zoom, typeof(DialogZoom));
         }
 
         private static void Register(string path, Type component)
@@ -274,6 +337,9 @@ namespace Start
             IList items = new List<object>();
             for (int i = 0; i < count; i++)
                 items.Add(Blank(element, field, field.Name.TrimStart('m', '_') + "_" + i, owner, depth));
+            // A sprite container holds the "default" sprite it shows for keys the art would name.
+            if (element == s_game.GetType("Assets.Scripts.System.Tools.SpriteNode"))
+                items.Add(Node(element, "default", Blank(typeof(Sprite), field, "default", owner, depth)));
             if (listType.IsArray)
             {
                 Array array = Array.CreateInstance(element, count);
@@ -360,10 +426,17 @@ namespace Start
             return null;
         }
 
+        /// <summary>
+        /// A blank child object. It sits in a holder of its own under the owner, as a prefab's
+        /// parts sit in their layout objects, so code that shows or hides a part's parent leaves
+        /// the owner alone.
+        /// </summary>
         private static GameObject Child(GameObject owner, string name)
         {
+            GameObject holder = new GameObject(name + " holder");
+            holder.transform.SetParent(owner.transform, false);
             GameObject child = new GameObject(name);
-            child.transform.SetParent(owner.transform, false);
+            child.transform.SetParent(holder.transform, false);
             return child;
         }
     }
