@@ -143,7 +143,7 @@ namespace Assets.Scripts.UI.Tools
 
 
             IStoryCondition storyCondition = quest.Conditions.Find((IStoryCondition x) => 
-                    x.Type == StoryConditionType.VariableMore && x.Name == ApplicationContainer.Instance.GlobalConst.GOLD_STAR);
+                    x.Type == StoryConditionType.PaidByCurrency && x.Name == ApplicationContainer.Instance.GlobalConst.GOLD_STAR);
 
             if(storyCondition != null){
                 // On parse failure TryParse writes 0, not -1, so a malformed cost still takes the

@@ -59,11 +59,13 @@ namespace Assets.Scripts.Core.StoryLine.DialogS
         public void ShowDialogZoom(string ItemId)
         {
             ApplicationContainer.Instance.StorylineController.ExecuteDialogAction(DialogActionType.ShowZoom, ItemId);
+            ApplicationContainer.Instance.EventHolder.ShowDialogZoom(ItemId, null);
         }
 
         public void CloseDialogZoom()
         {
             ApplicationContainer.Instance.StorylineController.DisableZoom();
+            ApplicationContainer.Instance.EventHolder.CloseDialogZoom();
         }
 
         public void ShowDialog(string dialogId)
