@@ -140,12 +140,19 @@ namespace Start
         }
 
         /// <summary>
-        /// Static state that a new program starts without (the console's command table).
+        /// Static state that a new program starts without (the console's command table, the
+        /// prefabs loaded by ObjectCreator).
         /// </summary>
         private static void ResetStatics()
         {
             FieldInfo commands = typeof(Assets.Scripts.System.Application.Console).GetField("m_registeredCommands", BindingFlags.Static | BindingFlags.NonPublic);
             ((IDictionary)commands.GetValue(null)).Clear();
+            // The prefabs ObjectCreator has loaded, one cache per type it creates.
+            foreach (Type type in s_game.GetTypes().Where(t => typeof(Object).IsAssignableFrom(t) && !t.ContainsGenericParameters).Append(typeof(GameObject)))
+            {
+                FieldInfo loaded = typeof(ObjectCreator<>).MakeGenericType(type).GetField("m_poolObject", BindingFlags.Static | BindingFlags.NonPublic);
+                ((IDictionary)loaded.GetValue(null)).Clear();
+            }
         }
 
         private static void Set(object target, string field, object value)
@@ -187,6 +194,15 @@ namespace Start
                     portraits.Add(Node(PrefabScan.ElementType(portraits.GetType()), key, Blank(typeof(Sprite), null, key, null, 0)));
             }
 
+            // The inventory and documents windows show a page of 8 and 6 slots.
+            Slots(PrefabFor(typeof(InventoryWindow)).GetComponent<InventoryWindow>(), "m_itemSlot", 8);
+            Type documentsWindow = s_game.GetType("Assets.Scripts.UI.Window.DocumentsWindow.DocumentsWindow");
+            Slots(PrefabFor(documentsWindow).GetComponent(documentsWindow), "m_documentsInventorySlot", 6);
+
+            // A character's card has a shadow picture behind the portrait.
+            Component card = PrefabFor(typeof(Assets.Scripts.UI.Panel.CharactersPanel.CharacterElement)).GetComponent<Assets.Scripts.UI.Panel.CharactersPanel.CharacterElement>();
+            ((UnityEngine.UI.Image)Get(card, "m_shadow")).sprite = (Sprite)Blank(typeof(Sprite), null, "shadow", null, 0);
+
             // Story backgrounds and dialog zooms: the storyline's lists name a prefab for each key
             // the game and its dialogs show (RegisterResources puts the prefabs under those names).
             Component storyline = PrefabFor(typeof(Assets.Scripts.Core.Storyline.StorylineController)).GetComponent<Assets.Scripts.Core.Storyline.StorylineController>();
@@ -204,6 +220,17 @@ namespace Start
         private static List<Assets.Scripts.Core.Storyline.KeyNamePrefabs> KeyNames(string[] keys)
         {
             return keys.Select(k => new Assets.Scripts.Core.Storyline.KeyNamePrefabs { key = k, namePrefab = k }).ToList();
+        }
+
+        /// <summary>
+        /// A list of blank parts filled up to the count the prefab has.
+        /// </summary>
+        private static void Slots(Component window, string field, int count)
+        {
+            FieldInfo info = window.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            IList slots = (IList)info.GetValue(window);
+            while (slots.Count < count)
+                slots.Add(Blank(PrefabScan.ElementType(info.FieldType), info, field.TrimStart('m', '_') + "_" + slots.Count, window.gameObject, 1));
         }
 
         private static object Get(object target, string field)
@@ -404,10 +431,17 @@ namespace Start
                 if (concrete == null || depth >= MaxDepth && concrete.Assembly == s_game)
                     return null;
                 if (IsPrefab(field))
-                    return PrefabFor(concrete).GetComponent(concrete);
+                {
+                    // The prefab carries the component its users ask the instance for.
+                    Type carried = s_prefabFields.TryGetValue(field, out Type asked) && asked != null ? asked : concrete;
+                    return PrefabFor(carried).GetComponent(concrete) ?? PrefabFor(carried).AddComponent(concrete);
+                }
                 if (concrete == typeof(Transform) || concrete == typeof(RectTransform))
                     return Child(owner, name).transform;
                 Component c = Child(owner, name).AddComponent(concrete);
+                // A button draws (and is reached through) the image on its object.
+                if (c is UnityEngine.UI.Selectable)
+                    ((UnityEngine.UI.Selectable)c).targetGraphic = c.gameObject.AddComponent<UnityEngine.UI.Image>();
                 Fill(c, depth + 1);
                 return c;
             }
