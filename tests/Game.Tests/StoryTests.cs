@@ -298,6 +298,9 @@ namespace Game.Tests
         public void TheTaskBookListsTheOpenedQuestsAndTheConsoleOpensAndCompletesThem()
         {
             ApplicationContainer app = NewGame();
+            // The chain's first quest, which has no previous one, completed from the console.
+            Type("completequest first");
+            Assert.Equal(7, app.StorylineController.OpenedQuests.Count);
             PlayDialog(0);
             Game.Shown<IngamePanel>().OnStarMenuButtonClick();
             TaskWindow book = Game.Shown<TaskWindow>();

@@ -686,6 +686,8 @@ namespace Assets.Scripts.Core.Storyline
                 // Forces every previous quest complete so the AllComplete check in OpenQuest
                 // passes; only the in-memory flag is changed, not the saved status.
                 IQuest questFree = QuestChain[id];
+                // A chain's first quest has no previous list (it stays null).
+                if (questFree.Previous != null)
                 foreach (IQuest each in questFree.Previous)
                 {
                     each.IsComplete = true;
@@ -707,6 +709,8 @@ namespace Assets.Scripts.Core.Storyline
                 // As in OpenQuest(string), previous quests are marked complete in memory only
                 // before this one is completed and saved.
                 IQuest questFree = QuestChain[id];
+                // A chain's first quest has no previous list (it stays null).
+                if (questFree.Previous != null)
                 foreach (IQuest each in questFree.Previous)
                 {
                     each.IsComplete = true;
