@@ -214,7 +214,7 @@ namespace Start
         /// The keys of the story backgrounds and dialog zooms: the hub's default background and
         /// those the dialogs name.
         /// </summary>
-        private static readonly string[] StoryBackgrounds = { "HotelRoom", "Study" };
+        private static readonly string[] StoryBackgrounds = { "HotelRoom" };
         private static readonly string[] DialogZooms = { "photo" };
 
         private static List<Assets.Scripts.Core.Storyline.KeyNamePrefabs> KeyNames(string[] keys)

@@ -211,6 +211,7 @@ namespace Game.Tests
             Assert.Equal("Look around the hotel room", Text(newTask, "m_taskText"));
             panel.OnClick();
             Assert.True(Game.Until(() => Game.Shown<DialogPanel>() == null && Shown("NewTaskInfo").Count == 0));
+            Assert.NotNull(Game.Shown<IngamePanel>());
             Assert.Equal(string.Empty, app.DataBaseHolder.GameState.GetStateStringValue(app.GlobalConst.NOT_COMPLETED_DIALOG));
             Assert.Equal(QuestStatus.Completed, app.StorylineController.GetQuestStatus("first"));
         }
