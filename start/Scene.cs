@@ -101,14 +101,20 @@ namespace Start
             GameObject handlerObject = Engine.CreatePrefab("DialogActionHandler");
             handlerObject.AddComponent(s_game.GetType("Assets.Scripts.Core.StoryLine.DialogS.DialogActionHandler"));
 
-            // The world map's chapter pins (a scene object that starts itself). The prologue's pin
-            // opens the levels of block chapter_1; pins start hidden until the controller shows them.
+            // The world map's chapter pins (a scene object that starts itself): a pin for each node
+            // of the story (Story/StoryLine), each opening the levels of block chapter_1; pins start
+            // hidden until the controller shows them.
             GameObject mapHubObject = Engine.CreatePrefab("MapHub");
-            MapHubItem pin = Child(mapHubObject, "prolog").AddComponent<MapHubItem>();
-            Set(pin, "m_pinId", "prolog");
-            Set(pin, "m_blockId", "chapter_1");
-            pin.gameObject.SetActive(false);
-            Set(mapHubObject.AddComponent<MapHubController>(), "m_chapters", new List<MapHubItem> { pin });
+            List<MapHubItem> pins = new List<MapHubItem>();
+            foreach (string node in new[] { "prolog", "trust", "doubt" })
+            {
+                MapHubItem pin = Child(mapHubObject, node).AddComponent<MapHubItem>();
+                Set(pin, "m_pinId", node);
+                Set(pin, "m_blockId", "chapter_1");
+                pin.gameObject.SetActive(false);
+                pins.Add(pin);
+            }
+            Set(mapHubObject.AddComponent<MapHubController>(), "m_chapters", pins);
 
             List<GameObject> roots = new List<GameObject> { cameraObject, audioObject, containerObject, handlerObject, mapHubObject };
             if (debug)
@@ -191,12 +197,40 @@ namespace Start
             Set(starBuilding, "m_location_1", StarBuildingItems(starBuilding, "Mill", "Well"));
             Set(starBuilding, "m_location_2", StarBuildingItems(starBuilding, "Pier"));
 
-            // Storyline: the hub's background, which it falls back to when no dialog has set one.
-            Component storyline = PrefabFor(typeof(Assets.Scripts.Core.Storyline.StorylineController)).GetComponent<Assets.Scripts.Core.Storyline.StorylineController>();
-            Set(storyline, "m_listPrefabs", new List<Assets.Scripts.Core.Storyline.KeyNamePrefabs>
+            // Dialogs: the panel's speaker container holds a portrait prefab for each character,
+            // keyed by its id, as the speeches' tags name them.
+            Component dialogPanel = PrefabFor(typeof(Assets.Scripts.UI.Panel.DialogPanel.DialogPanel)).GetComponent<Assets.Scripts.UI.Panel.DialogPanel.DialogPanel>();
+            IList speakers = (IList)Get(Get(dialogPanel, "m_speakerContainer"), "m_list");
+            foreach (CharacterId id in Enum.GetValues(typeof(CharacterId)))
             {
-                new Assets.Scripts.Core.Storyline.KeyNamePrefabs { key = HubBackground, namePrefab = HubBackground }
-            });
+                GameObject portrait = Engine.CreatePrefab(id.ToString());
+                Fill(portrait.AddComponent(s_game.GetType("Assets.Scripts.Core.Storyline.Speaker")), 0);
+                Set(portrait.GetComponent<MonoBehaviour>(), "m_speakerId", id);
+                speakers.Add(Node(PrefabScan.ElementType(speakers.GetType()), id.ToString(), portrait));
+            }
+
+            // The characters panel: a portrait and a fingerprint card for each character.
+            Type charactersPanel = s_game.GetType("Assets.Scripts.UI.Panel.CharactersPanel.CharactersPanel");
+            IList portraits = (IList)Get(Get(PrefabFor(charactersPanel).GetComponent(charactersPanel), "m_characterSprite"), "m_list");
+            foreach (CharacterId id in Enum.GetValues(typeof(CharacterId)))
+            {
+                foreach (string key in new[] { id.ToString(), "characterInfo_" + id + "_fingerprint" })
+                    portraits.Add(Node(PrefabScan.ElementType(portraits.GetType()), key, Blank(typeof(Sprite), null, key, null, 0)));
+            }
+
+            // The inventory and documents windows show a page of 8 and 6 slots.
+            Parts(typeof(InventoryWindow), "m_itemSlot", 8);
+            Parts(s_game.GetType("Assets.Scripts.UI.Window.DocumentsWindow.DocumentsWindow"), "m_documentsInventorySlot", 6);
+
+            // A character's card has a shadow picture behind the portrait.
+            Component card = PrefabFor(typeof(Assets.Scripts.UI.Panel.CharactersPanel.CharacterElement)).GetComponent<Assets.Scripts.UI.Panel.CharactersPanel.CharacterElement>();
+            ((UnityEngine.UI.Image)Get(card, "m_shadow")).sprite = (Sprite)Blank(typeof(Sprite), null, "shadow", null, 0);
+
+            // Story backgrounds and dialog zooms: the storyline's lists name a prefab for each key
+            // the game and its dialogs show (RegisterResources puts the prefabs under those names).
+            Component storyline = PrefabFor(typeof(Assets.Scripts.Core.Storyline.StorylineController)).GetComponent<Assets.Scripts.Core.Storyline.StorylineController>();
+            Set(storyline, "m_listPrefabs", KeyNames(StoryBackgrounds));
+            Set(storyline, "m_listPrefabsZoom", KeyNames(DialogZooms));
 
             // The level preview's pictures of the level modes and modifiers: 25, as it indexes them.
             Set(PrefabFor(typeof(Assets.Scripts.UI.Window.LevelPreviewWindow.LevelPreviewWindow)).GetComponent<Assets.Scripts.UI.Window.LevelPreviewWindow.LevelPreviewWindow>(), "m_listMainImage",
@@ -222,6 +256,34 @@ namespace Start
         }
 
         /// <summary>
+        /// The keys of the story backgrounds and dialog zooms: the hub's default background and
+        /// those the dialogs name.
+        /// </summary>
+        private static readonly string[] StoryBackgrounds = { "HotelRoom" };
+        private static readonly string[] DialogZooms = { "photo" };
+
+        private static List<Assets.Scripts.Core.Storyline.KeyNamePrefabs> KeyNames(string[] keys)
+        {
+            return keys.Select(k => new Assets.Scripts.Core.Storyline.KeyNamePrefabs { key = k, namePrefab = k }).ToList();
+        }
+
+        private static object Get(object target, string field)
+        {
+            return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        }
+
+        /// <summary>
+        /// A key-value entry (m_key, m_value) of a container's serialized list.
+        /// </summary>
+        private static object Node(Type nodeType, string key, object value)
+        {
+            object node = Activator.CreateInstance(nodeType, true);
+            Set(node, "m_key", key);
+            Set(node, "m_value", value);
+            return node;
+        }
+
+        /// <summary>
         /// A prefab's list of parts (components on child objects), made that long with blank parts.
         /// </summary>
         private static IList Parts(Type prefab, string field, int count)
@@ -234,8 +296,6 @@ namespace Start
             return parts;
         }
 
-        private const string HubBackground = "HotelRoom";
-
         private static List<Assets.Scripts.Core.Level.StarBuildingItem> StarBuildingItems(Component controller, params string[] names)
         {
             List<Assets.Scripts.Core.Level.StarBuildingItem> items = new List<Assets.Scripts.Core.Level.StarBuildingItem>();
@@ -246,7 +306,7 @@ namespace Start
                 Set(item, "m_itemName", name);
                 // Each stage's magic effect has a scale for each of its anchors.
                 foreach (Assets.Scripts.System.Tools.SpriteRendererGroup stage in item.ProgressItems)
-                    Set(stage, "m_animationScales", Enumerable.Repeat(Vector3.one, ObjectListLength).ToList());
+                    Set(stage, "m_animationScales", Enumerable.Repeat(Vector3.one, ((IList)Get(stage, "m_animationAnchors")).Count).ToList());
                 items.Add(item);
             }
             return items;
@@ -262,8 +322,12 @@ namespace Start
             GlobalConst constants = new GlobalConst();
             Register(constants.UILoadingScreenPath, typeof(Assets.Scripts.UI.Panel.LoadingScreen.LoadingScreen));
             Register(constants.PlayerTogleObject, typeof(Assets.Scripts.UI.Tools.ToggleTool));
-            Register("Prefabs/DialogBack/" + HubBackground, s_game.GetType("Assets.Scripts.System.Tools.DialogBackground"));
             Register(constants.UIMirrorsHallWhitchPath, typeof(Assets.Scripts.UI.Panel.MirrorsHallWhitch.MirrorsHallWhitch));
+            Register(constants.Shake_animation, typeof(Assets.Scripts.Core.Storyline.MapTownDestroy));
+            foreach (string back in StoryBackgrounds)
+                Register("Prefabs/DialogBack/" + back, s_game.GetType("Assets.Scripts.System.Tools.DialogBackground"));
+            foreach (string zoom in DialogZooms)
+                Register("Prefabs/DialogZoom/" + zoom, typeof(DialogZoom));
         }
 
         private static void Register(string path, Type component)
@@ -349,6 +413,9 @@ namespace Start
             IList items = new List<object>();
             for (int i = 0; i < count; i++)
                 items.Add(Blank(element, field, field.Name.TrimStart('m', '_') + "_" + i, owner, depth));
+            // A sprite container holds the "default" sprite it shows for keys the art would name.
+            if (element == s_game.GetType("Assets.Scripts.System.Tools.SpriteNode"))
+                items.Add(Node(element, "default", Blank(typeof(Sprite), field, "default", owner, depth)));
             if (listType.IsArray)
             {
                 Array array = Array.CreateInstance(element, count);
@@ -413,7 +480,11 @@ namespace Start
                 if (concrete == null || depth >= MaxDepth && concrete.Assembly == s_game)
                     return null;
                 if (IsPrefab(field))
-                    return PrefabFor(concrete).GetComponent(concrete);
+                {
+                    // The prefab carries the component its users ask the instance for.
+                    Type carried = s_prefabFields.TryGetValue(field, out Type asked) && asked != null ? asked : concrete;
+                    return PrefabFor(carried).GetComponent(concrete) ?? PrefabFor(carried).AddComponent(concrete);
+                }
                 if (concrete == typeof(Transform) || concrete == typeof(RectTransform))
                     return Child(owner, name).transform;
                 Component c = Attach(Child(owner, name).AddComponent(concrete));
@@ -470,10 +541,17 @@ namespace Start
                 holder.OnFinishAnim();
         }
 
+        /// <summary>
+        /// A blank child object. It sits in a holder of its own under the owner, as a prefab's
+        /// parts sit in their layout objects, so code that shows or hides a part's parent leaves
+        /// the owner alone.
+        /// </summary>
         private static GameObject Child(GameObject owner, string name)
         {
+            GameObject holder = new GameObject(name + " holder");
+            holder.transform.SetParent(owner.transform, false);
             GameObject child = new GameObject(name);
-            child.transform.SetParent(owner.transform, false);
+            child.transform.SetParent(holder.transform, false);
             return child;
         }
     }
