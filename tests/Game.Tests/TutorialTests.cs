@@ -79,6 +79,8 @@ namespace Game.Tests
             app.StorylineController.EndDialogue();
             Game.Frames(2);
             Assert.Equal(new[] { 0 }, levels);
+            // The level is built behind its loading screen, which hides the game panel meanwhile.
+            Assert.True(Game.Until(() => Game.Shown<Assets.Scripts.UI.Panel.LoadingScreen.LoadingScreen>() == null));
 
             // The next step in order, 139, shows when the next dialog ends, pointing at the star
             // menu button; it stays until that button is pressed.
