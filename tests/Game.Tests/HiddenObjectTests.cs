@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Core.Level;
@@ -9,7 +8,6 @@ using Assets.Scripts.System.Application;
 using Assets.Scripts.System.Tools;
 using Assets.Scripts.UI.Panel.IngamePanel;
 using Assets.Scripts.UI.Window.CreateProfile;
-using Assets.Scripts.UI.Window.IngameMenu;
 using Assets.Scripts.UI.Window.LevelBegin;
 using Assets.Scripts.UI.Window.LevelComplete;
 using Assets.Scripts.UI.Window.MessageWindow;
@@ -17,15 +15,15 @@ using Assets.Scripts.UI.Window.YesNoDialog;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
+    /// <summary>
+    /// The hidden-object level in each of its modes, played as a player plays it: taps on the items
+    /// (the Unity mouse messages they receive), the panel's buttons, frames.
+    /// </summary>
     public class HiddenObjectTests
     {
-        private readonly ITestOutputHelper m_out;
-        public HiddenObjectTests(ITestOutputHelper output) { m_out = output; }
-
         [Fact]
         public void PairsAreFoundUntilTheLevelIsWonAndSaved()
         {
@@ -415,21 +413,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheMenuUnloadsTheLevelForTheMap()
+        public void AfterTheWinItsOkUnloadsTheLevelForTheHub()
         {
             Enter(1);
             Assert.True(Game.Until(() => Object.FindObjectOfType<BotController>() != null));
-            Game.Shown<IngamePanel>().OnMenuButtonClick();
-            Game.Shown<IngameMenu>().OnMapClick();
-            Game.Frames(1);
+            Groups().Take(2).ToList().ForEach(pair => pair.ForEach(Tap));
+            Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
+            Assert.True(Game.Until(() => Field<Button>(Game.Shown<LevelComplete>(), "m_buttonOk").interactable, 600));
+            Game.Shown<LevelComplete>().OnOkButtonClick();
+            Game.Frames(2);
             Assert.Null(ApplicationContainer.Instance.LevelController.CurrentLevel);
             Assert.Empty(Object.FindObjectsOfType<LevelItem>());
             Assert.Null(Object.FindObjectOfType<BotController>());
-            Assert.Null(ApplicationContainer.Instance.EventHolder.OnChangeImageInSiluetEvent);
             Assert.Null(ApplicationContainer.Instance.EventHolder.OnBotClickEvent);
+            Assert.True(Field<GameObject>(Game.Shown<IngamePanel>(), "m_mainHubPanel").activeSelf);
 
+            // The next level is played alone: the old level left no handler behind.
             ApplicationContainer.Instance.EventHolder.OnLevelLoad(20, null);
             Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null && Groups().Count == 3));
+            float score = -1;
+            ApplicationContainer.Instance.EventHolder.OnAddScoreEvent += (value, bonus) => score = value;
+            Groups()[0].ForEach(Tap);
+            Assert.Equal(5f, score);
         }
 
         /// <summary>
