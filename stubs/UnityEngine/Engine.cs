@@ -84,7 +84,13 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in s_objects.ToList())
+            {
+                // Its components go with it: a script's static reference to one of them (a
+                // singleton) then finds the new scene's object.
                 go.m_destroyed = true;
+                foreach (Component c in go.m_components)
+                    c.m_destroyed = true;
+            }
             s_objects.Clear();
             s_coroutines.Clear();
             s_invokes.Clear();

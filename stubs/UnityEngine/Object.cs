@@ -39,8 +39,10 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
+            // As Unity's: only what is not an Object differs; a destroyed Object equals null and
+            // itself.
             Object o = other as Object;
-            if (other != null && o == null)
+            if (other != null && ReferenceEquals(o, null))
                 return false;
             return this == o;
         }
