@@ -13,9 +13,10 @@ namespace Assets.Scripts.System.Tools
         /// <returns></returns>
         public bool IsInside(Vector2 point, Vector2[] path)
         {
-            // begin ends up as the largest x and end as the smallest. Only begin is used, as the
-            // far end of the ray.
-            float begin = float.MinValue;
+            // begin ends up as the largest x of the polygon and the point, end as the smallest x
+            // of the polygon. Only begin is used, as the far end of the ray, so a point to the
+            // right of the polygon casts an empty ray.
+            float begin = point.x;
             float end = float.MaxValue;
             for (int i = 0; i < path.Length; i++)
             {
