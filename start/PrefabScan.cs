@@ -98,9 +98,10 @@ namespace Start
                 if (op == OpCodes.Ldfld || op == OpCodes.Ldsfld)
                 {
                     // The first object field loaded since the last call is what a call to
-                    // Instantiate receives first.
+                    // Instantiate receives first; a lambda reaches the script's fields through
+                    // its captured "this" (<>4__this), which is not one.
                     FieldInfo field = module.ResolveField(token, method.DeclaringType?.GetGenericArguments(), method.IsGenericMethod ? method.GetGenericArguments() : null);
-                    if (candidate == null && IsObjectOrList(field.FieldType))
+                    if (candidate == null && IsObjectOrList(field.FieldType) && !field.Name.StartsWith("<"))
                     {
                         candidate = field;
                         instantiated = false;

@@ -36,6 +36,7 @@ namespace Start
         private static Dictionary<FieldInfo, Type> s_prefabFields;
         private static readonly Dictionary<Type, GameObject> s_prefabs = new Dictionary<Type, GameObject>();
         private static readonly Dictionary<Type, FieldInfo[]> s_fields = new Dictionary<Type, FieldInfo[]>();
+        private static readonly HashSet<Type> s_loadedTypes = new HashSet<Type>();
 
         /// <summary>
         /// The game's Assets folder (src/Assets), found from where the program runs.
@@ -146,6 +147,21 @@ namespace Start
         {
             FieldInfo commands = typeof(Assets.Scripts.System.Application.Console).GetField("m_registeredCommands", BindingFlags.Static | BindingFlags.NonPublic);
             ((IDictionary)commands.GetValue(null)).Clear();
+            // The prefabs loaded by path, kept by ObjectCreator<T> for each type a loader asks for
+            // (the registered component or a base of it).
+            foreach (Type registered in s_loadedTypes)
+            {
+                for (Type type = registered; type != typeof(MonoBehaviour); type = type.BaseType)
+                {
+                    FieldInfo pool = typeof(ObjectCreator<>).MakeGenericType(type).GetField("m_poolObject", BindingFlags.Static | BindingFlags.NonPublic);
+                    ((IDictionary)pool.GetValue(null)).Clear();
+                }
+            }
+        }
+
+        private static object Get(object target, string field)
+        {
+            return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
         }
 
         private static void Set(object target, string field, object value)
@@ -165,6 +181,188 @@ namespace Start
             Set(starBuilding, "m_locationNames", new List<string> { "Town", "Harbor" });
             Set(starBuilding, "m_location_1", StarBuildingItems(starBuilding, "Mill", "Well"));
             Set(starBuilding, "m_location_2", StarBuildingItems(starBuilding, "Pier"));
+
+            // The hub's background, the story's fallback "HotelRoom" (StorylineController.SetLastBack),
+            // is that location's prefab.
+            Component storyline = PrefabFor(typeof(Assets.Scripts.Core.Storyline.StorylineController)).GetComponent<Assets.Scripts.Core.Storyline.StorylineController>();
+            Set(storyline, "m_listPrefabs", new List<Assets.Scripts.Core.Storyline.KeyNamePrefabs> { new Assets.Scripts.Core.Storyline.KeyNamePrefabs { key = "HotelRoom", namePrefab = "HotelRoom" } });
+
+            ConfigureInvestigation();
+        }
+
+        /// <summary>
+        /// The investigation minigames the story's first quests open (Story/Quests/chain_prolog):
+        /// the in-game panel's parts for them and the prefabs they load.
+        /// </summary>
+        private static void ConfigureInvestigation()
+        {
+            // The in-game panel's comment and word slots start hidden: the panel shows the first
+            // hidden one for each new comment (tools inspection, location overview).
+            Component ingamePanel = PrefabFor(typeof(Assets.Scripts.UI.Panel.IngamePanel.IngamePanel)).GetComponent<Assets.Scripts.UI.Panel.IngamePanel.IngamePanel>();
+            foreach (string slots in new[] { "m_commentsToolsInspection", "m_commentsList", "m_wordsList" })
+            {
+                foreach (Component slot in (IList)Get(ingamePanel, slots))
+                    slot.gameObject.SetActive(false);
+            }
+
+            // The inspection's all-inspected button is its complete button: shown once all is
+            // inspected, hidden as an inspection loads and when it is completed.
+            Set(ingamePanel, "m_allInspectedButton", Get(ingamePanel, "m_completeTiButton"));
+
+            // Tools inspection: the goggles are put on and off by the player (SetActiveGoggles);
+            // their clips switch the hot spots' particles, and taking them off ends with
+            // FinishDontDestroy.
+            Component inspection = PrefabFor(typeof(Assets.Scripts.Core.Level.ToolsInspectionController)).GetComponent<Assets.Scripts.Core.Level.ToolsInspectionController>();
+            foreach (string goggles in new[] { "m_gogglesOn", "m_gogglesOff" })
+            {
+                GameObject clip = ((Component)Get(inspection, goggles)).gameObject;
+                clip.SetActive(false);
+                clip.AddComponent<ClipEvent>().Function = "OnTimeTriggerAnim";
+            }
+            ((Component)Get(inspection, "m_gogglesOff")).gameObject.AddComponent<ClipEvent>().Function = "FinishDontDestroy";
+
+            // Fingerprinting: the print's zones are swept with the brush once the powder is on (they
+            // come alive then); the powder's animation ends by calling OnFinishAnim.
+            Assets.Scripts.Core.Fingerprinting.FingerprintingTool print = Registered("Prefabs/Application/Fingerprinting/glass").GetComponent<Assets.Scripts.Core.Fingerprinting.FingerprintingTool>();
+            foreach (GameObject zone in print.AllToolColliders)
+            {
+                Set(zone.AddComponent<Assets.Scripts.Core.Fingerprinting.FingerprintingCollider>(), "m_fingerprintingTool", print);
+                zone.SetActive(false);
+            }
+            GameObject powder = Engine.CreatePrefab("powderAnimation");
+            powder.AddComponent<Assets.Scripts.System.Tools.AnimationEventHolder>();
+            powder.AddComponent<ClipEvent>().Function = "OnFinishAnim";
+            Set(print, "m_powderAnimationPrefab", powder);
+
+            // Fingerprint comparison: a card for each character the presets offer, in the folder
+            // below the evidence print.
+            Component comparison = PrefabFor(typeof(Assets.Scripts.UI.Panel.FingerprintComparisonPanel.FingerprintComparisonPanel)).GetComponent<Assets.Scripts.UI.Panel.FingerprintComparisonPanel.FingerprintComparisonPanel>();
+            foreach (Component blank in (IList)Get(comparison, "m_personFiles"))
+                Object.DestroyImmediate(blank.transform.parent.gameObject);
+            List<Assets.Scripts.UI.Panel.FingerprintComparisonPanel.PersonFingerprintFile> cards = new List<Assets.Scripts.UI.Panel.FingerprintComparisonPanel.PersonFingerprintFile>();
+            foreach (CharacterId id in new[] { CharacterId.Grayson, CharacterId.Librarian, CharacterId.Major, CharacterId.Policeman, CharacterId.Emet, CharacterId.Undertaker, CharacterId.Farmer, CharacterId.Marchant })
+            {
+                Assets.Scripts.UI.Panel.FingerprintComparisonPanel.PersonFingerprintFile card = Part<Assets.Scripts.UI.Panel.FingerprintComparisonPanel.PersonFingerprintFile>(comparison.gameObject, id.ToString());
+                Set(card, "m_character", id);
+                card.transform.localPosition = new Vector3(cards.Count - 4f, -2f, 0f);
+                cards.Add(card);
+            }
+            Set(comparison, "m_personFiles", cards);
+            ((Component)Get(comparison, "m_inspectedFingerprint")).transform.localPosition = new Vector3(2f, 1f, 0f);
+
+            // Puzzles: the sets the story's quests name, in the puzzles' containers. The assembly
+            // photo: four tiles to put in a 2x2 frame, each lying below it.
+            Component assembly = PrefabFor(typeof(Assets.Scripts.Core.Puzzle.AssemblyPuzzle)).GetComponent<Assets.Scripts.Core.Puzzle.AssemblyPuzzle>();
+            GameObject photo = Engine.CreatePrefab("photo");
+            Component photoData = photo.AddComponent(s_game.GetType("Assets.Scripts.Core.Puzzle.AssemblyPuzzleData"));
+            Fill(photoData, 0);
+            IList photoTiles = (IList)Get(photoData, "m_tiles");
+            for (int i = 0; i < photoTiles.Count; i++)
+                Tile((Component)photoTiles[i], new Vector3(i % 2 - 0.5f, 0.5f - i / 2, 0f), new Vector3(2f * i - 3f, -2.5f, 0f));
+            AddNode(Get(assembly, "m_puzzlePrefabs"), "photo", photo);
+
+            // The decryption letter: two manuscripts of six tiles (the tutorial points at the
+            // sixth), each to lay in a 3x2 area of the grid; their words are punched as glyphs on
+            // an eight-letter board. The press's animation calls OnPressDown.
+            Component decryption = PrefabFor(typeof(Assets.Scripts.Core.Puzzle.DecryptionPuzzle)).GetComponent<Assets.Scripts.Core.Puzzle.DecryptionPuzzle>();
+            IList letters = (IList)Get(decryption, "m_letters");
+            while (letters.Count < 8)
+                letters.Add(Part<TMPro.TextMeshPro>(decryption.gameObject, "letters_" + letters.Count));
+            Component press = (Component)Get(decryption, "m_pressAnim");
+            press.gameObject.AddComponent<Assets.Scripts.System.Tools.AnimationEventHolder>();
+            ClipEvent pressEvent = press.gameObject.AddComponent<ClipEvent>();
+            pressEvent.State = "Play";
+            pressEvent.Function = "OnPressDown";
+            List<GameObject> manuscripts = new List<GameObject> { Manuscript("letter_1", "KEY"), Manuscript("letter_2", "DOOR") };
+            AddNode(Get(decryption, "m_puzzlePrefabs"), "letter", manuscripts);
+            foreach (char glyph in "KEYDOR")
+                AddNode(Get(decryption, "m_glyphAlfabet"), glyph.ToString(), Blank(typeof(Sprite), null, glyph.ToString(), null, 0));
+
+            // The tube (TI_Tubus): one tool with its object script, and the three hot spots its
+            // save keys name. The second shows once the first is inspected, the third once the
+            // tube has opened; the opening clip (the bool "isPlay") ends with FinishDontDestroy.
+            Assets.Scripts.Core.Level.ToolsInspection.ToolsInspectionPreset preset = Registered("Prefabs/Application/Levels/ToolsInspection/TI_Tubus").GetComponent<Assets.Scripts.Core.Level.ToolsInspection.ToolsInspectionPreset>();
+            foreach (Component extra in preset.Tools.Skip(1).Cast<Component>().Concat(preset.Tools[0].HotSpots.Skip(3)).Append((Component)Get(preset, "initializeTI")))
+                Object.DestroyImmediate(extra.transform.parent.gameObject);
+            preset.Tools = preset.Tools.Take(1).ToList();
+            preset.Tools[0].HotSpots = preset.Tools[0].HotSpots.Take(3).ToList();
+            for (int i = 0; i < 3; i++)
+                preset.Tools[0].HotSpots[i].name = preset.name + "_" + (i + 1);
+            Assets.Scripts.Core.Level.ToolsInspection.ObjectScripts.TI_Tubus tube = Part<Assets.Scripts.Core.Level.ToolsInspection.ObjectScripts.TI_Tubus>(preset.gameObject, "TI_Tubus");
+            Set(preset, "initializeTI", tube);
+            Set(tube, "m_tubus_2", preset.Tools[0].HotSpots[1].gameObject);
+            Set(tube, "m_tubus_3", preset.Tools[0].HotSpots[2].gameObject);
+            preset.Tools[0].HotSpots[1].gameObject.SetActive(false);
+            preset.Tools[0].HotSpots[2].gameObject.SetActive(false);
+            GameObject opening = ((Component)Get(tube, "m_tubusAnimator")).gameObject;
+            Object.DestroyImmediate(((Component)Get(tube, "m_eventHolder")).transform.parent.gameObject);
+            Set(tube, "m_eventHolder", opening.AddComponent<Assets.Scripts.System.Tools.AnimationEventHolder>());
+            ClipEvent openingEnd = opening.AddComponent<ClipEvent>();
+            openingEnd.State = "isPlay";
+            openingEnd.Function = "FinishDontDestroy";
+        }
+
+        /// <summary>
+        /// A decryption manuscript: six tiles whose true places fill a 3x2 area of the grid (0.8),
+        /// each lying below the area, and the word whose letters it punches.
+        /// </summary>
+        private static GameObject Manuscript(string name, string word)
+        {
+            GameObject manuscript = Engine.CreatePrefab(name);
+            Component data = manuscript.AddComponent(s_game.GetType("Assets.Scripts.Core.Puzzle.DecryptionPuzzleData"));
+            Fill(data, 0);
+            foreach (Component blank in (IList)Get(data, "m_tiles"))
+                Object.DestroyImmediate(blank.transform.parent.gameObject);
+            List<Assets.Scripts.Core.Puzzle.DecryptionPuzzleItem> tiles = new List<Assets.Scripts.Core.Puzzle.DecryptionPuzzleItem>();
+            for (int i = 0; i < 6; i++)
+            {
+                Assets.Scripts.Core.Puzzle.DecryptionPuzzleItem tile = Part<Assets.Scripts.Core.Puzzle.DecryptionPuzzleItem>(manuscript, "tiles_" + i);
+                Tile(tile, new Vector3((i % 3 - 1) * 0.8f, i / 3 * 0.8f, -2f), new Vector3(1.2f * i - 3f, -2.5f, -2f));
+                Set(tile, "m_shapePath", Square(0.35f).ToList());
+                tiles.Add(tile);
+            }
+            Set(data, "m_tiles", tiles);
+            Set(data, "m_areaPath", new List<Vector2> { new Vector2(-1.2f, -0.4f), new Vector2(-1.2f, 1.2f), new Vector2(1.2f, 1.2f), new Vector2(1.2f, -0.4f) });
+            Set(data, "letters", word.Select(c => c.ToString()).ToList());
+            Set(data, "positions", word.Select((c, i) => new Vector2(i + 1, 1)).ToList());
+            return manuscript;
+        }
+
+        /// <summary>
+        /// A puzzle tile: a unit square lying at its start, with the place it belongs.
+        /// </summary>
+        private static void Tile(Component tile, Vector3 truePosition, Vector3 start)
+        {
+            Set(tile, "m_truePosition", truePosition);
+            tile.transform.localPosition = start;
+            ((PolygonCollider2D)Get(tile, "m_collider")).points = Square(0.5f);
+        }
+
+        private static Vector2[] Square(float half)
+        {
+            return new[] { new Vector2(-half, -half), new Vector2(-half, half), new Vector2(half, half), new Vector2(half, -half) };
+        }
+
+        /// <summary>
+        /// Adds a key-value entry (m_key, m_value) to a container's serialized list.
+        /// </summary>
+        private static void AddNode(object container, string key, object value)
+        {
+            IList list = (IList)Get(container, "m_list");
+            object node = Activator.CreateInstance(PrefabScan.ElementType(list.GetType()), true);
+            Set(node, "m_key", key);
+            Set(node, "m_value", value);
+            list.Add(node);
+        }
+
+        /// <summary>
+        /// A blank part of a prefab: a child object carrying the component, filled.
+        /// </summary>
+        private static T Part<T>(GameObject owner, string name) where T : Component
+        {
+            T part = Child(owner, name).AddComponent<T>();
+            Fill(part, 1);
+            return part;
         }
 
         private static List<Assets.Scripts.Core.Level.StarBuildingItem> StarBuildingItems(Component controller, params string[] names)
@@ -189,11 +387,27 @@ namespace Start
         {
             GlobalConst constants = new GlobalConst();
             Register(constants.UILoadingScreenPath, typeof(Assets.Scripts.UI.Panel.LoadingScreen.LoadingScreen));
+            // The minigames the story's quests open (Story/Quests), by the paths their controllers
+            // load them from.
+            Register("Prefabs/Application/Levels/LocationOverview/HotelRoom", typeof(Assets.Scripts.Core.Level.LocationOverview.LocationOverview));
+            Register("Prefabs/Application/Levels/ToolsInspection/TI_Tubus", typeof(Assets.Scripts.Core.Level.ToolsInspection.ToolsInspectionPreset));
+            Register("Prefabs/Application/Fingerprinting/glass", typeof(Assets.Scripts.Core.Fingerprinting.FingerprintingTool));
         }
 
+        /// <summary>
+        /// A prefab file: named after the file, carrying the component its loader asks for.
+        /// </summary>
         private static void Register(string path, Type component)
         {
-            Resources.Register(path, PrefabFor(component));
+            GameObject prefab = Engine.CreatePrefab(Path.GetFileName(path));
+            Fill(prefab.AddComponent(component), 0);
+            Resources.Register(path, prefab);
+            s_loadedTypes.Add(component);
+        }
+
+        private static GameObject Registered(string path)
+        {
+            return (GameObject)Resources.Load(path);
         }
 
         // ---- The filler ----
@@ -360,10 +574,17 @@ namespace Start
             return null;
         }
 
+        /// <summary>
+        /// A blank child object. It sits in a holder of its own under the owner, as a prefab's
+        /// parts sit in their layout objects, so code that shows or hides a part's parent leaves
+        /// the owner alone.
+        /// </summary>
         private static GameObject Child(GameObject owner, string name)
         {
+            GameObject holder = new GameObject(name + " holder");
+            holder.transform.SetParent(owner.transform, false);
             GameObject child = new GameObject(name);
-            child.transform.SetParent(owner.transform, false);
+            child.transform.SetParent(holder.transform, false);
             return child;
         }
     }
