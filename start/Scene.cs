@@ -200,22 +200,21 @@ namespace Start
             // Dialogs: the panel's speaker container holds a portrait prefab for each character,
             // keyed by its id, as the speeches' tags name them.
             Component dialogPanel = PrefabFor(typeof(Assets.Scripts.UI.Panel.DialogPanel.DialogPanel)).GetComponent<Assets.Scripts.UI.Panel.DialogPanel.DialogPanel>();
-            IList speakers = (IList)Get(Get(dialogPanel, "m_speakerContainer"), "m_list");
             foreach (CharacterId id in Enum.GetValues(typeof(CharacterId)))
             {
                 GameObject portrait = Engine.CreatePrefab(id.ToString());
                 Fill(portrait.AddComponent(s_game.GetType("Assets.Scripts.Core.Storyline.Speaker")), 0);
                 Set(portrait.GetComponent<MonoBehaviour>(), "m_speakerId", id);
-                speakers.Add(Node(PrefabScan.ElementType(speakers.GetType()), id.ToString(), portrait));
+                AddNode(Get(dialogPanel, "m_speakerContainer"), id.ToString(), portrait);
             }
 
             // The characters panel: a portrait and a fingerprint card for each character.
             Type charactersPanel = s_game.GetType("Assets.Scripts.UI.Panel.CharactersPanel.CharactersPanel");
-            IList portraits = (IList)Get(Get(PrefabFor(charactersPanel).GetComponent(charactersPanel), "m_characterSprite"), "m_list");
+            object portraits = Get(PrefabFor(charactersPanel).GetComponent(charactersPanel), "m_characterSprite");
             foreach (CharacterId id in Enum.GetValues(typeof(CharacterId)))
             {
                 foreach (string key in new[] { id.ToString(), "characterInfo_" + id + "_fingerprint" })
-                    portraits.Add(Node(PrefabScan.ElementType(portraits.GetType()), key, Blank(typeof(Sprite), null, key, null, 0)));
+                    AddNode(portraits, key, Blank(typeof(Sprite), null, key, null, 0));
             }
 
             // The inventory and documents windows show a page of 8 and 6 slots.
@@ -247,12 +246,14 @@ namespace Start
 
             // The mirrors of the mirror hall are the chapters 0, 1, 2...; a chapter's map has a node
             // for each of its levels (the eight of chapter_1).
-            IList mirrors = Parts(typeof(Assets.Scripts.UI.Panel.MirrorsHallWhitch.MirrorsHallWhitch), "m_listChapters", ObjectListLength);
+            IList mirrors = Parts(Registered(new GlobalConst().UIMirrorsHallWhitchPath).GetComponent<Assets.Scripts.UI.Panel.MirrorsHallWhitch.MirrorsHallWhitch>(), "m_listChapters", ObjectListLength);
             for (int i = 0; i < mirrors.Count; i++)
                 Set(mirrors[i], "m_chapterNumber", i);
             IList nodes = Parts(typeof(Assets.Scripts.Core.Map.Chapter), "m_levelsObj", 8);
             for (int i = 0; i < nodes.Count; i++)
                 Set(nodes[i], "m_levelNumber", i);
+
+            ConfigureInvestigation();
 
             // Hidden-object level: the item prefabs it hands to its builders, and sprite pools
             // large enough for the data's layouts (a third of m_listSprits per group, 31 symbols
@@ -288,12 +289,14 @@ namespace Start
         }
 
         /// <summary>
-        /// A prefab where the filler put a blank child: the child goes.
+        /// A prefab where the filler put a blank part: the part goes, with its holder.
         /// </summary>
         private static void SetPrefab(Component target, string field, Object prefab)
         {
-            Object blank = (Object)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-            Object.DestroyImmediate(blank is Component ? ((Component)blank).gameObject : blank);
+            Object blank = (Object)Get(target, field);
+            Transform part = blank is Component ? ((Component)blank).transform : ((GameObject)blank).transform;
+            if (part.parent != null)
+                Object.DestroyImmediate(part.parent.gameObject);
             Set(target, field, prefab);
         }
 
@@ -330,12 +333,188 @@ namespace Start
         /// </summary>
         private static IList Parts(Type prefab, string field, int count)
         {
-            Component owner = PrefabFor(prefab).GetComponent(prefab);
-            FieldInfo info = prefab.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            return Parts(PrefabFor(prefab).GetComponent(prefab), field, count);
+        }
+
+        private static IList Parts(Component owner, string field, int count)
+        {
+            FieldInfo info = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
             IList parts = (IList)info.GetValue(owner);
             while (parts.Count < count)
                 parts.Add(Blank(PrefabScan.ElementType(info.FieldType), info, field.TrimStart('m', '_') + "_" + parts.Count, owner.gameObject, 0));
             return parts;
+        }
+
+        /// <summary>
+        /// The investigation minigames the story's first quests open (Story/Quests/chain_prolog):
+        /// the in-game panel's parts for them and the prefabs they load.
+        /// </summary>
+        private static void ConfigureInvestigation()
+        {
+            // The in-game panel's comment and word slots start hidden: the panel shows the first
+            // hidden one for each new comment (tools inspection, location overview).
+            Component ingamePanel = PrefabFor(typeof(Assets.Scripts.UI.Panel.IngamePanel.IngamePanel)).GetComponent<Assets.Scripts.UI.Panel.IngamePanel.IngamePanel>();
+            foreach (string slots in new[] { "m_commentsToolsInspection", "m_commentsList", "m_wordsList" })
+            {
+                foreach (Component slot in (IList)Get(ingamePanel, slots))
+                    slot.gameObject.SetActive(false);
+            }
+
+            // The inspection's all-inspected button is its complete button: shown once all is
+            // inspected, hidden as an inspection loads and when it is completed.
+            Set(ingamePanel, "m_allInspectedButton", Get(ingamePanel, "m_completeTiButton"));
+
+            // Tools inspection: the goggles are put on and off by the player (SetActiveGoggles);
+            // their clips switch the hot spots' particles, and taking them off ends with
+            // FinishDontDestroy.
+            Component inspection = PrefabFor(typeof(Assets.Scripts.Core.Level.ToolsInspectionController)).GetComponent<Assets.Scripts.Core.Level.ToolsInspectionController>();
+            foreach (string goggles in new[] { "m_gogglesOn", "m_gogglesOff" })
+            {
+                GameObject clip = ((Component)Get(inspection, goggles)).gameObject;
+                clip.SetActive(false);
+                clip.AddComponent<ClipEvent>().Function = "OnTimeTriggerAnim";
+            }
+            ((Component)Get(inspection, "m_gogglesOff")).gameObject.AddComponent<ClipEvent>().Function = "FinishDontDestroy";
+
+            // Fingerprinting: the print's zones are swept with the brush once the powder is on (they
+            // come alive then); the powder's animation ends by calling OnFinishAnim.
+            Assets.Scripts.Core.Fingerprinting.FingerprintingTool print = Registered("Prefabs/Application/Fingerprinting/glass").GetComponent<Assets.Scripts.Core.Fingerprinting.FingerprintingTool>();
+            foreach (GameObject zone in print.AllToolColliders)
+            {
+                Set(zone.AddComponent<Assets.Scripts.Core.Fingerprinting.FingerprintingCollider>(), "m_fingerprintingTool", print);
+                zone.SetActive(false);
+            }
+            GameObject powder = Engine.CreatePrefab("powderAnimation");
+            powder.AddComponent<Assets.Scripts.System.Tools.AnimationEventHolder>();
+            powder.AddComponent<ClipEvent>().Function = "OnFinishAnim";
+            Set(print, "m_powderAnimationPrefab", powder);
+
+            // Fingerprint comparison: a card for each character the presets offer, in the folder
+            // below the evidence print.
+            Component comparison = PrefabFor(typeof(Assets.Scripts.UI.Panel.FingerprintComparisonPanel.FingerprintComparisonPanel)).GetComponent<Assets.Scripts.UI.Panel.FingerprintComparisonPanel.FingerprintComparisonPanel>();
+            foreach (Component blank in (IList)Get(comparison, "m_personFiles"))
+                Object.DestroyImmediate(blank.transform.parent.gameObject);
+            List<Assets.Scripts.UI.Panel.FingerprintComparisonPanel.PersonFingerprintFile> cards = new List<Assets.Scripts.UI.Panel.FingerprintComparisonPanel.PersonFingerprintFile>();
+            foreach (CharacterId id in new[] { CharacterId.Grayson, CharacterId.Librarian, CharacterId.Major, CharacterId.Policeman, CharacterId.Emet, CharacterId.Undertaker, CharacterId.Farmer, CharacterId.Marchant })
+            {
+                Assets.Scripts.UI.Panel.FingerprintComparisonPanel.PersonFingerprintFile card = Part<Assets.Scripts.UI.Panel.FingerprintComparisonPanel.PersonFingerprintFile>(comparison.gameObject, id.ToString());
+                Set(card, "m_character", id);
+                card.transform.localPosition = new Vector3(cards.Count - 4f, -2f, 0f);
+                cards.Add(card);
+            }
+            Set(comparison, "m_personFiles", cards);
+            ((Component)Get(comparison, "m_inspectedFingerprint")).transform.localPosition = new Vector3(2f, 1f, 0f);
+
+            // Puzzles: the sets the story's quests name, in the puzzles' containers. The assembly
+            // photo: four tiles to put in a 2x2 frame, each lying below it.
+            Component assembly = PrefabFor(typeof(Assets.Scripts.Core.Puzzle.AssemblyPuzzle)).GetComponent<Assets.Scripts.Core.Puzzle.AssemblyPuzzle>();
+            GameObject photo = Engine.CreatePrefab("photo");
+            Component photoData = photo.AddComponent(s_game.GetType("Assets.Scripts.Core.Puzzle.AssemblyPuzzleData"));
+            Fill(photoData, 0);
+            IList photoTiles = (IList)Get(photoData, "m_tiles");
+            for (int i = 0; i < photoTiles.Count; i++)
+                Tile((Component)photoTiles[i], new Vector3(i % 2 - 0.5f, 0.5f - i / 2, 0f), new Vector3(2f * i - 3f, -2.5f, 0f));
+            AddNode(Get(assembly, "m_puzzlePrefabs"), "photo", photo);
+
+            // The decryption letter: two manuscripts of six tiles (the tutorial points at the
+            // sixth), each to lay in a 3x2 area of the grid; their words are punched as glyphs on
+            // an eight-letter board. The press's animation calls OnPressDown.
+            Component decryption = PrefabFor(typeof(Assets.Scripts.Core.Puzzle.DecryptionPuzzle)).GetComponent<Assets.Scripts.Core.Puzzle.DecryptionPuzzle>();
+            IList letters = (IList)Get(decryption, "m_letters");
+            while (letters.Count < 8)
+                letters.Add(Part<TMPro.TextMeshPro>(decryption.gameObject, "letters_" + letters.Count));
+            Component press = (Component)Get(decryption, "m_pressAnim");
+            press.gameObject.AddComponent<Assets.Scripts.System.Tools.AnimationEventHolder>();
+            ClipEvent pressEvent = press.gameObject.AddComponent<ClipEvent>();
+            pressEvent.State = "Play";
+            pressEvent.Function = "OnPressDown";
+            List<GameObject> manuscripts = new List<GameObject> { Manuscript("letter_1", "KEY"), Manuscript("letter_2", "DOOR") };
+            AddNode(Get(decryption, "m_puzzlePrefabs"), "letter", manuscripts);
+            foreach (char glyph in "KEYDOR")
+                AddNode(Get(decryption, "m_glyphAlfabet"), glyph.ToString(), Blank(typeof(Sprite), null, glyph.ToString(), null, 0));
+
+            // The tube (TI_Tubus): one tool with its object script, and the three hot spots its
+            // save keys name. The second shows once the first is inspected, the third once the
+            // tube has opened; the opening clip (the bool "isPlay") ends with FinishDontDestroy.
+            Assets.Scripts.Core.Level.ToolsInspection.ToolsInspectionPreset preset = Registered("Prefabs/Application/Levels/ToolsInspection/TI_Tubus").GetComponent<Assets.Scripts.Core.Level.ToolsInspection.ToolsInspectionPreset>();
+            foreach (Component extra in preset.Tools.Skip(1).Cast<Component>().Concat(preset.Tools[0].HotSpots.Skip(3)).Append((Component)Get(preset, "initializeTI")))
+                Object.DestroyImmediate(extra.transform.parent.gameObject);
+            preset.Tools = preset.Tools.Take(1).ToList();
+            preset.Tools[0].HotSpots = preset.Tools[0].HotSpots.Take(3).ToList();
+            for (int i = 0; i < 3; i++)
+                preset.Tools[0].HotSpots[i].name = preset.name + "_" + (i + 1);
+            Assets.Scripts.Core.Level.ToolsInspection.ObjectScripts.TI_Tubus tube = Part<Assets.Scripts.Core.Level.ToolsInspection.ObjectScripts.TI_Tubus>(preset.gameObject, "TI_Tubus");
+            Set(preset, "initializeTI", tube);
+            Set(tube, "m_tubus_2", preset.Tools[0].HotSpots[1].gameObject);
+            Set(tube, "m_tubus_3", preset.Tools[0].HotSpots[2].gameObject);
+            preset.Tools[0].HotSpots[1].gameObject.SetActive(false);
+            preset.Tools[0].HotSpots[2].gameObject.SetActive(false);
+            GameObject opening = ((Component)Get(tube, "m_tubusAnimator")).gameObject;
+            Object.DestroyImmediate(((Component)Get(tube, "m_eventHolder")).transform.parent.gameObject);
+            Set(tube, "m_eventHolder", opening.AddComponent<Assets.Scripts.System.Tools.AnimationEventHolder>());
+            ClipEvent openingEnd = opening.AddComponent<ClipEvent>();
+            openingEnd.State = "isPlay";
+            openingEnd.Function = "FinishDontDestroy";
+        }
+
+        /// <summary>
+        /// A decryption manuscript: six tiles whose true places fill a 3x2 area of the grid (0.8),
+        /// each lying below the area, and the word whose letters it punches.
+        /// </summary>
+        private static GameObject Manuscript(string name, string word)
+        {
+            GameObject manuscript = Engine.CreatePrefab(name);
+            Component data = manuscript.AddComponent(s_game.GetType("Assets.Scripts.Core.Puzzle.DecryptionPuzzleData"));
+            Fill(data, 0);
+            foreach (Component blank in (IList)Get(data, "m_tiles"))
+                Object.DestroyImmediate(blank.transform.parent.gameObject);
+            List<Assets.Scripts.Core.Puzzle.DecryptionPuzzleItem> tiles = new List<Assets.Scripts.Core.Puzzle.DecryptionPuzzleItem>();
+            for (int i = 0; i < 6; i++)
+            {
+                Assets.Scripts.Core.Puzzle.DecryptionPuzzleItem tile = Part<Assets.Scripts.Core.Puzzle.DecryptionPuzzleItem>(manuscript, "tiles_" + i);
+                Tile(tile, new Vector3((i % 3 - 1) * 0.8f, i / 3 * 0.8f, -2f), new Vector3(1.2f * i - 3f, -2.5f, -2f));
+                Set(tile, "m_shapePath", Square(0.35f).ToList());
+                tiles.Add(tile);
+            }
+            Set(data, "m_tiles", tiles);
+            Set(data, "m_areaPath", new List<Vector2> { new Vector2(-1.2f, -0.4f), new Vector2(-1.2f, 1.2f), new Vector2(1.2f, 1.2f), new Vector2(1.2f, -0.4f) });
+            Set(data, "letters", word.Select(c => c.ToString()).ToList());
+            Set(data, "positions", word.Select((c, i) => new Vector2(i + 1, 1)).ToList());
+            return manuscript;
+        }
+
+        /// <summary>
+        /// A puzzle tile: a unit square lying at its start, with the place it belongs.
+        /// </summary>
+        private static void Tile(Component tile, Vector3 truePosition, Vector3 start)
+        {
+            Set(tile, "m_truePosition", truePosition);
+            tile.transform.localPosition = start;
+            ((PolygonCollider2D)Get(tile, "m_collider")).points = Square(0.5f);
+        }
+
+        private static Vector2[] Square(float half)
+        {
+            return new[] { new Vector2(-half, -half), new Vector2(-half, half), new Vector2(half, half), new Vector2(half, -half) };
+        }
+
+        /// <summary>
+        /// Adds a key-value entry (m_key, m_value) to a container's serialized list.
+        /// </summary>
+        private static void AddNode(object container, string key, object value)
+        {
+            IList list = (IList)Get(container, "m_list");
+            list.Add(Node(PrefabScan.ElementType(list.GetType()), key, value));
+        }
+
+        /// <summary>
+        /// A blank part of a prefab: a child object carrying the component, filled.
+        /// </summary>
+        private static T Part<T>(GameObject owner, string name) where T : Component
+        {
+            T part = Child(owner, name).AddComponent<T>();
+            Fill(part, 1);
+            return part;
         }
 
         private static List<Assets.Scripts.Core.Level.StarBuildingItem> StarBuildingItems(Component controller, params string[] names)
@@ -370,11 +549,26 @@ namespace Start
                 Register("Prefabs/DialogBack/" + back, s_game.GetType("Assets.Scripts.System.Tools.DialogBackground"));
             foreach (string zoom in DialogZooms)
                 Register("Prefabs/DialogZoom/" + zoom, typeof(DialogZoom));
+            // The minigames the story's quests open (Story/Quests), by the paths their controllers
+            // load them from.
+            Register("Prefabs/Application/Levels/LocationOverview/HotelRoom", typeof(Assets.Scripts.Core.Level.LocationOverview.LocationOverview));
+            Register("Prefabs/Application/Levels/ToolsInspection/TI_Tubus", typeof(Assets.Scripts.Core.Level.ToolsInspection.ToolsInspectionPreset));
+            Register("Prefabs/Application/Fingerprinting/glass", typeof(Assets.Scripts.Core.Fingerprinting.FingerprintingTool));
         }
 
+        /// <summary>
+        /// A prefab file: named after the file, carrying the component its loader asks for.
+        /// </summary>
         private static void Register(string path, Type component)
         {
-            Resources.Register(path, PrefabFor(component));
+            GameObject prefab = Engine.CreatePrefab(Path.GetFileName(path));
+            Fill(prefab.AddComponent(component), 0);
+            Resources.Register(path, prefab);
+        }
+
+        private static GameObject Registered(string path)
+        {
+            return (GameObject)Resources.Load(path);
         }
 
         // ---- The filler ----
@@ -503,6 +697,9 @@ namespace Start
         /// </summary>
         private static bool IsPrefab(FieldInfo field)
         {
+            // A container of prefabs (m_puzzlePrefabs[key]) is a part of its owner, not a prefab.
+            if (field.FieldType.GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition().FullName == "Assets.Scripts.System.Tools.IContainer`1"))
+                return false;
             return s_prefabFields.ContainsKey(field) || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
