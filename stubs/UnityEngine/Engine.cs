@@ -484,8 +484,9 @@ namespace UnityEngine
                     g.m_destroyed = true;
                     s_objects.Remove(g);
                 }
+                // By reference: a destroyed transform no longer equals itself.
                 if (go.transform.parent != null)
-                    go.transform.parent.m_children.Remove(go.transform);
+                    go.transform.parent.m_children.RemoveAll(t => ReferenceEquals(t, go.transform));
             }
             else if (component != null)
             {
