@@ -545,6 +545,11 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
+        public Collider2D()
+        {
+            Engine.s_colliders2D.Add(this);
+        }
+
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's player loop: the scene's objects, the messages it sends to
 // scripts (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke,
-// end-of-frame destruction. The host calls Frame once per frame.
+// end-of-frame destruction, the 2D physics' trigger messages. The host calls Frame once per frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,6 +16,8 @@ namespace UnityEngine
         private static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
         private static readonly List<KeyValuePair<Object, float>> s_pendingDestroy = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+        private static Dictionary<long, KeyValuePair<Collider2D, Collider2D>> s_triggerContacts = new Dictionary<long, KeyValuePair<Collider2D, Collider2D>>();
+        internal static readonly List<Collider2D> s_colliders2D = new List<Collider2D>();
 
         /// <summary>
         /// Raised once per frame after LateUpdate: DOTween's stand-in moves its tweens here.
@@ -51,6 +53,8 @@ namespace UnityEngine
                         mb.StartCoroutine((IEnumerator)result);
                 }
             }
+
+            TriggerContacts();
 
             foreach (MonoBehaviour mb in LiveBehaviours())
             {
@@ -93,6 +97,8 @@ namespace UnityEngine
             s_coroutines.Clear();
             s_invokes.Clear();
             s_pendingDestroy.Clear();
+            s_triggerContacts.Clear();
+            s_colliders2D.Clear();
             Time.ResetClock();
             Input.ResetState();
             Application.ResetState();
@@ -441,6 +447,63 @@ namespace UnityEngine
                     s_invokes.Remove(entry);
                 if (entry.Owner.isActiveAndEnabled || entry.Repeat <= 0f)
                     Call(entry.Owner, entry.Method, null);
+            }
+        }
+
+        // ---- 2D triggers ----
+
+        /// <summary>
+        /// The physics step's trigger messages: two enabled 2D colliders on active objects, one of
+        /// them a trigger, one of them on a simulated Rigidbody2D and not both on the same one,
+        /// get OnTriggerEnter2D when their shapes (bounds in x and y) start to overlap and
+        /// OnTriggerExit2D when they stop, on the scripts of the collider's object and of its
+        /// body's object.
+        /// </summary>
+        private static void TriggerContacts()
+        {
+            s_colliders2D.RemoveAll(c => c.m_destroyed);
+            if (s_triggerContacts.Count == 0 && !s_colliders2D.Any(c => c.isTrigger && !c.gameObject.IsAsset))
+                return;
+            List<Collider2D> colliders = s_colliders2D.Where(c => c.enabled && !c.gameObject.IsAsset && c.gameObject.activeInHierarchy).ToList();
+            Dictionary<long, KeyValuePair<Collider2D, Collider2D>> contacts = new Dictionary<long, KeyValuePair<Collider2D, Collider2D>>();
+            for (int i = 0; i < colliders.Count; i++)
+            {
+                if (!colliders[i].isTrigger)
+                    continue;
+                for (int j = 0; j < colliders.Count; j++)
+                {
+                    Collider2D a = colliders[i], b = colliders[j];
+                    if (j == i || b.isTrigger && j < i)
+                        continue;
+                    Rigidbody2D bodyA = a.GetComponentInParent<Rigidbody2D>(), bodyB = b.GetComponentInParent<Rigidbody2D>();
+                    if (!(bodyA != null && bodyA.simulated || bodyB != null && bodyB.simulated) || bodyA != null && bodyA == bodyB)
+                        continue;
+                    Bounds ba = a.bounds, bb = b.bounds;
+                    if (Mathf.Abs(ba.center.x - bb.center.x) < Mathf.Abs(ba.extents.x) + Mathf.Abs(bb.extents.x)
+                        && Mathf.Abs(ba.center.y - bb.center.y) < Mathf.Abs(ba.extents.y) + Mathf.Abs(bb.extents.y))
+                        contacts[Math.Min(a.GetInstanceID(), b.GetInstanceID()) * (1L << 32) + Math.Max(a.GetInstanceID(), b.GetInstanceID())] = new KeyValuePair<Collider2D, Collider2D>(a, b);
+                }
+            }
+            Dictionary<long, KeyValuePair<Collider2D, Collider2D>> previous = s_triggerContacts;
+            s_triggerContacts = contacts;
+            foreach (KeyValuePair<long, KeyValuePair<Collider2D, Collider2D>> contact in previous.Where(c => !contacts.ContainsKey(c.Key)))
+                SendTrigger(contact.Value, "OnTriggerExit2D");
+            foreach (KeyValuePair<long, KeyValuePair<Collider2D, Collider2D>> contact in contacts.Where(c => !previous.ContainsKey(c.Key)))
+                SendTrigger(contact.Value, "OnTriggerEnter2D");
+        }
+
+        private static void SendTrigger(KeyValuePair<Collider2D, Collider2D> pair, string message)
+        {
+            foreach (KeyValuePair<Collider2D, Collider2D> side in new[] { pair, new KeyValuePair<Collider2D, Collider2D>(pair.Value, pair.Key) })
+            {
+                if (side.Key.m_destroyed)
+                    continue;
+                Rigidbody2D body = side.Key.GetComponentInParent<Rigidbody2D>();
+                IEnumerable<Component> receivers = side.Key.gameObject.m_components;
+                if (body != null && body.gameObject != side.Key.gameObject)
+                    receivers = receivers.Concat(body.gameObject.m_components);
+                foreach (MonoBehaviour mb in receivers.OfType<MonoBehaviour>().Where(mb => !mb.m_destroyed).ToList())
+                    Call(mb, message, new object[] { side.Value });
             }
         }
 
