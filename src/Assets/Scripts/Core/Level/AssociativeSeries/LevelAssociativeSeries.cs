@@ -304,9 +304,14 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			return output;
 		}
 
+		/// <summary>
+		/// The bot's targets: the two copies of the current series' out-of-line sprite, as the
+		/// hint finds them.
+		/// </summary>
 		public List<LevelItem> OnHintForBot()
 		{
 			List<LevelItem> list = new List<LevelItem>();
+			list.AddRange(m_instants.FindAll((Associations_Element x) => x.SpriteRenderer.sprite == m_seriesPool[m_currentObjective].GetOutOfLineSprite()));
 			return list;
 		}
 
