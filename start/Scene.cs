@@ -184,6 +184,9 @@ namespace Start
             {
                 new Assets.Scripts.Core.Storyline.KeyNamePrefabs { key = HubBackground, namePrefab = HubBackground }
             });
+            // The level controller's prefab holds no current level: each load instantiates one.
+            Set(PrefabFor(typeof(Assets.Scripts.Core.Level.LevelController)).GetComponent<Assets.Scripts.Core.Level.LevelController>(), "m_currentLevel", null);
+            ConfigureMinigames();
         }
 
         private const string HubBackground = "HotelRoom";
@@ -199,6 +202,127 @@ namespace Start
                 items.Add(item);
             }
             return items;
+        }
+
+        /// <summary>
+        /// The minigame levels' prefabs: the item prefabs they hand to their builders, and the
+        /// sets of pictures their levels are made from.
+        /// </summary>
+        private static void ConfigureMinigames()
+        {
+            // Associations: pictures that combine in pairs into a picture of the next generation.
+            Component associations = PrefabFor(typeof(Assets.Scripts.Core.Level.Associations.LevelAssociations)).GetComponent<Assets.Scripts.Core.Level.Associations.LevelAssociations>();
+            Set(associations, "m_levelItemObj", PrefabFor(typeof(Assets.Scripts.Core.Level.Associations.Associations_Element)));
+            Set(associations, "m_commonPrefab", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.HO_Element)));
+            Set(associations, "m_leavesPrefab", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.LeavesHO)));
+            List<Assets.Scripts.Core.Level.Associations.AssociationsElementModel> models = new[] { "water", "fire", "seed", "sun", "stone", "wood", "sand", "salt", "ice" }
+                .Select(key => new Assets.Scripts.Core.Level.Associations.AssociationsElementModel(key, new Sprite { name = key })).ToList();
+            models.Add(new Assets.Scripts.Core.Level.Associations.AssociationsElementModel("steam", new Sprite { name = "steam" }, "water", "fire", 2));
+            models.Add(new Assets.Scripts.Core.Level.Associations.AssociationsElementModel("plant", new Sprite { name = "plant" }, "seed", "sun", 2));
+            models.Add(new Assets.Scripts.Core.Level.Associations.AssociationsElementModel("house", new Sprite { name = "house" }, "stone", "wood", 2));
+            Set(associations, "m_modelList", models);
+
+            // Associative series: series of four pictures, one of them out of line.
+            Component series = PrefabFor(s_game.GetType("Assets.Scripts.Core.Level.AssociativeSeries.LevelAssociativeSeries")).GetComponent<Assets.Scripts.Core.Level.LevelBase>();
+            Set(series, "m_levelItemObj", PrefabFor(typeof(Assets.Scripts.Core.Level.Associations.Associations_Element)));
+            Set(series, "m_commonPrefab", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.HO_Element)));
+            Set(series, "m_leavesPrefab", PrefabFor(typeof(Assets.Scripts.Core.Level.HO.LeavesHO)));
+            Type objective = s_game.GetType("Assets.Scripts.Core.Level.AssociativeSeries.AssociativeSeriesObjective");
+            IList pool = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(objective));
+            foreach ((string serie, int outOfLine) in new[] { ("apple pear hammer plum", 2), ("cat dog cow cup", 3), ("rose boot tulip lily", 1) })
+                pool.Add(Activator.CreateInstance(objective, serie.Split(' ').Select(key => new Sprite { name = key }).ToList(), outOfLine));
+            Set(series, "m_seriesPool", pool);
+
+            // Outsider: the pool's pieces, the cards, and a slot for each piece of the largest
+            // pool (nine, on hard levels).
+            Component outsider = PrefabFor(s_game.GetType("Assets.Scripts.Core.Level.Outsider.LevelOutsider")).GetComponent<Assets.Scripts.Core.Level.LevelBase>();
+            GameObject piece = PrefabFor(s_game.GetType("Assets.Scripts.Core.Level.Outsider.Outsider_Element"));
+            Set(outsider, "m_levelItemObj", piece);
+            // A piece is drawn by its own object: the level copies a piece and asks the copy for
+            // its renderer.
+            Component pieceItem = piece.GetComponent<Assets.Scripts.Core.Level.LevelItem>();
+            Object.DestroyImmediate(((Component)pieceItem.GetType().GetField("m_spriteRenderer").GetValue(pieceItem)).gameObject);
+            Set(pieceItem, "m_spriteRenderer", piece.AddComponent<SpriteRenderer>());
+            Set(outsider, "m_cardPrefab", PrefabFor(typeof(Assets.Scripts.Core.Level.Card)));
+            Set(outsider, "m_outsiderSlots", Enumerable.Range(0, 9).Select(i => Child(outsider.gameObject, "outsiderSlots_" + i).transform).ToList());
+
+            // Pipeline: the lists of pieces are empty in the prefab (the level fills them), and a
+            // piece for each type the level data names by its index (PepletsType: 0 is the start,
+            // 4 the mix, 5 the finish). The pieces' shapes are art that is not here: each is a
+            // tile with pipes whose open ends (0 right, 1 up, 2 left, 3 down) carry the trigger
+            // colliders that meet a neighbour's at the shared edge.
+            Component pipeline = PrefabFor(typeof(Assets.Scripts.Core.Level.Pepline.LevelPepline)).GetComponent<Assets.Scripts.Core.Level.Pepline.LevelPepline>();
+            foreach (string list in new[] { "m_startItems", "m_CheckItems", "m_fildLogic" })
+                EmptyList(pipeline, list);
+            Set(pipeline, "m_peplitesObject", new[] { "0", "02", "01", "012", "0123", "2", "02 13" }.Select((pipes, type) => PipePiece(type, pipes.Split(' '))).ToList());
+
+            // The level-begin window holds a picture for each level type and each modifier it
+            // names: 13 and 31 of them.
+            Component levelBegin = PrefabFor(typeof(Assets.Scripts.UI.Window.LevelBegin.LevelBegin)).GetComponent<Assets.Scripts.UI.Window.LevelBegin.LevelBegin>();
+            Set(levelBegin, "m_listMainImage", Enumerable.Range(0, 13).Select(i => new Sprite { name = "listMainImage_" + i }).ToList());
+            Set(levelBegin, "m_subModsImage", Enumerable.Range(0, 31).Select(i => new Sprite { name = "subModsImage_" + i }).ToList());
+
+            // The tutorial panel's arrows (the highest index its users name is 12) and its
+            // pictures, keyed by the tutorial steps that show one.
+            Component tutorialPanel = PrefabFor(typeof(Assets.Scripts.Core.Level.TutorialCore.TutorialPanelUI)).GetComponent<Assets.Scripts.Core.Level.TutorialCore.TutorialPanelUI>();
+            Set(tutorialPanel, "m_arrows", Enumerable.Range(0, 13).Select(i => Child(tutorialPanel.gameObject, "arrows_" + i)).ToList());
+            object tutorImages = tutorialPanel.GetType().GetField("m_tutorImages", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tutorialPanel);
+            IList nodes = (IList)tutorImages.GetType().GetField("m_list", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tutorImages);
+            foreach (string step in new[] { "138", "180" })
+            {
+                object node = Activator.CreateInstance(PrefabScan.ElementType(nodes.GetType()), true);
+                Set(node, "m_key", step);
+                Set(node, "m_value", new Sprite { name = "tutorial_" + step });
+                nodes.Add(node);
+            }
+        }
+
+        /// <summary>
+        /// A list that the prefab holds empty, for the script to fill: its blank items go.
+        /// </summary>
+        private static void EmptyList(Component owner, string field)
+        {
+            FieldInfo info = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            foreach (Component item in (IList)info.GetValue(owner))
+                Object.DestroyImmediate(item.gameObject);
+            info.SetValue(owner, Activator.CreateInstance(info.FieldType));
+        }
+
+        /// <summary>
+        /// A pipe piece: the tile (clicked through its BoxCollider, carried by a kinematic body
+        /// so that its pipes' ends report their trigger contacts) with a pipe for each group of
+        /// ends. An end sits on the tile's edge, half the tiles' spacing (1.2) from the centre.
+        /// </summary>
+        private static GameObject PipePiece(int type, string[] pipes)
+        {
+            GameObject piece = Engine.CreatePrefab("Peplet" + type);
+            piece.AddComponent<BoxCollider>();
+            piece.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            Assets.Scripts.Core.Level.Pepline.PeplineItem item = piece.AddComponent<Assets.Scripts.Core.Level.Pepline.PeplineItem>();
+            List<Assets.Scripts.Core.Level.Pepline.Peplet> peplets = new List<Assets.Scripts.Core.Level.Pepline.Peplet>();
+            foreach (string ends in pipes)
+            {
+                Assets.Scripts.Core.Level.Pepline.Peplet peplet = Child(piece, "pipe_" + ends).AddComponent<Assets.Scripts.Core.Level.Pepline.Peplet>();
+                Set(peplet, "m_myItem", item);
+                peplet.m_elements = ends.Select(end =>
+                {
+                    GameObject endObject = Child(peplet.gameObject, "end_" + end);
+                    float angle = (end - '0') * Mathf.PI / 2f;
+                    endObject.transform.localPosition = new Vector3(0.6f * Mathf.Cos(angle), 0.6f * Mathf.Sin(angle), 0f);
+                    BoxCollider2D collider = endObject.AddComponent<BoxCollider2D>();
+                    collider.isTrigger = true;
+                    collider.size = new Vector2(0.2f, 0.2f);
+                    Assets.Scripts.Core.Level.Pepline.PepletElement element = endObject.AddComponent<Assets.Scripts.Core.Level.Pepline.PepletElement>();
+                    Set(element, "m_colider", collider);
+                    Set(element, "m_myPeplet", peplet);
+                    return element;
+                }).ToList();
+                Fill(peplet, 1);
+                peplets.Add(peplet);
+            }
+            Set(item, "m_pepletElement", peplets);
+            Fill(item, 0);
+            return piece;
         }
 
         // ---- Resources ----
