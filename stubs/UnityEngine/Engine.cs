@@ -90,6 +90,7 @@ namespace UnityEngine
             foreach (GameObject go in s_objects.ToList())
             {
                 go.m_destroyed = true;
+                // Its components are gone with it (a singleton's cached instance too).
                 foreach (Component c in go.m_components)
                     c.m_destroyed = true;
             }
@@ -102,6 +103,7 @@ namespace UnityEngine
             Time.ResetClock();
             Input.ResetState();
             Application.ResetState();
+            Screen.ResetState();
             PlayerPrefs.Reload();
             Resources.ResetState();
             ResetHook?.Invoke();
@@ -195,7 +197,7 @@ namespace UnityEngine
                         if (enabled && !c.m_enableCalled && go.activeInHierarchy && !c.m_destroyed)
                         {
                             c.m_enableCalled = true;
-                            if (c is MonoBehaviour)
+                            if (c is MonoBehaviour || c is Animator)
                                 Call(c, "OnEnable", null);
                         }
                         else if (!enabled && c.m_enableCalled)
@@ -258,7 +260,7 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
                 if (RethrowExceptions)
-                    throw e.InnerException;
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 return null;
             }
         }
@@ -283,7 +285,7 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
                 if (RethrowExceptions)
-                    throw e.InnerException;
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
             }
             return true;
         }
