@@ -149,7 +149,9 @@ namespace UnityEngine
             List<MonoBehaviour> result = new List<MonoBehaviour>();
             foreach (GameObject go in s_objects.ToList())
             {
-                if (go.m_destroyed || !go.activeInHierarchy)
+                // Objects without scripts (most of the scene) are passed over before the
+                // hierarchy walk.
+                if (go.m_destroyed || !go.m_components.Exists(c => c is MonoBehaviour) || !go.activeInHierarchy)
                     continue;
                 foreach (Component c in go.m_components)
                 {
