@@ -31,16 +31,6 @@ namespace Game.Tests
             m_shown = text;
         }
 
-        private static void Type(string line)
-        {
-            Input.Type(line);
-            Game.Frames(1);
-            Input.Press(KeyCode.Return);
-            Game.Frames(1);
-            Input.Release(KeyCode.Return);
-            Game.Frames(1);
-        }
-
         /// <summary>
         /// Types the line in one frame and presses Return in the next, as the host does; returns
         /// what the console window shows after the line.
@@ -48,7 +38,7 @@ namespace Game.Tests
         private string Enter(string line)
         {
             string before = m_shown;
-            Type(line);
+            Game.Type(line);
             string added = m_shown.StartsWith(before, StringComparison.Ordinal) ? m_shown.Substring(before.Length) : m_shown;
             Assert.StartsWith(line + "\n", added);
             return added.Substring(line.Length + 1);
@@ -71,7 +61,7 @@ namespace Game.Tests
             Assert.DoesNotContain("\t", roots);
             Assert.Equal("Incorrect parameter, it must be positive integer\n", Enter("hierarchy x"));
 
-            Type("clr");
+            Game.Type("clr");
             Assert.Equal("\n", m_shown);
 
             Assert.Equal("exiting\n", Enter("exit"));

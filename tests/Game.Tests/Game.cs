@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Assets.Scripts.System.Application;
 using UnityEngine;
 using Xunit;
@@ -35,6 +36,34 @@ namespace Game.Tests
         {
             PlayerPrefs.Save();
             return Boot(Application.persistentDataPath);
+        }
+
+        /// <summary>
+        /// A line typed into the debug console and entered, as the host does with standard input:
+        /// its text in one frame, Return in the next.
+        /// </summary>
+        public static void Type(string line)
+        {
+            Input.Type(line);
+            Frames(1);
+            Input.Press(KeyCode.Return);
+            Frames(1);
+            Input.Release(KeyCode.Return);
+            Frames(1);
+        }
+
+        /// <summary>
+        /// A field of a game object that the game keeps to itself (declared on its type or a base).
+        /// </summary>
+        public static T Field<T>(object target, string name)
+        {
+            for (System.Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (field != null)
+                    return (T)field.GetValue(target);
+            }
+            throw new System.MissingFieldException(name);
         }
 
         public static void Frames(int count)

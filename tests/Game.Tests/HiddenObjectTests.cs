@@ -32,9 +32,9 @@ namespace Game.Tests
             float score = 0;
             ApplicationContainer.Instance.EventHolder.OnAddScoreEvent += (value, bonus) => score = value;
             IngamePanel hud = Game.Shown<IngamePanel>();
-            string time = Field<Text>(hud, "m_time").text;
+            string time = Game.Field<Text>(hud, "m_time").text;
             Game.Frames(40);
-            Assert.NotEqual(time, Field<Text>(hud, "m_time").text);
+            Assert.NotEqual(time, Game.Field<Text>(hud, "m_time").text);
 
             List<List<HO_Element>> pairs = Groups();
             Assert.Equal(5, pairs.Count);
@@ -45,7 +45,7 @@ namespace Game.Tests
             Tap(pairs[1][0]);
             Tap(pairs[1][1]);
             Assert.NotNull(Game.Shown<Assets.Scripts.UI.Tools.ComboTips>());
-            Assert.Equal("3", Field<Text>(hud, "m_currentMatchesCount").text);
+            Assert.Equal("3", Game.Field<Text>(hud, "m_currentMatchesCount").text);
             Assert.True(Game.Until(() => Groups().Count == 3));
             foreach (List<HO_Element> pair in Groups())
                 pair.ForEach(Tap);
@@ -83,7 +83,7 @@ namespace Game.Tests
             Tap(pairs[0][0]);
             Tap(pairs[0][1]);
             Assert.True(Game.Until(() => Groups().Count == 2));
-            Assert.Equal("2", Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
+            Assert.Equal("2", Game.Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
         }
 
         [Fact]
@@ -100,7 +100,7 @@ namespace Game.Tests
             Assert.Equal(4, Groups()[0].Count);
             Tap(big[0]);
             Assert.True(Game.Until(() => Groups()[0].Count == 2));
-            Assert.Equal("3", Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
+            Assert.Equal("3", Game.Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
         }
 
         [Fact]
@@ -110,7 +110,7 @@ namespace Game.Tests
             Tap(Groups()[0][0]);
             Assert.True(Game.Until(() => Game.Shown<MessageWindow>() != null, 900));
             IngamePanel hud = Game.Shown<IngamePanel>();
-            Assert.Equal("0:00", Field<Text>(hud, "m_time").text);
+            Assert.Equal("0:00", Game.Field<Text>(hud, "m_time").text);
             Tap(Groups()[0][1]);
             Tap(Groups()[0][2]);
             Game.Frames(30);
@@ -119,7 +119,7 @@ namespace Game.Tests
             Game.Shown<MessageWindow>().OnButtonClick();
             Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null));
             Game.Frames(30);
-            Assert.Equal("0:19", Field<Text>(hud, "m_time").text);
+            Assert.Equal("0:19", Game.Field<Text>(hud, "m_time").text);
             Assert.Null(Game.Shown<LevelComplete>());
             Assert.True(ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetScore(20) <= 0);
         }
@@ -132,11 +132,11 @@ namespace Game.Tests
             IngamePanel hud = Game.Shown<IngamePanel>();
             // The first entry into a level kind shows a hint for free.
             Assert.NotEmpty(HintCircles());
-            Assert.Equal("5", Field<Text>(hud, "m_hintCount").text);
+            Assert.Equal("5", Game.Field<Text>(hud, "m_hintCount").text);
             Assert.True(Game.Until(() => HintCircles().Count == 0));
 
             hud.OnHintButtonClick();
-            Assert.Equal("4", Field<Text>(hud, "m_hintCount").text);
+            Assert.Equal("4", Game.Field<Text>(hud, "m_hintCount").text);
             List<HO_Element> hinted = Groups().Last();
             Assert.Equal(hinted.Select(e => (Vector2)e.transform.position).OrderBy(p => p.x),
                 HintCircles().Select(c => (Vector2)c.transform.position).OrderBy(p => p.x));
@@ -156,9 +156,9 @@ namespace Game.Tests
             List<HO_Element> crystals = Object.FindObjectsOfType<HO_Element>().Where(e => e.CurrentType == ElementType.Cristal).ToList();
             Assert.Equal(10, crystals.Count);
             crystals.Take(9).ToList().ForEach(Tap);
-            Assert.Equal("5", Field<Text>(hud, "m_hintCount").text);
+            Assert.Equal("5", Game.Field<Text>(hud, "m_hintCount").text);
             Tap(crystals[9]);
-            Assert.Equal("6", Field<Text>(hud, "m_hintCount").text);
+            Assert.Equal("6", Game.Field<Text>(hud, "m_hintCount").text);
             Assert.True(Game.Until(() => Object.FindObjectsOfType<HO_Element>().All(e => e.CurrentType != ElementType.Cristal)));
         }
 
@@ -199,7 +199,7 @@ namespace Game.Tests
             Engine.Call(leaf, "OnMouseUp", null);
             Game.Frames(60);
             // The cell under the drop is the other leaf's: the leaf settles on the nearest free one.
-            Vector2 expected = Field<List<Vector2>>(level, "m_gridPos").Where(c => c != (Vector2)other).OrderBy(c => Vector2.Distance(c, drop)).First();
+            Vector2 expected = Game.Field<List<Vector2>>(level, "m_gridPos").Where(c => c != (Vector2)other).OrderBy(c => Vector2.Distance(c, drop)).First();
             Assert.Equal(expected, (Vector2)leaf.transform.localPosition);
         }
 
@@ -208,7 +208,7 @@ namespace Game.Tests
         {
             Enter(25);
             IngamePanel hud = Game.Shown<IngamePanel>();
-            List<Image> slots = Field<List<Image>>(hud, "m_siluetImages");
+            List<Image> slots = Game.Field<List<Image>>(hud, "m_siluetImages");
             List<List<HO_Element>> pairs = Groups();
             Assert.Equal(new[] { pairs[2][0].SpriteRenderer.sprite, pairs[1][0].SpriteRenderer.sprite }, slots.Take(2).Select(i => i.sprite));
             pairs[0].ForEach(Tap);
@@ -228,7 +228,7 @@ namespace Game.Tests
         public void WordsNameWhatToFindAndFoundItemsFlyToTheirWord()
         {
             Enter(26);
-            List<Text> words = Field<List<Text>>(Game.Shown<IngamePanel>(), "m_wordsMesh");
+            List<Text> words = Game.Field<List<Text>>(Game.Shown<IngamePanel>(), "m_wordsMesh");
             List<List<HO_Element>> pairs = Groups();
             string Word(int group) => "Tools/" + pairs[group][0].SpriteRenderer.sprite.name;
             Assert.Equal(new[] { Word(2), Word(1) }, words.Take(2).Select(w => w.text));
@@ -247,7 +247,7 @@ namespace Game.Tests
         {
             Enter(27);
             IngamePanel hud = Game.Shown<IngamePanel>();
-            List<Text> counters = Field<List<Text>>(hud, "m_boxCounters");
+            List<Text> counters = Game.Field<List<Text>>(hud, "m_boxCounters");
             Assert.Equal(new[] { "1", "2" }, counters.Take(2).Select(c => c.text));
             List<HO_Element> pair = Groups().First(g => g[0].BoxType == BoxType.Wood);
             pair.ForEach(Tap);
@@ -258,7 +258,7 @@ namespace Game.Tests
             pair.ForEach(Tap);
             hud.OnBoxClick(1);
             Assert.Equal("1", counters[1].text);
-            Vector3 box = Field<List<Image>>(hud, "m_boxImages")[1].transform.position;
+            Vector3 box = Game.Field<List<Image>>(hud, "m_boxImages")[1].transform.position;
             Assert.True(Game.Until(() => pair.All(e => !e || (Vector2)e.transform.position == (Vector2)box)));
             Assert.Equal(2, Groups().Count);
         }
@@ -268,13 +268,13 @@ namespace Game.Tests
         {
             Enter(1);
             IngamePanel hud = Game.Shown<IngamePanel>();
-            Assert.True(Field<GameObject>(hud, "m_battleCountPanel").activeSelf);
+            Assert.True(Game.Field<GameObject>(hud, "m_battleCountPanel").activeSelf);
             Assert.Null(Object.FindObjectOfType<BotController>());
             Assert.True(Game.Until(() => Object.FindObjectOfType<BotController>() != null));
-            Assert.False(Field<GameObject>(hud, "m_battleCountPanel").activeSelf);
+            Assert.False(Game.Field<GameObject>(hud, "m_battleCountPanel").activeSelf);
 
             Assert.True(Game.Until(() => Groups().Count == 4));
-            Assert.Equal(0.5f, Field<Image>(hud, "m_botScore").fillAmount);
+            Assert.Equal(0.5f, Game.Field<Image>(hud, "m_botScore").fillAmount);
             Assert.True(Game.Until(() => Game.Shown<MessageWindow>() != null));
             Assert.Equal(3, Groups().Count);
             Assert.Null(Game.Shown<LevelComplete>());
@@ -290,7 +290,7 @@ namespace Game.Tests
             pairs[1].ForEach(Tap);
             Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
             Assert.Equal(3, Groups().Count);
-            Assert.Equal(1f, Field<Image>(Game.Shown<IngamePanel>(), "m_playerScore").fillAmount);
+            Assert.Equal(1f, Game.Field<Image>(Game.Shown<IngamePanel>(), "m_playerScore").fillAmount);
         }
 
         [Fact]
@@ -303,7 +303,7 @@ namespace Game.Tests
                 OpenPair().ForEach(Tap);
             }
             Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
-            Assert.Equal("0", Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
+            Assert.Equal("0", Game.Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
         }
 
         [Fact]
@@ -331,9 +331,9 @@ namespace Game.Tests
             Enter(29);
             IngamePanel hud = Game.Shown<IngamePanel>();
             Assert.True(Game.Until(() => Object.FindObjectOfType<BotController>() != null));
-            Assert.True(Game.Until(() => Field<Image>(hud, "m_botScore").fillAmount == 0.5f));
+            Assert.True(Game.Until(() => Game.Field<Image>(hud, "m_botScore").fillAmount == 0.5f));
             Assert.True(Game.Until(() => Game.Shown<MessageWindow>() != null));
-            Assert.Equal(1f, Field<Image>(hud, "m_botScore").fillAmount);
+            Assert.Equal(1f, Game.Field<Image>(hud, "m_botScore").fillAmount);
             Assert.Null(Game.Shown<LevelComplete>());
         }
 
@@ -368,7 +368,7 @@ namespace Game.Tests
             TapHalf(pieces[0], 0);
             TapHalf(pieces[0], 1);
             Assert.True(pieces[0].IsActive);
-            Assert.Equal("2", Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
+            Assert.Equal("2", Game.Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
             Assert.True(Game.Until(() => !pieces[0]));
             pieces.Skip(1).ToList().ForEach(piece => { TapHalf(piece, 0); TapHalf(piece, 1); });
             Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
@@ -386,13 +386,13 @@ namespace Game.Tests
             Game.Shown<YesNoDialog>().OnNoButtonClick();
             Game.Frames(30);
             Assert.Equal(4, Groups().Count);
-            Assert.Equal("4", Field<Text>(hud, "m_currentMatchesCount").text);
+            Assert.Equal("4", Game.Field<Text>(hud, "m_currentMatchesCount").text);
 
             hud.OnReloadButtonClick();
             Game.Shown<YesNoDialog>().OnYesButtonClick();
             Game.Frames(1);
             Assert.Equal(5, Groups().Count);
-            Assert.Equal("5", Field<Text>(hud, "m_currentMatchesCount").text);
+            Assert.Equal("5", Game.Field<Text>(hud, "m_currentMatchesCount").text);
             Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null));
             float score = -1;
             ApplicationContainer.Instance.EventHolder.OnAddScoreEvent += (value, bonus) => score = value;
@@ -419,14 +419,14 @@ namespace Game.Tests
             Assert.True(Game.Until(() => Object.FindObjectOfType<BotController>() != null));
             Groups().Take(2).ToList().ForEach(pair => pair.ForEach(Tap));
             Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
-            Assert.True(Game.Until(() => Field<Button>(Game.Shown<LevelComplete>(), "m_buttonOk").interactable, 600));
+            Assert.True(Game.Until(() => Game.Field<Button>(Game.Shown<LevelComplete>(), "m_buttonOk").interactable, 600));
             Game.Shown<LevelComplete>().OnOkButtonClick();
             Game.Frames(2);
             Assert.Null(ApplicationContainer.Instance.LevelController.CurrentLevel);
             Assert.Empty(Object.FindObjectsOfType<LevelItem>());
             Assert.Null(Object.FindObjectOfType<BotController>());
             Assert.Null(ApplicationContainer.Instance.EventHolder.OnBotClickEvent);
-            Assert.True(Field<GameObject>(Game.Shown<IngamePanel>(), "m_mainHubPanel").activeSelf);
+            Assert.True(Game.Field<GameObject>(Game.Shown<IngamePanel>(), "m_mainHubPanel").activeSelf);
 
             // The next level is played alone: the old level left no handler behind.
             ApplicationContainer.Instance.EventHolder.OnLevelLoad(20, null);
@@ -511,15 +511,5 @@ namespace Game.Tests
             return Groups().Select(g => g.Where(e => e.IsAvailableForPlayer).ToList()).FirstOrDefault(g => g.Count == 2);
         }
 
-        private static T Field<T>(object target, string name)
-        {
-            for (System.Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (field != null)
-                    return (T)field.GetValue(target);
-            }
-            throw new System.MissingFieldException(name);
-        }
     }
 }

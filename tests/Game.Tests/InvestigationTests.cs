@@ -49,10 +49,10 @@ namespace Game.Tests
             tube.Tubus_2Click();
             Assert.True(Game.Until(() => spots[2].gameObject.activeSelf));
             Assert.Equal(new[] { "ToolsInspection/TI_Tubus_1", "ToolsInspection/TI_Tubus_2" }, Comments(panel));
-            Assert.False(Field<Button>(panel, "m_allInspectedButton").gameObject.activeInHierarchy);
+            Assert.False(Game.Field<Button>(panel, "m_allInspectedButton").gameObject.activeInHierarchy);
             spots[2].OnClickHotSpot(false);
             Assert.Equal(3, Comments(panel).Count);
-            Assert.True(Field<Button>(panel, "m_allInspectedButton").gameObject.activeInHierarchy);
+            Assert.True(Game.Field<Button>(panel, "m_allInspectedButton").gameObject.activeInHierarchy);
             Assert.True(app.DataBaseHolder.GameState.HasKey("TI_Tubus_3_inspected"));
 
             panel.OnCloseCompleteTI();
@@ -90,7 +90,7 @@ namespace Game.Tests
         {
             ApplicationContainer app = EnterGame();
             app.StorylineController.TryToCompleteQuest("q_tools");
-            Type("completecurrentminigame");
+            Game.Type("completecurrentminigame");
             Assert.True(app.ToolsInspectionController.ToolInspectionPreset == null);
             Assert.True(app.StorylineController.QuestChain["q_tools"].IsComplete);
         }
@@ -103,17 +103,17 @@ namespace Game.Tests
             IngamePanel panel = app.UIController.IngamePanel;
             LocationOverview location = Game.Shown<LocationOverview>();
             List<LocationOverviewToolBase> tools = location.LOCurrentBranchTools.ToList();
-            List<TextMeshProUGUI> words = Field<List<TextMeshProUGUI>>(panel, "m_wordsList").Where(w => w.gameObject.activeSelf).ToList();
+            List<TextMeshProUGUI> words = Game.Field<List<TextMeshProUGUI>>(panel, "m_wordsList").Where(w => w.gameObject.activeSelf).ToList();
             Assert.Equal(tools.Select(t => t.name), words.Select(w => w.name));
 
             tools[0].OnToolClick();
             Assert.True(Game.Until(() => words[0].GetComponentInChildren<Image>() != null, 90));
             Assert.True(app.DataBaseHolder.GameState.HasKey(tools[0].name));
             Assert.Null(words[1].GetComponentInChildren<Image>());
-            Assert.False(Field<Button>(panel, "m_allToolCollected").gameObject.activeInHierarchy);
+            Assert.False(Game.Field<Button>(panel, "m_allToolCollected").gameObject.activeInHierarchy);
             foreach (LocationOverviewToolBase tool in tools.Skip(1))
                 tool.OnToolClick();
-            Assert.True(Game.Until(() => Field<Button>(panel, "m_allToolCollected").gameObject.activeInHierarchy, 90));
+            Assert.True(Game.Until(() => Game.Field<Button>(panel, "m_allToolCollected").gameObject.activeInHierarchy, 90));
             Assert.All(words, w => Assert.Single(w.GetComponentsInChildren<Image>()));
 
             panel.OnCompleteLevelPreviewLocation();
@@ -148,9 +148,9 @@ namespace Game.Tests
             Engine.Call(print, "OnMouseOver", null);
             Game.Frames(1);
             Input.Release(KeyCode.Mouse0);
-            Assert.False(Field<Button>(panel, "m_completeFPButton").gameObject.activeInHierarchy);
+            Assert.False(Game.Field<Button>(panel, "m_completeFPButton").gameObject.activeInHierarchy);
             Game.Shown<ExtendedMessageWindow>().OnOkButtonClick();
-            Assert.True(Field<Button>(panel, "m_completeFPButton").gameObject.activeInHierarchy);
+            Assert.True(Game.Field<Button>(panel, "m_completeFPButton").gameObject.activeInHierarchy);
             panel.OnCompleteFingerprintingButton();
             Game.Frames(1);
             Assert.True(print == null);
@@ -228,7 +228,7 @@ namespace Game.Tests
             app.StorylineController.TryToCompleteQuest("q_decrypt");
             tiles = Manuscript();
             Assert.Equal("letter_2(Clone)", tiles[0].transform.parent.parent.name);
-            List<TextMeshProUGUI> facts = Field<List<TextMeshProUGUI>>(app.UIController.IngamePanel, "m_decryptionFacts");
+            List<TextMeshProUGUI> facts = Game.Field<List<TextMeshProUGUI>>(app.UIController.IngamePanel, "m_decryptionFacts");
             Assert.True(Game.Until(() => facts[0].text == "Quest/decrypted_KEY", 60));
             foreach (DecryptionPuzzleItem tile in tiles)
                 Drag(tile, tile.TruePosition);
@@ -265,18 +265,6 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Types a line into the debug console and enters it, as the host does with standard input.
-        /// </summary>
-        private static void Type(string line)
-        {
-            Input.Type(line);
-            Game.Frames(1);
-            Input.Press(KeyCode.Return);
-            Game.Frames(1);
-            Input.Release(KeyCode.Return);
-        }
-
-        /// <summary>
         /// Drags a tile with the mouse to a place in its parent and drops it there.
         /// </summary>
         private static void Drag(LevelItem tile, Vector3 place)
@@ -301,7 +289,7 @@ namespace Game.Tests
             card.OnPointerDown();
             Assert.True(Game.Until(() => !panel.FileAnimationInProgress, 60));
             Vector2 centre = new Vector2(Screen.width / 2, Screen.height / 2);
-            Vector2 print = (Vector2)Field<Image>(panel, "m_inspectedFingerprint").transform.position + centre;
+            Vector2 print = (Vector2)Game.Field<Image>(panel, "m_inspectedFingerprint").transform.position + centre;
             card.OnInitializePotentialDrag(new PointerEventData(null) { position = (Vector2)card.transform.position + centre });
             card.OnDrag(new PointerEventData(null) { position = print });
             card.OnEndDrag(new PointerEventData(null) { position = print });
@@ -328,7 +316,7 @@ namespace Game.Tests
         /// </summary>
         private static List<string> Comments(IngamePanel panel)
         {
-            return Field<List<Text>>(panel, "m_commentsToolsInspection").Where(t => t.gameObject.activeInHierarchy).Select(t => t.text).ToList();
+            return Game.Field<List<Text>>(panel, "m_commentsToolsInspection").Where(t => t.gameObject.activeInHierarchy).Select(t => t.text).ToList();
         }
 
         private static T Get<T>(object target, string property)
@@ -336,15 +324,5 @@ namespace Game.Tests
             return (T)target.GetType().GetProperty(property).GetValue(target);
         }
 
-        private static T Field<T>(object target, string name)
-        {
-            for (System.Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (field != null)
-                    return (T)field.GetValue(target);
-            }
-            throw new System.MissingFieldException(name);
-        }
     }
 }

@@ -47,7 +47,7 @@ namespace Game.Tests
             Assert.InRange(game.DataBaseHolder.LevelDataController.GetStarCount(), 1, 3);
 
             // Its OK button comes up once the stars and the rating have played.
-            Assert.True(Game.Until(() => StoryTests.Field<UnityEngine.UI.Button>(Game.Shown<LevelComplete>(), "m_buttonOk").interactable, 600));
+            Assert.True(Game.Until(() => Game.Field<UnityEngine.UI.Button>(Game.Shown<LevelComplete>(), "m_buttonOk").interactable, 600));
             Game.Shown<LevelComplete>().OnOkButtonClick();
             Game.Frames(2);
             Assert.Null(game.LevelController.CurrentLevel);

@@ -27,9 +27,9 @@ namespace Game.Tests
         private static void PickMode(int mode)
         {
             Difficulty difficulty = Game.Shown<Difficulty>();
-            ProfileTests.Field<Toggle>(difficulty, "m_Timeless").isOn = mode == 0;
-            ProfileTests.Field<Toggle>(difficulty, "m_Timed").isOn = mode == 1;
-            ProfileTests.Field<Toggle>(difficulty, "m_hard").isOn = mode == 2;
+            Game.Field<Toggle>(difficulty, "m_Timeless").isOn = mode == 0;
+            Game.Field<Toggle>(difficulty, "m_Timed").isOn = mode == 1;
+            Game.Field<Toggle>(difficulty, "m_hard").isOn = mode == 2;
             difficulty.TimedChecked();
             difficulty.OnOkButtonClick();
             Game.Frames(2);
@@ -57,7 +57,7 @@ namespace Game.Tests
 
         private static Sprite Portrait()
         {
-            return ProfileTests.Field<Image>(Game.Shown<IngamePanel>(), "m_playerPortrait").sprite;
+            return Game.Field<Image>(Game.Shown<IngamePanel>(), "m_playerPortrait").sprite;
         }
 
         [Fact]
@@ -68,7 +68,7 @@ namespace Game.Tests
             Game.Shown<MainMenu>().OnPlayButtonClick();
             Game.Frames(1);
             Assert.NotNull(Game.Shown<Difficulty>());
-            Assert.True(ProfileTests.Field<Toggle>(Game.Shown<Difficulty>(), "m_Timed").isOn);
+            Assert.True(Game.Field<Toggle>(Game.Shown<Difficulty>(), "m_Timed").isOn);
 
             PickMode(0);
             Assert.Null(Game.Shown<Difficulty>());
@@ -168,7 +168,7 @@ namespace Game.Tests
             Game.Frames(1);
             Assert.NotNull(Game.Shown<IngamePanel>());
             Assert.Null(Game.Shown<BlackScreen>());
-            Assert.True(ProfileTests.Field<GameObject>(Game.Shown<IngamePanel>(), "m_mainHubPanel").activeInHierarchy);
+            Assert.True(Game.Field<GameObject>(Game.Shown<IngamePanel>(), "m_mainHubPanel").activeInHierarchy);
         }
 
         [Fact]

@@ -48,7 +48,7 @@ namespace Game.Tests
                 Assert.True(Game.Until(() => !Silhouettes().Contains(objective)));
             }
             Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
-            Assert.Equal("0", Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
+            Assert.Equal("0", Game.Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
             Saved();
         }
 
@@ -60,14 +60,14 @@ namespace Game.Tests
 
             // The data gives 180 s.
             Assert.True(Game.Until(() => Game.Shown<MessageWindow>() != null, 181 * 30));
-            Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation("common/ho_time_over"), Field<Text>(Game.Shown<MessageWindow>(), "m_message").text);
-            Assert.Equal("0:00", Field<Text>(Game.Shown<IngamePanel>(), "m_time").text);
+            Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation("common/ho_time_over"), Game.Field<Text>(Game.Shown<MessageWindow>(), "m_message").text);
+            Assert.Equal("0:00", Game.Field<Text>(Game.Shown<IngamePanel>(), "m_time").text);
 
             Game.Shown<MessageWindow>().OnButtonClick();
             Assert.True(Game.Until(() => Game.Shown<LevelBegin>() != null));
             Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null));
             Assert.Equal(7, Items().Count(e => !e.IsActive));
-            Assert.StartsWith("2:5", Field<Text>(Game.Shown<IngamePanel>(), "m_time").text);
+            Assert.StartsWith("2:5", Game.Field<Text>(Game.Shown<IngamePanel>(), "m_time").text);
         }
 
         [Fact]
@@ -104,8 +104,8 @@ namespace Game.Tests
 
             // First to one series of three: the bot picks the odd pair and wins.
             Assert.True(Game.Until(() => Game.Shown<MessageWindow>() != null));
-            Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("common/ho_lost_level"), Field<Text>(Game.Shown<MessageWindow>(), "m_message").text);
-            Assert.Equal(1f, Field<Image>(Game.Shown<IngamePanel>(), "m_botScore").fillAmount);
+            Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("common/ho_lost_level"), Game.Field<Text>(Game.Shown<MessageWindow>(), "m_message").text);
+            Assert.Equal(1f, Game.Field<Image>(Game.Shown<IngamePanel>(), "m_botScore").fillAmount);
             Assert.Equal(0, ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetLevelCountComplete());
         }
 
@@ -155,7 +155,7 @@ namespace Game.Tests
             {
                 card = CurrentCard(level);
                 Tap(Pool().Single(p => Lacks(card, p)));
-                Assert.True(Game.Until(() => Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text == left.ToString()));
+                Assert.True(Game.Until(() => Game.Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text == left.ToString()));
                 Assert.True(left == 0 || CurrentCard(level) != card);
             }
             Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
@@ -186,7 +186,7 @@ namespace Game.Tests
             tutorial.OnButtonClick();
             tutorial.OnButtonClick();
             Game.Frames(2);
-            Assert.False(Field<GameObject>(level, "m_blocker").activeSelf);
+            Assert.False(Game.Field<GameObject>(level, "m_blocker").activeSelf);
             Tap(pieces[1]);
 
             Assert.True(Game.Until(() => ApplicationContainer.Instance.LevelController.CurrentLevel == null));
@@ -267,7 +267,7 @@ namespace Game.Tests
         /// </summary>
         private static Card CurrentCard(LevelBase level)
         {
-            object cards = Field<object>(level, "m_cardsController");
+            object cards = Game.Field<object>(level, "m_cardsController");
             return (Card)cards.GetType().GetMethod("GetTop").Invoke(cards, new object[] { 1 });
         }
 
@@ -279,15 +279,5 @@ namespace Game.Tests
             return card.CardItems.All(i => i.SpriteRenderer.sprite != piece.SpriteRenderer.sprite && i.SpriteRenderer.color != piece.SpriteRenderer.color);
         }
 
-        private static T Field<T>(object target, string name)
-        {
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (field != null)
-                    return (T)field.GetValue(target);
-            }
-            throw new MissingFieldException(name);
-        }
     }
 }

@@ -24,13 +24,6 @@ namespace Game.Tests
             get { return ApplicationContainer.Instance.DataBaseHolder.Profiles; }
         }
 
-        /// <summary>
-        /// A private serialized field of a window, as the prefab holds it.
-        /// </summary>
-        internal static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
 
         /// <summary>
         /// Types a name into the open CreateProfile window (its prefab sends the field's changes
@@ -40,7 +33,7 @@ namespace Game.Tests
         {
             Assert.True(Game.Until(() => Game.Shown<CreateProfile>() != null));
             CreateProfile window = Game.Shown<CreateProfile>();
-            TMP_InputField field = Field<TMP_InputField>(window, "m_inputField");
+            TMP_InputField field = Game.Field<TMP_InputField>(window, "m_inputField");
             field.onValueChanged.RemoveListener(window.OnTextChange);
             field.onValueChanged.AddListener(window.OnTextChange);
             field.text = name;
@@ -58,7 +51,7 @@ namespace Game.Tests
 
         private static string MenuName()
         {
-            return Field<Text>(Game.Shown<MainMenu>(), "m_textProfile").text;
+            return Game.Field<Text>(Game.Shown<MainMenu>(), "m_textProfile").text;
         }
 
         [Fact]
@@ -97,11 +90,11 @@ namespace Game.Tests
         {
             Game.Boot();
             CreateProfile window = Type("");
-            Assert.False(Field<Button>(window, "m_buttonOk").interactable);
+            Assert.False(Game.Field<Button>(window, "m_buttonOk").interactable);
             // With no profile yet, the window cannot be left without one.
-            Assert.False(Field<Button>(window, "m_buttonCancle").interactable);
+            Assert.False(Game.Field<Button>(window, "m_buttonCancle").interactable);
             Type("!?*");
-            Assert.False(Field<Button>(window, "m_buttonOk").interactable);
+            Assert.False(Game.Field<Button>(window, "m_buttonOk").interactable);
             Create("Ann");
 
             Game.Shown<MainMenu>().OnProfileButtonClick();
@@ -112,7 +105,7 @@ namespace Game.Tests
 
             Assert.NotNull(Game.Shown<CreateProfile>());
             MessageWindow message = Game.Shown<MessageWindow>();
-            Assert.Equal("A profile with this name already exists.", Field<Text>(message, "m_message").text);
+            Assert.Equal("A profile with this name already exists.", Game.Field<Text>(message, "m_message").text);
             Assert.Equal(new[] { "Ann" }, Profiles.ProfilesNames);
         }
 
@@ -122,7 +115,7 @@ namespace Game.Tests
         private static void Pick(string name)
         {
             ToggleTool slot = Game.Shown<ListPlayers>().GetComponentsInChildren<ToggleTool>().First(t => t.NamePlayer == name);
-            Field<Toggle>(slot, "m_toggle").isOn = true;
+            Game.Field<Toggle>(slot, "m_toggle").isOn = true;
             slot.OnChangeToggle();
         }
 
@@ -191,15 +184,15 @@ namespace Game.Tests
                 Create("Ann");
                 Game.Shown<MainMenu>().OnSettingButtonClick();
                 Options options = Game.Shown<Options>();
-                Field<Slider>(options, "m_musicSlider").value = 0.25f;
+                Game.Field<Slider>(options, "m_musicSlider").value = 0.25f;
                 options.OnMusicVolumeChange();
-                Field<Slider>(options, "m_soundSlider").value = 0f;
+                Game.Field<Slider>(options, "m_soundSlider").value = 0f;
                 options.OnSoundVolumeChange();
-                Field<Slider>(options, "m_vSSlider").value = 0.4f;
+                Game.Field<Slider>(options, "m_vSSlider").value = 0.4f;
                 options.OnVSSliderChange();
-                Field<Toggle>(options, "m_fullScreenToggle").isOn = false;
+                Game.Field<Toggle>(options, "m_fullScreenToggle").isOn = false;
                 options.OnFullScreenChange();
-                Field<Toggle>(options, "m_systemPointerToggle").isOn = true;
+                Game.Field<Toggle>(options, "m_systemPointerToggle").isOn = true;
                 Assert.NotNull(Cursor.Current);
                 options.OnSystemCursorChange();
                 options.OnOkButtonClick();
@@ -223,10 +216,10 @@ namespace Game.Tests
                 Assert.True(Game.Until(() => Game.Shown<MainMenu>() != null));
                 Game.Shown<MainMenu>().OnSettingButtonClick();
                 options = Game.Shown<Options>();
-                Assert.Equal(0.25f, Field<Slider>(options, "m_musicSlider").value);
-                Assert.False(Field<Toggle>(options, "m_soundToggle").isOn);
-                Assert.False(Field<Toggle>(options, "m_fullScreenToggle").isOn);
-                Assert.True(Field<Toggle>(options, "m_systemPointerToggle").isOn);
+                Assert.Equal(0.25f, Game.Field<Slider>(options, "m_musicSlider").value);
+                Assert.False(Game.Field<Toggle>(options, "m_soundToggle").isOn);
+                Assert.False(Game.Field<Toggle>(options, "m_fullScreenToggle").isOn);
+                Assert.True(Game.Field<Toggle>(options, "m_systemPointerToggle").isOn);
             }
             finally
             {

@@ -30,26 +30,26 @@ namespace Game.Tests
             ApplicationContainer app = StoryTests.NewGame();
             // The tutorial's first steps counted as seen, so the invisible-ink dialog's end sets
             // off the earthquake that moves the building to the harbour.
-            StoryTests.Type("settutorialstep 141");
+            Game.Type("settutorialstep 141");
             StoryTests.PlayToTheReport();
             StoryTests.PlayTheBranch(0);
             Assert.True(Game.Until(() => app.DataBaseHolder.GameState.HasKey("sblocation_2")));
 
-            StoryTests.Type("setvariable purpleStar 2");
+            Game.Type("setvariable purpleStar 2");
             TaskWindow book = BuildingTab();
-            StarBuildingItem row = StoryTests.Field<List<StarBuildingItem>>(book, "m_taskItems")[0];
+            StarBuildingItem row = Game.Field<List<StarBuildingItem>>(book, "m_taskItems")[0];
             Assert.Equal("Rebuild the pier", row.ItemTaskText.text);
             Assert.Equal("3", row.TextStarButton.text);
             Assert.False(row.ItemStarButton.interactable);
             book.OnBuyButtonClick(0);
-            Assert.Equal("Not enough stars.", StoryTests.Field<UnityEngine.UI.Text>(Object.FindObjectOfType<Tips>(), "m_message").text);
+            Assert.Equal("Not enough stars.", Game.Field<UnityEngine.UI.Text>(Object.FindObjectOfType<Tips>(), "m_message").text);
             book.OnCloseButtonClick();
             Assert.True(Game.Until(() => Game.Shown<TaskWindow>() == null));
 
-            StoryTests.Type("setvariable purpleStar 3");
+            Game.Type("setvariable purpleStar 3");
             book = BuildingTab();
-            Assert.True(StoryTests.Field<List<StarBuildingItem>>(book, "m_taskItems")[0].ItemStarButton.interactable);
-            Assert.True(StoryTests.Field<List<SpriteRenderer>>(app.StarBuildingController.Location_2[0].ProgressItems[1], "m_inactiveElements").All(e => e.gameObject.activeSelf));
+            Assert.True(Game.Field<List<StarBuildingItem>>(book, "m_taskItems")[0].ItemStarButton.interactable);
+            Assert.True(Game.Field<List<SpriteRenderer>>(app.StarBuildingController.Location_2[0].ProgressItems[1], "m_inactiveElements").All(e => e.gameObject.activeSelf));
             book.OnBuyButtonClick(0);
             Assert.True(Game.Until(() => Game.Shown<TaskWindow>() == null));
             Assert.True(Game.Until(() => app.DataBaseHolder.GameState.GetStateIntValue("Harbor_Pier", 0) == 1));
@@ -57,7 +57,7 @@ namespace Game.Tests
             Assert.Equal(2, app.DataBaseHolder.GameState.GetStateIntValue("puzzles_1", 0));
             // The pier's next stage fades in: what it replaces fades out.
             SpriteRendererGroup built = app.StarBuildingController.Location_2[0].ProgressItems[1];
-            Assert.True(Game.Until(() => StoryTests.Field<List<SpriteRenderer>>(built, "m_inactiveElements").All(e => !e.gameObject.activeSelf)));
+            Assert.True(Game.Until(() => Game.Field<List<SpriteRenderer>>(built, "m_inactiveElements").All(e => !e.gameObject.activeSelf)));
 
             app = Game.Restart();
             Assert.Equal(1, app.DataBaseHolder.GameState.GetStateIntValue("Harbor_Pier", 0));

@@ -45,7 +45,7 @@ namespace Game.Tests
         internal static DialogPanel PlateShown()
         {
             Assert.True(Game.Until(() => Game.Shown<DialogPanel>() != null
-                && Field<Transform>(Game.Shown<DialogPanel>(), "m_dialogPlate").localPosition == Field<Vector3>(Game.Shown<DialogPanel>(), "m_dialogPlateOpenedPosition")));
+                && Game.Field<Transform>(Game.Shown<DialogPanel>(), "m_dialogPlate").localPosition == Game.Field<Vector3>(Game.Shown<DialogPanel>(), "m_dialogPlateOpenedPosition")));
             return Game.Shown<DialogPanel>();
         }
 
@@ -63,28 +63,15 @@ namespace Game.Tests
                 if (panel == null)
                     return true;
                 // The plate is off the screen until it slides in; a black screen covers it.
-                if (Field<Transform>(panel, "m_dialogPlate").localPosition != Field<Vector3>(panel, "m_dialogPlateOpenedPosition")
+                if (Game.Field<Transform>(panel, "m_dialogPlate").localPosition != Game.Field<Vector3>(panel, "m_dialogPlateOpenedPosition")
                     || Game.Shown<BlackScreen>() != null)
                     return false;
-                if (Field<GameObject>(panel, "m_chooseElement").activeInHierarchy)
+                if (Game.Field<GameObject>(panel, "m_chooseElement").activeInHierarchy)
                     panel.OnVariantButtonClick(choices[next++]);
                 else
                     panel.OnClick();
                 return false;
             }));
-        }
-
-        /// <summary>
-        /// A line typed into the debug console and entered.
-        /// </summary>
-        internal static void Type(string line)
-        {
-            Input.Type(line);
-            Game.Frames(1);
-            Input.Press(KeyCode.Return);
-            Game.Frames(1);
-            Input.Release(KeyCode.Return);
-            Game.Frames(1);
         }
 
         /// <summary>
@@ -95,7 +82,7 @@ namespace Game.Tests
         {
             PlayDialog(0);
             foreach (string quest in new[] { "q_overview", "q_tools", "q_decrypt", "q_assembly", "q_prints", "q_lock", "q_interrogate" })
-                Type("completequest " + quest);
+                Game.Type("completequest " + quest);
         }
 
         /// <summary>
@@ -116,16 +103,6 @@ namespace Game.Tests
 
         // ---- Reading what is shown ----
 
-        internal static T Field<T>(object target, string name)
-        {
-            for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (field != null)
-                    return (T)field.GetValue(target);
-            }
-            throw new System.MissingFieldException(name);
-        }
 
         internal static object Property(object target, string name)
         {
@@ -142,7 +119,7 @@ namespace Game.Tests
 
         private static string Text(object target, string field)
         {
-            return Field<TMP_Text>(target, field).text;
+            return Game.Field<TMP_Text>(target, field).text;
         }
 
         // ---- Storyline ----
@@ -169,7 +146,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "q_ending" }, story.OpenedQuests.Select(q => q.QuestID));
 
             // Replayed after the branch, the report starts past its choice.
-            Type("dodialog 003_report");
+            Game.Type("dodialog 003_report");
             PlayDialog();
             Assert.Equal("doubt", story.CurrentChapterID);
 
@@ -188,7 +165,7 @@ namespace Game.Tests
         {
             ApplicationContainer app = NewGame();
             DialogPanel panel = PlateShown();
-            TMP_Text line = Field<TMP_Text>(panel, "m_dialogTextArea");
+            TMP_Text line = Game.Field<TMP_Text>(panel, "m_dialogTextArea");
             const string first = "You came at last, detective. Something was stolen from my study.";
             Game.Frames(10);
             Assert.StartsWith(line.text, first);
@@ -199,7 +176,7 @@ namespace Game.Tests
 
             // The skip passes the next line and stops at the choice.
             panel.OnSkipButtonClick();
-            Assert.True(Game.Until(() => Field<GameObject>(panel, "m_chooseElement").activeInHierarchy));
+            Assert.True(Game.Until(() => Game.Field<GameObject>(panel, "m_chooseElement").activeInHierarchy));
             Assert.Equal("I will take the case.", Text(panel, "m_choose1Text"));
             Assert.Equal("Tell me more first.", Text(panel, "m_choose2Text"));
             panel.OnVariantButtonClick(1);
@@ -230,7 +207,7 @@ namespace Game.Tests
             PlayDialog(0);
             Assert.Empty(Shown("DialogBackground"));
 
-            Type("dodialog 002_photoFound");
+            Game.Type("dodialog 002_photoFound");
             PlateShown();
             Assert.NotNull(Game.Shown<Assets.Scripts.System.Tools.DialogZoom>());
             Assert.NotNull(Game.Shown<ExtendedMessageWindow>());
@@ -256,7 +233,7 @@ namespace Game.Tests
             Game.Shown<IngamePanel>().OnStarMenuButtonClick();
             Engine.Call(QuestRow("q_interrogate"), "OnClick", null);
             DialogPanel panel = PlateShown();
-            TMP_Text line = Field<TMP_Text>(panel, "m_dialogTextArea");
+            TMP_Text line = Game.Field<TMP_Text>(panel, "m_dialogTextArea");
             panel.OnClick();
             panel.OnClick();
             Assert.True(Game.Until(() => Question("004_interrogation_q2") != null));
@@ -265,21 +242,21 @@ namespace Game.Tests
 
             // Without a gold star the paid question only tells so.
             Question("004_interrogation_q2").OnClick();
-            Assert.Equal("Not enough gold stars.", Field<UnityEngine.UI.Text>(Object.FindObjectOfType<Tips>(), "m_message").text);
+            Assert.Equal("Not enough gold stars.", Game.Field<UnityEngine.UI.Text>(Object.FindObjectOfType<Tips>(), "m_message").text);
             Question("004_interrogation_q1").OnClick();
             Assert.True(Game.Until(() => line.text == "At the inn until midnight. Ask the innkeeper."));
             Assert.Equal(QuestStatus.Opened, app.StorylineController.GetQuestStatus("q_interrogate"));
 
-            Type("setvariable goldStar 1");
+            Game.Type("setvariable goldStar 1");
             panel.OnClick();
             Assert.True(Game.Until(() => Question("004_interrogation_q2") != null && Question("004_interrogation_q1") == null));
-            Assert.True(Game.Until(() => Field<List<TextMeshProUGUI>>(panel, "m_factTexts")[0].text == "1) Grayson was at the inn until midnight."));
+            Assert.True(Game.Until(() => Game.Field<List<TextMeshProUGUI>>(panel, "m_factTexts")[0].text == "1) Grayson was at the inn until midnight."));
             Question("004_interrogation_q2").OnClick();
             Assert.True(Game.Until(() => line.text == "I brought Emet a drink. He was alive then."));
             Assert.Equal(0, app.StorylineController.GetVariable("goldStar"));
 
             panel.OnClick();
-            Assert.True(Game.Until(() => Field<GameObject>(panel, "m_completeExaminationButton").activeInHierarchy && Question("004_interrogation_q2") == null));
+            Assert.True(Game.Until(() => Game.Field<GameObject>(panel, "m_completeExaminationButton").activeInHierarchy && Question("004_interrogation_q2") == null));
             panel.OnCloseExaminationButtonClick();
             Assert.True(Game.Until(() => Game.Shown<DialogPanel>() == null));
             Assert.Equal(QuestStatus.Completed, app.StorylineController.GetQuestStatus("q_interrogate"));
@@ -291,7 +268,7 @@ namespace Game.Tests
 
         private static IEnumerable<string> Rows(TaskWindow book)
         {
-            return Field<System.Collections.IList>(book, "m_questItems").Cast<MonoBehaviour>()
+            return Game.Field<System.Collections.IList>(book, "m_questItems").Cast<MonoBehaviour>()
                 .Where(r => r.gameObject.activeInHierarchy).Select(r => (string)Property(r, "QuestID"));
         }
 
@@ -300,7 +277,7 @@ namespace Game.Tests
         {
             ApplicationContainer app = NewGame();
             // The chain's first quest, which has no previous one, completed from the console.
-            Type("completequest first");
+            Game.Type("completequest first");
             Assert.Equal(7, app.StorylineController.OpenedQuests.Count);
             PlayDialog(0);
             Game.Shown<IngamePanel>().OnStarMenuButtonClick();
@@ -311,8 +288,8 @@ namespace Game.Tests
             Assert.True(Game.Until(() => Game.Shown<TaskWindow>() == null));
 
             foreach (string quest in new[] { "q_interrogate", "q_overview", "q_tools", "q_decrypt" })
-                Type("completequest " + quest);
-            Type("openquest q_report");
+                Game.Type("completequest " + quest);
+            Game.Type("openquest q_report");
             Assert.Equal(QuestStatus.Completed, app.StorylineController.GetQuestStatus("q_tools"));
             Assert.Equal(4, app.StorylineController.GetVariable("clues"));
             Game.Shown<IngamePanel>().OnStarMenuButtonClick();
@@ -326,14 +303,14 @@ namespace Game.Tests
         {
             ApplicationContainer app = NewGame();
             PlayDialog(0);
-            Type("completequest q_tools");
-            Type("dodialog 002_photoFound");
+            Game.Type("completequest q_tools");
+            Game.Type("dodialog 002_photoFound");
             PlayDialog();
             IngamePanel ingame = Game.Shown<IngamePanel>();
 
             ingame.OnItemsButtonClick();
             InventoryWindow inventory = Game.Shown<InventoryWindow>();
-            Assert.Single(Field<List<UnityEngine.UI.Button>>(inventory, "m_itemSlot"), b => b.gameObject.activeInHierarchy);
+            Assert.Single(Game.Field<List<UnityEngine.UI.Button>>(inventory, "m_itemSlot"), b => b.gameObject.activeInHierarchy);
             inventory.OnItemClick(0);
             ExtendedMessageWindow description = Game.Shown<ExtendedMessageWindow>();
             Assert.Equal("Brass tube", Text(description, "m_header"));
@@ -343,15 +320,15 @@ namespace Game.Tests
             ingame.OnDocumentsButtonClick();
             Assert.Null(Game.Shown<InventoryWindow>());
             MonoBehaviour documents = Shown("DocumentsWindow").Single();
-            Assert.Single(Field<List<UnityEngine.UI.Button>>(documents, "m_documentsInventorySlot"), b => b.gameObject.activeInHierarchy);
+            Assert.Single(Game.Field<List<UnityEngine.UI.Button>>(documents, "m_documentsInventorySlot"), b => b.gameObject.activeInHierarchy);
             Engine.Call(documents, "OnItemClick", new object[] { 0 });
             Assert.Equal("The torn photo, put back together.", Text(documents, "m_paperText"));
 
             ingame.OnCharactersButtonClick();
             Assert.Empty(Shown("DocumentsWindow"));
             List<Assets.Scripts.UI.Panel.CharactersPanel.CharacterElement> characters = Object.FindObjectsOfType<Assets.Scripts.UI.Panel.CharactersPanel.CharacterElement>().ToList();
-            Assert.Equal(new[] { "Avenlee", "Emet" }, characters.Select(c => Field<string>(c, "m_key")).OrderBy(k => k));
-            characters.Single(c => Field<string>(c, "m_key") == "Emet").OnCharacterClick();
+            Assert.Equal(new[] { "Avenlee", "Emet" }, characters.Select(c => Game.Field<string>(c, "m_key")).OrderBy(k => k));
+            characters.Single(c => Game.Field<string>(c, "m_key") == "Emet").OnCharacterClick();
             MonoBehaviour profile = Shown("CharacterProfileWindow").Single();
             Assert.Equal("Emet", Text(profile, "m_header"));
             Assert.Equal("The owner of the house. He asked for your help.", Text(profile, "m_mainData"));
@@ -365,7 +342,7 @@ namespace Game.Tests
             ApplicationContainer app = NewGame();
             PlayToTheReport();
             PlayTheBranch(0);
-            Type("setvariable goldStar 1");
+            Game.Type("setvariable goldStar 1");
             Game.Shown<IngamePanel>().OnStarMenuButtonClick();
             Assert.Equal("1", Text(QuestRow("q_ending"), "m_starCountText"));
             Engine.Call(QuestRow("q_ending"), "OnClick", null);
@@ -375,7 +352,7 @@ namespace Game.Tests
             panel.OnClick();
             panel.OnClick();
             Assert.True(Game.Until(() => Game.Shown<BlackScreen>() != null));
-            Assert.Equal("Some time later...", Field<TMP_Text>(Game.Shown<BlackScreen>(), "m_label2").text);
+            Assert.Equal("Some time later...", Game.Field<TMP_Text>(Game.Shown<BlackScreen>(), "m_label2").text);
             PlayDialog();
 
             ScreenHistory history = Game.Shown<ScreenHistory>();
@@ -385,7 +362,7 @@ namespace Game.Tests
             {
                 if (Game.Shown<ScreenHistory>() == null)
                     return true;
-                if (Field<bool>(history, "m_interactable") && !DG.Tweening.TweenExtensions.IsPlaying(Field<DG.Tweening.Tween>(history, "m_doText")))
+                if (Game.Field<bool>(history, "m_interactable") && !DG.Tweening.TweenExtensions.IsPlaying(Game.Field<DG.Tweening.Tween>(history, "m_doText")))
                 {
                     slides++;
                     history.OnClick();
@@ -393,7 +370,7 @@ namespace Game.Tests
                 return false;
             }));
             Assert.Equal(12, slides);
-            Assert.Equal("Thank you for playing.", Field<TMP_Text>(Game.Shown<BlackScreen>(), "m_label2").text);
+            Assert.Equal("Thank you for playing.", Game.Field<TMP_Text>(Game.Shown<BlackScreen>(), "m_label2").text);
             Assert.True(Game.Until(() => Game.Shown<MainMenu>() != null));
             Assert.Equal(new[] { "EndStub" }, app.StorylineController.OpenedQuests.Select(q => q.QuestID));
         }
