@@ -146,6 +146,12 @@ namespace Start
         {
             FieldInfo commands = typeof(Assets.Scripts.System.Application.Console).GetField("m_registeredCommands", BindingFlags.Static | BindingFlags.NonPublic);
             ((IDictionary)commands.GetValue(null)).Clear();
+            // ObjectCreator<T> keeps, per T, the prefabs it loaded through Resources.
+            foreach (Type type in s_game.GetTypes().Concat(typeof(Object).Assembly.GetTypes()).Where(t => typeof(Object).IsAssignableFrom(t) && !t.ContainsGenericParameters))
+            {
+                FieldInfo pool = typeof(ObjectCreator<>).MakeGenericType(type).GetField("m_poolObject", BindingFlags.Static | BindingFlags.NonPublic);
+                ((IDictionary)pool.GetValue(null)).Clear();
+            }
         }
 
         private static void Set(object target, string field, object value)
@@ -165,6 +171,29 @@ namespace Start
             Set(starBuilding, "m_locationNames", new List<string> { "Town", "Harbor" });
             Set(starBuilding, "m_location_1", StarBuildingItems(starBuilding, "Mill", "Well"));
             Set(starBuilding, "m_location_2", StarBuildingItems(starBuilding, "Pier"));
+            // The level controller's prefab holds no current level: each load instantiates one.
+            Set(PrefabFor(typeof(Assets.Scripts.Core.Level.LevelController)).GetComponent<Assets.Scripts.Core.Level.LevelController>(), "m_currentLevel", null);
+
+            // The match-three level's prefab holds the prefabs of its cell, pieces and tiles; its
+            // builder instantiates them through getters and asks each for its component.
+            Component matchThree = PrefabFor(typeof(Assets.Scripts.Core.Level.MatchThree.LevelMatchThree)).GetComponent<Assets.Scripts.Core.Level.MatchThree.LevelMatchThree>();
+            foreach (KeyValuePair<string, string> prefab in new Dictionary<string, string>
+            {
+                { "m_levelItemObj", "MatchThreeItem" }, { "m_levelCellObj", "MatchThreeCell" }, { "m_portalPrefab", "MatchThreePortal" },
+                { "m_itemChip", "MatchThreeItems.ItemChip" }, { "m_itemFreak", "MatchThreeItems.ItemFreak" }, { "m_itemAddMove", "MatchThreeItems.ItemAddMove" },
+                { "m_tileBox", "MatchThreeTiles.TileBox" }, { "m_tileChains", "MatchThreeTiles.TileChains" }, { "m_tileClouds", "MatchThreeTiles.TileClouds" },
+                { "m_tileDarkness", "MatchThreeTiles.TileDarkness" }, { "m_tileGnomes", "MatchThreeTiles.TileGnomes" }, { "m_tileIce", "MatchThreeTiles.TileIce" },
+                { "m_tileGrass", "MatchThreeTiles.TileGrass" }, { "m_tileSlime", "MatchThreeTiles.TileSlime" }, { "m_tileOre", "MatchThreeTiles.TileOre" },
+                { "m_tileAnchorGetter", "MatchThreeTiles.TileAnchorGetter" }, { "m_tileCartonBox", "MatchThreeTiles.TileCartonBox" },
+            })
+                Set(matchThree, prefab.Key, PrefabFor(s_game.GetType("Assets.Scripts.Core.Level.MatchThree." + prefab.Value)));
+            // A piece's morphing renderer plays its states on an Animator beside it.
+            foreach (GameObject prefab in s_prefabs.Values.ToList())
+            {
+                MorfingSystem.Scripts.MorphingRenderer morphing = prefab.GetComponent<Assets.Scripts.Core.Level.MatchThree.MatchThreeItem>()?.MorphingRenderer;
+                if (morphing != null && morphing.GetComponent<Animator>() == null)
+                    morphing.gameObject.AddComponent<Animator>();
+            }
         }
 
         private static List<Assets.Scripts.Core.Level.StarBuildingItem> StarBuildingItems(Component controller, params string[] names)
@@ -189,6 +218,46 @@ namespace Start
         {
             GlobalConst constants = new GlobalConst();
             Register(constants.UILoadingScreenPath, typeof(Assets.Scripts.UI.Panel.LoadingScreen.LoadingScreen));
+
+            // Match-three: the looks and effects its level loads by path, each with the component
+            // its caller asks for; an effect whose clip sends an animation event that the level
+            // waits for sends it (ClipEvent).
+            Register(constants.HammerHighLightPath, typeof(SpriteRenderer));
+            for (int i = 1; i <= 4; i++)
+                Register(constants.BombIdlePath + i, typeof(SpriteRenderer));
+            Register(constants.RainbowIdlePath, typeof(Assets.Scripts.Core.Level.MatchThree.MatchThreeItems.ItemRainbow));
+            Effect(constants.BombExplosionPath, "OnTimeTriggerAnim");
+            Effect(constants.CometaFlyScalePath, "OnTimeTriggerAnim");
+            Effect(constants.TwoRainbowBoomPath, "OnTimeTriggerAnim");
+            Effect(constants.HammerPath, "OnFinishAnim");
+            List<string> effects = new List<string>
+            {
+                constants.BombCreatingHighLight, constants.AnchorGetterPath, constants.PortalEnterIdlePath, constants.PortalExitIdlePath,
+                constants.RainbowIdleStartPath, constants.RainbowShowAnimPath, constants.TwoRainbowExploidPath, constants.GrassDestroyAnnimPath,
+                constants.ChipDestroyWhitPath, constants.ChipDestroyBluePath, constants.ChipDestroyRedPath, constants.ChipDestroyGreenPath,
+                constants.ChipDestroyPurplePath, constants.ChipDestroyYellowPath, constants.FreekDestroyAnimPath, constants.Chain_1_DestroyPath,
+                constants.Chain_2_DestroyPath, constants.IceDestroyPath, constants.SlimeDestroyAnimPath, constants.BoxDestroyAnimPath,
+                constants.BoxOpenEmptyAnimPath, constants.BoxOpenFeatherAnimPath, constants.DarknessDestroyAnimPath, constants.OreDestroyAnimPath,
+                constants.CartonBox_1_DestroyAnimPath, constants.CartonBox_2_DestroyAnimPath, constants.CartonBox_3_DestroyAnimPath,
+            };
+            for (int i = 201; i <= 206; i++)
+                effects.Add(constants.BalloonsIdlePath + i);
+            foreach (string path in effects)
+                Effect(path);
+        }
+
+        /// <summary>
+        /// An animated effect: a sprite with the AnimationEventHolder that its clip's event (if
+        /// any) goes to.
+        /// </summary>
+        private static void Effect(string path, string clipEvent = null)
+        {
+            GameObject prefab = Engine.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
+            prefab.AddComponent<SpriteRenderer>();
+            prefab.AddComponent<AnimationEventHolder>();
+            if (clipEvent != null)
+                prefab.AddComponent<ClipEvent>().EventName = clipEvent;
+            Resources.Register(path, prefab);
         }
 
         private static void Register(string path, Type component)

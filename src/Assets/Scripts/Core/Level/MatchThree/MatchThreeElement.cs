@@ -164,6 +164,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
 			// Raised globally, not stored locally, so every element, this one included, sees the
 			// press through SetIsMouseDown.
 			ApplicationContainer.Instance.EventHolder.OnMouseDownAction(true);
+			// The press is the tap: it selects, swaps or erases through OnClick, and a drag that
+			// enters a neighbour while the button is held then swaps with this selected piece.
+			OnClick();
 		}
 
 		public override void OnMouseUp()
