@@ -240,8 +240,8 @@ namespace Assets.Scripts.Core.Level.Builders
 						continue;
 					}
 
-					// Cells of type Cell_Emty get no item, so their ItemOnCell stays as it was.
-					if (mainObjectArray[i, j].CellModel.CellType != TypeOfCell.Cell_Emty)
+					// Absent cells (off the field) get no item and stay Cell_Absent.
+					if (mainObjectArray[i, j].CellModel.CellType != TypeOfCell.Cell_Absent)
 					{
 						MatchThreeElementType elementType = MatchThreeElementType.M3_None;
 						string path = Enum.GetName(typeof(MatchThreeElementType), currentIndex);
