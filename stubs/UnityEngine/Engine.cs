@@ -84,7 +84,11 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in s_objects.ToList())
+            {
                 go.m_destroyed = true;
+                foreach (Component c in go.m_components)
+                    c.m_destroyed = true;
+            }
             s_objects.Clear();
             s_coroutines.Clear();
             s_invokes.Clear();
