@@ -187,6 +187,8 @@ namespace Start
                 { "m_tileAnchorGetter", "MatchThreeTiles.TileAnchorGetter" }, { "m_tileCartonBox", "MatchThreeTiles.TileCartonBox" },
             })
                 Set(matchThree, prefab.Key, PrefabFor(s_game.GetType("Assets.Scripts.Core.Level.MatchThree." + prefab.Value)));
+            // The level-complete window's player card plays its moves on its Animator.
+            PrefabFor(typeof(Assets.Scripts.UI.Window.LevelComplete.PlayerInRating)).AddComponent<Animator>();
             // A piece's morphing renderer plays its states on an Animator beside it.
             foreach (GameObject prefab in s_prefabs.Values.ToList())
             {

@@ -3,9 +3,12 @@ using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Core.Level.MatchThree;
 using Assets.Scripts.System.Application;
+using Assets.Scripts.System.DataBase.Models.Level;
 using Assets.Scripts.UI.Panel.IngamePanel;
 using Assets.Scripts.UI.Window.CreateProfile;
 using Assets.Scripts.UI.Window.LevelBegin;
+using Assets.Scripts.UI.Window.LevelComplete;
+using Assets.Scripts.UI.Window.MessageWindow;
 using UnityEngine;
 using Xunit;
 
@@ -39,6 +42,104 @@ namespace Game.Tests
             // The line went, pieces fell and the factories filled the field again, with no line
             // left standing.
             AssertFullWithoutLines();
+        }
+
+        [Fact]
+        public void ASwapThatMakesNoLineSwapsBackAndSpendsNoMove()
+        {
+            Load();
+            MatchThreeCell a = Field().First(c => IsChip(c) && c.Column < Columns - 1 && IsChip(Cell(c.Row - 1, c.Column + 1))
+                && ChipAt(c.Row - 1, c.Column, null, null) != ChipAt(c.Row - 1, c.Column + 1, null, null)
+                && !LineThrough(c, c, Cell(c.Row - 1, c.Column + 1)) && !LineThrough(Cell(c.Row - 1, c.Column + 1), c, Cell(c.Row - 1, c.Column + 1)));
+            MatchThreeCell b = Cell(a.Row - 1, a.Column + 1);
+            MatchThreeItem pieceA = a.CellModel.ItemOnCell, pieceB = b.CellModel.ItemOnCell;
+
+            Tap(a);
+            Tap(b);
+            Game.Frames(3);
+            Assert.True(a.IsSwap);
+            Settle();
+
+            Assert.Same(pieceA, a.CellModel.ItemOnCell);
+            Assert.Same(pieceB, b.CellModel.ItemOnCell);
+            Assert.Equal(a.transform.position.x, pieceA.transform.position.x, 3);
+            Assert.Equal(b.transform.position.x, pieceB.transform.position.x, 3);
+            Assert.Equal("20", Hud("m_m3_MovesText"));
+        }
+
+        [Fact]
+        public void CollectingEveryTaskWinsAndSavesScoreAndStars()
+        {
+            Load();
+            Assert.Equal("10", Hud("m_m3_TaskOneText"));
+            int moves = 0;
+            while (Hud("m_m3_TaskOneText") != "0")
+            {
+                Assert.True(++moves <= 20, "not won in 20 moves");
+                (MatchThreeCell a, MatchThreeCell b) = FindSwap(t => t == MatchThreeElementType.M3_Chip_White);
+                Tap(a);
+                Tap(b);
+                Game.Until(() => Hud("m_m3_TaskOneText") == "0" || Settled());
+            }
+
+            Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
+            Game.Frames(300);
+
+            // Saved under the level's number, with the count of completed levels and the stars.
+            Game.Restart();
+            LevelDataController progress = ApplicationContainer.Instance.DataBaseHolder.LevelDataController;
+            Assert.Equal(1, progress.GetLevelCountComplete());
+            Assert.True(ApplicationContainer.Instance.DataBaseHolder.GameState.GetStateFloatValue(
+                ProgresType.HiddenObject + "_" + ApplicationContainer.Instance.GlobalConst.LEVEL_SCORE + "_6") > 0);
+            Assert.InRange(progress.GetStarCount(), 1, 3);
+        }
+
+        [Fact]
+        public void RunningOutOfMovesLosesAndTheLevelStartsAgain()
+        {
+            Load();
+            for (int move = 20; move > 0; move--)
+            {
+                Assert.Null(Game.Shown<MessageWindow>());
+                (MatchThreeCell a, MatchThreeCell b) = FindSwap(t => t != MatchThreeElementType.M3_Chip_White);
+                Tap(a);
+                Tap(b);
+                Game.Until(() => Game.Shown<MessageWindow>() != null || Hud("m_m3_MovesText") == (move - 1).ToString() && Settled(), 600);
+                System.Console.WriteLine("DBG move " + move + " hud " + Hud("m_m3_MovesText") + " task " + Hud("m_m3_TaskOneText") + " settled " + Settled() + " " + string.Join(" ", Field().Select(c => c.CellModel.CellType.ToString().Substring(5, 2) + (c.IsSwap ? "S" : "") + (c.CellModel.ItemOnCell.m_spriteRenderer.GetComponent<BoxCollider2D>().enabled ? "" : "x"))));
+            }
+            Assert.NotEqual("0", Hud("m_m3_TaskOneText"));
+
+            Assert.True(Game.Until(() => Game.Shown<MessageWindow>() != null));
+            Assert.Equal("common/M3_Lose_level", Panel<UnityEngine.UI.Text>(Game.Shown<MessageWindow>(), "m_message").text);
+            Game.Shown<MessageWindow>().OnButtonClick();
+            Settle();
+            Assert.Equal("20", Hud("m_m3_MovesText"));
+            Assert.Equal("10", Hud("m_m3_TaskOneText"));
+            AssertFullWithoutLines();
+        }
+
+        [Fact]
+        public void Probe()
+        {
+            Load();
+            Dump();
+        }
+
+        private void Dump()
+        {
+            for (int r = 0; r <= Rows; r++)
+            {
+                string line = "";
+                for (int c = 0; c < Columns; c++)
+                {
+                    MatchThreeCell cell = m_level.FieldCellsArray[r, c];
+                    MatchThreeItem item = cell.CellModel.ItemOnCell;
+                    line += string.Format("{0,-26}", cell.CellModel.CellType.ToString().Replace("Cell_", "") + ":" + (item == null ? "-" : item.CurrentMatchThreeType.ToString().Replace("M3_", "").Replace("Chip_", ""))
+                        + "[" + string.Join(",", cell.CellModel.TilesOnCell.Select(t => t.CurrentMatchThreeType.ToString().Replace("M3_", ""))) + "]");
+                }
+                System.Console.WriteLine(line);
+            }
+            System.Console.WriteLine();
         }
 
         // ---- Helpers ----
@@ -99,14 +200,23 @@ namespace Game.Tests
         private void Settle()
         {
             int frames = 0;
-            Assert.True(Game.Until(() => ++frames > 10 && Field().All(c => c.CellModel.CellType != TypeOfCell.Cell_In_Action
-                && c.CellModel.CellType != TypeOfCell.Cell_Emty && !c.IsSwap
-                && (c.CellModel.ItemOnCell == null || c.CellModel.ItemOnCell.m_spriteRenderer.GetComponent<BoxCollider2D>().enabled)), 1800));
+            Assert.True(Game.Until(() => ++frames > 10 && Settled(), 1800));
+        }
+
+        private bool Settled()
+        {
+            return Field().All(c => c.CellModel.CellType != TypeOfCell.Cell_In_Action && c.CellModel.CellType != TypeOfCell.Cell_Emty && !c.IsSwap
+                && (c.CellModel.ItemOnCell == null || c.CellModel.ItemOnCell.m_spriteRenderer.GetComponent<BoxCollider2D>().enabled));
         }
 
         private static T Panel<T>(string field)
         {
-            return (T)typeof(IngamePanel).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game.Shown<IngamePanel>());
+            return Panel<T>(Game.Shown<IngamePanel>(), field);
+        }
+
+        private static T Panel<T>(object panel, string field)
+        {
+            return (T)panel.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
         }
 
         private static string Hud(string field)
