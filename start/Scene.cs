@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Assets.Scripts.Core.Level.MapHub;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.Tools;
 using UnityEngine;
@@ -71,6 +72,8 @@ namespace Start
 
             RegisterResources();
             Configure();
+            Animator.Played -= SendAnimationEvents;
+            Animator.Played += SendAnimationEvents;
 
             GameObject cameraObject = Engine.CreatePrefab("Main Camera");
             cameraObject.tag = "MainCamera";
@@ -78,9 +81,15 @@ namespace Start
             camera.orthographicSize = 5.4f;
             cameraObject.transform.position = new Vector3(0f, 0f, -10f);
             CameraController cameraController = cameraObject.AddComponent<CameraController>();
+            // The scene's camera controller drives the camera on its own object.
+            Set(cameraController, "m_camera", camera);
 
             GameObject audioObject = Engine.CreatePrefab("Audio");
             AudioController audio = audioObject.AddComponent<AudioController>();
+            // The scene's music source loops: the game plays a track until it stops or changes it.
+            AudioSource music = Child(audioObject, "Music").AddComponent<AudioSource>();
+            music.loop = true;
+            Set(audio, "m_musikSource", music);
 
             GameObject containerObject = Engine.CreatePrefab("ApplicationContainer");
             ApplicationContainer container = containerObject.AddComponent<ApplicationContainer>();
@@ -92,7 +101,22 @@ namespace Start
             GameObject handlerObject = Engine.CreatePrefab("DialogActionHandler");
             handlerObject.AddComponent(s_game.GetType("Assets.Scripts.Core.StoryLine.DialogS.DialogActionHandler"));
 
-            List<GameObject> roots = new List<GameObject> { cameraObject, audioObject, containerObject, handlerObject };
+            // The world map's chapter pins (a scene object that starts itself): a pin for each node
+            // of the story (Story/StoryLine), each opening the levels of block chapter_1; pins start
+            // hidden until the controller shows them.
+            GameObject mapHubObject = Engine.CreatePrefab("MapHub");
+            List<MapHubItem> pins = new List<MapHubItem>();
+            foreach (string node in new[] { "prolog", "trust", "doubt" })
+            {
+                MapHubItem pin = Child(mapHubObject, node).AddComponent<MapHubItem>();
+                Set(pin, "m_pinId", node);
+                Set(pin, "m_blockId", "chapter_1");
+                pin.gameObject.SetActive(false);
+                pins.Add(pin);
+            }
+            Set(mapHubObject.AddComponent<MapHubController>(), "m_chapters", pins);
+
+            List<GameObject> roots = new List<GameObject> { cameraObject, audioObject, containerObject, handlerObject, mapHubObject };
             if (debug)
             {
                 GameObject consoleObject = Engine.CreatePrefab("Console");
@@ -140,7 +164,8 @@ namespace Start
         }
 
         /// <summary>
-        /// Static state that a new program starts without (the console's command table).
+        /// Static state that a new program starts without (the console's command table, the
+        /// prefab caches).
         /// </summary>
         private static void ResetStatics()
         {
@@ -171,8 +196,63 @@ namespace Start
             Set(starBuilding, "m_locationNames", new List<string> { "Town", "Harbor" });
             Set(starBuilding, "m_location_1", StarBuildingItems(starBuilding, "Mill", "Well"));
             Set(starBuilding, "m_location_2", StarBuildingItems(starBuilding, "Pier"));
-            // The level controller's prefab holds no current level: each load instantiates one.
-            Set(PrefabFor(typeof(Assets.Scripts.Core.Level.LevelController)).GetComponent<Assets.Scripts.Core.Level.LevelController>(), "m_currentLevel", null);
+
+            // Dialogs: the panel's speaker container holds a portrait prefab for each character,
+            // keyed by its id, as the speeches' tags name them.
+            Component dialogPanel = PrefabFor(typeof(Assets.Scripts.UI.Panel.DialogPanel.DialogPanel)).GetComponent<Assets.Scripts.UI.Panel.DialogPanel.DialogPanel>();
+            IList speakers = (IList)Get(Get(dialogPanel, "m_speakerContainer"), "m_list");
+            foreach (CharacterId id in Enum.GetValues(typeof(CharacterId)))
+            {
+                GameObject portrait = Engine.CreatePrefab(id.ToString());
+                Fill(portrait.AddComponent(s_game.GetType("Assets.Scripts.Core.Storyline.Speaker")), 0);
+                Set(portrait.GetComponent<MonoBehaviour>(), "m_speakerId", id);
+                speakers.Add(Node(PrefabScan.ElementType(speakers.GetType()), id.ToString(), portrait));
+            }
+
+            // The characters panel: a portrait and a fingerprint card for each character.
+            Type charactersPanel = s_game.GetType("Assets.Scripts.UI.Panel.CharactersPanel.CharactersPanel");
+            IList portraits = (IList)Get(Get(PrefabFor(charactersPanel).GetComponent(charactersPanel), "m_characterSprite"), "m_list");
+            foreach (CharacterId id in Enum.GetValues(typeof(CharacterId)))
+            {
+                foreach (string key in new[] { id.ToString(), "characterInfo_" + id + "_fingerprint" })
+                    portraits.Add(Node(PrefabScan.ElementType(portraits.GetType()), key, Blank(typeof(Sprite), null, key, null, 0)));
+            }
+
+            // The inventory and documents windows show a page of 8 and 6 slots.
+            Parts(typeof(InventoryWindow), "m_itemSlot", 8);
+            Parts(s_game.GetType("Assets.Scripts.UI.Window.DocumentsWindow.DocumentsWindow"), "m_documentsInventorySlot", 6);
+
+            // A character's card has a shadow picture behind the portrait.
+            Component card = PrefabFor(typeof(Assets.Scripts.UI.Panel.CharactersPanel.CharacterElement)).GetComponent<Assets.Scripts.UI.Panel.CharactersPanel.CharacterElement>();
+            ((UnityEngine.UI.Image)Get(card, "m_shadow")).sprite = (Sprite)Blank(typeof(Sprite), null, "shadow", null, 0);
+
+            // Story backgrounds and dialog zooms: the storyline's lists name a prefab for each key
+            // the game and its dialogs show (RegisterResources puts the prefabs under those names).
+            Component storyline = PrefabFor(typeof(Assets.Scripts.Core.Storyline.StorylineController)).GetComponent<Assets.Scripts.Core.Storyline.StorylineController>();
+            Set(storyline, "m_listPrefabs", KeyNames(StoryBackgrounds));
+            Set(storyline, "m_listPrefabsZoom", KeyNames(DialogZooms));
+
+            // The level preview's pictures of the level modes and modifiers: 25, as it indexes them.
+            Set(PrefabFor(typeof(Assets.Scripts.UI.Window.LevelPreviewWindow.LevelPreviewWindow)).GetComponent<Assets.Scripts.UI.Window.LevelPreviewWindow.LevelPreviewWindow>(), "m_listMainImage",
+                Enumerable.Range(0, 25).Select(i => new Sprite { name = "listMainImage_" + i }).ToList());
+
+            // The level-complete rating card is animated (MoveUp, MoveBack, MoveDown) by its Animator.
+            PrefabFor(typeof(Assets.Scripts.UI.Window.LevelComplete.PlayerInRating)).AddComponent<Animator>();
+
+            // The hub's chapter window has a button for each level of a block (ten: 210 levels).
+            Parts(s_game.GetType("Assets.Scripts.UI.Window.ChapterWindow.ChapterWindow"), "m_levelsObj", 10);
+
+            // The tutorial text panel's arrows (its users point at arrows 0 to 12).
+            Parts(typeof(Assets.Scripts.Core.Level.TutorialCore.TutorialPanelUI), "m_arrows", 13);
+
+            // The mirrors of the mirror hall are the chapters 0, 1, 2...; a chapter's map has a node
+            // for each of its levels (the eight of chapter_1).
+            IList mirrors = Parts(typeof(Assets.Scripts.UI.Panel.MirrorsHallWhitch.MirrorsHallWhitch), "m_listChapters", ObjectListLength);
+            for (int i = 0; i < mirrors.Count; i++)
+                Set(mirrors[i], "m_chapterNumber", i);
+            IList nodes = Parts(typeof(Assets.Scripts.Core.Map.Chapter), "m_levelsObj", 8);
+            for (int i = 0; i < nodes.Count; i++)
+                Set(nodes[i], "m_levelNumber", i);
 
             // The match-three level's prefab holds the prefabs of its cell, pieces and tiles; its
             // builder instantiates them through getters and asks each for its component.
@@ -187,8 +267,9 @@ namespace Start
                 { "m_tileAnchorGetter", "MatchThreeTiles.TileAnchorGetter" }, { "m_tileCartonBox", "MatchThreeTiles.TileCartonBox" },
             })
                 Set(matchThree, prefab.Key, PrefabFor(s_game.GetType("Assets.Scripts.Core.Level.MatchThree." + prefab.Value)));
-            // The level-complete window's player card plays its moves on its Animator.
-            PrefabFor(typeof(Assets.Scripts.UI.Window.LevelComplete.PlayerInRating)).AddComponent<Animator>();
+            // The level-begin card shows a picture for each level goal it names (31).
+            Set(PrefabFor(typeof(Assets.Scripts.UI.Window.LevelBegin.LevelBegin)).GetComponent<Assets.Scripts.UI.Window.LevelBegin.LevelBegin>(), "m_subModsImage",
+                Enumerable.Range(0, 31).Select(i => new Sprite { name = "subModsImage_" + i }).ToList());
             // A piece's morphing renderer plays its states on an Animator beside it.
             foreach (GameObject prefab in s_prefabs.Values.ToList())
             {
@@ -196,6 +277,47 @@ namespace Start
                 if (morphing != null && morphing.GetComponent<Animator>() == null)
                     morphing.gameObject.AddComponent<Animator>();
             }
+        }
+
+        /// <summary>
+        /// The keys of the story backgrounds and dialog zooms: the hub's default background and
+        /// those the dialogs name.
+        /// </summary>
+        private static readonly string[] StoryBackgrounds = { "HotelRoom" };
+        private static readonly string[] DialogZooms = { "photo" };
+
+        private static List<Assets.Scripts.Core.Storyline.KeyNamePrefabs> KeyNames(string[] keys)
+        {
+            return keys.Select(k => new Assets.Scripts.Core.Storyline.KeyNamePrefabs { key = k, namePrefab = k }).ToList();
+        }
+
+        private static object Get(object target, string field)
+        {
+            return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        }
+
+        /// <summary>
+        /// A key-value entry (m_key, m_value) of a container's serialized list.
+        /// </summary>
+        private static object Node(Type nodeType, string key, object value)
+        {
+            object node = Activator.CreateInstance(nodeType, true);
+            Set(node, "m_key", key);
+            Set(node, "m_value", value);
+            return node;
+        }
+
+        /// <summary>
+        /// A prefab's list of parts (components on child objects), made that long with blank parts.
+        /// </summary>
+        private static IList Parts(Type prefab, string field, int count)
+        {
+            Component owner = PrefabFor(prefab).GetComponent(prefab);
+            FieldInfo info = prefab.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            IList parts = (IList)info.GetValue(owner);
+            while (parts.Count < count)
+                parts.Add(Blank(PrefabScan.ElementType(info.FieldType), info, field.TrimStart('m', '_') + "_" + parts.Count, owner.gameObject, 0));
+            return parts;
         }
 
         private static List<Assets.Scripts.Core.Level.StarBuildingItem> StarBuildingItems(Component controller, params string[] names)
@@ -206,6 +328,9 @@ namespace Start
                 Assets.Scripts.Core.Level.StarBuildingItem item = Child(controller.gameObject, name).AddComponent<Assets.Scripts.Core.Level.StarBuildingItem>();
                 Fill(item, 1);
                 Set(item, "m_itemName", name);
+                // Each stage's magic effect has a scale for each of its anchors.
+                foreach (Assets.Scripts.System.Tools.SpriteRendererGroup stage in item.ProgressItems)
+                    Set(stage, "m_animationScales", Enumerable.Repeat(Vector3.one, ((IList)Get(stage, "m_animationAnchors")).Count).ToList());
                 items.Add(item);
             }
             return items;
@@ -220,46 +345,52 @@ namespace Start
         {
             GlobalConst constants = new GlobalConst();
             Register(constants.UILoadingScreenPath, typeof(Assets.Scripts.UI.Panel.LoadingScreen.LoadingScreen));
+            Register(constants.PlayerTogleObject, typeof(Assets.Scripts.UI.Tools.ToggleTool));
+            Register(constants.UIMirrorsHallWhitchPath, typeof(Assets.Scripts.UI.Panel.MirrorsHallWhitch.MirrorsHallWhitch));
+            Register(constants.Shake_animation, typeof(Assets.Scripts.Core.Storyline.MapTownDestroy));
+            foreach (string back in StoryBackgrounds)
+                Register("Prefabs/DialogBack/" + back, s_game.GetType("Assets.Scripts.System.Tools.DialogBackground"));
+            foreach (string zoom in DialogZooms)
+                Register("Prefabs/DialogZoom/" + zoom, typeof(DialogZoom));
 
-            // Match-three: the looks and effects its level loads by path, each with the component
-            // its caller asks for; an effect whose clip sends an animation event that the level
-            // waits for sends it (ClipEvent).
+            // Match-three: the pieces' looks and the effects its level loads by path, each with the
+            // component its caller asks for. An effect's clip ends with OnFinishAnim; those whose
+            // clip also fires a time trigger the level waits for send it (ClipEvent). Idle looks
+            // loop and send nothing.
             Register(constants.HammerHighLightPath, typeof(SpriteRenderer));
             for (int i = 1; i <= 4; i++)
                 Register(constants.BombIdlePath + i, typeof(SpriteRenderer));
             Register(constants.RainbowIdlePath, typeof(Assets.Scripts.Core.Level.MatchThree.MatchThreeItems.ItemRainbow));
-            Effect(constants.BombExplosionPath, "OnTimeTriggerAnim");
-            Effect(constants.CometaFlyScalePath, "OnTimeTriggerAnim");
-            Effect(constants.TwoRainbowBoomPath, "OnTimeTriggerAnim");
-            Effect(constants.HammerPath, "OnFinishAnim");
-            List<string> effects = new List<string>
+            foreach (string path in new[] { constants.BombExplosionPath, constants.CometaFlyScalePath, constants.TwoRainbowBoomPath })
+                Effect(path).AddComponent<ClipEvent>().Function = "OnTimeTriggerAnim";
+            Effect(constants.HammerPath);
+            Effect(constants.BombCreatingHighLight);
+            List<string> looks = new List<string>
             {
-                constants.BombCreatingHighLight, constants.AnchorGetterPath, constants.PortalEnterIdlePath, constants.PortalExitIdlePath,
-                constants.RainbowIdleStartPath, constants.RainbowShowAnimPath, constants.TwoRainbowExploidPath, constants.GrassDestroyAnnimPath,
-                constants.ChipDestroyWhitPath, constants.ChipDestroyBluePath, constants.ChipDestroyRedPath, constants.ChipDestroyGreenPath,
-                constants.ChipDestroyPurplePath, constants.ChipDestroyYellowPath, constants.FreekDestroyAnimPath, constants.Chain_1_DestroyPath,
-                constants.Chain_2_DestroyPath, constants.IceDestroyPath, constants.SlimeDestroyAnimPath, constants.BoxDestroyAnimPath,
-                constants.BoxOpenEmptyAnimPath, constants.BoxOpenFeatherAnimPath, constants.DarknessDestroyAnimPath, constants.OreDestroyAnimPath,
+                constants.AnchorGetterPath, constants.PortalEnterIdlePath, constants.PortalExitIdlePath, constants.RainbowIdleStartPath,
+                constants.RainbowShowAnimPath, constants.TwoRainbowExploidPath, constants.GrassDestroyAnnimPath, constants.ChipDestroyWhitPath,
+                constants.ChipDestroyBluePath, constants.ChipDestroyRedPath, constants.ChipDestroyGreenPath, constants.ChipDestroyPurplePath,
+                constants.ChipDestroyYellowPath, constants.FreekDestroyAnimPath, constants.Chain_1_DestroyPath, constants.Chain_2_DestroyPath,
+                constants.IceDestroyPath, constants.SlimeDestroyAnimPath, constants.BoxDestroyAnimPath, constants.BoxOpenEmptyAnimPath,
+                constants.BoxOpenFeatherAnimPath, constants.DarknessDestroyAnimPath, constants.OreDestroyAnimPath,
                 constants.CartonBox_1_DestroyAnimPath, constants.CartonBox_2_DestroyAnimPath, constants.CartonBox_3_DestroyAnimPath,
             };
             for (int i = 201; i <= 206; i++)
-                effects.Add(constants.BalloonsIdlePath + i);
-            foreach (string path in effects)
-                Effect(path);
+                looks.Add(constants.BalloonsIdlePath + i);
+            foreach (string path in looks)
+                Resources.Register(path, Engine.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1)));
         }
 
         /// <summary>
-        /// An animated effect: a sprite with the AnimationEventHolder that its clip's event (if
-        /// any) goes to.
+        /// An animated effect: a sprite with the AnimationEventHolder that its clip's events go to.
         /// </summary>
-        private static void Effect(string path, string clipEvent = null)
+        private static GameObject Effect(string path)
         {
             GameObject prefab = Engine.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
             prefab.AddComponent<SpriteRenderer>();
-            prefab.AddComponent<AnimationEventHolder>();
-            if (clipEvent != null)
-                prefab.AddComponent<ClipEvent>().EventName = clipEvent;
+            Attach(prefab.AddComponent<AnimationEventHolder>());
             Resources.Register(path, prefab);
+            return prefab;
         }
 
         private static void Register(string path, Type component)
@@ -280,7 +411,7 @@ namespace Start
                 return prefab;
             prefab = Engine.CreatePrefab(component.Name);
             s_prefabs[component] = prefab;
-            Fill(prefab.AddComponent(component), 0);
+            Fill(Attach(prefab.AddComponent(component)), 0);
             return prefab;
         }
 
@@ -325,7 +456,7 @@ namespace Start
                     if (list == null || list.Count == 0)
                         field.SetValue(target, BlankList(type, element, field, owner, depth));
                 }
-                else if (value == null || value is Object && !(Object)value)
+                else if ((value == null || value is Object && !(Object)value) && !PrefabScan.Instances.Contains(field))
                 {
                     object blank = Blank(type, field, field.Name, owner, depth);
                     if (blank != null)
@@ -345,6 +476,9 @@ namespace Start
             IList items = new List<object>();
             for (int i = 0; i < count; i++)
                 items.Add(Blank(element, field, field.Name.TrimStart('m', '_') + "_" + i, owner, depth));
+            // A sprite container holds the "default" sprite it shows for keys the art would name.
+            if (element == s_game.GetType("Assets.Scripts.System.Tools.SpriteNode"))
+                items.Add(Node(element, "default", Blank(typeof(Sprite), field, "default", owner, depth)));
             if (listType.IsArray)
             {
                 Array array = Array.CreateInstance(element, count);
@@ -409,10 +543,14 @@ namespace Start
                 if (concrete == null || depth >= MaxDepth && concrete.Assembly == s_game)
                     return null;
                 if (IsPrefab(field))
-                    return PrefabFor(concrete).GetComponent(concrete);
+                {
+                    // The prefab carries the component its users ask the instance for.
+                    Type carried = s_prefabFields.TryGetValue(field, out Type asked) && asked != null ? asked : concrete;
+                    return PrefabFor(carried).GetComponent(concrete) ?? PrefabFor(carried).AddComponent(concrete);
+                }
                 if (concrete == typeof(Transform) || concrete == typeof(RectTransform))
                     return Child(owner, name).transform;
-                Component c = Child(owner, name).AddComponent(concrete);
+                Component c = Attach(Child(owner, name).AddComponent(concrete));
                 Fill(c, depth + 1);
                 return c;
             }
@@ -431,10 +569,52 @@ namespace Start
             return null;
         }
 
+        /// <summary>
+        /// What Unity puts with a component: a UI control's Image (its target graphic), the
+        /// Animator whose clips send an AnimationEventHolder its events.
+        /// </summary>
+        private static Component Attach(Component c)
+        {
+            if (c is UnityEngine.UI.Selectable selectable)
+                selectable.targetGraphic = c.gameObject.AddComponent<UnityEngine.UI.Image>();
+            if (c is AnimationEventHolder && c.GetComponent<Animator>() == null)
+                c.gameObject.AddComponent<Animator>();
+            return c;
+        }
+
+        // ---- Animation events ----
+
+        /// <summary>
+        /// The clips are art and absent, so the host sends the event that ends one: a state an
+        /// Animator is told to play, or the first state of an instantiated effect (the prefab's
+        /// root holds the AnimationEventHolder), ends one clip length (1 s) later with
+        /// OnFinishAnim on the AnimationEventHolder beside the Animator, unless it moved on.
+        /// </summary>
+        private static void SendAnimationEvents(Animator animator, string state)
+        {
+            AnimationEventHolder holder = animator.GetComponent<AnimationEventHolder>();
+            if (holder != null && holder.gameObject.activeInHierarchy && (state != string.Empty || animator.name.EndsWith("(Clone)")))
+                holder.StartCoroutine(ClipEnd(animator, holder, state));
+        }
+
+        private static IEnumerator ClipEnd(Animator animator, AnimationEventHolder holder, string state)
+        {
+            yield return new WaitForSeconds(1f);
+            if (animator && animator.CurrentState == state)
+                holder.OnFinishAnim();
+        }
+
+        /// <summary>
+        /// A blank child object. It sits in a holder of its own under the owner, as a prefab's
+        /// parts sit in their layout objects, so code that shows or hides a part's parent leaves
+        /// the owner alone.
+        /// </summary>
         private static GameObject Child(GameObject owner, string name)
         {
+            GameObject holder = new GameObject(name + " holder");
+            holder.transform.SetParent(owner.transform, false);
             GameObject child = new GameObject(name);
-            child.transform.SetParent(owner.transform, false);
+            child.transform.SetParent(holder.transform, false);
             return child;
         }
     }

@@ -86,6 +86,7 @@ namespace UnityEngine
             foreach (GameObject go in s_objects.ToList())
             {
                 go.m_destroyed = true;
+                // Its components are gone with it (a singleton's cached instance too).
                 foreach (Component c in go.m_components)
                     c.m_destroyed = true;
             }
@@ -96,6 +97,7 @@ namespace UnityEngine
             Time.ResetClock();
             Input.ResetState();
             Application.ResetState();
+            Screen.ResetState();
             PlayerPrefs.Reload();
             Resources.ResetState();
             ResetHook?.Invoke();
@@ -141,7 +143,9 @@ namespace UnityEngine
             List<MonoBehaviour> result = new List<MonoBehaviour>();
             foreach (GameObject go in s_objects.ToList())
             {
-                if (go.m_destroyed || !go.activeInHierarchy)
+                // Objects without scripts (most of the scene) are passed over before the
+                // hierarchy walk.
+                if (go.m_destroyed || !go.m_components.Exists(c => c is MonoBehaviour) || !go.activeInHierarchy)
                     continue;
                 foreach (Component c in go.m_components)
                 {
@@ -189,7 +193,7 @@ namespace UnityEngine
                         if (enabled && !c.m_enableCalled && go.activeInHierarchy && !c.m_destroyed)
                         {
                             c.m_enableCalled = true;
-                            if (c is MonoBehaviour)
+                            if (c is MonoBehaviour || c is Animator)
                                 Call(c, "OnEnable", null);
                         }
                         else if (!enabled && c.m_enableCalled)
@@ -252,7 +256,7 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
                 if (RethrowExceptions)
-                    throw e.InnerException;
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 return null;
             }
         }
@@ -277,7 +281,7 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
                 if (RethrowExceptions)
-                    throw e.InnerException;
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
             }
             return true;
         }
