@@ -9,19 +9,22 @@ using Assets.Scripts.UI.Window.CreateProfile;
 using Assets.Scripts.UI.Window.LevelBegin;
 using Assets.Scripts.UI.Window.LevelComplete;
 using Assets.Scripts.UI.Window.MessageWindow;
+using Assets.Scripts.UI.Window.YesNoDialog;
+using Assets.Scripts.UI.Panel.MainMenu;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// The match-three level of the data (level 6, MatchThreeMarkup/Levels/6.xml): a 5x5 field
-    /// under a row of factories, played by tapping pieces.
+    /// The match-three level of the data (level 6, MatchThreeMarkup/Levels/6.xml): a 7x7 field
+    /// under a row of factories, with tiles, a bomb, a rainbow, an anchor and a portal, played by
+    /// tapping pieces.
     /// </summary>
     public class MatchThreeTests
     {
-        private const int Rows = 5;
-        private const int Columns = 5;
+        private const int Rows = 7;
+        private const int Columns = 7;
 
         private LevelMatchThree m_level;
 
@@ -31,7 +34,7 @@ namespace Game.Tests
         public void SwappingTwoNeighboursIntoALineClearsItRefillsTheFieldAndSpendsAMove()
         {
             Load();
-            (MatchThreeCell a, MatchThreeCell b) = FindSwap(t => true);
+            (MatchThreeCell a, MatchThreeCell b) = FindSwap();
 
             Tap(a);
             Tap(b);
@@ -41,7 +44,7 @@ namespace Game.Tests
             Assert.True(Panel<UnityEngine.UI.Image>("m_proggersLine").fillAmount > 0);
             // The line went, pieces fell and the factories filled the field again, with no line
             // left standing.
-            AssertFullWithoutLines();
+            AssertSettledWithoutLines();
         }
 
         [Fact]
@@ -50,7 +53,7 @@ namespace Game.Tests
             Load();
             MatchThreeCell a = Field().First(c => IsChip(c) && c.Column < Columns - 1 && IsChip(Cell(c.Row - 1, c.Column + 1))
                 && ChipAt(c.Row - 1, c.Column, null, null) != ChipAt(c.Row - 1, c.Column + 1, null, null)
-                && !LineThrough(c, c, Cell(c.Row - 1, c.Column + 1)) && !LineThrough(Cell(c.Row - 1, c.Column + 1), c, Cell(c.Row - 1, c.Column + 1)));
+                && LineThrough(c, c, Cell(c.Row - 1, c.Column + 1)).Count == 0 && LineThrough(Cell(c.Row - 1, c.Column + 1), c, Cell(c.Row - 1, c.Column + 1)).Count == 0);
             MatchThreeCell b = Cell(a.Row - 1, a.Column + 1);
             MatchThreeItem pieceA = a.CellModel.ItemOnCell, pieceB = b.CellModel.ItemOnCell;
 
@@ -72,14 +75,35 @@ namespace Game.Tests
         {
             Load();
             Assert.Equal("10", Hud("m_m3_TaskOneText"));
-            int moves = 0;
-            while (Hud("m_m3_TaskOneText") != "0")
+            Assert.Equal("3", Hud("m_m3_TaskTwoText"));
+            // The bomb first: it takes the grass beside it.
+            Tap(Cell(6, 2));
+            Tap(Cell(6, 2));
+            Settle();
+            int moves = 1;
+            while (Hud("m_m3_TaskOneText") != "0" || Hud("m_m3_TaskTwoText") != "0")
             {
                 Assert.True(++moves <= 20, "not won in 20 moves");
-                (MatchThreeCell a, MatchThreeCell b) = FindSwap(t => t == MatchThreeElementType.M3_Chip_White);
-                Tap(a);
-                Tap(b);
-                Game.Until(() => Hud("m_m3_TaskOneText") == "0" || Settled());
+                // Lines over grass first, then white lines, while each task is open; the hammer
+                // for grass that no line reaches.
+                System.Func<(MatchThreeCell cell, MatchThreeElementType chip), int> value = p =>
+                    (HasTile(p.cell, MatchThreeElementType.M3_Grass_1) && Hud("m_m3_TaskTwoText") != "0" ? 10 : 0)
+                    + (p.chip == MatchThreeElementType.M3_Chip_White && Hud("m_m3_TaskOneText") != "0" ? 1 : 0);
+                MatchThreeCell grass = Field().FirstOrDefault(c => HasTile(c, MatchThreeElementType.M3_Grass_1));
+                if (Hud("m_m3_TaskOneText") == "0" && grass != null && Swaps().All(s => s.line.Sum(value) < 10))
+                {
+                    moves--;
+                    Game.Shown<IngamePanel>().OnEraseButtonClick();
+                    Engine.Call(grass.CellModel.TilesOnCell.First(t => t.CurrentMatchThreeType == MatchThreeElementType.M3_Grass_1), "OnMouseDown", null);
+                    Game.Until(() => !HasTile(grass, MatchThreeElementType.M3_Grass_1), 90);
+                }
+                else
+                {
+                    (MatchThreeCell a, MatchThreeCell b) = FindSwap(value);
+                    Tap(a);
+                    Tap(b);
+                }
+                Game.Until(() => Hud("m_m3_TaskOneText") == "0" && Hud("m_m3_TaskTwoText") == "0" || Settled());
             }
 
             Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
@@ -101,45 +125,200 @@ namespace Game.Tests
             for (int move = 20; move > 0; move--)
             {
                 Assert.Null(Game.Shown<MessageWindow>());
-                (MatchThreeCell a, MatchThreeCell b) = FindSwap(t => t != MatchThreeElementType.M3_Chip_White);
+                // Lines away from the tasks.
+                (MatchThreeCell a, MatchThreeCell b) = FindSwap(p =>
+                    -(HasTile(p.cell, MatchThreeElementType.M3_Grass_1) ? 10 : 0) - (p.chip == MatchThreeElementType.M3_Chip_White ? 1 : 0));
                 Tap(a);
                 Tap(b);
-                Game.Until(() => Game.Shown<MessageWindow>() != null || Hud("m_m3_MovesText") == (move - 1).ToString() && Settled(), 600);
-                System.Console.WriteLine("DBG move " + move + " hud " + Hud("m_m3_MovesText") + " task " + Hud("m_m3_TaskOneText") + " settled " + Settled() + " " + string.Join(" ", Field().Select(c => c.CellModel.CellType.ToString().Substring(5, 2) + (c.IsSwap ? "S" : "") + (c.CellModel.ItemOnCell.m_spriteRenderer.GetComponent<BoxCollider2D>().enabled ? "" : "x"))));
+                Game.Until(() => Game.Shown<MessageWindow>() != null || Hud("m_m3_MovesText") == (move - 1).ToString() && Settled(), 900);
             }
-            Assert.NotEqual("0", Hud("m_m3_TaskOneText"));
+            Assert.False(Hud("m_m3_TaskOneText") == "0" && Hud("m_m3_TaskTwoText") == "0");
 
             Assert.True(Game.Until(() => Game.Shown<MessageWindow>() != null));
-            Assert.Equal("common/M3_Lose_level", Panel<UnityEngine.UI.Text>(Game.Shown<MessageWindow>(), "m_message").text);
+            Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("common/M3_Lose_level"), Panel<UnityEngine.UI.Text>(Game.Shown<MessageWindow>(), "m_message").text);
             Game.Shown<MessageWindow>().OnButtonClick();
-            Settle();
+            PastTheIntro();
             Assert.Equal("20", Hud("m_m3_MovesText"));
             Assert.Equal("10", Hud("m_m3_TaskOneText"));
-            AssertFullWithoutLines();
+            Assert.Equal("3", Hud("m_m3_TaskTwoText"));
+            AssertSettledWithoutLines();
         }
 
         [Fact]
-        public void Probe()
+        public void ABombTappedTwiceBlowsUpItsSquareAndTheTilesInItReact()
         {
             Load();
-            Dump();
+            MatchThreeCell bomb = Cell(6, 2);
+            Assert.Equal(MatchThreeElementType.M3_Bomb_1, bomb.CellModel.ItemOnCell.CurrentMatchThreeType);
+
+            Tap(bomb);
+            Tap(bomb);
+            Settle();
+
+            Assert.Equal("19", Hud("m_m3_MovesText"));
+            Assert.Null(bomb.CellModel.BombOnCell);
+            Assert.DoesNotContain(Field(), c => c.CellModel.ItemOnCell != null && c.CellModel.ItemOnCell.CurrentMatchThreeType.ToString().Contains("Bomb"));
+            // The 3x3 mask (bombExplosion.xml): the carton box opens, the ice breaks, the grass
+            // goes and counts; the grass two cells away stays. Bombs leave the anchor: it falls
+            // onto the getter under it, which collects it.
+            Assert.False(HasTile(Cell(5, 3), MatchThreeElementType.M3_Carton_Box_1));
+            Assert.Equal(TypeOfCell.Cell_Full, Cell(5, 3).CellModel.CellType);
+            Assert.False(HasTile(Cell(6, 3), MatchThreeElementType.M3_Ice_1));
+            Assert.Equal("2", Hud("m_m3_TaskTwoText"));
+            Assert.True(HasTile(Cell(4, 4), MatchThreeElementType.M3_Grass_1));
+            Assert.DoesNotContain(Field(), c => c.CellModel.ItemOnCell?.CurrentMatchThreeType == MatchThreeElementType.M3_Anchor);
+            // With the ice and the grass gone, the darkness and the slime spread at the move's end.
+            Assert.True(HasTile(Cell(6, 3), MatchThreeElementType.M3_Darkness));
+            Assert.True(HasTile(Cell(6, 1), MatchThreeElementType.M3_Slim));
+            // The cells under the gap were filled again through the portal.
+            Assert.NotEqual(TypeOfCell.Cell_Emty, Cell(5, 2).CellModel.CellType);
+            Assert.Equal(TypeOfCell.Cell_Absent, Cell(4, 2).CellModel.CellType);
         }
 
-        private void Dump()
+        [Fact]
+        public void ARainbowSwappedWithAChipClearsEveryChipOfItsColour()
         {
-            for (int r = 0; r <= Rows; r++)
+            Load();
+            MatchThreeCell rainbow = Cell(4, 3), chip = Cell(3, 3);
+            Assert.Equal(MatchThreeElementType.M3_Rainbow, rainbow.CellModel.ItemOnCell.CurrentMatchThreeType);
+            MatchThreeElementType colour = chip.CellModel.ItemOnCell.CurrentMatchThreeType;
+            List<MatchThreeItem> pieces = Field().Where(c => c.CellModel.CellType != TypeOfCell.Cell_Virtual_Hold && c.CellModel.ItemOnCell?.CurrentMatchThreeType == colour)
+                .Select(c => c.CellModel.ItemOnCell).ToList();
+
+            Tap(rainbow);
+            Tap(chip);
+            // Each piece of that colour is hit by a comet, which clears it as its clip fires.
+            Assert.True(Game.Until(() => pieces.All(p => p.CurrentMatchThreeType != colour || p.MorphingRenderer.offset == new Vector2(-1, -1)), 300));
+            Settle();
+
+            Assert.Equal("19", Hud("m_m3_MovesText"));
+            Assert.DoesNotContain(Field(), c => c.CellModel.ItemOnCell?.CurrentMatchThreeType == MatchThreeElementType.M3_Rainbow);
+            if (colour == MatchThreeElementType.M3_Chip_White)
+                Assert.True(int.Parse(Hud("m_m3_TaskOneText")) <= System.Math.Max(0, 10 - pieces.Count));
+            AssertSettledWithoutLines();
+        }
+
+        [Fact]
+        public void ALineOverTheCloudsSpreadsThemOverTheLine()
+        {
+            Load();
+            // The data puts white at (3,0), (3,1) under the clouds and (2,2).
+            Assert.True(HasTile(Cell(3, 1), MatchThreeElementType.M3_Clouds));
+            Assert.False(HasTile(Cell(3, 0), MatchThreeElementType.M3_Clouds));
+
+            Tap(Cell(2, 2));
+            Tap(Cell(3, 2));
+            Settle();
+
+            Assert.True(HasTile(Cell(3, 0), MatchThreeElementType.M3_Clouds));
+            Assert.Equal("19", Hud("m_m3_MovesText"));
+            Assert.True(int.Parse(Hud("m_m3_TaskOneText")) <= 7);
+        }
+
+        [Fact]
+        public void TheHammerClearsTheTappedPieceOrTile()
+        {
+            Load();
+            Assert.Equal("5", Hud("m_eraseCount"));
+
+            // The eraser on a plain piece: it goes and a new one falls in.
+            Game.Shown<IngamePanel>().OnEraseButtonClick();
+            MatchThreeCell plain = Cell(1, 5);
+            MatchThreeItem piece = plain.CellModel.ItemOnCell;
+            Assert.True(piece.IsReadyForErase);
+            Tap(plain);
+            Assert.True(Game.Until(() => piece.MorphingRenderer.offset == new Vector2(-1, -1), 90));
+            Settle();
+            Assert.Equal("4", Hud("m_eraseCount"));
+            Assert.Equal("20", Hud("m_m3_MovesText"));
+            Assert.False(piece.IsReadyForErase);
+
+            // The eraser on the grass over the anchor getter: the grass goes and counts, and the
+            // anchor above falls onto the getter, which collects it.
+            Game.Shown<IngamePanel>().OnEraseButtonClick();
+            Engine.Call(Cell(6, 1).CellModel.TilesOnCell.Single(t => t.CurrentMatchThreeType == MatchThreeElementType.M3_Grass_1), "OnMouseDown", null);
+            Assert.True(Game.Until(() => !HasTile(Cell(6, 1), MatchThreeElementType.M3_Grass_1), 90));
+            Settle();
+            Assert.Equal("2", Hud("m_m3_TaskTwoText"));
+            Assert.Equal("3", Hud("m_eraseCount"));
+            Assert.DoesNotContain(Field(), c => c.CellModel.ItemOnCell?.CurrentMatchThreeType == MatchThreeElementType.M3_Anchor);
+        }
+
+        [Fact]
+        public void TheHintShowsAPossibleMove()
+        {
+            Load();
+            // After ten idle seconds the pieces of a possible line grow and the piece to move
+            // leans toward the neighbour it should swap with.
+            Assert.True(Game.Until(() => Field().Any(c => c.CellModel.ItemOnCell != null && c.CellModel.ItemOnCell.transform.localScale.x > 0.8f), 15 * 30));
+            MatchThreeCell moved = null;
+            Vector3 lean = Vector3.zero;
+            Assert.True(Game.Until(() =>
             {
-                string line = "";
-                for (int c = 0; c < Columns; c++)
-                {
-                    MatchThreeCell cell = m_level.FieldCellsArray[r, c];
-                    MatchThreeItem item = cell.CellModel.ItemOnCell;
-                    line += string.Format("{0,-26}", cell.CellModel.CellType.ToString().Replace("Cell_", "") + ":" + (item == null ? "-" : item.CurrentMatchThreeType.ToString().Replace("M3_", "").Replace("Chip_", ""))
-                        + "[" + string.Join(",", cell.CellModel.TilesOnCell.Select(t => t.CurrentMatchThreeType.ToString().Replace("M3_", ""))) + "]");
-                }
-                System.Console.WriteLine(line);
-            }
-            System.Console.WriteLine();
+                moved = Field().FirstOrDefault(c => IsChip(c) && (c.CellModel.ItemOnCell.transform.localPosition - c.transform.localPosition - new Vector3(0, 0, -3)).magnitude > 0.05f);
+                lean = moved == null ? Vector3.zero : moved.CellModel.ItemOnCell.transform.localPosition - moved.transform.localPosition;
+                return moved != null;
+            }, 60));
+            MatchThreeCell towards = Mathf.Abs(lean.x) > Mathf.Abs(lean.y)
+                ? Cell(moved.Row - 1, moved.Column + (lean.x > 0 ? 1 : -1))
+                : Cell(moved.Row - 1 + (lean.y > 0 ? -1 : 1), moved.Column);
+
+            Assert.NotEmpty(LineThrough(towards, moved, towards));
+            Tap(moved);
+            Tap(towards);
+            Settle();
+            Assert.Equal("19", Hud("m_m3_MovesText"));
+        }
+
+        [Fact]
+        public void RestartingBuildsTheLevelAgainFromItsData()
+        {
+            Load();
+            Tap(Cell(6, 2));
+            Tap(Cell(6, 2));
+            Settle();
+            Assert.Equal("19", Hud("m_m3_MovesText"));
+
+            Game.Shown<IngamePanel>().OnReloadButtonClick();
+            Game.Shown<YesNoDialog>().OnYesButtonClick();
+            PastTheIntro();
+
+            Assert.Same(m_level, Game.Shown<LevelMatchThree>());
+            Assert.Equal("20", Hud("m_m3_MovesText"));
+            Assert.Equal("10", Hud("m_m3_TaskOneText"));
+            Assert.Equal("3", Hud("m_m3_TaskTwoText"));
+            Assert.Equal(MatchThreeElementType.M3_Bomb_1, Cell(6, 2).CellModel.ItemOnCell.CurrentMatchThreeType);
+            Assert.True(HasTile(Cell(5, 3), MatchThreeElementType.M3_Carton_Box_1));
+            Assert.True(HasTile(Cell(6, 1), MatchThreeElementType.M3_Grass_1));
+            Assert.Single(Object.FindObjectsOfType<MatchThreeCell>().Where(c => c.Row == 7 && c.Column == 2));
+            AssertSettledWithoutLines();
+            (MatchThreeCell a, MatchThreeCell b) = FindSwap();
+            Tap(a);
+            Tap(b);
+            Settle();
+            Assert.Equal("19", Hud("m_m3_MovesText"));
+        }
+
+        [Fact]
+        public void LeavingForTheMainMenuUnloadsTheLevelAndItLoadsAgain()
+        {
+            Load();
+            Game.Shown<IngamePanel>().OnMainMenuButtonClick();
+            Game.Frames(5);
+            Assert.Null(Game.Shown<LevelMatchThree>());
+            Assert.Empty(Object.FindObjectsOfType<MatchThreeItem>());
+            Assert.NotNull(Game.Shown<MainMenu>());
+
+            // Play again (the main menu's first play) and the same level.
+            ApplicationContainer.Instance.EventHolder.OnFirstPlay();
+            ApplicationContainer.Instance.EventHolder.OnShowIngamePanel();
+            StartLevel();
+            (MatchThreeCell a, MatchThreeCell b) = FindSwap();
+            Tap(a);
+            Tap(b);
+            Settle();
+            Assert.Equal("19", Hud("m_m3_MovesText"));
+            AssertSettledWithoutLines();
         }
 
         // ---- Helpers ----
@@ -161,9 +340,24 @@ namespace Game.Tests
             ApplicationContainer.Instance.EventHolder.OnShowIngamePanel();
             Game.Frames(5);
             Random.InitState(seed);
+            StartLevel();
+        }
+
+        /// <summary>
+        /// The level as the map's play button loads it.
+        /// </summary>
+        private void StartLevel()
+        {
             ApplicationContainer.Instance.EventHolder.OnLevelLoad(6, null);
             m_level = Game.Shown<LevelMatchThree>();
-            // The loading screen, then the card with the level's goals.
+            PastTheIntro();
+        }
+
+        /// <summary>
+        /// Runs frames past the loading screen and the card with the level's goals.
+        /// </summary>
+        private void PastTheIntro()
+        {
             Assert.True(Game.Until(() => Game.Shown<LevelBegin>() != null));
             Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null));
             Settle();
@@ -230,8 +424,14 @@ namespace Game.Tests
                 && cell.CellModel.ItemOnCell.CurrentMatchThreeType.ToString().Contains("Chip");
         }
 
+        private static bool HasTile(MatchThreeCell cell, MatchThreeElementType tile)
+        {
+            return cell.CellModel.TilesOnCell.Any(t => t.CurrentMatchThreeType == tile);
+        }
+
         /// <summary>
-        /// The chip type on a cell of the field, with two cells' pieces exchanged.
+        /// The chip type that lines count on a cell of the field, with two cells' pieces exchanged:
+        /// held cells (chains, boxes) still make lines with their chip's colour.
         /// </summary>
         private MatchThreeElementType ChipAt(int row, int column, MatchThreeCell a, MatchThreeCell b)
         {
@@ -239,50 +439,74 @@ namespace Game.Tests
                 return MatchThreeElementType.M3_None;
             MatchThreeCell cell = Cell(row, column);
             cell = cell == a ? b : cell == b ? a : cell;
-            return IsChip(cell) ? cell.CellModel.ItemOnCell.CurrentMatchThreeType : MatchThreeElementType.M3_None;
-        }
-
-        private bool LineThrough(MatchThreeCell at, MatchThreeCell a, MatchThreeCell b)
-        {
-            int row = at.Row - 1;
-            MatchThreeElementType type = ChipAt(row, at.Column, a, b);
-            if (type == MatchThreeElementType.M3_None)
-                return false;
-            int across = 1, down = 1;
-            for (int d = 1; ChipAt(row, at.Column - d, a, b) == type; d++) across++;
-            for (int d = 1; ChipAt(row, at.Column + d, a, b) == type; d++) across++;
-            for (int d = 1; ChipAt(row - d, at.Column, a, b) == type; d++) down++;
-            for (int d = 1; ChipAt(row + d, at.Column, a, b) == type; d++) down++;
-            return across >= 3 || down >= 3;
+            bool lines = IsChip(cell) || cell.CellModel.CellType == TypeOfCell.Cell_Virtual_Hold_Matching
+                && cell.CellModel.ItemOnCell.CurrentMatchThreeType.ToString().Contains("Chip");
+            return lines ? cell.CellModel.ItemOnCell.CurrentMatchThreeType : MatchThreeElementType.M3_None;
         }
 
         /// <summary>
-        /// Two neighbouring chips whose exchange makes a line, the first line maker of the wanted
-        /// type when there is one.
+        /// The cells of the lines of three or more through a cell, with two cells' pieces
+        /// exchanged.
         /// </summary>
-        private (MatchThreeCell, MatchThreeCell) FindSwap(System.Func<MatchThreeElementType, bool> wanted)
+        private List<MatchThreeCell> LineThrough(MatchThreeCell at, MatchThreeCell a = null, MatchThreeCell b = null)
         {
-            List<(MatchThreeCell, MatchThreeCell)> swaps = new List<(MatchThreeCell, MatchThreeCell)>();
+            List<MatchThreeCell> line = new List<MatchThreeCell>();
+            int row = at.Row - 1;
+            MatchThreeElementType type = ChipAt(row, at.Column, a, b);
+            if (type == MatchThreeElementType.M3_None)
+                return line;
+            foreach ((int dr, int dc) in new[] { (0, 1), (1, 0) })
+            {
+                List<MatchThreeCell> run = new List<MatchThreeCell> { at };
+                for (int d = 1; ChipAt(row - d * dr, at.Column - d * dc, a, b) == type; d++)
+                    run.Add(Cell(row - d * dr, at.Column - d * dc));
+                for (int d = 1; ChipAt(row + d * dr, at.Column + d * dc, a, b) == type; d++)
+                    run.Add(Cell(row + d * dr, at.Column + d * dc));
+                if (run.Count >= 3)
+                    line.AddRange(run);
+            }
+            return line;
+        }
+
+        /// <summary>
+        /// Exchanges of two neighbouring chips that make a line, with the line's cells and the
+        /// chip each gets.
+        /// </summary>
+        private List<(MatchThreeCell a, MatchThreeCell b, List<(MatchThreeCell cell, MatchThreeElementType chip)> line)> Swaps()
+        {
+            var swaps = new List<(MatchThreeCell, MatchThreeCell, List<(MatchThreeCell, MatchThreeElementType)>)>();
             foreach (MatchThreeCell a in Field().Where(IsChip))
             {
                 foreach (MatchThreeCell b in new[] { (0, 1), (1, 0) }.Where(d => a.Row - 1 + d.Item1 < Rows && a.Column + d.Item2 < Columns)
                     .Select(d => Cell(a.Row - 1 + d.Item1, a.Column + d.Item2)).Where(IsChip))
                 {
-                    if (LineThrough(a, a, b) || LineThrough(b, a, b))
-                        swaps.Add((a, b));
+                    var line = LineThrough(a, a, b).Union(LineThrough(b, a, b)).Select(c => (c, ChipAt(c.Row - 1, c.Column, a, b))).ToList();
+                    if (line.Count > 0)
+                        swaps.Add((a, b, line));
                 }
             }
-            return swaps.FirstOrDefault(s => wanted(s.Item1.CellModel.ItemOnCell.CurrentMatchThreeType) && LineThrough(s.Item2, s.Item1, s.Item2)
-                || wanted(s.Item2.CellModel.ItemOnCell.CurrentMatchThreeType) && LineThrough(s.Item1, s.Item1, s.Item2)) is var found && found.Item1 != null ? found : swaps.First();
+            return swaps;
         }
 
-        private void AssertFullWithoutLines()
+        /// <summary>
+        /// The exchange that makes a line, the most valued first.
+        /// </summary>
+        private (MatchThreeCell, MatchThreeCell) FindSwap(System.Func<(MatchThreeCell cell, MatchThreeElementType chip), int> value = null)
+        {
+            var swaps = Swaps();
+            Assert.NotEmpty(swaps);
+            var best = swaps.OrderByDescending(s => value == null ? 0 : s.line.Sum(value)).First();
+            return (best.a, best.b);
+        }
+
+        private void AssertSettledWithoutLines()
         {
             foreach (MatchThreeCell cell in Field())
             {
-                Assert.Equal(TypeOfCell.Cell_Full, cell.CellModel.CellType);
-                Assert.Contains("Chip", cell.CellModel.ItemOnCell.CurrentMatchThreeType.ToString());
-                Assert.False(LineThrough(cell, null, null), cell.name + " is in a line");
+                Assert.NotEqual(TypeOfCell.Cell_Emty, cell.CellModel.CellType);
+                Assert.NotEqual(TypeOfCell.Cell_In_Action, cell.CellModel.CellType);
+                Assert.True(cell.CellModel.CellType == TypeOfCell.Cell_Absent || cell.CellModel.ItemOnCell.CurrentMatchThreeType != MatchThreeElementType.M3_Emty_Item, cell.name);
+                Assert.Empty(LineThrough(cell));
             }
         }
     }
