@@ -321,6 +321,21 @@ namespace Game.Tests
             AssertSettledWithoutLines();
         }
 
+        [Fact]
+        public void ALineOfFourOrMoreLeavesABomb()
+        {
+            Load(2);
+            var swap = Swaps().First(x => x.line.Count >= 4);
+            int bombs = Field().Count(c => c.CellModel.BombOnCell != null);
+
+            Tap(swap.a);
+            Tap(swap.b);
+            Settle();
+
+            Assert.True(Field().Count(c => c.CellModel.BombOnCell != null) > bombs);
+            Assert.Contains(Field(), c => c.CellModel.BombOnCell != null && c.CellModel.ItemOnCell.CurrentMatchThreeType.ToString().StartsWith("M3_Bomb_") && c != Cell(6, 2));
+        }
+
         // ---- Helpers ----
 
         /// <summary>
