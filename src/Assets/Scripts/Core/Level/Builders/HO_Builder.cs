@@ -202,7 +202,7 @@ namespace Assets.Scripts.Core.Level.Builders
                 {
                     for (int i = 0; i < levelModel.CardSpot; i++)
                     {
-                        cardItems.Clear();
+                        cardItems = new List<LevelItem>();
                         //Заполняем список первый элемент + фэйки((общее_кол-во_элементов_в_карточке - 1) - 1(тк первый элемент)) или
                         //                               элемент из предыдущего + фэйки(общее_кол-во_элементов_в_карточке - 2)
                         if (i == 0)
@@ -273,7 +273,7 @@ namespace Assets.Scripts.Core.Level.Builders
 
                     for (int i = 0; i < levelModel.CardSpot; i++)
                     {
-                        cardItems.Clear();
+                        cardItems = new List<LevelItem>();
                         // k picks which of the two pair items (colour or black-and-white) goes on
                         // this card. The partner card must then take item 1 - k, which is why k is
                         // carried over as previousK.
@@ -775,7 +775,7 @@ namespace Assets.Scripts.Core.Level.Builders
                             if (i % 2 == 0)
                             {
                                 var cristal = UnityEngine.Object.Instantiate(itemobject, parent).GetComponent<HO_Element>();
-                                cristal.Initialize(m_getCristal.Invoke(), ElementType.Cristal, false);
+                                cristal.Initialize(m_getCristal.Invoke(), ElementType.Cristal, BoxType.none, false, false);
                                 cristal.transform.localPosition = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, obj.transform.localPosition.z - m_stepZ);
                                 cristal.transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
                                 cristal.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
@@ -798,7 +798,7 @@ namespace Assets.Scripts.Core.Level.Builders
                         if (i % 2 == 0 && j == 0)
                         {
                             var cristal = UnityEngine.Object.Instantiate(itemobject, parent).GetComponent<HO_Element>();
-                            cristal.Initialize(m_getCristal.Invoke(), ElementType.Cristal, false);
+                            cristal.Initialize(m_getCristal.Invoke(), ElementType.Cristal, BoxType.none, false, false);
                             cristal.transform.localPosition = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, obj.transform.localPosition.z - m_stepZ);
                             cristal.transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
                             cristal.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
