@@ -71,9 +71,12 @@ namespace Start
             FieldInfo candidate = null;
             bool instantiated = false;
             bool instance = false;
+            bool candidateJustLoaded = false;
             int pos = 0;
             while (pos < il.Length)
             {
+                bool loaded = candidateJustLoaded;
+                candidateJustLoaded = false;
                 short value = il[pos] == 0xFE ? (short)(0xFE00 | il[pos + 1]) : il[pos];
                 OpCode op = s_opCodes[value];
                 pos += op.Size;
@@ -119,6 +122,7 @@ namespace Start
                     {
                         candidate = field;
                         instantiated = false;
+                        candidateJustLoaded = true;
                     }
                 }
                 else if (op == OpCodes.Call || op == OpCodes.Callvirt || op == OpCodes.Newobj)
@@ -126,7 +130,13 @@ namespace Start
                     MethodBase called = module.ResolveMethod(token, method.DeclaringType?.GetGenericArguments(), method.IsGenericMethod ? method.GetGenericArguments() : null);
                     // An instance, or its component, goes on to the next field stored.
                     instance = called.Name == "Instantiate" || instance && called.Name == "GetComponent";
-                    if (candidate != null && called.Name == "Instantiate")
+                    if (loaded && called.Name == "get_transform")
+                    {
+                        // A field whose transform is taken at once is the parent an instance
+                        // goes under (Instantiate(GetPrefab(), m_parent.transform)), not the prefab.
+                        candidate = null;
+                    }
+                    else if (candidate != null && called.Name == "Instantiate")
                     {
                         instantiated = true;
                         if (!result.ContainsKey(candidate))
