@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Core.Level.MatchThree;
+using Assets.Scripts.Core.Level.MatchThree.MatchThreeTiles;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.Level;
 using Assets.Scripts.UI.Panel.IngamePanel;
@@ -68,6 +69,21 @@ namespace Game.Tests
             Assert.Equal(a.transform.position.x, pieceA.transform.position.x, 3);
             Assert.Equal(b.transform.position.x, pieceB.transform.position.x, 3);
             Assert.Equal("20", Hud("m_m3_MovesText"));
+        }
+
+        [Fact]
+        public void DraggingAPieceOntoItsNeighbourSwapsThem()
+        {
+            Load();
+            (MatchThreeCell a, MatchThreeCell b) = FindSwap();
+
+            Engine.Call(a.CellModel.ItemOnCell, "OnMouseDown", null);
+            Engine.Call(b.CellModel.ItemOnCell, "OnMouseEnter", null);
+            Engine.Call(b.CellModel.ItemOnCell, "OnMouseUp", null);
+            Settle();
+
+            Assert.Equal("19", Hud("m_m3_MovesText"));
+            AssertSettledWithoutLines();
         }
 
         [Fact]
@@ -242,6 +258,25 @@ namespace Game.Tests
             Assert.Equal("2", Hud("m_m3_TaskTwoText"));
             Assert.Equal("3", Hud("m_eraseCount"));
             Assert.DoesNotContain(Field(), c => c.CellModel.ItemOnCell?.CurrentMatchThreeType == MatchThreeElementType.M3_Anchor);
+
+            // On the box: it opens and a piece falls into its cell. On the chain: it breaks and
+            // the piece it held stays, free. On the grass under the gnome: the gnome flies off.
+            MatchThreeItem chained = Cell(5, 0).CellModel.ItemOnCell;
+            TileGnomes gnome = (TileGnomes)Cell(4, 1).CellModel.TilesOnCell.Single(t => t.CurrentMatchThreeType == MatchThreeElementType.M3_Gnome);
+            foreach ((MatchThreeCell cell, MatchThreeElementType tile) in new[] { (Cell(5, 4), MatchThreeElementType.M3_Box_1),
+                (Cell(5, 0), MatchThreeElementType.M3_Chain_1), (Cell(4, 1), MatchThreeElementType.M3_Grass_1) })
+            {
+                Game.Shown<IngamePanel>().OnEraseButtonClick();
+                Engine.Call(cell.CellModel.TilesOnCell.Single(t => t.CurrentMatchThreeType == tile), "OnMouseDown", null);
+                Assert.True(Game.Until(() => !HasTile(cell, tile), 90));
+                Settle();
+            }
+            Assert.Equal(TypeOfCell.Cell_Full, Cell(5, 4).CellModel.CellType);
+            Assert.Same(chained, Cell(5, 0).CellModel.ItemOnCell);
+            Assert.Equal(ItemHoldType.Item_Can_Move_Diagonal, chained.ItemHoldType);
+            Assert.Equal("1", Hud("m_m3_TaskTwoText"));
+            Assert.True(Game.Until(() => gnome == null, 150));
+            Assert.Equal("0", Hud("m_eraseCount"));
         }
 
         [Fact]
