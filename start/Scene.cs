@@ -721,7 +721,7 @@ namespace Start
             for (int i = 201; i <= 206; i++)
                 looks.Add(constants.BalloonsIdlePath + i);
             foreach (string path in looks)
-                Resources.Register(path, Engine.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1)));
+                Resources.Register(path, Engine.CreatePrefab(Path.GetFileName(path)));
         }
 
         /// <summary>
@@ -729,7 +729,7 @@ namespace Start
         /// </summary>
         private static GameObject Effect(string path)
         {
-            GameObject prefab = Engine.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
+            GameObject prefab = Engine.CreatePrefab(Path.GetFileName(path));
             prefab.AddComponent<SpriteRenderer>();
             Attach(prefab.AddComponent<AnimationEventHolder>());
             Resources.Register(path, prefab);

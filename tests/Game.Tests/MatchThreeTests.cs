@@ -186,8 +186,9 @@ namespace Game.Tests
             // With the ice and the grass gone, the darkness and the slime spread at the move's end.
             Assert.True(HasTile(Cell(6, 3), MatchThreeElementType.M3_Darkness));
             Assert.True(HasTile(Cell(6, 1), MatchThreeElementType.M3_Slim));
-            // The cells under the gap were filled again through the portal.
-            Assert.NotEqual(TypeOfCell.Cell_Emty, Cell(5, 2).CellModel.CellType);
+            // The cells under the gap (fed by the portal above it) are full again, and the gap
+            // itself stays out of play.
+            Assert.Equal(TypeOfCell.Cell_Full, Cell(5, 2).CellModel.CellType);
             Assert.Equal(TypeOfCell.Cell_Absent, Cell(4, 2).CellModel.CellType);
         }
 
