@@ -282,6 +282,27 @@ namespace Start
             Component levelBegin = PrefabFor(typeof(Assets.Scripts.UI.Window.LevelBegin.LevelBegin)).GetComponent<Assets.Scripts.UI.Window.LevelBegin.LevelBegin>();
             Set(levelBegin, "m_listMainImage", Sprites("listMainImage", 13));
             Set(levelBegin, "m_subModsImage", Sprites("subModsImage", 31));
+
+            // The match-three level's prefab holds the prefabs of its cell, pieces and tiles; its
+            // builder instantiates them through getters and asks each for its component.
+            Component matchThree = PrefabFor(typeof(Assets.Scripts.Core.Level.MatchThree.LevelMatchThree)).GetComponent<Assets.Scripts.Core.Level.MatchThree.LevelMatchThree>();
+            foreach (KeyValuePair<string, string> prefab in new Dictionary<string, string>
+            {
+                { "m_levelItemObj", "MatchThreeItem" }, { "m_levelCellObj", "MatchThreeCell" }, { "m_portalPrefab", "MatchThreePortal" },
+                { "m_itemChip", "MatchThreeItems.ItemChip" }, { "m_itemFreak", "MatchThreeItems.ItemFreak" }, { "m_itemAddMove", "MatchThreeItems.ItemAddMove" },
+                { "m_tileBox", "MatchThreeTiles.TileBox" }, { "m_tileChains", "MatchThreeTiles.TileChains" }, { "m_tileClouds", "MatchThreeTiles.TileClouds" },
+                { "m_tileDarkness", "MatchThreeTiles.TileDarkness" }, { "m_tileGnomes", "MatchThreeTiles.TileGnomes" }, { "m_tileIce", "MatchThreeTiles.TileIce" },
+                { "m_tileGrass", "MatchThreeTiles.TileGrass" }, { "m_tileSlime", "MatchThreeTiles.TileSlime" }, { "m_tileOre", "MatchThreeTiles.TileOre" },
+                { "m_tileAnchorGetter", "MatchThreeTiles.TileAnchorGetter" }, { "m_tileCartonBox", "MatchThreeTiles.TileCartonBox" },
+            })
+                SetPrefab(matchThree, prefab.Key, PrefabFor(s_game.GetType("Assets.Scripts.Core.Level.MatchThree." + prefab.Value)));
+            // A piece's morphing renderer plays its states on an Animator beside it.
+            foreach (GameObject prefab in s_prefabs.Values.ToList())
+            {
+                MorfingSystem.Scripts.MorphingRenderer morphing = prefab.GetComponent<Assets.Scripts.Core.Level.MatchThree.MatchThreeItem>()?.MorphingRenderer;
+                if (morphing != null && morphing.GetComponent<Animator>() == null)
+                    morphing.gameObject.AddComponent<Animator>();
+            }
         }
 
         private static List<Sprite> Sprites(string name, int count)
@@ -674,6 +695,45 @@ namespace Start
             Register("Prefabs/Application/Levels/LocationOverview/HotelRoom", typeof(Assets.Scripts.Core.Level.LocationOverview.LocationOverview));
             Register("Prefabs/Application/Levels/ToolsInspection/TI_Tubus", typeof(Assets.Scripts.Core.Level.ToolsInspection.ToolsInspectionPreset));
             Register("Prefabs/Application/Fingerprinting/glass", typeof(Assets.Scripts.Core.Fingerprinting.FingerprintingTool));
+
+            // Match-three: the pieces' looks and the effects its level loads by path, each with the
+            // component its caller asks for. An effect's clip ends with OnFinishAnim; those whose
+            // clip also fires a time trigger the level waits for send it (ClipEvent). Idle looks
+            // loop and send nothing.
+            Register(constants.HammerHighLightPath, typeof(SpriteRenderer));
+            for (int i = 1; i <= 4; i++)
+                Register(constants.BombIdlePath + i, typeof(SpriteRenderer));
+            Register(constants.RainbowIdlePath, typeof(Assets.Scripts.Core.Level.MatchThree.MatchThreeItems.ItemRainbow));
+            foreach (string path in new[] { constants.BombExplosionPath, constants.CometaFlyScalePath, constants.TwoRainbowBoomPath })
+                Effect(path).AddComponent<ClipEvent>().Function = "OnTimeTriggerAnim";
+            Effect(constants.HammerPath);
+            Effect(constants.BombCreatingHighLight);
+            List<string> looks = new List<string>
+            {
+                constants.AnchorGetterPath, constants.PortalEnterIdlePath, constants.PortalExitIdlePath, constants.RainbowIdleStartPath,
+                constants.RainbowShowAnimPath, constants.TwoRainbowExploidPath, constants.GrassDestroyAnnimPath, constants.ChipDestroyWhitPath,
+                constants.ChipDestroyBluePath, constants.ChipDestroyRedPath, constants.ChipDestroyGreenPath, constants.ChipDestroyPurplePath,
+                constants.ChipDestroyYellowPath, constants.FreekDestroyAnimPath, constants.Chain_1_DestroyPath, constants.Chain_2_DestroyPath,
+                constants.IceDestroyPath, constants.SlimeDestroyAnimPath, constants.BoxDestroyAnimPath, constants.BoxOpenEmptyAnimPath,
+                constants.BoxOpenFeatherAnimPath, constants.DarknessDestroyAnimPath, constants.OreDestroyAnimPath,
+                constants.CartonBox_1_DestroyAnimPath, constants.CartonBox_2_DestroyAnimPath, constants.CartonBox_3_DestroyAnimPath,
+            };
+            for (int i = 201; i <= 206; i++)
+                looks.Add(constants.BalloonsIdlePath + i);
+            foreach (string path in looks)
+                Resources.Register(path, Engine.CreatePrefab(Path.GetFileName(path)));
+        }
+
+        /// <summary>
+        /// An animated effect: a sprite with the AnimationEventHolder that its clip's events go to.
+        /// </summary>
+        private static GameObject Effect(string path)
+        {
+            GameObject prefab = Engine.CreatePrefab(Path.GetFileName(path));
+            prefab.AddComponent<SpriteRenderer>();
+            Attach(prefab.AddComponent<AnimationEventHolder>());
+            Resources.Register(path, prefab);
+            return prefab;
         }
 
         /// <summary>
