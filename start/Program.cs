@@ -83,6 +83,12 @@ namespace Start
                     Input.Type(typing);
                 }
                 Engine.Frame(Scene.FrameTime);
+                if (frame == 0)
+                {
+                    // The game has read its database in its first frame.
+                    Assets.Scripts.System.DataBase.Model.Profile.ProfilesContainer profiles = Assets.Scripts.System.Application.ApplicationContainer.Instance.DataBaseHolder.Profiles;
+                    System.Console.WriteLine("[data] " + data + ": profiles " + (profiles.ProfilesNames.Count == 0 ? "none" : string.Join(", ", profiles.ProfilesNames)));
+                }
                 ShowScreen(open);
                 if (frames < 0)
                 {
