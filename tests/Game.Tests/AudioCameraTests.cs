@@ -20,11 +20,7 @@ namespace Game.Tests
         /// </summary>
         private static ApplicationContainer BootWithProfile(string dataDir = null)
         {
-            ApplicationContainer app = Game.Boot(dataDir);
-            Assert.True(Game.Until(() => Game.Shown<CreateProfile>() != null));
-            CreateProfile window = Game.Shown<CreateProfile>();
-            window.OnTextChange("Ann");
-            window.OnButtonOkClick();
+            ApplicationContainer app = Game.NewProfile("Ann", dataDir: dataDir);
             Game.Frames(2);
             return app;
         }

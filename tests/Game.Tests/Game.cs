@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.System.Application;
+using Assets.Scripts.UI.Window.CreateProfile;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +23,18 @@ namespace Game.Tests
             ApplicationContainer container = Start.Scene.Boot(dataDir, debug);
             Start.Scene.Frames(1);
             return container;
+        }
+
+        /// <summary>
+        /// Boots without a profile and creates one in the create-profile window that opens.
+        /// </summary>
+        public static ApplicationContainer NewProfile(string name = "Tester", string dataDir = null, bool debug = false)
+        {
+            ApplicationContainer app = Boot(dataDir, debug);
+            Assert.True(Until(() => Shown<CreateProfile>() != null));
+            Shown<CreateProfile>().OnTextChange(name);
+            Shown<CreateProfile>().OnButtonOkClick();
+            return app;
         }
 
         public static string NewDataDir()

@@ -444,11 +444,7 @@ namespace Game.Tests
         /// </summary>
         private static LevelHO Enter(int levelIndex)
         {
-            Game.Boot();
-            Assert.True(Game.Until(() => Game.Shown<CreateProfile>() != null));
-            CreateProfile profile = Game.Shown<CreateProfile>();
-            profile.OnTextChange("Tester");
-            profile.OnButtonOkClick();
+            Game.NewProfile();
             ApplicationContainer.Instance.EventHolder.OnSetMode(1);
             ApplicationContainer.Instance.EventHolder.OnSetAvatarIndex(0);
             ApplicationContainer.Instance.EventHolder.OnPlayButtonClick();

@@ -28,10 +28,7 @@ namespace Game.Tests
         /// </summary>
         internal static ApplicationContainer ReturningPlayer(int levelsDone, int stars = 0, float score = 900)
         {
-            ApplicationContainer game = Game.Boot();
-            Assert.True(Game.Until(() => Game.Shown<CreateProfile>() != null));
-            Game.Shown<CreateProfile>().OnTextChange("Tester");
-            Game.Shown<CreateProfile>().OnButtonOkClick();
+            ApplicationContainer game = Game.NewProfile();
             Game.Shown<MainMenu>().OnPlayButtonClick();
             Game.Shown<Difficulty>().OnOkButtonClick();
 

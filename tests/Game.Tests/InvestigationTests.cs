@@ -245,11 +245,7 @@ namespace Game.Tests
         /// </summary>
         private static ApplicationContainer EnterGame()
         {
-            Game.Boot(debug: true);
-            Assert.True(Game.Until(() => Game.Shown<CreateProfile>() != null));
-            CreateProfile profile = Game.Shown<CreateProfile>();
-            profile.OnTextChange("Tester");
-            profile.OnButtonOkClick();
+            Game.NewProfile(debug: true);
             Game.Shown<MainMenu>().OnPlayButtonClick();
             Game.Shown<Difficulty>().OnOkButtonClick();
 

@@ -380,11 +380,7 @@ namespace Game.Tests
         /// </summary>
         private void Load(int seed = 1)
         {
-            Game.Boot();
-            Assert.True(Game.Until(() => Game.Shown<CreateProfile>() != null));
-            CreateProfile window = Game.Shown<CreateProfile>();
-            window.OnTextChange("Tester");
-            window.OnButtonOkClick();
+            Game.NewProfile();
             ApplicationContainer.Instance.EventHolder.OnSetMode(GameMode.Arcade);
             ApplicationContainer.Instance.EventHolder.OnSetAvatarIndex(0);
             ApplicationContainer.Instance.EventHolder.OnFirstPlay();

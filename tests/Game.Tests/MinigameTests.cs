@@ -207,11 +207,7 @@ namespace Game.Tests
         /// </summary>
         private static LevelBase Enter(Action load)
         {
-            Game.Boot();
-            Assert.True(Game.Until(() => Game.Shown<CreateProfile>() != null));
-            CreateProfile profile = Game.Shown<CreateProfile>();
-            profile.OnTextChange("Tester");
-            profile.OnButtonOkClick();
+            Game.NewProfile();
             ApplicationContainer.Instance.EventHolder.OnSetAvatarIndex(0);
             ApplicationContainer.Instance.EventHolder.OnPlayButtonClick();
             load();

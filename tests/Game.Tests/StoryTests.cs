@@ -28,10 +28,7 @@ namespace Game.Tests
         /// </summary>
         internal static ApplicationContainer NewGame()
         {
-            ApplicationContainer app = Game.Boot(debug: true);
-            Assert.True(Game.Until(() => Game.Shown<CreateProfile>() != null));
-            Game.Shown<CreateProfile>().OnTextChange("Ann");
-            Game.Shown<CreateProfile>().OnButtonOkClick();
+            ApplicationContainer app = Game.NewProfile("Ann", debug: true);
             Game.Shown<MainMenu>().OnPlayButtonClick();
             Game.Shown<Difficulty>().OnOkButtonClick();
             Assert.True(Game.Until(() => Game.Shown<DialogPanel>() != null));

@@ -32,10 +32,7 @@ namespace Game.Tests
         [Fact]
         public void TheIntroEndsInTheCameraTourAndTheFirstStepsFollowInOrder()
         {
-            ApplicationContainer app = Game.Boot();
-            Assert.True(Game.Until(() => Game.Shown<CreateProfile>() != null));
-            Game.Shown<CreateProfile>().OnTextChange("Ann");
-            Game.Shown<CreateProfile>().OnButtonOkClick();
+            ApplicationContainer app = Game.NewProfile("Ann");
             Game.Frames(2);
             Game.Shown<MainMenu>().OnPlayButtonClick();
             Game.Frames(2);
