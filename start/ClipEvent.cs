@@ -46,7 +46,11 @@ namespace Start
         private void OnPlayed(Animator animator, string state)
         {
             if (animator.gameObject == gameObject && state == State)
+            {
+                // A trigger sends the event once: the parameter it leaves set is no bool turning true.
+                m_set = true;
                 StartCoroutine(Send());
+            }
         }
 
         /// <summary>

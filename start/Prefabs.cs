@@ -52,6 +52,9 @@ namespace Start
             // The inventory and documents windows show a page of 8 and 6 slots.
             Parts(typeof(InventoryWindow), "m_itemSlot", 8);
             Parts(s_game.GetType("Assets.Scripts.UI.Window.DocumentsWindow.DocumentsWindow"), "m_documentsInventorySlot", 6);
+            // The task book has a row for each quest open at once: at most all of a chain's quests
+            // (Story/Quests, one chain at a time).
+            Parts(typeof(Assets.Scripts.UI.Window.TaskWindow.TaskWindow), "m_questItems", Resources.LoadAll<TextAsset>(new GlobalConst().QuestPath).Max(chain => System.Xml.Linq.XElement.Parse(chain.text).Elements("quest").Count()));
 
             // A character's card has a shadow picture behind the portrait.
             Component card = PrefabFor(typeof(Assets.Scripts.UI.Panel.CharactersPanel.CharacterElement)).GetComponent<Assets.Scripts.UI.Panel.CharactersPanel.CharacterElement>();
@@ -76,14 +79,29 @@ namespace Start
             // The tutorial text panel's arrows (its users point at arrows 0 to 12).
             Parts(typeof(Assets.Scripts.Core.Level.TutorialCore.TutorialPanelUI), "m_arrows", 13);
 
-            // The mirrors of the mirror hall are the chapters 0, 1, 2...; a chapter's map has a node
-            // for each of its levels (the eight of chapter_1).
+            // The mirrors of the mirror hall are the chapters 0, 1, 2...; chapter i's map (the map
+            // controller's i-th) has a node for each level of block chapter_(i+1) of the scenario
+            // (none where it has no such block).
             IList mirrors = Parts(Registered(new GlobalConst().UIMirrorsHallWhitchPath).GetComponent<Assets.Scripts.UI.Panel.MirrorsHallWhitch.MirrorsHallWhitch>(), "m_listChapters", ObjectListLength);
+            System.Xml.Linq.XElement scenario = System.Xml.Linq.XElement.Parse(Resources.Load<TextAsset>(new GlobalConst().NAME_XML_DOC).text);
+            List<GameObject> maps = new List<GameObject>();
             for (int i = 0; i < mirrors.Count; i++)
+            {
                 Set(mirrors[i], "m_chapterNumber", i);
-            IList nodes = Parts(typeof(Assets.Scripts.Core.Map.Chapter), "m_levelsObj", 8);
-            for (int i = 0; i < nodes.Count; i++)
-                Set(nodes[i], "m_levelNumber", i);
+                GameObject map = Engine.CreatePrefab("chapter_" + (i + 1));
+                Component chapter = map.AddComponent<Assets.Scripts.Core.Map.Chapter>();
+                Fill(chapter, 0);
+                IList nodes = (IList)Get(chapter, "m_levelsObj");
+                foreach (Component blank in nodes)
+                    Object.DestroyImmediate(blank.transform.parent.gameObject);
+                nodes.Clear();
+                List<int> levels = scenario.Descendants("level").Where(l => (string)l.Attribute("chapterId") == map.name).Select(l => (int)l.Attribute("levelNumber")).ToList();
+                Parts(chapter, "m_levelsObj", levels.Count);
+                for (int n = 0; n < levels.Count; n++)
+                    Set(nodes[n], "m_levelNumber", levels[n]);
+                maps.Add(map);
+            }
+            Set(PrefabFor(typeof(Assets.Scripts.Core.Map.MapController)).GetComponent<Assets.Scripts.Core.Map.MapController>(), "m_chaptersObject", maps);
 
             ConfigureInvestigation();
             ConfigureMinigames();

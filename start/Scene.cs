@@ -404,12 +404,14 @@ namespace Start
         /// The clips are art and absent, so the host sends the event that ends one: a state an
         /// Animator is told to play, or the first state of an instantiated effect (the prefab's
         /// root holds the AnimationEventHolder), ends one clip length (1 s) later with
-        /// OnFinishAnim on the AnimationEventHolder beside the Animator, unless it moved on.
+        /// OnFinishAnim on the AnimationEventHolder beside the Animator, unless it moved on. A
+        /// state whose clip event a ClipEvent of the part names sends that event only.
         /// </summary>
         private static void SendAnimationEvents(Animator animator, string state)
         {
             AnimationEventHolder holder = animator.GetComponent<AnimationEventHolder>();
-            if (holder != null && holder.gameObject.activeInHierarchy && (state != string.Empty || animator.name.EndsWith("(Clone)")))
+            if (holder != null && holder.gameObject.activeInHierarchy && (state != string.Empty || animator.name.EndsWith("(Clone)"))
+                && animator.GetComponents<ClipEvent>().All(e => e.State != state))
                 holder.StartCoroutine(ClipEnd(animator, holder, state));
         }
 

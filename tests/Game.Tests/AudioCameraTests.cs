@@ -41,11 +41,11 @@ namespace Game.Tests
         {
             ApplicationContainer app = BootWithProfile();
             Game.Frames(60);
-            // The menu's music fades in to the profile's music volume; its rain loops at the sound
-            // volume.
+            // The menu's music fades in to exactly the profile's music volume; its rain loops at
+            // the sound volume.
             AudioSource music = Playing(app, "Main_Menu");
             Assert.NotNull(music);
-            Assert.Equal(0.7f, music.volume, 1);
+            Assert.Equal(0.7f, music.volume);
             AudioSource rain = Playing(app, "rain_menu2");
             Assert.True(rain.loop);
             Assert.Equal(0.7f, rain.volume, 2);
@@ -84,7 +84,7 @@ namespace Game.Tests
             app = Game.Restart();
             Assert.True(Game.Until(() => Game.Shown<MainMenu>() != null));
             Game.Frames(60);
-            Assert.Equal(0.2f, Playing(app, "Main_Menu").volume, 1);
+            Assert.Equal(0.2f, Playing(app, "Main_Menu").volume);
             Assert.Equal(0.4f, Playing(app, "rain_menu2").volume, 2);
         }
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using Assets.Scripts.Core.Level.MapHub;
-using Assets.Scripts.Core.Level.Memory;
 using Assets.Scripts.Core.Level.TutorialCore;
 using MapElement = Assets.Scripts.Core.Map.MapElement;
 using Assets.Scripts.System.Application;
@@ -101,7 +100,7 @@ namespace Game.Tests
         [Fact]
         public void TheMirrorHallSellsFragmentsForStarsAndAFullMirrorOpensItsChaptersMap()
         {
-            ApplicationContainer game = ReturningPlayer(5, 30);
+            ApplicationContainer game = ReturningPlayer(8, 30);
             Game.Shown<IngamePanel>().OnMirrorHalClick();
             Game.Frames(2);
             Chapter mirror = Game.Shown<MirrorsHallWhitch>().GetComponentsInChildren<Chapter>()[1];
@@ -123,11 +122,13 @@ namespace Game.Tests
             Game.Frames(2);
             Assert.Null(Game.Shown<MirrorsHallWhitch>());
             Assert.NotNull(Game.Shown<IngamePanel>());
-            MapElement node = game.MapController.GetComponentsInChildren<MapElement>().Single(n => LevelOf(n) == 5);
+            // The second mirror's map is chapter_2's: its node is level 8.
+            MapElement node = game.MapController.GetComponentsInChildren<MapElement>().Single();
+            Assert.Equal(8, LevelOf(node));
             Game.Frames(40);
             Engine.Call(node, "OnClick", null);
             Game.Frames(2);
-            Assert.IsType<LevelMemory>(game.LevelController.CurrentLevel);
+            Assert.Equal(8, game.LevelController.CurrentLevelModel.LevelNumber);
         }
 
         [Fact]

@@ -208,7 +208,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASolvedManuscriptIsSavedAndThePuzzleResumesAtTheNext()
+        public void BothManuscriptsSolvedInOneVisitAreSavedAndCompleteTheQuest()
         {
             ApplicationContainer app = EnterGame();
             Assert.False(app.StorylineController.TryToCompleteQuest("q_decrypt"));
@@ -222,14 +222,12 @@ namespace Game.Tests
                 Drag(tile, tile.TruePosition);
             Assert.True(app.DataBaseHolder.GameState.HasKey("letter_0_completed"));
             Assert.Equal("KEY", app.DataBaseHolder.GameState.GetStateStringValue("letter_0_word"));
-            app.UIController.IngamePanel.OnPuzzleCloseButtonClick();
-            Game.Frames(1);
 
-            app.StorylineController.TryToCompleteQuest("q_decrypt");
-            tiles = Manuscript();
-            Assert.Equal("letter_2(Clone)", tiles[0].transform.parent.parent.name);
+            // The press punches the word, and the next manuscript comes in the same visit.
             List<TextMeshProUGUI> facts = Game.Field<List<TextMeshProUGUI>>(app.UIController.IngamePanel, "m_decryptionFacts");
-            Assert.True(Game.Until(() => facts[0].text == "Quest/decrypted_KEY", 60));
+            Assert.True(Game.Until(() => facts[0].text == "Quest/decrypted_KEY", 400));
+            Assert.True(Game.Until(() => Object.FindObjectsOfType<DecryptionPuzzleItem>().All(t => t.transform.parent.parent.name == "letter_2(Clone)"), 120));
+            tiles = Manuscript();
             foreach (DecryptionPuzzleItem tile in tiles)
                 Drag(tile, tile.TruePosition);
             Assert.True(Game.Until(() => app.StorylineController.QuestChain["q_decrypt"].IsComplete, 400));

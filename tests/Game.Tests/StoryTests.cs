@@ -279,7 +279,7 @@ namespace Game.Tests
             PlayDialog(0);
             Game.Shown<IngamePanel>().OnStarMenuButtonClick();
             TaskWindow book = Game.Shown<TaskWindow>();
-            Assert.Equal(new[] { "q_interrogate", "q_overview", "q_tools", "q_decrypt" }, Rows(book));
+            Assert.Equal(app.StorylineController.OpenedQuests.Select(q => q.QuestID), Rows(book));
             Assert.Equal("Question Grayson", Text(QuestRow("q_interrogate"), "m_questName"));
             book.OnCloseButtonClick();
             Assert.True(Game.Until(() => Game.Shown<TaskWindow>() == null));

@@ -310,17 +310,17 @@ namespace Assets.Scripts.System.Application
             float movingTime = 0;
             float start = audioSource.volume;
 
-            // Loop condition uses <=, so with zero duration Lerp is given 0/0 once; the final
-            // value is whatever the last step reached, not necessarily destinationValue exactly.
-            while (movingTime <= duration)
+            // A fade of no length skips the loop; the last step is set after it, so the fade ends
+            // exactly at destinationValue.
+            while (movingTime < duration)
             {
                 audioSource.volume = Mathf.Lerp(start, destinationValue, movingTime / duration);
                 movingTime += Time.deltaTime;
 
                 yield return null;
             }
+            audioSource.volume = destinationValue;
 
-            // Runs after the loop even if the volume stopped slightly short of the target.
             onFinish?.Invoke();
         }
 
