@@ -161,9 +161,12 @@ namespace Game.Tests
         public void OnlyTheOwnersCardMatchesTheEvidencePrintAndRecordsIt()
         {
             ApplicationContainer app = EnterGame();
-            // The story's call for a quest whose condition is the comparison of Emet's print.
-            StoryCondition condition = new StoryCondition(StoryConditionType.MinigameComplete, "FingerprintComparison", "Emet");
-            app.StorylineController.LoadFingerprintComparison(condition);
+            // The glass's print taken, its comparison is a quest of the task book (among its rows
+            // with three more quests done).
+            foreach (string quest in new[] { "q_interrogate", "q_overview", "q_tools", "q_prints" })
+                Game.Type("completequest " + quest);
+            app.UIController.IngamePanel.OnStarMenuButtonClick();
+            Engine.Call(StoryTests.QuestRow("q_compare"), "OnClick", null);
             FingerprintComparisonPanel panel = Game.Shown<FingerprintComparisonPanel>();
             Assert.Equal(new[] { CharacterId.Grayson, CharacterId.Librarian, CharacterId.Major, CharacterId.Policeman, CharacterId.Emet },
                 panel.PersonFiles.Where(card => card.gameObject.activeSelf).Select(card => card.Character));
@@ -172,12 +175,12 @@ namespace Game.Tests
             Game.Frames(120);
             Assert.NotNull(Game.Shown<FingerprintComparisonPanel>());
             Assert.Equal(0, app.StorylineController.GetVariable("characterInfo_Emet_fingerprint"));
-            Assert.False(condition.IsComplete);
+            Assert.Equal(QuestStatus.Opened, app.StorylineController.GetQuestStatus("q_compare"));
 
             DropOnPrint(panel, CharacterId.Emet);
             Assert.Equal(1, app.StorylineController.GetVariable("characterInfo_Emet_fingerprint"));
             Assert.True(Game.Until(() => Game.Shown<FingerprintComparisonPanel>() == null, 150));
-            Assert.True(condition.IsComplete);
+            Assert.Equal(QuestStatus.Completed, app.StorylineController.GetQuestStatus("q_compare"));
         }
 
         [Fact]

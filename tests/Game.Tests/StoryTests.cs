@@ -78,19 +78,24 @@ namespace Game.Tests
         internal static void PlayToTheReport()
         {
             PlayDialog(0);
-            foreach (string quest in new[] { "q_overview", "q_tools", "q_decrypt", "q_assembly", "q_prints", "q_lock", "q_interrogate" })
+            foreach (string quest in new[] { "q_overview", "q_tools", "q_decrypt", "q_assembly", "q_prints", "q_compare", "q_lock", "q_interrogate" })
                 Game.Type("completequest " + quest);
         }
 
         /// <summary>
         /// From the report (see PlayToTheReport): the report's quest clicked in the task book and
-        /// its choice made; the new chapter's first quest plays the invisible-ink dialog.
+        /// its choice made; the new chapter's first quest, bought with two gold stars in the task
+        /// book, plays the invisible-ink dialog.
         /// </summary>
         internal static void PlayTheBranch(int choice)
         {
             Game.Shown<IngamePanel>().OnStarMenuButtonClick();
             Engine.Call(QuestRow("q_report"), "OnClick", null);
             PlayDialog(choice);
+            Game.Type("setvariable goldStar 2");
+            Game.Shown<IngamePanel>().OnStarMenuButtonClick();
+            Engine.Call(QuestRow("Reval_invisible_ink"), "OnClick", null);
+            PlayDialog();
         }
 
         internal static MonoBehaviour QuestRow(string questId)
@@ -132,14 +137,14 @@ namespace Game.Tests
             // The intro's end closes the first quest and opens the prolog's clues.
             PlayToTheReport();
             Assert.Equal(QuestStatus.Completed, story.GetQuestStatus("first"));
-            Assert.Equal(7, story.GetVariable("clues"));
+            Assert.Equal(8, story.GetVariable("clues"));
             Assert.Equal(new[] { "q_report" }, story.OpenedQuests.Select(q => q.QuestID));
 
             PlayTheBranch(1);
             Assert.Equal("doubt", story.CurrentChapterID);
             Assert.Equal(new[] { "prolog", "doubt" }, story.StoryPath);
             Assert.Equal(1, app.DataBaseHolder.GameState.GetStateIntValue("pin_doubt_visible", 0));
-            Assert.Equal(QuestStatus.Completed, story.GetQuestStatus("q_ink"));
+            Assert.Equal(QuestStatus.Completed, story.GetQuestStatus("Reval_invisible_ink"));
             Assert.Equal(new[] { "q_ending" }, story.OpenedQuests.Select(q => q.QuestID));
 
             // Replayed after the branch, the report starts past its choice.
@@ -150,9 +155,40 @@ namespace Game.Tests
             story = Game.Restart().StorylineController;
             Assert.Equal("doubt", story.CurrentChapterID);
             Assert.Equal(new[] { "prolog", "doubt" }, story.StoryPath);
-            Assert.Equal(7, story.GetVariable("clues"));
+            Assert.Equal(8, story.GetVariable("clues"));
             Assert.Equal(QuestStatus.Completed, story.GetQuestStatus("q_report"));
             Assert.Equal(new[] { "q_ending" }, story.OpenedQuests.Select(q => q.QuestID));
+        }
+
+        [Fact]
+        public void TheInkQuestInTheTaskBookBringsTheTutorialsStepAfterWhichTheHubShowsItsPins()
+        {
+            ApplicationContainer app = NewGame();
+            PlayToTheReport();
+            Game.Shown<IngamePanel>().OnStarMenuButtonClick();
+            Engine.Call(QuestRow("q_report"), "OnClick", null);
+            PlayDialog(0);
+            Assert.Equal(new[] { "Reval_invisible_ink" }, app.StorylineController.OpenedQuests.Select(q => q.QuestID));
+
+            // Each opening of the book shows the tutorial's next step: 140 and 141, then 148.
+            string step = app.GlobalConst.TUTORIAL_STEP_NUMBER;
+            for (int opening = 0; opening < 3; opening++)
+            {
+                Assert.False(app.DataBaseHolder.GameState.HasKey(step + 148));
+                Game.Shown<IngamePanel>().OnStarMenuButtonClick();
+                Game.Shown<TaskWindow>().OnCloseButtonClick();
+                Assert.True(Game.Until(() => Game.Shown<TaskWindow>() == null));
+            }
+            Assert.True(app.DataBaseHolder.GameState.HasKey(step + 148));
+            Assert.Null(Game.Shown<Assets.Scripts.Core.Level.MapHub.MapHubItem>());
+
+            // Bought, the ink's dialog sets off the earthquake, and the hub shows the chapters' pins.
+            Game.Type("setvariable goldStar 2");
+            Game.Shown<IngamePanel>().OnStarMenuButtonClick();
+            Engine.Call(QuestRow("Reval_invisible_ink"), "OnClick", null);
+            PlayDialog();
+            Assert.True(Game.Until(() => Game.Shown<Assets.Scripts.Core.Level.MapHub.MapHubItem>() != null));
+            Assert.Equal(new[] { "prolog", "trust" }, Object.FindObjectsOfType<Assets.Scripts.Core.Level.MapHub.MapHubItem>().Select(p => p.MapPinId).OrderBy(p => p));
         }
 
         // ---- Dialogs ----
