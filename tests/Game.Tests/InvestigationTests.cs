@@ -44,11 +44,11 @@ namespace Game.Tests
             spots[0].OnClickHotSpot(false);
             tube.Tubus_1Click();
             Assert.True(spots[1].gameObject.activeSelf);
-            Assert.Equal(new[] { "ToolsInspection/TI_Tubus_1" }, Comments(panel));
+            Assert.Equal(new[] { "A brass tube, sealed with a cap." }, Comments(panel));
             spots[1].OnClickHotSpot(true);
             tube.Tubus_2Click();
             Assert.True(Game.Until(() => spots[2].gameObject.activeSelf));
-            Assert.Equal(new[] { "ToolsInspection/TI_Tubus_1", "ToolsInspection/TI_Tubus_2" }, Comments(panel));
+            Assert.Equal(new[] { "A brass tube, sealed with a cap.", "The cap unscrews: the tube opens." }, Comments(panel));
             Assert.False(Game.Field<Button>(panel, "m_allInspectedButton").gameObject.activeInHierarchy);
             spots[2].OnClickHotSpot(false);
             Assert.Equal(3, Comments(panel).Count);
@@ -105,6 +105,7 @@ namespace Game.Tests
             List<LocationOverviewToolBase> tools = location.LOCurrentBranchTools.ToList();
             List<TextMeshProUGUI> words = Game.Field<List<TextMeshProUGUI>>(panel, "m_wordsList").Where(w => w.gameObject.activeSelf).ToList();
             Assert.Equal(tools.Select(t => t.name), words.Select(w => w.name));
+            Assert.Equal("Pocket watch", words[0].text);
 
             tools[0].OnToolClick();
             Assert.True(Game.Until(() => words[0].GetComponentInChildren<Image>() != null, 90));
