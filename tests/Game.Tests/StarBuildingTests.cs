@@ -5,6 +5,7 @@ using Assets.Scripts.System.Tools;
 using Assets.Scripts.UI.Panel.IngamePanel;
 using Assets.Scripts.UI.Tools;
 using Assets.Scripts.UI.Window.BuyWindow;
+using Assets.Scripts.UI.Window.PuzzleWindow;
 using Assets.Scripts.UI.Window.TaskWindow;
 using UnityEngine;
 using Xunit;
@@ -25,7 +26,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AfterTheEarthquakeThePierIsBuiltWithPurpleStarsAndItsProgressAndRewardAreKept()
+        public void AfterTheEarthquakeThePierIsBuiltAndUpgradedWithPurpleStarsAndItsProgressAndRewardAreKept()
         {
             ApplicationContainer app = StoryTests.NewGame();
             // The tutorial's first steps counted as seen, so the invisible-ink dialog's end sets
@@ -54,13 +55,24 @@ namespace Game.Tests
             Assert.True(Game.Until(() => Game.Shown<TaskWindow>() == null));
             Assert.True(Game.Until(() => app.DataBaseHolder.GameState.GetStateIntValue("Harbor_Pier", 0) == 1));
             Assert.Equal(0, app.StorylineController.GetVariable("purpleStar"));
-            Assert.Equal(2, app.DataBaseHolder.GameState.GetStateIntValue("puzzles_1", 0));
             // The pier's next stage fades in: what it replaces fades out.
             SpriteRendererGroup built = app.StarBuildingController.Location_2[0].ProgressItems[1];
             Assert.True(Game.Until(() => Game.Field<List<SpriteRenderer>>(built, "m_inactiveElements").All(e => !e.gameObject.activeSelf)));
 
+            // Its second level, at its own price, finishes it: the reward comes with it.
+            Assert.Equal(0, app.DataBaseHolder.GameState.GetStateIntValue("puzzles_1", 0));
+            Game.Type("setvariable purpleStar 4");
+            book = BuildingTab();
+            Assert.Equal("4", Game.Field<List<StarBuildingItem>>(book, "m_taskItems")[0].TextStarButton.text);
+            book.OnBuyButtonClick(0);
+            Assert.True(Game.Until(() => app.DataBaseHolder.GameState.GetStateIntValue("Harbor_Pier", 0) == 2));
+            Assert.Equal(0, app.StorylineController.GetVariable("purpleStar"));
+            Assert.Equal(2, app.DataBaseHolder.GameState.GetStateIntValue("puzzles_1", 0));
+            Assert.True(Game.Until(() => Game.Shown<PuzzleWindow>() != null));
+            Assert.Equal("You got 2 puzzle pieces.", Game.Field<UnityEngine.UI.Text>(Game.Shown<PuzzleWindow>(), "m_congratulationText").text);
+
             app = Game.Restart();
-            Assert.Equal(1, app.DataBaseHolder.GameState.GetStateIntValue("Harbor_Pier", 0));
+            Assert.Equal(2, app.DataBaseHolder.GameState.GetStateIntValue("Harbor_Pier", 0));
             Assert.Equal(2, app.DataBaseHolder.GameState.GetStateIntValue("puzzles_1", 0));
             Assert.Equal(0, app.StorylineController.GetVariable("purpleStar"));
             Assert.Empty(app.StarBuildingController.GetMenuData());
