@@ -152,6 +152,8 @@ namespace Game.Tests
         {
             ApplicationContainer game = ReturningPlayer(2);
             game.DataBaseHolder.GameState.SetState("sblocation_2", 2);
+            // The pier's first level is built: this purchase is its last.
+            game.DataBaseHolder.GameState.SetState("Harbor_Pier", 1);
             game.StorylineController.ExecuteAction(new Assets.Scripts.Core.Storyline.StoryAction(StoryActionType.SetVariable, game.GlobalConst.PURPLE_STAR, "10"), null);
 
             Game.Shown<IngamePanel>().OnStarMenuButtonClick();
