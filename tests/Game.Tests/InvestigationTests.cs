@@ -44,11 +44,11 @@ namespace Game.Tests
             spots[0].OnClickHotSpot(false);
             tube.Tubus_1Click();
             Assert.True(spots[1].gameObject.activeSelf);
-            Assert.Equal(new[] { "ToolsInspection/TI_Tubus_1" }, Comments(panel));
+            Assert.Equal(new[] { "A brass tube, sealed with a cap." }, Comments(panel));
             spots[1].OnClickHotSpot(true);
             tube.Tubus_2Click();
             Assert.True(Game.Until(() => spots[2].gameObject.activeSelf));
-            Assert.Equal(new[] { "ToolsInspection/TI_Tubus_1", "ToolsInspection/TI_Tubus_2" }, Comments(panel));
+            Assert.Equal(new[] { "A brass tube, sealed with a cap.", "The cap unscrews: the tube opens." }, Comments(panel));
             Assert.False(Game.Field<Button>(panel, "m_allInspectedButton").gameObject.activeInHierarchy);
             spots[2].OnClickHotSpot(false);
             Assert.Equal(3, Comments(panel).Count);
@@ -105,6 +105,7 @@ namespace Game.Tests
             List<LocationOverviewToolBase> tools = location.LOCurrentBranchTools.ToList();
             List<TextMeshProUGUI> words = Game.Field<List<TextMeshProUGUI>>(panel, "m_wordsList").Where(w => w.gameObject.activeSelf).ToList();
             Assert.Equal(tools.Select(t => t.name), words.Select(w => w.name));
+            Assert.Equal("Pocket watch", words[0].text);
 
             tools[0].OnToolClick();
             Assert.True(Game.Until(() => words[0].GetComponentInChildren<Image>() != null, 90));
@@ -161,9 +162,12 @@ namespace Game.Tests
         public void OnlyTheOwnersCardMatchesTheEvidencePrintAndRecordsIt()
         {
             ApplicationContainer app = EnterGame();
-            // The story's call for a quest whose condition is the comparison of Emet's print.
-            StoryCondition condition = new StoryCondition(StoryConditionType.MinigameComplete, "FingerprintComparison", "Emet");
-            app.StorylineController.LoadFingerprintComparison(condition);
+            // The glass's print taken, its comparison is a quest of the task book (among its rows
+            // with three more quests done).
+            foreach (string quest in new[] { "q_interrogate", "q_overview", "q_tools", "q_prints" })
+                Game.Type("completequest " + quest);
+            app.UIController.IngamePanel.OnStarMenuButtonClick();
+            Engine.Call(StoryTests.QuestRow("q_compare"), "OnClick", null);
             FingerprintComparisonPanel panel = Game.Shown<FingerprintComparisonPanel>();
             Assert.Equal(new[] { CharacterId.Grayson, CharacterId.Librarian, CharacterId.Major, CharacterId.Policeman, CharacterId.Emet },
                 panel.PersonFiles.Where(card => card.gameObject.activeSelf).Select(card => card.Character));
@@ -172,12 +176,12 @@ namespace Game.Tests
             Game.Frames(120);
             Assert.NotNull(Game.Shown<FingerprintComparisonPanel>());
             Assert.Equal(0, app.StorylineController.GetVariable("characterInfo_Emet_fingerprint"));
-            Assert.False(condition.IsComplete);
+            Assert.Equal(QuestStatus.Opened, app.StorylineController.GetQuestStatus("q_compare"));
 
             DropOnPrint(panel, CharacterId.Emet);
             Assert.Equal(1, app.StorylineController.GetVariable("characterInfo_Emet_fingerprint"));
             Assert.True(Game.Until(() => Game.Shown<FingerprintComparisonPanel>() == null, 150));
-            Assert.True(condition.IsComplete);
+            Assert.Equal(QuestStatus.Completed, app.StorylineController.GetQuestStatus("q_compare"));
         }
 
         [Fact]
