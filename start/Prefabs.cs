@@ -555,5 +555,88 @@ namespace Start
             foreach (string path in looks)
                 Resources.Register(path, Engine.CreatePrefab(Path.GetFileName(path)));
         }
+
+        // ---- Persistent listeners ----
+
+        /// <summary>
+        /// The UnityEvent wiring the prefabs hold: the fields, toggles and sliders whose scripts
+        /// hear their own changes, and the buttons that their scripts disable.
+        /// </summary>
+        private static void Wire()
+        {
+            MonoBehaviour createProfile = PrefabFor(typeof(Assets.Scripts.UI.Window.CreateProfile.CreateProfile)).GetComponent<MonoBehaviour>();
+            Wire(createProfile, "m_inputField", "OnTextChange");
+            // The profile list's slots are made from the toggle prefab (its m_player), not a slot
+            // of its own.
+            MonoBehaviour slot = Registered(new GlobalConst().PlayerTogleObject).GetComponent<MonoBehaviour>();
+            Wire(slot, "m_toggle", "OnChangeToggle");
+            MonoBehaviour listPlayers = PrefabFor(typeof(Assets.Scripts.UI.Window.ListPlayers.ListPlayers)).GetComponent<MonoBehaviour>();
+            SetPrefab(listPlayers, "m_player", slot);
+            MonoBehaviour options = PrefabFor(typeof(Assets.Scripts.UI.Window.Options.Options)).GetComponent<MonoBehaviour>();
+            Wire(options, "m_musicSlider", "OnMusicVolumeChange");
+            Wire(options, "m_soundSlider", "OnSoundVolumeChange");
+            Wire(options, "m_vSSlider", "OnVSSliderChange");
+            Wire(options, "m_fullScreenToggle", "OnFullScreenChange");
+            Wire(options, "m_systemPointerToggle", "OnSystemCursorChange");
+            Wire(options, "m_soundToggle", "OnSoundToggleChange");
+            Wire(options, "m_musicToggle", "OnMusicToggleChange");
+            MonoBehaviour botDifficulty = PrefabFor(typeof(Assets.Scripts.UI.Window.BotDifficulty.BotDifficulty)).GetComponent<MonoBehaviour>();
+            Wire(botDifficulty, "m_speedSlider", "OnSpeedChange");
+            Wire(botDifficulty, "m_troubleSlider", "OnTroubleChange");
+            Wire(PrefabFor(typeof(Assets.Scripts.UI.Window.BuyWindow.BuyWindow)).GetComponent<MonoBehaviour>(), "m_progres", "OnChangeProgres");
+            // The buttons that their scripts disable: a click on a disabled one does nothing.
+            Wire(createProfile, "m_buttonOk", "OnButtonOkClick");
+            Wire(createProfile, "m_buttonCancle", "OnButtonCancleClick");
+            Wire(listPlayers, "m_buttonNewProfile", "OnNewProfileClick");
+            Wire(PrefabFor(typeof(Assets.Scripts.UI.Window.LevelComplete.LevelComplete)).GetComponent<MonoBehaviour>(), "m_buttonOk", "OnOkButtonClick");
+        }
+
+        private static void Wire(MonoBehaviour script, string control, string handler)
+        {
+            Listener listener = script.gameObject.AddComponent<Listener>();
+            listener.Control = (UnityEngine.UI.Selectable)Get(script, control);
+            listener.Target = script;
+            listener.Method = handler;
+        }
+    }
+
+    /// <summary>
+    /// A persistent listener, as a prefab's data holds it: on each instance (Awake), the control's
+    /// onValueChanged (a button's onClick) calls the script's handler, with the new value if it
+    /// takes one. A click goes through the control: a button or toggle is clicked, a slider or
+    /// field takes the value.
+    /// </summary>
+    public class Listener : MonoBehaviour
+    {
+        public UnityEngine.UI.Selectable Control;
+        public MonoBehaviour Target;
+        public string Method;
+
+        private void Awake()
+        {
+            if (Control is UnityEngine.UI.Button button)
+                button.onClick.AddListener(() => Call(null));
+            else if (Control is UnityEngine.UI.Toggle toggle)
+                toggle.onValueChanged.AddListener(value => Call(value));
+            else if (Control is UnityEngine.UI.Slider slider)
+                slider.onValueChanged.AddListener(value => Call(value));
+            else
+                ((TMPro.TMP_InputField)Control).onValueChanged.AddListener(value => Call(value));
+        }
+
+        private void Call(object value)
+        {
+            Engine.Call(Target, Method, Target.GetType().GetMethod(Method).GetParameters().Length == 0 ? null : new[] { value });
+        }
+
+        public void Click(string value)
+        {
+            if (Control is UnityEngine.EventSystems.IPointerClickHandler clicked)
+                clicked.OnPointerClick(null);
+            else if (Control is UnityEngine.UI.Slider slider)
+                slider.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+            else
+                ((TMPro.TMP_InputField)Control).text = value;
+        }
     }
 }

@@ -72,6 +72,7 @@ namespace Start
 
             RegisterResources();
             Configure();
+            Wire();
             Animator.Played -= SendAnimationEvents;
             Animator.Played += SendAnimationEvents;
 

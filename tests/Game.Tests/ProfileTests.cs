@@ -26,17 +26,13 @@ namespace Game.Tests
 
 
         /// <summary>
-        /// Types a name into the open CreateProfile window (its prefab sends the field's changes
-        /// to OnTextChange) and returns the window.
+        /// Types a name into the open CreateProfile window's field and returns the window.
         /// </summary>
         private static CreateProfile Type(string name)
         {
             Assert.True(Game.Until(() => Game.Shown<CreateProfile>() != null));
             CreateProfile window = Game.Shown<CreateProfile>();
-            TMP_InputField field = Game.Field<TMP_InputField>(window, "m_inputField");
-            field.onValueChanged.RemoveListener(window.OnTextChange);
-            field.onValueChanged.AddListener(window.OnTextChange);
-            field.text = name;
+            Game.Field<TMP_InputField>(window, "m_inputField").text = name;
             return window;
         }
 
@@ -93,6 +89,8 @@ namespace Game.Tests
             Assert.False(Game.Field<Button>(window, "m_buttonOk").interactable);
             // With no profile yet, the window cannot be left without one.
             Assert.False(Game.Field<Button>(window, "m_buttonCancle").interactable);
+            Type("Ann");
+            Assert.True(Game.Field<Button>(window, "m_buttonOk").interactable);
             Type("!?*");
             Assert.False(Game.Field<Button>(window, "m_buttonOk").interactable);
             Create("Ann");
@@ -110,13 +108,12 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Picks a profile in the open ListPlayers window, as a click on its toggle does.
+        /// Picks a profile in the open ListPlayers window: a click on its toggle.
         /// </summary>
         private static void Pick(string name)
         {
             ToggleTool slot = Game.Shown<ListPlayers>().GetComponentsInChildren<ToggleTool>().First(t => t.NamePlayer == name);
-            Game.Field<Toggle>(slot, "m_toggle").isOn = true;
-            slot.OnChangeToggle();
+            Game.Field<Toggle>(slot, "m_toggle").OnPointerClick(null);
         }
 
         [Fact]
@@ -150,10 +147,43 @@ namespace Game.Tests
             Assert.Equal(new[] { "Ann", "Cid" }, Profiles.ProfilesNames);
             Assert.Equal("Cid", Profiles.CurrentProfileNmae);
             Assert.Equal(new[] { "Ann", "Cid" }, Game.Shown<ListPlayers>().GetComponentsInChildren<ToggleTool>().Select(t => t.NamePlayer).Where(n => n != "").ToArray());
+            // OK keeps the current profile, not the deleted one.
+            Game.Shown<ListPlayers>().OnOkButtonClick();
+            Game.Frames(1);
+            Assert.Equal("Cid", Profiles.CurrentProfileNmae);
 
             Game.Restart();
             Assert.Equal(new[] { "Ann", "Cid" }, Profiles.ProfilesNames);
             Assert.Equal("Cid", Profiles.CurrentProfileNmae);
+        }
+
+        /// <summary>
+        /// The lines a player types into the program: clicks that reach the shown windows'
+        /// handlers through their controls, the n-th toggle of a list, and an answer to a wrong one.
+        /// </summary>
+        [Fact]
+        public void TypedClicksMakeAndPickProfiles()
+        {
+            Game.Boot();
+            Assert.True(Game.Until(() => Game.Shown<CreateProfile>() != null));
+            Assert.Equal("", Start.Program.Play("click CreateProfile.OnTextChange Ann Lee"));
+            Assert.Equal("", Start.Program.Play("click CreateProfile.OnButtonOkClick"));
+            Game.Frames(2);
+            Start.Program.Play("click MainMenu.OnProfileButtonClick");
+            Start.Program.Play("click ListPlayers.OnNewProfileClick");
+            Game.Frames(1);
+            Start.Program.Play("click CreateProfile.OnTextChange Bob");
+            Start.Program.Play("click CreateProfile.OnButtonOkClick");
+            Game.Frames(2);
+            Assert.Equal("Bob", Profiles.CurrentProfileNmae);
+
+            Start.Program.Play("click ToggleTool.OnChangeToggle 1");
+            Start.Program.Play("click ListPlayers.OnOkButtonClick");
+            Game.Frames(1);
+            Assert.Equal("AnnLee", Profiles.CurrentProfileNmae);
+            Assert.StartsWith("click: the shown elements offer MainMenu.OnPlayButtonClick", Start.Program.Play("click ListPlayers.OnOkButtonClick"));
+            Assert.Equal("tap: no object 'Ann' is shown", Start.Program.Play("tap Ann"));
+            Assert.Null(Start.Program.Play("help"));
         }
 
         [Fact]
@@ -185,16 +215,11 @@ namespace Game.Tests
                 Game.Shown<MainMenu>().OnSettingButtonClick();
                 Options options = Game.Shown<Options>();
                 Game.Field<Slider>(options, "m_musicSlider").value = 0.25f;
-                options.OnMusicVolumeChange();
                 Game.Field<Slider>(options, "m_soundSlider").value = 0f;
-                options.OnSoundVolumeChange();
                 Game.Field<Slider>(options, "m_vSSlider").value = 0.4f;
-                options.OnVSSliderChange();
-                Game.Field<Toggle>(options, "m_fullScreenToggle").isOn = false;
-                options.OnFullScreenChange();
-                Game.Field<Toggle>(options, "m_systemPointerToggle").isOn = true;
                 Assert.NotNull(Cursor.Current);
-                options.OnSystemCursorChange();
+                Game.Field<Toggle>(options, "m_fullScreenToggle").OnPointerClick(null);
+                Game.Field<Toggle>(options, "m_systemPointerToggle").OnPointerClick(null);
                 options.OnOkButtonClick();
                 Game.Frames(1);
                 Assert.Null(Game.Shown<Options>());
