@@ -63,9 +63,7 @@ namespace Game.Tests
             Game.Frames(2);
             Options options = Game.Shown<Options>();
             Child<Slider>(options, "m_musicSlider").value = 0.2f;
-            options.OnMusicVolumeChange();
             Child<Slider>(options, "m_soundSlider").value = 0.4f;
-            options.OnSoundVolumeChange();
             Assert.Equal(0.2f, music.volume, 2);
             Assert.Equal(0.4f, rain.volume, 2);
             options.OnOkButtonClick();

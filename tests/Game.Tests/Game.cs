@@ -32,7 +32,7 @@ namespace Game.Tests
         {
             ApplicationContainer app = Boot(dataDir, debug);
             Assert.True(Until(() => Shown<CreateProfile>() != null));
-            Shown<CreateProfile>().OnTextChange(name);
+            Field<TMPro.TMP_InputField>(Shown<CreateProfile>(), "m_inputField").text = name;
             Shown<CreateProfile>().OnButtonOkClick();
             return app;
         }

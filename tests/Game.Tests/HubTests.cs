@@ -112,7 +112,6 @@ namespace Game.Tests
             Slider fragments = buy.GetComponentsInChildren<Slider>()[0];
             Assert.Equal(4, fragments.maxValue);
             fragments.value = 4;
-            buy.OnChangeProgres();
             buy.OnBuyButtonClick();
             Assert.True(Game.Until(() => Game.Shown<BuyWindow>() == null, 60));
             Assert.Equal(30 - 4 * 6, game.DataBaseHolder.LevelDataController.GetStarCount());
