@@ -229,13 +229,13 @@ namespace Game.Tests
 
             // The press punches the word, and the next manuscript comes in the same visit.
             List<TextMeshProUGUI> facts = Game.Field<List<TextMeshProUGUI>>(app.UIController.IngamePanel, "m_decryptionFacts");
-            Assert.True(Game.Until(() => facts[0].text == "Quest/decrypted_KEY", 400));
+            Assert.True(Game.Until(() => facts[0].text == "Key", 400));
             Assert.True(Game.Until(() => Object.FindObjectsOfType<DecryptionPuzzleItem>().All(t => t.transform.parent.parent.name == "letter_2(Clone)"), 120));
             tiles = Manuscript();
             foreach (DecryptionPuzzleItem tile in tiles)
                 Drag(tile, tile.TruePosition);
             Assert.True(Game.Until(() => app.StorylineController.QuestChain["q_decrypt"].IsComplete, 400));
-            Assert.Equal("Quest/decrypted_DOOR", facts[1].text);
+            Assert.Equal("Door", facts[1].text);
             Assert.Equal("DOOR", app.DataBaseHolder.GameState.GetStateStringValue("letter_1_word"));
         }
 

@@ -176,6 +176,11 @@ namespace Game.Tests
             {
                 Assert.False(app.DataBaseHolder.GameState.HasKey(step + 148));
                 Game.Shown<IngamePanel>().OnStarMenuButtonClick();
+                if (opening == 0)
+                {
+                    Assert.Equal("Look at the first quest in the list: it shows what to do next.", Game.Field<UnityEngine.UI.Text>(Game.Shown<TaskWindow>(), "m_tutorText").text);
+                    Assert.Equal("Reveal the invisible ink", Text(QuestRow("Reval_invisible_ink"), "m_questName"));
+                }
                 Game.Shown<TaskWindow>().OnCloseButtonClick();
                 Assert.True(Game.Until(() => Game.Shown<TaskWindow>() == null));
             }
