@@ -37,6 +37,7 @@ namespace Assets.Scripts.Core.Fingerprinting
         private FingerprintingTool m_toolFingerprinting;
         private string m_activeToolId = string.Empty;
         private int m_hintCount;
+        private bool m_isRestoring;
 
         private List<GameObject> m_spriteMaskList;
 
@@ -105,8 +106,20 @@ namespace Assets.Scripts.Core.Fingerprinting
                 // through AllFingerZoneChecked restores the revealed look without new input.
                 if (prevStatus != null)
                 {
+                    m_isRestoring = true;
+                    if (prevStatus == "brush")
+                    {
+                        CheckingToolActive("powder");
+                        AllFingerZoneChecked();
+                        // A finished brush stage had swept every zone the powder replay opened.
+                        foreach (var fpTool in m_toolFingerprinting.AllToolColliders)
+                        {
+                            fpTool.SetActive(false);
+                        }
+                    }
                     CheckingToolActive(prevStatus);
                     AllFingerZoneChecked();
+                    m_isRestoring = false;
                 }
             }
         }
@@ -120,6 +133,13 @@ namespace Assets.Scripts.Core.Fingerprinting
             if (m_toolFingerprinting != null)
             {
                 Destroy(m_toolFingerprinting.gameObject);
+            }
+
+            ActiveToolId = string.Empty;
+            m_spriteMaskList.Clear();
+            foreach (Transform mask in m_maskHolder.transform)
+            {
+                Destroy(mask.gameObject);
             }
         }
         #endregion Public methods
@@ -178,7 +198,14 @@ namespace Assets.Scripts.Core.Fingerprinting
                 break;
                 case "brush":
                     m_toolFingerprinting.DirtyFingerprinting.gameObject.SetActive(false);
-                    BrushFly();
+                    if (m_isRestoring)
+                    {
+                        Singleton<ApplicationContainer>.Instance.UIController.IngamePanel.BrushFPButton.gameObject.SetActive(true);
+                    }
+                    else
+                    {
+                        BrushFly();
+                    }
 
                     // Tutorial step 213 closes and step 214 opens only the first time; both keys
                     // are written so later runs skip this block.
