@@ -19,6 +19,8 @@ namespace Assets.Scripts.Core.Level
 
         private List<CardStack> m_stacks = new List<CardStack>();
 
+        private List<Card> m_droppingCards = new List<Card>();
+
         #endregion Fields
 
         #region Properties
@@ -50,6 +52,12 @@ namespace Assets.Scripts.Core.Level
             // Coroutines are stopped first so no running move touches a card destroyed below.
             StopAllCoroutines();
 
+            foreach (var dropping in m_droppingCards)
+            {
+                Destroy(dropping.gameObject);
+            }
+            m_droppingCards.Clear();
+
             foreach (var stack in m_stacks)
             {
                 stack.Destroy();
@@ -65,9 +73,9 @@ namespace Assets.Scripts.Core.Level
             var card = m_stacks[sourseStack].PopTop();
             m_stacks[destinationStack].PushTop(card);
 
-            // Uses the new count minus one: with 3 cards after the push, the card sits two shifts
+            // Uses the new count: with 3 cards after the push, the card sits three shifts
             // from the anchor.
-            var endPosition = m_stackAnchores[destinationStack].localPosition + Singleton<ApplicationContainer>.Instance.GlobalConst.STACK_SHIFT * (m_stacks[destinationStack].Count - 1) * Singleton<ApplicationContainer>.Instance.GlobalConst.CARD_THICKNESS;
+            var endPosition = m_stackAnchores[destinationStack].localPosition + Singleton<ApplicationContainer>.Instance.GlobalConst.STACK_SHIFT * m_stacks[destinationStack].Count * Singleton<ApplicationContainer>.Instance.GlobalConst.CARD_THICKNESS;
             var middlePosition = endPosition + new Vector3(0, 0, -1);
             // The Bezier control points go 4 and 8 units below the lower of the start and end
             // depths, so the card passes in front of both stacks.
@@ -139,9 +147,11 @@ namespace Assets.Scripts.Core.Level
 
             // The card drops 5 units below its stack's anchor and is destroyed when the move ends.
             var posFall = m_stackAnchores[sourseStack].localPosition + new Vector3(0, -5f, 0);
+            m_droppingCards.Add(card);
 
             StartCoroutine(Singleton<ApplicationContainer>.Instance.Utility.TransformAnimation.SinusMove(card.transform, card.transform.localPosition, posFall, Singleton<ApplicationContainer>.Instance.GlobalConst.CARD_SHIFT_DURATION, () =>
             {
+                m_droppingCards.Remove(card);
                 Destroy(card.gameObject);
             }));
         }
