@@ -193,6 +193,8 @@ namespace Assets.Scripts.Core.Level.Associations
         {
             base.OnRestart();
             m_objectiveSprite = null;
+            m_currentScore = 0;
+            m_scoreBoneseFactor = 1;
 
             Singleton<ApplicationContainer>.Instance.EventHolder.OnDestroyItem();
             Singleton<ApplicationContainer>.Instance.EventHolder.OnLevelStart(ur);
@@ -209,12 +211,14 @@ namespace Assets.Scripts.Core.Level.Associations
             // order in which CalculateObjectiveItems shows silhouettes.
             int backIndex = m_objectives.Count - 1;//index component on which begin highlight
             List<List<Associations_Element>> instants;
+            if (backIndex < 0)
+                return null;
 
             // Find hintable item
             bool isNotValid;
             // This loop stops at the first objective whose components are all available to the
-            // player and not targeted or held by the bot. It has no lower bound on backIndex, so
-            // there must always be at least one such objective when it is called.
+            // player and not targeted or held by the bot, or once the first objective is checked.
+            // When none qualifies, null is returned and no item is hinted.
             do
             {
                 isNotValid = true;
@@ -235,7 +239,9 @@ namespace Assets.Scripts.Core.Level.Associations
                     }
                 }
                 backIndex--;
-            } while (!isNotValid);
+            } while (!isNotValid && backIndex >= 0);
+            if (!isNotValid)
+                return null;
             
             //Hightlite items  
             for (int pNumber = 0; pNumber < instants.Count; pNumber++)
@@ -316,6 +322,8 @@ namespace Assets.Scripts.Core.Level.Associations
             List<List<Associations_Element>> instants;
             List<LevelItem> result = new List<LevelItem>();
             int backIndex = m_objectives.Count - 1;
+            if (backIndex < 0)
+                return result;
           
             // Find hintable item
             bool isNotValid;
@@ -339,7 +347,9 @@ namespace Assets.Scripts.Core.Level.Associations
                     }
                 }
                 backIndex--;
-            } while (!isNotValid);
+            } while (!isNotValid && backIndex >= 0);
+            if (!isNotValid)
+                return result;
 
             //Select first simple for bot
             for (int pNumber = 0; pNumber < instants.Count; pNumber++)
@@ -550,9 +560,8 @@ namespace Assets.Scripts.Core.Level.Associations
             if (child == null)
                 return false;
 
-            // Raised before the animations start and cleared only on the path that moves the item
-            // to a silhouette. A combined item that is not a current objective leaves this flag
-            // set.
+            // Raised before the animations start and cleared once the combined item either moves
+            // to a silhouette or is sent back into the scene.
             m_animationInProgress = true;
             activeItems[0].Combine(delegate
             {
@@ -596,6 +605,9 @@ namespace Assets.Scripts.Core.Level.Associations
                     else
                     {
                         newItem.IsMatchItem = false;
+                        m_animationInProgress = false;
+                        if (m_isTimeOver)
+                            CheckComplete();
                         Vector3 randomPosition = m_builder.GetRandomPosition(newItem.transform.localPosition.z);
 
                         newItem.MoveTo(randomPosition, null, Singleton<ApplicationContainer>.Instance.GlobalConst.MOVE_AND_ROTATE_DURATION);
@@ -712,12 +724,18 @@ namespace Assets.Scripts.Core.Level.Associations
             if (m_instants.Count == 0)
                 return;
             // The index is chosen before the one-second delay. If a combine shrinks m_instants
-            // during that time, the index can point past the end of the list.
+            // during that time, a new index is picked.
             int randomIndex = UnityEngine.Random.Range(0, m_instants.Count);
 
             m_timeRundomMove.Init(1, delegate
             {
                 LevelItem randomItem = null;
+                if (randomIndex >= m_instants.Count)
+                {
+                    if (m_instants.Count == 0)
+                        return;
+                    randomIndex = UnityEngine.Random.Range(0, m_instants.Count);
+                }
                 randomItem = m_instants[randomIndex];
 
                 Vector3 randomPosition = new Vector3(UnityEngine.Random.Range(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x + 1, Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x - 1),
