@@ -222,6 +222,8 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			base.OnRestart();
 			// Cleared so CalculateObjectiveItems starts a fresh list for the rebuilt level.
 			m_objectiveSprite = null;
+			m_currentScore = 0;
+			m_scoreBoneseFactor = 1;
 			ApplicationContainer.Instance.EventHolder.OnDestroyItem();
 			ApplicationContainer.Instance.EventHolder.OnLevelStart(ur);
 			StartLevel();
@@ -584,6 +586,10 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			m_timeRundomMove.Init(1f, delegate
 			{
 				Associations_Element associations_Element = null;
+				if (m_instants.Count == 0)
+				{
+					return;
+				}
 				int index = Random.Range(0, m_instants.Count);
 				associations_Element = m_instants[index];
 				Vector3 position = new Vector3(Random.Range(ApplicationContainer.Instance.ScrenMinPoint.x + 1f, ApplicationContainer.Instance.ScrenMaxPoint.x - 1f), Random.Range(ApplicationContainer.Instance.ScrenMinPoint.y + 1f, ApplicationContainer.Instance.ScrenMaxPoint.y - 1f), associations_Element.transform.localPosition.z);
