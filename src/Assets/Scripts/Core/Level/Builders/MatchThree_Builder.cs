@@ -360,8 +360,9 @@ namespace Assets.Scripts.Core.Level.Builders
 						// The piece is placed in the grid before the match check so the analyzer
 						// sees it; on a match the color is rolled again and the loop repeats.
 						// Earlier rows and columns are already set, so only matches with pieces
-						// placed before it can trigger this. With one level color and enough
-						// neighbors this loop never ends.
+						// placed before it can trigger this. Each color index is tried at most once;
+						// if every one of them matches, the last one rolled is kept.
+						List<int> triedColors = new List<int>();
 						do
 						{
 							tempGo.CurrentMatchThreeType = tempType;
@@ -377,7 +378,15 @@ namespace Assets.Scripts.Core.Level.Builders
 							// a starting match.
 							if (allMatches.Count >= 3)
 							{
-								randomColor = UnityEngine.Random.Range(0, levelColors.Count());
+								triedColors.Add(randomColor);
+								if (triedColors.Count >= levelColors.Count())
+								{
+									break;
+								}
+								do
+								{
+									randomColor = UnityEngine.Random.Range(0, levelColors.Count());
+								} while (triedColors.Contains(randomColor));
 								path = Enum.GetName(typeof(MatchThreeElementType), levelColors[randomColor]);
 								tempType = (MatchThreeElementType)Enum.Parse(typeof(MatchThreeElementType), path);
 
@@ -926,13 +935,12 @@ namespace Assets.Scripts.Core.Level.Builders
 
         /// <summary>
         /// Returns placeCount distinct random indexes into non-null entries. It spins forever when
-        /// fewer free cells remain than asked for. The zero-filled result array also stops index 0
-        /// being picked after the first slot.
+        /// fewer free cells remain than asked for. Unfilled slots of the result array hold -1.
         /// </summary>
         int[] ChoicePlaceForBoost(List<MatchThreeCell> placeForBoosts, int placeCount)
         {
             List<MatchThreeCell> tempList = new List<MatchThreeCell>(placeForBoosts);
-            int[] tempArray = new int[placeCount];
+            int[] tempArray = Enumerable.Repeat(-1, placeCount).ToArray();
 
             for (int i = 0; i < placeCount; i++)
             {
