@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Assets.Scripts.Core.Level.Pepline;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.Level;
@@ -24,6 +25,7 @@ namespace Assets.Scripts.Core.Level.Builders
         private Func<Sprite> GetBack;
         private int m_colorCount = 0;
         private Color32 m_prevColor;
+        private HashSet<string> m_usedColors = new HashSet<string>();
 
 #region Public
 
@@ -57,7 +59,7 @@ namespace Assets.Scripts.Core.Level.Builders
                     parseLine = m_currentLevelModel.ItemsPepline[i][j].Split(':');
                     // A cell that fails to parse leaves pepletsType at 0 and becomes a type-0
                     // piece; only a parsed negative value marks an empty cell.
-                    float.TryParse(parseLine[0], out pepletsType);
+                    float.TryParse(parseLine[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pepletsType);
                     
                     if (pepletsType < 0)//если пепплетса нет но идем дальше
                     {
@@ -74,10 +76,9 @@ namespace Assets.Scripts.Core.Level.Builders
                     pepItem = GameObject.Instantiate(pepletsObject[typePepline], transform).GetComponent<PeplineItem>();
                     if (color >= 0)
                     {
-                        // The count rises only when the colour differs from the previous coloured
-                        // piece, so it counts runs of colour rather than distinct colours: red,
-                        // blue, red gives 3.
-                        if (m_prevColor.ToString() != ApplicationContainer.Instance.GlobalConst.COLORS[color].ToString())
+                        // The count rises only for a colour not seen before, so it counts
+                        // distinct colours: red, blue, red gives 2.
+                        if (m_usedColors.Add(ApplicationContainer.Instance.GlobalConst.COLORS[color].ToString()))
                         {
                             m_colorCount++;
                             m_prevColor = ApplicationContainer.Instance.GlobalConst.COLORS[color];
