@@ -42,6 +42,8 @@ namespace Assets.Scripts.Core.Level.HO
         private float m_bombDeativationDuration = 1f;
 
         private float m_startZ;
+
+        private bool m_isCristalFound = false;
         #endregion
 
         #region PUBLIC PARAMS
@@ -78,6 +80,10 @@ namespace Assets.Scripts.Core.Level.HO
         {
             if(m_currentType == ElementType.Cristal)
             {
+                if (m_isCristalFound)
+                    return;
+                m_isCristalFound = true;
+
                 ApplicationContainer.Instance.AudioController.PlaySound("ho/crystal_find_1");
                 ApplicationContainer.Instance.EventHolder.OnCristalFaund();
 
