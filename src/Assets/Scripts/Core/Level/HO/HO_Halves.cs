@@ -180,9 +180,8 @@ namespace Assets.Scripts.Core.Level.HO
                 }
                 else
                 {
-                    // This branch has no null check, so it relies on m_oscillation_2 being set
-                    // whenever m_isActive_2 is true.
-                    StopCoroutine(m_oscillation_2);
+                    // The handle may already be cleared while m_isActive_2 is still true.
+                    if (m_oscillation_2 != null) StopCoroutine(m_oscillation_2);
                     m_oscillation_2 = null;
                 }
             }
@@ -192,11 +191,12 @@ namespace Assets.Scripts.Core.Level.HO
                 // Pulling the whole piece 20 units toward the camera on z keeps the matched halves
                 // drawn above other items while they meet and fall.
                 transform.localPosition = new Vector3(transform.localPosition.x,transform.localPosition.y,transform.localPosition.z - 20);
+                m_isMatchItem = true;
                 IsActive = true;
                 // Both wobbles are stopped before the rotate and move coroutines start, so neither
                 // wobble fights the tween over localPosition.
-                StopCoroutine(m_oscillation_1);
-                StopCoroutine(m_oscillation_2);
+                if (m_oscillation_1 != null) StopCoroutine(m_oscillation_1);
+                if (m_oscillation_2 != null) StopCoroutine(m_oscillation_2);
                 m_oscillation_1 = null;
                 m_oscillation_2 = null;
                 
@@ -253,6 +253,8 @@ namespace Assets.Scripts.Core.Level.HO
             IsActive = false;
             IsActiveByBot = false;
             IsActiveByBotCard = false;
+            m_isActive_1 = false;
+            m_isActive_2 = false;
 
             if ((object)m_oscillation_1!=null)
             {
@@ -320,7 +322,7 @@ namespace Assets.Scripts.Core.Level.HO
                 }
                 else
                 {
-                    StopCoroutine(m_oscillation_2);
+                    if (m_oscillation_2 != null) StopCoroutine(m_oscillation_2);
                     m_oscillation_2 = null;
                 }
             }
