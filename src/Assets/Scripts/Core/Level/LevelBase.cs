@@ -121,7 +121,7 @@ namespace Assets.Scripts.Core.Level
                     // The stored score carries the bonus sub-level index in its first decimal
                     // place (see the final SetScore). For example, 1234.2 gives 1234.2 - 1234 =
                     // 0.2, and 0.2 * 10 rounds to index 2.
-                    float tempIndex = score - Mathf.RoundToInt(score);
+                    float tempIndex = score - Mathf.FloorToInt(score);
 
                     tempIndex *= 10;
                     // Throws if no sub-level has that index, because Find then returns null.
