@@ -529,13 +529,14 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 {
                     m_movesCount = Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_TIMELESS_MOVES_COUNT - m_movesCount;
                     MovesToScore();
+                    m_scoreLevelComplete = m_score;
                 }
                 else
                 {
+                    m_scoreLevelComplete = m_score;
                     MovesToScoreLevelComplete();
                 }
                 ur.BotScore.Sort((a, b) => b.Value - a.Value);
-                m_scoreLevelComplete = m_score;
             }
             // Stars come from comparing m_score against ur.TotalScore scaled by the two-star and
             // three-star factors. Both comparisons are strict, so a score exactly equal to a
