@@ -158,6 +158,15 @@ namespace Assets.Scripts.Core.Level.MatchThree
                         }
                     }
                 }
+                if (tempCellList.Count() == 0)
+                {
+                    yield return new WaitForSeconds(0.5f);
+                    m_needLastBombing = false;
+                    MatchThreeLineModel.LastBombing = false;
+                    m_onComplete = true;
+                    MoveEnd();
+                    yield break;
+                }
                 // Each step uses up one move and one candidate cell. The step's cell is taken out
                 // of the list so it can never receive two bombs.
                 while (m_movesCount > 0 && tempCellList.Count() > 0)
