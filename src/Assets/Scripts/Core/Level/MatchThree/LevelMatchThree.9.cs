@@ -619,7 +619,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 m_fieldCellsArray[matchThreeCell.Row, matchThreeCell.Column + 1].CellModel.ItemOnCell != null)
             {
                 if (m_fieldCellsArray[matchThreeCell.Row, matchThreeCell.Column + 1].CellModel.ItemOnCell.IsItemColor == matchItemColor 
-                    || m_fieldCellsArray[matchThreeCell.Row - 1, matchThreeCell.Column].CellModel.ItemOnCell.IsItemColor == matchItemColor)
+                    || (matchThreeCell.Row > 0 && m_fieldCellsArray[matchThreeCell.Row - 1, matchThreeCell.Column] != null &&
+                        m_fieldCellsArray[matchThreeCell.Row - 1, matchThreeCell.Column].CellModel.ItemOnCell != null &&
+                        m_fieldCellsArray[matchThreeCell.Row - 1, matchThreeCell.Column].CellModel.ItemOnCell.IsItemColor == matchItemColor))
                 {
                     return add = false;
                 }
@@ -630,7 +632,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 m_fieldCellsArray[matchThreeCell.Row, matchThreeCell.Column - 1].CellModel.ItemOnCell != null)
             {
                 if (m_fieldCellsArray[matchThreeCell.Row, matchThreeCell.Column - 1].CellModel.ItemOnCell.IsItemColor == matchItemColor 
-                    || m_fieldCellsArray[matchThreeCell.Row - 1 , matchThreeCell.Column].CellModel.ItemOnCell.IsItemColor == matchItemColor)
+                    || (matchThreeCell.Row > 0 && m_fieldCellsArray[matchThreeCell.Row - 1, matchThreeCell.Column] != null &&
+                        m_fieldCellsArray[matchThreeCell.Row - 1, matchThreeCell.Column].CellModel.ItemOnCell != null &&
+                        m_fieldCellsArray[matchThreeCell.Row - 1 , matchThreeCell.Column].CellModel.ItemOnCell.IsItemColor == matchItemColor))
                 {
                     return add = false;
                 }
