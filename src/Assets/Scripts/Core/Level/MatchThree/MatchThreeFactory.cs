@@ -53,13 +53,13 @@ namespace Assets.Scripts.Core.Level.MatchThree
 
 		/// <summary>
 		/// Scans down from the row below the spawner and stops at the first missing or non-empty
-		/// cell, so only the unbroken empty run counts. The loop ends at rowsCount - 1, so the last
-		/// row is never a target. Example: spawner row 2, rows 3-5 empty, row 6 filled gives row 5.
+		/// cell, so only the unbroken empty run counts. The loop runs through the last row, so the last
+		/// row can be a target. Example: spawner row 2, rows 3-5 empty, row 6 filled gives row 5.
 		/// </summary>
 		private void FactoryAction(MatchThreeCell currentFactory, int needNewAnchor)
 		{
 			MatchThreeCell tempCell = null;
-			for (int i = currentFactory.Row + 1; i < m_currentLevelModel.rowsCount - 1; i++)
+			for (int i = currentFactory.Row + 1; i < m_currentLevelModel.rowsCount; i++)
 			{
 				if (m_tilesArray[i, currentFactory.Column] != null && m_tilesArray[i, currentFactory.Column].CellModel.CellType == TypeOfCell.Cell_Emty)
 				{
