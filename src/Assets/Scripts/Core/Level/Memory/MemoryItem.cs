@@ -33,6 +33,7 @@ namespace Assets.Scripts.Core.Level.Memory
         
         public void UnActive()
         {
+            ApplicationContainer.Instance.EventHolder.OnShowHidBlock(true);
             ApplicationContainer.Instance.AudioController.PlaySound("ho/activate_4");
             RotateTo(Vector3.zero, 0.4f, delegate
             {
@@ -71,8 +72,8 @@ namespace Assets.Scripts.Core.Level.Memory
                 RotateTo(new Vector3(180,0,0), 0.4f, delegate
                 {
                     m_isActive = true;
-                    ApplicationContainer.Instance.EventHolder.OnItemActive(this);
                     ApplicationContainer.Instance.EventHolder.OnShowHidBlock(false);
+                    ApplicationContainer.Instance.EventHolder.OnItemActive(this);
                 });
             }
             else
