@@ -82,6 +82,8 @@ namespace Assets.Scripts.Core.Level.Outsider
             this.m_useAvatarReplacement = ur.Type != "outsiderHard";
             this.m_wrongAnsvers = 0;
             this.m_bonuseScore = Singleton<ApplicationContainer>.Instance.GlobalConst.BONUS_SCORE;
+            this.m_currentScore = 0;
+            this.m_scoreBoneseFactor = 1;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnShowLoadingScreen(null);
             this.m_builder.Build(ur, this.m_outsiderSlots, this.m_sprites, this.m_levelItemObj, ref this.m_outsiderItems, this.m_cardPrefab, this.m_cardsController);
             Singleton<ApplicationContainer>.Instance.EventHolder.OnBuildLevelComplite();
