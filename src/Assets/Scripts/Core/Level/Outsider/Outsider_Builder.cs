@@ -268,20 +268,23 @@ namespace Assets.Scripts.Core.Level.Outsider
             {
                 int objectiveIndex;
                 List<Vector2Int> ansvers;
+                bool canAvoidRepeat = Enumerable.Range(0, objectives.Length).Any(k => !usedObjectives.Contains(k)
+                    && FindAnsvers(pool, new List<Vector2Int>(objectives[k])).Count == 1
+                    && FindAnsvers(pool, new List<Vector2Int>(objectives[k]))[0] != prevAnsver);
 
                 do
                 {
                     // Stepping 10 to 29 places from the last index moves the pick away from the
                     // previous card; the loop has no cap on attempts, so it only ends if an unused
-                    // objective with exactly one answer, different from the last card's, remains.
+                    // objective with exactly one answer remains.
                     objectiveIndex = (randomOffset + UnityEngine.Random.Range(10, 30)) % objectives.Length;
                     ansvers = FindAnsvers(pool, new List<Vector2Int>(objectives[objectiveIndex]));
                     randomOffset = objectiveIndex;
 
                     // A card is kept only if its objective is unused, exactly one pool piece
                     // shares neither shape nor colour with it, and that piece differs from the
-                    // previous card's answer, so two cards in a row never have the same answer.
-                    checkFlag = !usedObjectives.Contains(objectiveIndex) && ansvers.Count == 1 && ansvers[0] != prevAnsver;
+                    // previous card's answer unless no unused objective allows that.
+                    checkFlag = !usedObjectives.Contains(objectiveIndex) && ansvers.Count == 1 && (ansvers[0] != prevAnsver || !canAvoidRepeat);
                 }
                 while (!checkFlag);
 
