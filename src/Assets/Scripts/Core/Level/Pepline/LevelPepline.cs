@@ -65,9 +65,8 @@ namespace Assets.Scripts.Core.Level.Pepline
             {
                 if (item.IsMix)
                 {
-                    // Mix items are appended and the list is never cleared here, so OnRestart and
-                    // repeated builds add them again and the check loops visit them more than
-                    // once.
+                    // Mix items are appended and the list is never cleared here, so repeated
+                    // builds add them again and the check loops visit them more than once.
                     m_CheckItems.Add(item);
                 }
             }
@@ -95,6 +94,7 @@ namespace Assets.Scripts.Core.Level.Pepline
             m_builder.Build(m_currentLevelModel, m_peplitesObject, m_fieldParent.transform, m_fildLogic, m_startItems, m_fishItems, GetSprite);
             Singleton<ApplicationContainer>.Instance.EventHolder.OnBuildLevelComplite();
 
+            m_CheckItems.Clear();
             foreach (var item in m_fildLogic)
             {
                 if (item.IsMix)
@@ -264,6 +264,8 @@ namespace Assets.Scripts.Core.Level.Pepline
 
         private void CheckFinish(PeplineItem item, bool flag)
         {
+            if (m_isWin) return;
+
             // The win is declared only when every finish has reported true; one false or missing
             // report keeps waiting.
             m_fishItems[item] = flag;
