@@ -60,11 +60,11 @@ namespace Assets.Scripts.Core.Level
         public void Initialize()
         {
             DontDestroyOnLoad(gameObject);
-            InitEvents();
             // The dictionaries are built only on the first call. Later calls keep the existing
             // maps.
             if (m_itemsDictionary == null)
             {
+                InitEvents();
                 m_starBuildingProgress = new StarBuildingProgress();
                 m_starBuildingModels = m_starBuildingProgress.StarBuildingModels;
                 m_itemsDictionary = new Dictionary<string, List<StarBuildingItem>>();
@@ -541,11 +541,11 @@ namespace Assets.Scripts.Core.Level
             {
                 float tempPos = endScroll.transform.position.x * -1;
 
-                if (tempPos > 0 && tempPos > m_leftBorder)
+                if (tempPos > 0 && tempPos > m_rightBorder)
                 {
                     tempPos = m_rightBorder;
                 }
-                else if (tempPos < 0 && tempPos < m_rightBorder)
+                else if (tempPos < 0 && tempPos < m_leftBorder)
                 {
                     tempPos = m_leftBorder;
                 }
