@@ -22,7 +22,7 @@ namespace Assets.Scripts.Core.Level.ToolsInspection
 
         public void Initialize(GameObject inspectObject)
         {
-            // This handler is added on every Initialize call and is never removed here, so calling
+            // This handler is added on every Initialize call and is only removed on destroy, so calling
             // Initialize twice makes AllHotSpotInspected run twice per event.
             Singleton<ApplicationContainer>.Instance.EventHolder.OnAllHotSpotInspectedEvent += AllHotSpotInspected;
             foreach (var tool in Tools)
@@ -61,6 +61,11 @@ namespace Assets.Scripts.Core.Level.ToolsInspection
                 }
             }
             Singleton<ApplicationContainer>.Instance.EventHolder.OnAllToolsInspected();
+        }
+
+        private void OnDestroy()
+        {
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnAllHotSpotInspectedEvent -= AllHotSpotInspected;
         }
     }
 }
