@@ -35,8 +35,13 @@ namespace Assets.Scripts.Core.Level.TutorialCore
         {
             m_isActive = true;
             m_levelTutorialData = data;
-            // An instance already on screen is reused. Its previous objects are replaced without
-            // being restored.
+            // An instance already on screen is closed first, so its previous objects are
+            // restored before the new step is shown.
+            if (m_levelTutorial != null)
+            {
+                m_levelTutorial.CloseTutorial();
+                m_levelTutorial = null;
+            }
             if (m_levelTutorial == null)
             {
                 m_levelTutorial = Instantiate(m_levelTutorialObject).GetComponent<Tutorial>();
