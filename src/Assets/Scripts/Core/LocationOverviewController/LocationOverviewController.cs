@@ -107,6 +107,7 @@ namespace Assets.Scripts.Core.LocationOverviewController
                         {
                             ApplicationContainer.Instance.EventHolder.OnSetActivateButton(-1, false);
                             ApplicationContainer.Instance.EventHolder.OnSetActivateButton(1, false);
+                            m_hintedObject = tool.gameObject;
                             ScrollLocation(endObject: tool.gameObject, OnFinish: HintForAutoScroll);
                         }
                         else
@@ -172,11 +173,11 @@ namespace Assets.Scripts.Core.LocationOverviewController
                     // The view moves opposite to the object's world x so the object lands near the
                     // centre; targets beyond a border are clamped to that border.
                     float tempNumber = endObject.transform.position.x * -1.0f;
-                    if (tempNumber > 0 && tempNumber > m_leftBorder)
+                    if (tempNumber > 0 && tempNumber > m_rightBorder)
                     {
                         tempNumber = m_rightBorder;
                     }
-                    else if (tempNumber < 0 && tempNumber < m_rightBorder)
+                    else if (tempNumber < 0 && tempNumber < m_leftBorder)
                     { 
                         tempNumber = m_leftBorder;
                     }
