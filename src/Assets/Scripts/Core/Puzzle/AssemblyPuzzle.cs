@@ -189,7 +189,8 @@ namespace Assets.Scripts.Core.Puzzle
             {
                 if (!tile.IsPlased)
                 {
-                    RelocateTile(tile, tile.TruePosition, Vector3.one);
+                    m_isHintInProgress = true;
+                    RelocateTile(tile, tile.TruePosition, Vector3.one, () => m_isHintInProgress = false);
                     return;
                 }
             }
