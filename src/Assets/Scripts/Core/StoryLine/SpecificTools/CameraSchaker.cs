@@ -13,6 +13,7 @@ namespace Assets.Scripts.Core.StoryLine.SpecificTools
         public float m_amplitude = 0.1f;
         public float m_duration = 0.01f;
         private Coroutine m_movingHandler;
+        private Vector3 m_center;
 
         private Transform m_cameraLocal;
         private bool m_isActive;
@@ -49,10 +50,14 @@ namespace Assets.Scripts.Core.StoryLine.SpecificTools
         public void SetActiveVibration(bool value)
         {
             m_isActive = value;
-            // StopAllCoroutines also halts the in-flight SinusMove steps, so a stop can leave the
-            // camera off its center.
+            // StopAllCoroutines also halts the in-flight SinusMove steps, so the camera is put
+            // back on its center.
             if (m_movingHandler != null)
+            {
                 StopAllCoroutines();
+                m_cameraLocal.localPosition = m_center;
+                m_movingHandler = null;
+            }
             //Shake it!
             if (value)
             {
@@ -65,6 +70,7 @@ namespace Assets.Scripts.Core.StoryLine.SpecificTools
             // The center is captured once, so moving the camera while shaking is undone on every
             // swing back.
             Vector3 center = m_cameraLocal.localPosition;
+            m_center = center;
 
             while (m_isActive)
             {
