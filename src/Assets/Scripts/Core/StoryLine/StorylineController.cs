@@ -579,8 +579,8 @@ namespace Assets.Scripts.Core.Storyline
             string firstAdded;
 
             m_questChain = ApplicationContainer.Instance.DataBaseHolder.FileManager.ReadQuestChainXML(CurrentChapterID, out firstAdded);
-            // firstAdded names the root quest of the chain; it is reopened only when nothing is
-            // open, which also covers a chain whose quests are all completed.
+            // firstAdded names the root quest of the chain; it is opened only when nothing is
+            // open and the root quest is not already completed.
             m_first = m_questChain[firstAdded];
             foreach (IQuest each in m_questChain.Values)
             {
@@ -594,7 +594,7 @@ namespace Assets.Scripts.Core.Storyline
                         break;
                 }
             }
-            if (m_openedQuests.Count == 0)
+            if (m_openedQuests.Count == 0 && !m_first.IsComplete)
             {
                 OpenQuest(m_first);
             }
@@ -1038,6 +1038,10 @@ namespace Assets.Scripts.Core.Storyline
                 {
                     LoadExaminationMinagame(m_currentMinigame);
                 }
+                else
+                {
+                    m_dialogConditionActive = false;
+                }
             }
             else
             {
@@ -1323,14 +1327,14 @@ namespace Assets.Scripts.Core.Storyline
             {
                 Destroy(m_dialogZoom);
             }
+            m_dialogZoomKey = string.Empty;
             m_dialogZoomParent.gameObject.SetActive(false);
         }
 
         private void InstantZoom(string key)
         {
-            // Repeating the current zoom key leaves the existing zoom as it is; DisableZoom hides
-            // the parent without clearing the key, so the same key shown again after a close does
-            // not reactivate it.
+            // Repeating the current zoom key leaves the existing zoom as it is; DisableZoom clears
+            // the key, so the same key shown again after a close rebuilds the zoom.
             if (key != m_dialogZoomKey)
             {
                 string namePrefab = GetNamePrefabZoom(key);
