@@ -171,7 +171,7 @@ namespace Assets.Scripts.System.DataBase.Models.Level
                     {
                         if (levelModelSub.Type == "matchthree")
                         {
-                            levelModelSub.ModelForMatchTree = m_matchesMarkup.Find(el => el.LevelNumber == levelModel.LevelNumber);
+                            levelModelSub.ModelForMatchTree = m_matchesMarkup.Find(el => el.LevelNumber == levelModelSub.LevelNumber);
                         }
                     }
                 }
