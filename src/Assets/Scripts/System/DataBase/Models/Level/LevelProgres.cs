@@ -188,14 +188,14 @@ namespace Assets.Scripts.System.DataBase.Models.Level
 			if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey
 				(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 13))
 			{
-				countFragment = m_starCount / m_starCount;
+				countFragment = m_starCount > 0 ? 1 : 0;
 			}
 			else
 			{
-				countFragment = m_starCount / m_priceMirrorFragment;
+				countFragment = m_starCount / PriceFragmentMirror;
 			}
-			// The cost uses PriceFragmentMirror, which depends on the chapter, while the count
-			// above divides by the base price.
+			// The cost uses PriceFragmentMirror, which depends on the chapter, as does the count
+			// above.
 			m_starCount = m_starCount - PriceFragmentMirror * countFragment;
 			SetStars(m_starCount);
 		}
