@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -781,12 +782,12 @@ namespace Assets.Scripts.System.DataBase.Tools
             { int.TryParse(node.Attributes.GetNamedItem("countOfLeaves").Value, out tempCount); model.CountOfLeaves = tempCount; }
 
             if (node.Attributes.GetNamedItem("speed") != null)
-            { float.TryParse(node.Attributes.GetNamedItem("speed").Value, out tempFloat); model.Speed = tempFloat; }
+            { float.TryParse(node.Attributes.GetNamedItem("speed").Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tempFloat); model.Speed = tempFloat; }
             if (node.Attributes.GetNamedItem("botSpeed") != null)
-            { float.TryParse(node.Attributes.GetNamedItem("botSpeed").Value, out tempFloat); model.BotSpeed = tempFloat; }
+            { float.TryParse(node.Attributes.GetNamedItem("botSpeed").Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tempFloat); model.BotSpeed = tempFloat; }
 
             if (node.Attributes.GetNamedItem("botWaitTime") != null)
-            { float.TryParse(node.Attributes.GetNamedItem("botWaitTime").Value, out tempFloat); model.BotWaitTime = tempFloat; }
+            { float.TryParse(node.Attributes.GetNamedItem("botWaitTime").Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tempFloat); model.BotWaitTime = tempFloat; }
 
             if (node.Attributes.GetNamedItem("botFighter") != null)
             { int.TryParse(node.Attributes.GetNamedItem("botFighter").Value, out tempCount); model.BotFighter = tempCount; }
@@ -946,7 +947,7 @@ namespace Assets.Scripts.System.DataBase.Tools
                     // Sprite.Create fail.
                     Texture2D SplashTexture = new Texture2D(1920, 1080);
                     // Every file in the folder is loaded as an image, whatever its extension.
-                    using (FileStream fs = File.Open(file, FileMode.Open))
+                    using (FileStream fs = File.Open(file, FileMode.Open, FileAccess.Read))
                     {
                         BinaryReader br = new BinaryReader(fs);
                         SplashTexture.LoadImage(br.ReadBytes((int)fs.Length));
@@ -1177,14 +1178,14 @@ namespace Assets.Scripts.System.DataBase.Tools
                 if (node.Attributes.GetNamedItem("endPosition") != null)
                 {
                     string[] temp = node.Attributes.GetNamedItem("endPosition").Value.Split(',');
-                    Vector2 v = new Vector2(float.Parse(temp[0]) / 10, float.Parse(temp[1]) / 10);
+                    Vector2 v = new Vector2(float.Parse(temp[0], CultureInfo.InvariantCulture) / 10, float.Parse(temp[1], CultureInfo.InvariantCulture) / 10);
                     model.CameraEndPosition = v;
                 }
                 if (node.Attributes.GetNamedItem("duration") != null)
                 {
-                    // float.Parse follows the current culture, so a "," decimal separator may
-                    // change the result.
-                    model.CameraMoveDuration = float.Parse(node.Attributes.GetNamedItem("duration").Value);
+                    // float.Parse uses the invariant culture, so "." is always the decimal
+                    // separator.
+                    model.CameraMoveDuration = float.Parse(node.Attributes.GetNamedItem("duration").Value, CultureInfo.InvariantCulture);
                 }
                 tempActions.Add(model);
             }
