@@ -47,15 +47,17 @@ namespace Assets.Scripts.System.Tools
 
             if (m_animationEventHolder != null)
             {
-                // A new lambda is added on each enable and never removed, so each enable adds
-                // another sound handler.
-                m_animationEventHolder.OnPlaySound += () =>
-                {
-                    if (m_soundClip != null)
-                    {
-                        ApplicationContainer.Instance.AudioController.PlaySound(m_soundClip);
-                    }
-                };
+                // The sound handler is added on each enable and removed on disable.
+                m_animationEventHolder.OnPlaySound -= PlaySoundClip;
+                m_animationEventHolder.OnPlaySound += PlaySoundClip;
+            }
+        }
+
+        private void PlaySoundClip()
+        {
+            if (m_soundClip != null)
+            {
+                ApplicationContainer.Instance.AudioController.PlaySound(m_soundClip);
             }
         }
 
@@ -63,6 +65,10 @@ namespace Assets.Scripts.System.Tools
         {
             StopAmbient();
             UnInitEvent();
+            if (m_animationEventHolder != null)
+            {
+                m_animationEventHolder.OnPlaySound -= PlaySoundClip;
+            }
         }
 
 
@@ -112,15 +118,14 @@ namespace Assets.Scripts.System.Tools
             if (endObject != null)
             {
                 // The target's world x is negated so the backdrop shifts the object toward the
-                // centre, then it is snapped to a limit when it passes one. The sign tests here
-                // compare against the opposite limits.
+                // centre, then it is snapped to a limit when it passes one.
                 var newX = endObject.transform.position.x * -1;
                 
-                if (newX > 0 && newX > m_leftBorder)
+                if (newX > 0 && newX > m_rightBorder)
                 {
                     newX = m_rightBorder;
                 }
-                else if (newX < 0 && newX < m_rightBorder)
+                else if (newX < 0 && newX < m_leftBorder)
                 {
                     newX = m_leftBorder;
                 }
