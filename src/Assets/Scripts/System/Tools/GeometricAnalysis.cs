@@ -74,9 +74,9 @@ namespace Assets.Scripts.System.Tools
             float d = pAx - coef * pAy;
             float xis = coef * yis + d;
 
-            // Both ends are inclusive, so a ray passing exactly through a vertex is counted once
-            // for each edge meeting there.
-            if (pAy <= yis && pBy >= yis && Mathf.Min(begin, end) <= xis && Mathf.Max(begin, end) >= xis)
+            // The lower end is inclusive and the upper end exclusive, so a ray passing exactly
+            // through a vertex is counted once when the edges meeting there lie on opposite sides.
+            if (pAy <= yis && pBy > yis && Mathf.Min(begin, end) <= xis && Mathf.Max(begin, end) >= xis)
             {
                 x = xis;
                 return true;
