@@ -144,7 +144,7 @@ namespace Assets.Scripts.System.Tools
         {
             // Destroy is deferred to the end of the frame, so obj still exists when
             // UnloadUnusedAssets is called.
-            DestroyObject(obj);
+            DestroyObject(GetDestroyTarget(obj));
 
             if (needUnloadAssets)
                 Resources.UnloadUnusedAssets();
@@ -156,7 +156,16 @@ namespace Assets.Scripts.System.Tools
         /// <param name="obj">Игровой объект для уничтожения.</param>
         public static void DestroyObjects(T obj)
         {
-            Destroy(obj);
+            Destroy(GetDestroyTarget(obj));
+        }
+
+        /// <summary>
+        /// Возвращает игровой объект компонента, иначе сам объект.
+        /// </summary>
+        private static UnityEngine.Object GetDestroyTarget(T obj)
+        {
+            Component component = obj as Component;
+            return component != null ? (UnityEngine.Object)component.gameObject : obj;
         }
 
         /// <summary>
@@ -171,7 +180,7 @@ namespace Assets.Scripts.System.Tools
             // invokes the delegate.
             countdown.Init(time, delegate
             {
-                DestroyObject(obj);
+                DestroyObject(GetDestroyTarget(obj));
             });
         }
 
@@ -186,7 +195,7 @@ namespace Assets.Scripts.System.Tools
             Timer timer = new Timer();
             timer.Init(time, delegate
             {
-                DestroyObject(obj);
+                DestroyObject(GetDestroyTarget(obj));
 
                 // onFinish is optional. It runs in the same frame that destruction was requested,
                 // so obj has not yet been removed.
