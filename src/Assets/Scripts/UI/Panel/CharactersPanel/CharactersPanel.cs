@@ -124,6 +124,7 @@ namespace Assets.Scripts.UI.Panel.CharactersPanel
 
 			m_currentPosition = 0;
 			// Scrolling is enabled only when there are more than three characters.
+			ActivateButtons(false);
 			ActivateButtons(true);
 		}
 
