@@ -852,6 +852,7 @@ namespace Assets.Scripts.UI.Panel.DialogPanel
             }
             else
             {
+                m_isFirst = false;
                 m_background.sprite = m_backContainer[key];
                 StartCoroutine(ApplicationContainer.Instance.Utility.TransformAnimation.Fade(m_curtain, 0, 1f));
             }
