@@ -186,7 +186,8 @@ namespace Assets.Scripts.UI.Panel.FingerprintComparisonPanel
                         IsHidPanel = true,
                         Onfinish = new Action(() =>
                         {
-                            m_buttonClose.interactable = true;
+                            // After a match the panel closes by itself, so the button stays off.
+                            m_buttonClose.interactable = m_fingerprintOwner != file.Character.ToString();
                         })
                     };
                     Singleton<ApplicationContainer>.Instance.EventHolder.
@@ -226,6 +227,7 @@ namespace Assets.Scripts.UI.Panel.FingerprintComparisonPanel
                    new Core.Storyline.StoryAction(StoryActionType.IncreaseVariable,
                    $"characterInfo_{m_fingerprintOwner}_fingerprint", "1"), null);
             
+            m_buttonClose.interactable = false;
             // Brought to the front so the enlarged name plate is drawn over the cards.
             m_suspectName.transform.parent.SetAsLastSibling();
             Singleton<ApplicationContainer>.Instance.AudioController.PlaySound("fingerprintComparison/FingerCompare_much");
@@ -249,7 +251,8 @@ namespace Assets.Scripts.UI.Panel.FingerprintComparisonPanel
                 ));
 
             // The 1.1 s scale plus a 2 s wait means the panel closes about 3.1 s after the match;
-            // the close button is disabled so the player cannot close it twice.
+            // the close button was disabled at the match, so the panel cannot be closed before the
+            // minigame is completed.
             StartCoroutine(Singleton<ApplicationContainer>.Instance.Utility.TransformAnimation.SinusScale
                 (
                 m_suspectName.transform.parent,
