@@ -388,15 +388,20 @@ namespace Assets.Scripts.UI.Tools
         public IEnumerator RotateAround(Transform objTransform, Vector3 point, Vector3 axis, float angle, float duration, Action onFinish)
         {
             float movingTime = 0f;
+            float appliedAngle = 0f;
 
             while (movingTime <= duration)
             {
-                // Applies angle times the eased value every frame, so the total turned is a
-                // running sum larger than angle, not angle itself.
-                objTransform.RotateAround(point, axis, angle * Sinus(movingTime, duration));
+                // Applies only the change of the eased angle since the last frame, so the total
+                // turned follows angle times the eased value.
+                float currentAngle = angle * Sinus(movingTime, duration);
+                objTransform.RotateAround(point, axis, currentAngle - appliedAngle);
+                appliedAngle = currentAngle;
                 movingTime += Time.deltaTime;
                 yield return null;
             }
+
+            objTransform.RotateAround(point, axis, angle - appliedAngle);
 
             if (onFinish != null)
             {
