@@ -53,10 +53,12 @@ namespace Assets.Scripts.UI.Tools
             yield return new WaitForSeconds(m_time);
             tempFrame.ScaleTo(Vector2.zero, 0.5f, null);
             // Waits 0.6 s, slightly longer than the 0.5 s shrink, so the scale finishes before
-            // destruction. onFinish is never called here.
+            // destruction. onFinish is called after the destroy request.
             yield return new WaitForSeconds(0.6f);
             // Destroys the whole GameObject, not only the added component.
             Destroy(tempFrame.gameObject);
+            if (onFinish != null)
+                onFinish();
         }
 
         #endregion
