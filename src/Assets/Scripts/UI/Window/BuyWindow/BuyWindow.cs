@@ -89,7 +89,7 @@ namespace Assets.Scripts.UI.Window.BuyWindow
                 InitTutorialPanel(ShowTutorialWindow.Bottom, listText, delegate ()
                 {
                     Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 15, 1);
-                    m_progres.interactable = true;
+                    m_progres.interactable = m_fragmentForBuy > 0;
                     ClosePanelTutorial();
                     ShowTutorial();
                 }, true, 6, true, false, 0);
