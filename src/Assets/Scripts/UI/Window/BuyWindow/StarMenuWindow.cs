@@ -272,9 +272,9 @@ namespace Assets.Scripts.UI.Window.BuyWindow
                 InitTutorialPanel(ShowTutorialWindow.Bottom, data.Texts,
                     () =>
                     {
-                        // On finish this branch writes the step 15 key, not 22; the 22 key is
-                        // written only by OnBuyButtonClick.
-                        ApplicationContainer.Instance.DataBaseHolder.GameState.SetState(ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 15, 1);
+                        // On finish this branch writes the step 22 key; OnBuyButtonClick may
+                        // also write it.
+                        ApplicationContainer.Instance.DataBaseHolder.GameState.SetState(ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 22, 1);
                         ApplicationContainer.Instance.EventHolder.OnCloseStep();
                         ClosePanelTutorial();
 
