@@ -74,11 +74,15 @@ namespace Assets.Scripts.UI.Window.IngameMenu
             base.Show();
             ApplicationContainer.Instance.EventHolder.OnSetGamePaused(true);
 
-            // The map button stays disabled until at least one level is complete; it is never
-            // re-enabled here, so the flag persists while this instance lives.
+            // The map button stays disabled until at least one level is complete; it is
+            // re-evaluated each time the menu is shown.
             if (ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetLevelCountComplete() < 1)
             {
                 m_mapButton.interactable = false;
+            }
+            else
+            {
+                m_mapButton.interactable = true;
             }
         }
 
