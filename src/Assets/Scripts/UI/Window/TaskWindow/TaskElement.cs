@@ -34,7 +34,7 @@ namespace Assets.Scripts.UI.Window.TaskWindow
 
 		public void Initialize(Sprite taskSprite, string taskText, int starCount, int id)
 		{
-			m_starCount = 451;
+			m_starCount = starCount;
 			m_taskImage.sprite = taskSprite;
 			m_taskText.text = taskText;
 			m_starCountText.text = starCount.ToString();
