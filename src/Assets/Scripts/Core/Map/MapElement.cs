@@ -239,9 +239,7 @@ namespace Assets.Scripts.Core.Map
                 var models = Singleton<ApplicationContainer>.Instance.DataBaseHolder.LevelDataController.GetLevelModel(m_levelNumber).GetSubLevels(Singleton<ApplicationContainer>.Instance.DataBaseHolder.LevelDataController.CurrentProgresType);
                 // A bonus level's score carries the sub-level index in its first decimal digit.
                 // For example, 250.2 gives 250.2 - 250 = 0.2, times 10 gives index 2.
-                // Mathf.RoundToInt rounds, so a fraction of .5 or more makes the difference
-                // negative.
-                float tempIndex = m_score - Mathf.RoundToInt(m_score);
+                float tempIndex = m_score - Mathf.FloorToInt(m_score);
                 tempIndex *= 10;
                 // Find returns null when no sub-level has that index, and then reading TotalScore
                 // throws.

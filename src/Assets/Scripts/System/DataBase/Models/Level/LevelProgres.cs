@@ -127,8 +127,8 @@ namespace Assets.Scripts.System.DataBase.Models.Level
 			{
 				// For bonus levels the fractional part of the score carries the sub-level index:
 				// 12.3 gives 0.3, which maps to sub-level 3 after multiplying by 10 and rounding.
-				float newIndex = score - Mathf.RoundToInt(score);
-				float storedIndex = m_levelScore[level] - Mathf.RoundToInt(m_levelScore[level]);
+				float newIndex = score - Mathf.FloorToInt(score);
+				float storedIndex = m_levelScore[level] - Mathf.FloorToInt(m_levelScore[level]);
 
 				// The same sub-level, or a stored score with no sub-level part, is compared on raw
 				// score alone.
