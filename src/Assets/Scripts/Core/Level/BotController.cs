@@ -126,7 +126,8 @@ namespace Assets.Scripts.Core.Level
                 {
                     if (row == item && !row.IsActiveByBot)
                     {
-                        StopCoroutine(m_move);
+                        if (m_move != null)
+                            StopCoroutine(m_move);
                         AnalyzeItems();
                         break;
                     }
