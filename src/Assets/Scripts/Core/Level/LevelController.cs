@@ -59,14 +59,18 @@ namespace Assets.Scripts.Core.Level
             ApplicationContainer.Instance.EventHolder.OnBonuselevelLoadEvent += LoadBonuseLevel;
 
             ApplicationContainer.Instance.EventHolder.OnHintButtonClickEvent += ShowHintCircle;
+            ApplicationContainer.Instance.EventHolder.OnShowAutoHintForFalseCardEvent -= ShowSkipButtonHintCircle;
             ApplicationContainer.Instance.EventHolder.OnShowAutoHintForFalseCardEvent += ShowSkipButtonHintCircle;
             ApplicationContainer.Instance.EventHolder.OnEraseButtonClickEvent += EraseButtonClickAction;
+            ApplicationContainer.Instance.EventHolder.OnUnloadLevelEvent -= UnloadLevel;
             ApplicationContainer.Instance.EventHolder.OnUnloadLevelEvent += UnloadLevel;
 
             // Leaving to the map tears the level down the same way as an explicit unload request.
+            ApplicationContainer.Instance.EventHolder.OnExitToMapEvent -= UnloadLevel;
             ApplicationContainer.Instance.EventHolder.OnExitToMapEvent += UnloadLevel;
             // Going to the main menu drops the load and hint subscriptions rather than unloading
             // the current level.
+            ApplicationContainer.Instance.EventHolder.OnShowMainMenuEvent -= UnInitEvents;
             ApplicationContainer.Instance.EventHolder.OnShowMainMenuEvent += UnInitEvents;
 
             ApplicationContainer.Instance.EventHolder.OnShowHintAnimationEvent += ShowHintAnimation;
