@@ -6,6 +6,7 @@ using Assets.Scripts.Core.Level;
 using Assets.Scripts.Core.Level.LocationOverview;
 using Assets.Scripts.Core.Level.ToolsInspection;
 using Assets.Scripts.Core.Level.ToolsInspection.ObjectScripts;
+using Assets.Scripts.Core.Level.TutorialCore;
 using Assets.Scripts.Core.Puzzle;
 using Assets.Scripts.Core.Storyline;
 using Assets.Scripts.System.Application;
@@ -60,6 +61,13 @@ namespace Game.Tests
             Assert.True(app.ToolsInspectionController.ToolInspectionPreset == null);
             Assert.True(app.StorylineController.QuestChain["q_tools"].IsComplete);
             Assert.Equal(1, app.StorylineController.GetVariable("clues"));
+
+            // The closed inspection answers no more: a tool of a next inspection finishing
+            // reports all inspected from that one alone.
+            int reports = 0;
+            app.EventHolder.OnAllToolsInspectedEvenet += () => reports++;
+            app.EventHolder.OnAllHotSpotInspected();
+            Assert.Equal(0, reports);
         }
 
         [Fact]
@@ -135,6 +143,23 @@ namespace Game.Tests
             panel.OnPowderButtonFP();
             Assert.True(Game.Until(() => print.AllToolColliders.All(zone => zone.activeSelf), 60));
             Assert.False(print.HiddingImage.activeSelf);
+
+            // Closed with the brush taken and a stroke laid, no tool stays active and no mask is
+            // left; reopened, the print is powdered again.
+            panel.OnBrushButtonFP();
+            Input.Press(KeyCode.Mouse0);
+            Engine.Call(print, "OnMouseOver", null);
+            Game.Frames(1);
+            Input.Release(KeyCode.Mouse0);
+            Transform masks = Game.Field<GameObject>(app.FingerprintingController, "m_maskHolder").transform;
+            Assert.Equal(1, masks.childCount);
+            panel.OnCloseFingerprintringButton();
+            Game.Frames(1);
+            Assert.Equal(string.Empty, app.FingerprintingController.ActiveToolId);
+            Assert.Equal(0, masks.childCount);
+            print = Reopen(app);
+            Assert.False(print.HiddingImage.activeSelf);
+
             panel.OnBrushButtonFP();
             Input.Press(KeyCode.Mouse0);
             foreach (GameObject zone in print.AllToolColliders)
@@ -143,6 +168,16 @@ namespace Game.Tests
             Input.Release(KeyCode.Mouse0);
             Assert.False(print.DirtyFingerprinting.gameObject.activeSelf);
             Assert.Equal("brush", app.DataBaseHolder.GameState.GetStateStringValue("FP_glass(Clone)"));
+
+            // Closed and reopened, the brushed print comes back powdered and swept: only the photo
+            // is left.
+            panel.OnCloseFingerprintringButton();
+            Game.Frames(1);
+            print = Reopen(app);
+            Assert.False(print.HiddingImage.activeSelf);
+            Assert.False(print.DirtyFingerprinting.gameObject.activeSelf);
+            Assert.All(print.AllToolColliders, zone => Assert.False(zone.activeSelf));
+            Assert.Equal(new[] { false, false, true }, new[] { panel.PowderFPButton, panel.BrushFPButton, Game.Field<Button>(panel, "m_photoFPButton") }.Select(b => b.interactable));
 
             panel.OnPhotoButtonFP();
             Input.Press(KeyCode.Mouse0);
@@ -162,13 +197,7 @@ namespace Game.Tests
         public void OnlyTheOwnersCardMatchesTheEvidencePrintAndRecordsIt()
         {
             ApplicationContainer app = EnterGame();
-            // The glass's print taken, its comparison is a quest of the task book (among its rows
-            // with three more quests done).
-            foreach (string quest in new[] { "q_interrogate", "q_overview", "q_tools", "q_prints" })
-                Game.Type("completequest " + quest);
-            app.UIController.IngamePanel.OnStarMenuButtonClick();
-            Engine.Call(StoryTests.QuestRow("q_compare"), "OnClick", null);
-            FingerprintComparisonPanel panel = Game.Shown<FingerprintComparisonPanel>();
+            FingerprintComparisonPanel panel = OpenComparison(app);
             Assert.Equal(new[] { CharacterId.Grayson, CharacterId.Librarian, CharacterId.Major, CharacterId.Policeman, CharacterId.Emet },
                 panel.PersonFiles.Where(card => card.gameObject.activeSelf).Select(card => card.Character));
 
@@ -180,6 +209,30 @@ namespace Game.Tests
 
             DropOnPrint(panel, CharacterId.Emet);
             Assert.Equal(1, app.StorylineController.GetVariable("characterInfo_Emet_fingerprint"));
+            // During the reveal the tutorial's step, still shown, is closed and the close button
+            // pressed: the panel still closes by itself.
+            Game.Frames(1);
+            Game.Shown<TutorialPanelUI>().OnButtonClick();
+            PressClose(panel);
+            Assert.NotNull(Game.Shown<FingerprintComparisonPanel>());
+            Assert.True(Game.Until(() => Game.Shown<FingerprintComparisonPanel>() == null, 150));
+            Assert.Equal(QuestStatus.Completed, app.StorylineController.GetQuestStatus("q_compare"));
+        }
+
+        [Fact]
+        public void TheCloseButtonPressedDuringTheMatchsRevealLeavesThePanelToCompleteTheQuest()
+        {
+            ApplicationContainer app = EnterGame();
+            FingerprintComparisonPanel panel = OpenComparison(app);
+            // A wrong card first, and the tutorial's step it brings closed: the button is live.
+            DropOnPrint(panel, CharacterId.Grayson);
+            Game.Frames(1);
+            Game.Shown<TutorialPanelUI>().OnButtonClick();
+            Assert.True(Game.Field<Button>(panel, "m_buttonClose").interactable);
+
+            DropOnPrint(panel, CharacterId.Emet);
+            PressClose(panel);
+            Assert.NotNull(Game.Shown<FingerprintComparisonPanel>());
             Assert.True(Game.Until(() => Game.Shown<FingerprintComparisonPanel>() == null, 150));
             Assert.Equal(QuestStatus.Completed, app.StorylineController.GetQuestStatus("q_compare"));
         }
@@ -209,6 +262,23 @@ namespace Game.Tests
             Assert.True(app.DataBaseHolder.GameState.HasKey("photo_completed"));
             Assert.True(Game.Until(() => app.StorylineController.QuestChain["q_assembly"].IsComplete, 90));
             Assert.Empty(Tiles("AssemblyPuzzleItem"));
+        }
+
+        [Fact]
+        public void ASecondHintPressedDuringTheFirstHintsMoveIsNotCharged()
+        {
+            ApplicationContainer app = EnterGame();
+            app.StorylineController.TryToCompleteQuest("q_assembly");
+            List<LevelItem> tiles = Tiles("AssemblyPuzzleItem");
+            int hints = app.DataBaseHolder.Profiles.CurrentProfile.HintCount;
+            Assert.True(hints > 1);
+            app.UIController.IngamePanel.OnHintButtonClick();
+            Game.Frames(2);
+            app.UIController.IngamePanel.OnHintButtonClick();
+            Assert.True(Game.Until(() => Get<bool>(tiles[0], "IsPlased"), 60));
+            Game.Frames(30);
+            Assert.Equal(hints - 1, app.DataBaseHolder.Profiles.CurrentProfile.HintCount);
+            Assert.Single(tiles, t => Get<bool>(t, "IsPlased"));
         }
 
         [Fact]
@@ -279,6 +349,19 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The glass's print taken, its comparison is a quest of the task book (among its rows
+        /// with three more quests done): opened from there.
+        /// </summary>
+        private static FingerprintComparisonPanel OpenComparison(ApplicationContainer app)
+        {
+            foreach (string quest in new[] { "q_interrogate", "q_overview", "q_tools", "q_prints" })
+                Game.Type("completequest " + quest);
+            app.UIController.IngamePanel.OnStarMenuButtonClick();
+            Engine.Call(StoryTests.QuestRow("q_compare"), "OnClick", null);
+            return Game.Shown<FingerprintComparisonPanel>();
+        }
+
+        /// <summary>
         /// Takes a suspect's card out of the folder and drags it onto the evidence print.
         /// </summary>
         private static void DropOnPrint(FingerprintComparisonPanel panel, CharacterId id)
@@ -291,6 +374,25 @@ namespace Game.Tests
             card.OnInitializePotentialDrag(new PointerEventData(null) { position = (Vector2)card.transform.position + centre });
             card.OnDrag(new PointerEventData(null) { position = print });
             card.OnEndDrag(new PointerEventData(null) { position = print });
+        }
+
+        /// <summary>
+        /// The comparison's close button pressed: it closes the panel while it is interactable.
+        /// </summary>
+        private static void PressClose(FingerprintComparisonPanel panel)
+        {
+            Button close = Game.Field<Button>(panel, "m_buttonClose");
+            close.onClick.AddListener(panel.OnCloseMinigame);
+            close.OnPointerClick(null);
+        }
+
+        /// <summary>
+        /// The glass's print opened again, as its quest in the task book does.
+        /// </summary>
+        private static FingerprintingTool Reopen(ApplicationContainer app)
+        {
+            Assert.False(app.StorylineController.TryToCompleteQuest("q_prints"));
+            return Object.FindObjectsOfType<FingerprintingTool>().Single(t => t.name == "glass(Clone)");
         }
 
         /// <summary>

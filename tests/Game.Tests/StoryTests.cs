@@ -161,6 +161,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARestartBeforeTheReportsChoiceKeepsTheCompletedChainClosed()
+        {
+            NewGame();
+            PlayToTheReport();
+            Game.Shown<IngamePanel>().OnStarMenuButtonClick();
+            Engine.Call(QuestRow("q_report"), "OnClick", null);
+            PlateShown();
+
+            // The chain's last quest done, the program restarts before the chapter changes: its
+            // completed first quest is not opened again.
+            StorylineController story = Game.Restart().StorylineController;
+            Assert.Equal("prolog", story.CurrentChapterID);
+            Assert.Equal(QuestStatus.Completed, story.GetQuestStatus("first"));
+            Assert.Empty(story.OpenedQuests);
+        }
+
+        [Fact]
         public void TheInkQuestInTheTaskBookBringsTheTutorialsStepAfterWhichTheHubShowsItsPins()
         {
             ApplicationContainer app = NewGame();
