@@ -155,6 +155,8 @@ namespace Game.Tests
             IngamePanel hud = Game.Shown<IngamePanel>();
             List<HO_Element> crystals = Object.FindObjectsOfType<HO_Element>().Where(e => e.CurrentType == ElementType.Cristal).ToList();
             Assert.Equal(10, crystals.Count);
+            // The first is tapped again below while it flies away: it counts once.
+            Tap(crystals[0]);
             crystals.Take(9).ToList().ForEach(Tap);
             Assert.Equal("5", Game.Field<Text>(hud, "m_hintCount").text);
             Tap(crystals[9]);
@@ -368,6 +370,8 @@ namespace Game.Tests
             TapHalf(pieces[0], 0);
             TapHalf(pieces[0], 1);
             Assert.True(pieces[0].IsActive);
+            // Matched: a bomb now leaves its halves to the join.
+            Assert.True(pieces[0].IsMatchItem);
             Assert.Equal("2", Game.Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
             Assert.True(Game.Until(() => !pieces[0]));
             pieces.Skip(1).ToList().ForEach(piece => { TapHalf(piece, 0); TapHalf(piece, 1); });

@@ -13,6 +13,7 @@ using Assets.Scripts.UI.Window.CreateProfile;
 using Assets.Scripts.UI.Window.LevelBegin;
 using Assets.Scripts.UI.Window.LevelComplete;
 using Assets.Scripts.UI.Window.MessageWindow;
+using Assets.Scripts.UI.Window.YesNoDialog;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -50,6 +51,34 @@ namespace Game.Tests
             Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null));
             Assert.Equal("0", Game.Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text);
             Saved();
+
+            // A hint with no objective left shows nothing, and the button still answers the next press.
+            IngamePanel hud = Game.Shown<IngamePanel>();
+            hud.OnHintButtonClick();
+            string hints = Game.Field<Text>(hud, "m_hintCount").text;
+            hud.OnHintButtonClick();
+            Assert.Equal(int.Parse(hints) - 1, int.Parse(Game.Field<Text>(hud, "m_hintCount").text));
+        }
+
+        [Fact]
+        public void AssociationsReloadedAfterACombineScoreFromZeroWithoutTheOldCombo()
+        {
+            LevelAssociations level = (LevelAssociations)Enter(() => ApplicationContainer.Instance.EventHolder.OnLevelLoad(3, null));
+            float score = -1;
+            ApplicationContainer.Instance.EventHolder.OnAddScoreEvent += (value, bonus) => score = value;
+            // Each run's first objective gives 5 points: a reload drops the old score and combo.
+            for (int run = 0; run < 2; run++)
+            {
+                Sprite objective = Silhouettes()[0];
+                Items().Where(e => Model(level, objective).Components.Contains(e.Key)).ToList().ForEach(Tap);
+                Assert.True(Game.Until(() => !Silhouettes().Contains(objective)));
+                Assert.Equal(5f, score);
+                if (run == 0)
+                {
+                    Reload();
+                    Assert.Equal(0f, score);
+                }
+            }
         }
 
         [Fact]
@@ -164,6 +193,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OutsiderReloadedAfterARightPickScoresFromZeroWithoutTheOldCombo()
+        {
+            LevelBase level = Enter(() => ApplicationContainer.Instance.EventHolder.OnLevelLoad(7, null));
+            Assert.True(Game.Until(() => Game.Shown<TutorialPanelUI>() != null));
+            float score = -1;
+            ApplicationContainer.Instance.EventHolder.OnAddScoreEvent += (value, bonus) => score = value;
+            // Each run's first right piece gives 5 points: a reload drops the old score and combo.
+            for (int run = 0; run < 2; run++)
+            {
+                Card card = CurrentCard(level);
+                Tap(Pool().Single(p => Lacks(card, p)));
+                Assert.True(Game.Until(() => Game.Field<Text>(Game.Shown<IngamePanel>(), "m_currentMatchesCount").text == "2"));
+                Assert.Equal(5f, score);
+                if (run == 0)
+                {
+                    Reload();
+                    Assert.Equal(0f, score);
+                }
+            }
+        }
+
+        [Fact]
         public void PipelineOfTheLockQuestJoinsStartAndFinishAndCompletesTheQuest()
         {
             LevelBase level = Enter(() =>
@@ -195,6 +246,37 @@ namespace Game.Tests
             Assert.Equal(1, ApplicationContainer.Instance.StorylineController.GetVariable("clues"));
         }
 
+        [Fact]
+        public void PipelineWithAMixPieceBeforeTheFinishCompletesTheQuestOnce()
+        {
+            Enter(() =>
+            {
+                ApplicationContainer.Instance.StorylineController.CloseCompletedQuest();
+                ApplicationContainer.Instance.StorylineController.TryToCompleteQuest("q_lock");
+            });
+            // A mix piece between the pipe and the finish: it is traced twice, so the finish
+            // reports twice in the pass that joins them.
+            string[] row = ApplicationContainer.Instance.LevelController.CurrentLevelModel.ItemsPepline[3];
+            row[5] = row[4];
+            row[4] = "4";
+            Reload();
+            List<PeplineItem> pieces = Object.FindObjectsOfType<PeplineItem>().OrderBy(p => p.transform.position.x).ToList();
+            Assert.Equal(4, pieces.Count);
+            TutorialPanelUI tutorial = Game.Shown<TutorialPanelUI>();
+            tutorial.OnButtonClick();
+            tutorial.OnButtonClick();
+            Game.Frames(2);
+
+            int unloads = 0;
+            ApplicationContainer.Instance.EventHolder.OnUnloadLevelEvent += () => unloads++;
+            Tap(pieces[1]);
+            Assert.True(Game.Until(() => ApplicationContainer.Instance.LevelController.CurrentLevel == null));
+            // Completed once: one unload, one completion of the quest.
+            Game.Frames(60);
+            Assert.Equal(1, unloads);
+            Assert.True(ApplicationContainer.Instance.StorylineController.QuestChain["q_lock"].IsComplete);
+        }
+
         /// <summary>
         /// The odd ones out of the series the host's prefab holds.
         /// </summary>
@@ -214,6 +296,17 @@ namespace Game.Tests
             Assert.True(Game.Until(() => Game.Shown<LevelBegin>() != null));
             Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null));
             return ApplicationContainer.Instance.LevelController.CurrentLevel;
+        }
+
+        /// <summary>
+        /// The panel's reload button, confirmed; then the level's begin window comes and goes.
+        /// </summary>
+        private static void Reload()
+        {
+            Game.Shown<IngamePanel>().OnReloadButtonClick();
+            Game.Shown<YesNoDialog>().OnYesButtonClick();
+            Assert.True(Game.Until(() => Game.Shown<LevelBegin>() != null));
+            Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null));
         }
 
         /// <summary>
