@@ -145,6 +145,32 @@ namespace Game.Tests
             Game.Frames(2);
             Game.Shown<MirrorsHallWhitch>().OnBuyButtonClick();
             Assert.Equal(7, game.DataBaseHolder.LevelDataController.GetStarCount());
+
+            // After the hall's tutorial, from chapter 2 on, a fragment costs 4: 13 stars buy 3
+            // and leave 1.
+            game.DataBaseHolder.GameState.SetState(game.GlobalConst.TUTORIAL_STEP_NUMBER + 13, 1);
+            game.DataBaseHolder.LevelDataController.SetChapter(2);
+            game.DataBaseHolder.LevelDataController.SetStarCount(13);
+            Game.Shown<MirrorsHallWhitch>().OnButtonClose();
+            Game.Shown<IngamePanel>().OnMirrorHalClick();
+            Game.Frames(2);
+            Game.Shown<MirrorsHallWhitch>().OnBuyButtonClick();
+            Assert.Equal(1, game.DataBaseHolder.LevelDataController.GetStarCount());
+        }
+
+        [Fact]
+        public void WithTooFewStarsForAFragmentTheBuyWindowsFirstTutorialLeavesTheSliderLocked()
+        {
+            ReturningPlayer(8, 3);
+            Game.Shown<IngamePanel>().OnMirrorHalClick();
+            Game.Frames(2);
+            Game.Shown<MirrorsHallWhitch>().GetComponentsInChildren<Chapter>()[1].OnClick();
+            Game.Frames(2);
+
+            // Step 15 dismissed: the slider stays locked, so no fragment can be picked and bought
+            // on credit.
+            Game.Shown<TutorialPanelUI>().OnButtonClick();
+            Assert.False(Game.Shown<BuyWindow>().GetComponentsInChildren<Slider>()[0].interactable);
         }
 
         [Fact]

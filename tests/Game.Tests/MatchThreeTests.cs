@@ -372,6 +372,49 @@ namespace Game.Tests
             Assert.Contains(Field(), c => c.CellModel.BombOnCell != null && c.CellModel.ItemOnCell.CurrentMatchThreeType.ToString().StartsWith("M3_Bomb_") && c != Cell(6, 2));
         }
 
+        [Fact]
+        public void AWinWithMovesLeftButNoFreeChipLeftStillEndsTheLevel()
+        {
+            // Level 6 with darkness over every cell, an anchor in the last cell and one darkness
+            // to clear: no chip is ever free to become a bomb for the moves left.
+            Play();
+            MatchThreeMarckUpModel level = Markup();
+            for (int row = 1; row <= Rows; row++)
+                for (int column = 0; column < Columns; column++)
+                    if (level.CellsMarkup[row, column] == 2)
+                        level.TilesOnCellMarkup[row, column] = ":" + (int)MatchThreeElementType.M3_Darkness;
+            level.ItemsMarkup[Rows, Columns - 1] = (int)MatchThreeElementType.M3_Anchor;
+            level.TaskOneType = (int)MatchThreeElementType.M3_Darkness;
+            level.TaskOneCount = 1;
+            level.TaskTwoCount = 0;
+            ApplicationContainer.Instance.EventHolder.OnLevelLoad(6, null);
+            m_level = Game.Shown<LevelMatchThree>();
+            Assert.True(Game.Until(() => Game.Shown<LevelBegin>() != null));
+            Assert.True(Game.Until(() => Game.Shown<LevelBegin>() == null));
+
+            // The hammer on the anchor's darkness wins with all 20 moves left.
+            Game.Shown<IngamePanel>().OnEraseButtonClick();
+            Engine.Call(Cell(Rows - 1, Columns - 1).CellModel.TilesOnCell.Single(t => t.CurrentMatchThreeType == MatchThreeElementType.M3_Darkness), "OnMouseDown", null);
+            Assert.True(Game.Until(() => Hud("m_m3_TaskOneText") == "0", 90));
+            Assert.Equal("20", Hud("m_m3_MovesText"));
+            Assert.True(Game.Until(() => Game.Shown<LevelComplete>() != null, 900));
+        }
+
+        [Fact]
+        public void ALevelOfOneColourIsStillBuilt()
+        {
+            // Every colour re-rolled for a piece that makes a line makes it again; the build must
+            // end all the same (a hang fails the wait).
+            bool built = System.Threading.Tasks.Task.Run(() =>
+            {
+                Play();
+                Markup().LevelColors = new List<int> { (int)MatchThreeElementType.M3_Chip_White };
+                ApplicationContainer.Instance.EventHolder.OnLevelLoad(6, null);
+                Assert.True(Game.Until(() => Game.Shown<LevelBegin>() != null));
+            }).Wait(System.TimeSpan.FromSeconds(60));
+            Assert.True(built, "the level's build hung");
+        }
+
         // ---- Helpers ----
 
         /// <summary>
@@ -380,6 +423,15 @@ namespace Game.Tests
         /// </summary>
         private void Load(int seed = 1)
         {
+            Play(seed);
+            StartLevel();
+        }
+
+        /// <summary>
+        /// A new profile in the limited-moves mode starts to play, as the difficulty window does.
+        /// </summary>
+        private static void Play(int seed = 1)
+        {
             Game.NewProfile();
             ApplicationContainer.Instance.EventHolder.OnSetMode(GameMode.Arcade);
             ApplicationContainer.Instance.EventHolder.OnSetAvatarIndex(0);
@@ -387,7 +439,14 @@ namespace Game.Tests
             ApplicationContainer.Instance.EventHolder.OnShowIngamePanel();
             Game.Frames(5);
             Random.InitState(seed);
-            StartLevel();
+        }
+
+        /// <summary>
+        /// Level 6's markup as read from its file; the level is built from it when it loads.
+        /// </summary>
+        private static MatchThreeMarckUpModel Markup()
+        {
+            return ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetLevelModel(6, null, ProgresType.HiddenObject).ModelForMatchTree;
         }
 
         /// <summary>

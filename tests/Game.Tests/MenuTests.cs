@@ -5,6 +5,8 @@ using Assets.Scripts.UI.Panel.IngamePanel;
 using Assets.Scripts.UI.Panel.MainMenu;
 using Assets.Scripts.UI.Window.Difficulty;
 using Assets.Scripts.UI.Window.GameModeSelect;
+using Assets.Scripts.UI.Window.IngameMenu;
+using Assets.Scripts.UI.Window.LevelComplete;
 using Assets.Scripts.UI.Window.Options;
 using Assets.Scripts.UI.Window.YesNoDialog;
 using UnityEngine;
@@ -169,6 +171,31 @@ namespace Game.Tests
             Assert.NotNull(Game.Shown<IngamePanel>());
             Assert.Null(Game.Shown<BlackScreen>());
             Assert.True(Game.Field<GameObject>(Game.Shown<IngamePanel>(), "m_mainHubPanel").activeInHierarchy);
+        }
+
+        [Fact]
+        public void ThePauseMenusMapButtonIsLockedUntilALevelIsCompleteThenOpens()
+        {
+            FirstPlay(1);
+            Game.Shown<AvatarChoice>().OnOkButtonClick();
+            EndIntro();
+            // The memory level, as the console's "loadlevel 6" loads it, paused before any win.
+            ApplicationContainer.Instance.EventHolder.OnLevelLoad(5, null);
+            Assert.True(Game.Until(() => Game.Shown<IngamePanel>() != null, 300));
+            Game.Shown<IngamePanel>().OnMenuButtonClick();
+            Game.Frames(1);
+            Assert.False(Game.Field<Button>(Game.Shown<IngameMenu>(), "m_mapButton").interactable);
+            Game.Shown<IngameMenu>().OnContinueClick();
+            Game.Frames(1);
+
+            // The console's winlevel, then the same menu opened again.
+            ApplicationContainer.Instance.EventHolder.OnWinLevelCommand();
+            Assert.True(Game.Until(() => Game.Field<Button>(Game.Shown<LevelComplete>(), "m_buttonOk").interactable, 600));
+            Game.Shown<LevelComplete>().OnOkButtonClick();
+            Game.Frames(2);
+            Game.Shown<IngamePanel>().OnMenuButtonClick();
+            Game.Frames(1);
+            Assert.True(Game.Field<Button>(Game.Shown<IngameMenu>(), "m_mapButton").interactable);
         }
 
         [Fact]
