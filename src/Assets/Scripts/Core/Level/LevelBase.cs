@@ -34,7 +34,7 @@ namespace Assets.Scripts.Core.Level
         /// <summary>
         /// The level's model, as the level classes read and write it.
         /// </summary>
-        protected LevelModel ur
+        protected LevelModel CurrentLevelModel
         {
             get { return m_levelModel; }
             set { m_levelModel = value; }

@@ -76,10 +76,10 @@ namespace Assets.Scripts.Core.Level.Associations
             audioController.PlaySelectedRandomMusic(musicForlevels);
 
             InitEvents();
-            m_hasBot = ur.BotSpeed > 0;
+            m_hasBot = CurrentLevelModel.BotSpeed > 0;
             if (m_hasBot)
             {
-                Singleton<ApplicationContainer>.Instance.EventHolder.OnSetBotAvatar(ur.BotFighter);
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnSetBotAvatar(CurrentLevelModel.BotFighter);
             }
             StartLevel();
         }
@@ -124,7 +124,7 @@ namespace Assets.Scripts.Core.Level.Associations
             Singleton<ApplicationContainer>.Instance.EventHolder.OnShowLoadingScreen();
 
             m_builder = new AssociationsBuilder();
-            m_builder.Build(ur, m_modelList, m_levelItemObj, transform, out m_instants, out m_objectives,
+            m_builder.Build(CurrentLevelModel, m_modelList, m_levelItemObj, transform, out m_instants, out m_objectives,
                 out m_selectedModels, GetCristalSprite, m_commonPrefab, m_leavesPrefab, m_dinamitSprite,
                 ref m_leavesList, ref m_leavesGrid);
 
@@ -143,8 +143,8 @@ namespace Assets.Scripts.Core.Level.Associations
             if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > 0)
             {
                 float duration = Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 1
-                    ? ur.Time
-                    : ur.Time - Singleton<ApplicationContainer>.Instance.GlobalConst.HARD_MOD_COOFICIENT * ur.Time;
+                    ? CurrentLevelModel.Time
+                    : CurrentLevelModel.Time - Singleton<ApplicationContainer>.Instance.GlobalConst.HARD_MOD_COOFICIENT * CurrentLevelModel.Time;
                 m_timer.Init(duration, () =>
                 {
                     // Losing in the middle of a combine animation would be followed by its
@@ -185,7 +185,7 @@ namespace Assets.Scripts.Core.Level.Associations
                 // Half the total pairs over all three groups, rounded down after subtracting one.
                 // With 4+3+3 pairs it is (10-1)/2 = 4, so the first side to reach 4 combined
                 // objectives ends the match.
-                m_aimScoreForBot = (ur.PairCount + ur.SecondPairCount + ur.ThirdPairCount - 1) / 2;
+                m_aimScoreForBot = (CurrentLevelModel.PairCount + CurrentLevelModel.SecondPairCount + CurrentLevelModel.ThirdPairCount - 1) / 2;
             }
         }
 
@@ -197,7 +197,7 @@ namespace Assets.Scripts.Core.Level.Associations
             m_scoreBoneseFactor = 1;
 
             Singleton<ApplicationContainer>.Instance.EventHolder.OnDestroyItem();
-            Singleton<ApplicationContainer>.Instance.EventHolder.OnLevelStart(ur);
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnLevelStart(CurrentLevelModel);
 
             StartLevel();
         }
@@ -449,10 +449,10 @@ namespace Assets.Scripts.Core.Level.Associations
             if (m_objectiveSprite == null)
                 m_objectiveSprite = new List<Sprite>();
 
-            // Walks backwards from the last objective, visiting at most ur.Siluet entries, so only
+            // Walks backwards from the last objective, visiting at most CurrentLevelModel.Siluet entries, so only
             // the tail of m_objectives is shown as silhouettes. The i >= 0 check stops it when
             // fewer objectives remain than silhouette slots.
-            for (int i = m_objectives.Count - 1; i > m_objectives.Count - 1 - ur.Siluet; i--)
+            for (int i = m_objectives.Count - 1; i > m_objectives.Count - 1 - CurrentLevelModel.Siluet; i--)
             {
                 if (i >= 0)
                 {
@@ -662,7 +662,7 @@ namespace Assets.Scripts.Core.Level.Associations
             if(Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > 0)
             {
                 int needScoreFromTime = 50;
-                if (ur.LevelNumber < 1)
+                if (CurrentLevelModel.LevelNumber < 1)
                 {
                     needScoreFromTime = 10;
                 }
@@ -677,31 +677,31 @@ namespace Assets.Scripts.Core.Level.Associations
                 // Without a timer the player's result is set 150 above the best bot entry. Sorting
                 // in descending order puts that entry at index 0, and an empty BotScore list would
                 // throw here.
-                ur.BotScore.Sort(delegate (KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b) { return b.Value - a.Value; });
-                m_score = ur.BotScore[0].Value + 150;
+                CurrentLevelModel.BotScore.Sort(delegate (KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b) { return b.Value - a.Value; });
+                m_score = CurrentLevelModel.BotScore[0].Value + 150;
 
                 int needScoreFromTime = 50;
-                if (ur.LevelNumber < 1)
+                if (CurrentLevelModel.LevelNumber < 1)
                 {
                     needScoreFromTime = 10;
                 }
-                // In this branch the timer counts up, so the elapsed time is ur.Time minus the
-                // current time, clamped to the range 0 to ur.Time.
-                m_scoreLevelComplete = m_currentScore + ((int)(Mathf.Clamp(ur.Time - m_timer.CurrentTime, 0, ur.Time) * needScoreFromTime)) + m_bonuseScore;
+                // In this branch the timer counts up, so the elapsed time is CurrentLevelModel.Time minus the
+                // current time, clamped to the range 0 to CurrentLevelModel.Time.
+                m_scoreLevelComplete = m_currentScore + ((int)(Mathf.Clamp(CurrentLevelModel.Time - m_timer.CurrentTime, 0, CurrentLevelModel.Time) * needScoreFromTime)) + m_bonuseScore;
             }
            
             // Stars come from m_score, not from the displayed m_scoreLevelComplete. Both
             // comparisons are strict, so a score exactly at a threshold gets the lower count.
-            int starCount = ur.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score ? 3 :
-                ur.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score ? 2 : 1;
+            int starCount = CurrentLevelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score ? 3 :
+                CurrentLevelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score ? 2 : 1;
 
             m_levelData.Score = m_scoreLevelComplete;
             m_levelData.CristalFound = m_cristalfound;
             m_levelData.TimeLeft = m_timer.CurrentTime;
             m_levelData.StarCount = starCount;
             m_levelData.NoHintBonuse = m_bonuseHint;
-            m_levelData.BotScore = ur.BotScore;
-            m_levelData.LevelNumber = ur.LevelNumber;
+            m_levelData.BotScore = CurrentLevelModel.BotScore;
+            m_levelData.LevelNumber = CurrentLevelModel.LevelNumber;
         }
 
         private void CalculateBonuseHint()
@@ -805,20 +805,20 @@ namespace Assets.Scripts.Core.Level.Associations
             }
             else
             {
-                type = ur.Type;
-                if (ur.CountOfBombs > 0)
+                type = CurrentLevelModel.Type;
+                if (CurrentLevelModel.CountOfBombs > 0)
                 {
                     typesOfBattle.Add("isBomb");
                 }
-                if (ur.CountOfLeaves > 0)
+                if (CurrentLevelModel.CountOfLeaves > 0)
                 {
                     typesOfBattle.Add("isLeaves");
                 }
-                if (ur.IsMoving)
+                if (CurrentLevelModel.IsMoving)
                 {
                     typesOfBattle.Add("isMoving");
                 }
-                if (ur.IsStaying)
+                if (CurrentLevelModel.IsStaying)
                 {
                     typesOfBattle.Add("isStaying");
                 }
@@ -835,7 +835,7 @@ namespace Assets.Scripts.Core.Level.Associations
                   else
                   {
                       m_timer.Resume();
-                      ShowHintHelp(ur.Type);
+                      ShowHintHelp(CurrentLevelModel.Type);
                   }
                     
               });
@@ -849,9 +849,9 @@ namespace Assets.Scripts.Core.Level.Associations
             if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 0)
                 modCoeff = 0.8f;
 
-            InitializeBotController(ur.BotSpeed*modCoeff, ur.BotWaitTime + ur.BotWaitTime * (1 - modCoeff));
+            InitializeBotController(CurrentLevelModel.BotSpeed*modCoeff, CurrentLevelModel.BotWaitTime + CurrentLevelModel.BotWaitTime * (1 - modCoeff));
             m_timer.Resume();
-            ShowHintHelp(ur.Type);
+            ShowHintHelp(CurrentLevelModel.Type);
         }
 
         private void InitializeBotController(float botSpeed, float botWaitTime)
@@ -859,11 +859,11 @@ namespace Assets.Scripts.Core.Level.Associations
             if (m_botController == null)
             {
                 m_botController = Instantiate(m_botControllerObject, transform).GetComponent<BotController>();
-                m_botController.Initialize(OnHintForBot, botSpeed, botWaitTime, ur);
+                m_botController.Initialize(OnHintForBot, botSpeed, botWaitTime, CurrentLevelModel);
             }
             else
             {
-                m_botController.RestartBot(OnHintForBot, botSpeed, botWaitTime, ur);
+                m_botController.RestartBot(OnHintForBot, botSpeed, botWaitTime, CurrentLevelModel);
             }
         }
 
@@ -878,11 +878,11 @@ namespace Assets.Scripts.Core.Level.Associations
             {
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnBotStop();
                 // After each loss to the bot in mode 0, the bot becomes 30% slower and its wait
-                // time grows by 30%. ur is changed in place, so this carries into the restart.
+                // time grows by 30%. CurrentLevelModel is changed in place, so this carries into the restart.
                 if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 0)
                 {
-                    ur.BotSpeed *= 0.7f;
-                    ur.BotWaitTime += ur.BotWaitTime * 0.3f;
+                    CurrentLevelModel.BotSpeed *= 0.7f;
+                    CurrentLevelModel.BotWaitTime += CurrentLevelModel.BotWaitTime * 0.3f;
                 }
             }
             base.LoseLevel(message);
@@ -923,7 +923,7 @@ namespace Assets.Scripts.Core.Level.Associations
 
         private void NeedShowAutoHint()
         {
-            ShowHintHelp(ur.Type);
+            ShowHintHelp(CurrentLevelModel.Type);
         }
 
         private void ShowHintHelp(string type)
@@ -961,7 +961,7 @@ namespace Assets.Scripts.Core.Level.Associations
         {
             // The timer is created the first time a bomb finishes, on moving levels only. On later
             // calls the running move is stopped and a new one is started.
-            if(m_timeRundomMove == null && ur.IsMoving)
+            if(m_timeRundomMove == null && CurrentLevelModel.IsMoving)
             {
                 m_timeRundomMove = AddTimer();
                 RandomMoveItem();

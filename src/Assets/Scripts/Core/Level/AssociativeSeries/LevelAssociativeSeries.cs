@@ -102,10 +102,10 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			base.Initialize(model);
 			ApplicationContainer.Instance.AudioController.PlaySelectedRandomMusic(new List<string> { "HO_Game_1", "HO_Game_2", "HO_Game_3" });
 			InitEvents();
-			m_hasBot = ur.BotSpeed > 0f;
+			m_hasBot = CurrentLevelModel.BotSpeed > 0f;
 			if (m_hasBot)
 			{
-				ApplicationContainer.Instance.EventHolder.OnSetBotAvatar(ur.BotFighter);
+				ApplicationContainer.Instance.EventHolder.OnSetBotAvatar(CurrentLevelModel.BotFighter);
 			}
 			StartLevel();
 		}
@@ -147,7 +147,7 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			m_builder = new AssociativeSeriesBuilder();
 			// The builder fills m_instants and m_objectives and may replace the leaves list and
 			// grid, so everything below that reads them must run after this call.
-			m_builder.Build(ur, m_seriesPool, m_levelItemObj, base.transform, out m_instants, out m_objectives, GetCristalSprite, m_commonPrefab, m_leavesPrefab, m_dinamitSprite, ref m_leavesList, ref m_leavesGrid);
+			m_builder.Build(CurrentLevelModel, m_seriesPool, m_levelItemObj, base.transform, out m_instants, out m_objectives, GetCristalSprite, m_commonPrefab, m_leavesPrefab, m_dinamitSprite, ref m_leavesList, ref m_leavesGrid);
 			// Picks the last entry of m_objectives as the current series; TryMatchItem, OnHint and
 			// the tutorial index m_seriesPool with it, so it must be set before any input arrives.
 			CalculateObjectiveItems(true);
@@ -170,7 +170,7 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 				// Mode 1 gets the full level time; higher modes cut it by the hard-mode
 				// coefficient, e.g. 120 s with a coefficient of 0.25 gives 90 s. Mode 0 runs the
 				// timer without a limit.
-				float time = ((ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode != 1) ? (ur.Time - ur.Time * ApplicationContainer.Instance.GlobalConst.HARD_MOD_COOFICIENT) : ur.Time);
+				float time = ((ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode != 1) ? (CurrentLevelModel.Time - CurrentLevelModel.Time * ApplicationContainer.Instance.GlobalConst.HARD_MOD_COOFICIENT) : CurrentLevelModel.Time);
 				m_timer.Init(time, delegate
 				{
 					LoseLevel(LocalizationManager.GetTermTranslation("common/ho_time_over"));
@@ -201,11 +201,11 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 				// The bot match ends at half the pairs rounded down from count minus one, e.g. 5 +
 				// 3 + 1 = 9 pairs gives (9 - 1) / 2 = 4, so both sides can never reach it
 				// together.
-				m_aimScoreForBot = (ur.PairCount + ur.SecondPairCount + ur.ThirdPairCount - 1) / 2;
+				m_aimScoreForBot = (CurrentLevelModel.PairCount + CurrentLevelModel.SecondPairCount + CurrentLevelModel.ThirdPairCount - 1) / 2;
 			}
 			// The move timer is created only for moving levels, but once it exists it is restarted
 			// on every level start, even if the level no longer moves.
-			if (m_timeRundomMove == null && ur.IsMoving)
+			if (m_timeRundomMove == null && CurrentLevelModel.IsMoving)
 			{
 				m_timeRundomMove = AddTimer();
 				RandomMoveItem();
@@ -225,7 +225,7 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			m_currentScore = 0;
 			m_scoreBoneseFactor = 1;
 			ApplicationContainer.Instance.EventHolder.OnDestroyItem();
-			ApplicationContainer.Instance.EventHolder.OnLevelStart(ur);
+			ApplicationContainer.Instance.EventHolder.OnLevelStart(CurrentLevelModel);
 			StartLevel();
 		}
 
@@ -525,7 +525,7 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			if (ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > 0)
 			{
 				int num = 50;
-				if (ur.LevelNumber < 1)
+				if (CurrentLevelModel.LevelNumber < 1)
 				{
 					num = 10;
 				}
@@ -538,27 +538,27 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			{
 				// In mode 0 the rating score is the best bot score plus 150, found by sorting the
 				// list in descending order in place.
-				ur.BotScore.Sort((KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b) => b.Value - a.Value);
-				m_score = ur.BotScore[0].Value + 150;
+				CurrentLevelModel.BotScore.Sort((KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b) => b.Value - a.Value);
+				m_score = CurrentLevelModel.BotScore[0].Value + 150;
 				int num2 = 50;
-				if (ur.LevelNumber < 1)
+				if (CurrentLevelModel.LevelNumber < 1)
 				{
 					num2 = 10;
 				}
-				// In mode 0 the timer counts up, so the bonus uses time left under ur.Time,
+				// In mode 0 the timer counts up, so the bonus uses time left under CurrentLevelModel.Time,
 				// clamped so overtime never goes negative.
-				m_scoreLevelComplete = m_currentScore + (int)(Mathf.Clamp(ur.Time - m_timer.CurrentTime, 0f, ur.Time) * (float)num2) + m_bonuseScore;
+				m_scoreLevelComplete = m_currentScore + (int)(Mathf.Clamp(CurrentLevelModel.Time - m_timer.CurrentTime, 0f, CurrentLevelModel.Time) * (float)num2) + m_bonuseScore;
 			}
 			// Stars: 3 when the score beats TotalScore times the three-star factor, 2 when it
 			// beats the two-star factor, else 1.
-			int num3 = ((ur.TotalScore * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score) ? 3 : ((ur.TotalScore * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score) ? 2 : 1));
+			int num3 = ((CurrentLevelModel.TotalScore * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score) ? 3 : ((CurrentLevelModel.TotalScore * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score) ? 2 : 1));
 			m_levelData.Score = m_scoreLevelComplete;
 			m_levelData.CristalFound = m_cristalfound;
 			m_levelData.TimeLeft = m_timer.CurrentTime;
 			m_levelData.StarCount = num3;
 			m_levelData.NoHintBonuse = m_bonuseHint;
-			m_levelData.BotScore = ur.BotScore;
-			m_levelData.LevelNumber = ur.LevelNumber;
+			m_levelData.BotScore = CurrentLevelModel.BotScore;
+			m_levelData.LevelNumber = CurrentLevelModel.LevelNumber;
 		}
 
 		private void CalculateBonuseHint()
@@ -650,20 +650,20 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			}
 			else
 			{
-				type = ur.Type;
-				if (ur.CountOfBombs > 0)
+				type = CurrentLevelModel.Type;
+				if (CurrentLevelModel.CountOfBombs > 0)
 				{
 					list.Add("isBomb");
 				}
-				if (ur.CountOfLeaves > 0)
+				if (CurrentLevelModel.CountOfLeaves > 0)
 				{
 					list.Add("isLeaves");
 				}
-				if (ur.IsMoving)
+				if (CurrentLevelModel.IsMoving)
 				{
 					list.Add("isMoving");
 				}
-				if (ur.IsStaying)
+				if (CurrentLevelModel.IsStaying)
 				{
 					list.Add("isStaying");
 				}
@@ -678,7 +678,7 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 				}
 				else
 				{
-					ShowHintHelp(ur.Type);
+					ShowHintHelp(CurrentLevelModel.Type);
 				}
 			});
 		}
@@ -692,9 +692,9 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			}
 			// Mode 0 runs the bot at 80 % speed and adds 20 % to its wait, e.g. a 2 s wait becomes
 			// 2.4 s.
-			InitializeBotController(ur.BotSpeed * num, ur.BotWaitTime + ur.BotWaitTime * (1f - num));
+			InitializeBotController(CurrentLevelModel.BotSpeed * num, CurrentLevelModel.BotWaitTime + CurrentLevelModel.BotWaitTime * (1f - num));
 			m_timer.Resume();
-			ShowHintHelp(ur.Type);
+			ShowHintHelp(CurrentLevelModel.Type);
 		}
 
 		private void InitializeBotController(float botSpeed, float botWaitTime)
@@ -702,11 +702,11 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			if (m_botController == null)
 			{
 				m_botController = Object.Instantiate(m_botControllerObject, base.transform).GetComponent<BotController>();
-				m_botController.Initialize(OnHintForBot, botSpeed, botWaitTime, ur);
+				m_botController.Initialize(OnHintForBot, botSpeed, botWaitTime, CurrentLevelModel);
 			}
 			else
 			{
-				m_botController.RestartBot(OnHintForBot, botSpeed, botWaitTime, ur);
+				m_botController.RestartBot(OnHintForBot, botSpeed, botWaitTime, CurrentLevelModel);
 			}
 		}
 
@@ -723,8 +723,8 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 				{
 					// After a loss in mode 0, the bot is slowed by 30 % and waits 30 % longer on
 					// the next try, and this stacks across losses.
-					ur.BotSpeed *= 0.7f;
-					ur.BotWaitTime += ur.BotWaitTime * 0.3f;
+					CurrentLevelModel.BotSpeed *= 0.7f;
+					CurrentLevelModel.BotWaitTime += CurrentLevelModel.BotWaitTime * 0.3f;
 				}
 			}
 			base.LoseLevel(message);
@@ -784,7 +784,7 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 
 		private void NeedShowAutoHint()
 		{
-			ShowHintHelp(ur.Type);
+			ShowHintHelp(CurrentLevelModel.Type);
 		}
 
 		private void ShowHintHelp(string type)
@@ -813,7 +813,7 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 
 		private void RestartRandomMove()
 		{
-			if (m_timeRundomMove == null && ur.IsMoving)
+			if (m_timeRundomMove == null && CurrentLevelModel.IsMoving)
 			{
 				m_timeRundomMove = AddTimer();
 				RandomMoveItem();

@@ -151,7 +151,7 @@ namespace Assets.Scripts.Core.Level.HO
     
     public bool IsWord => m_hasWord;
 
-    public bool IsAssociations => ur.Type == "associations";
+    public bool IsAssociations => CurrentLevelModel.Type == "associations";
 
     public CardsController CardsController
     {
@@ -182,13 +182,13 @@ namespace Assets.Scripts.Core.Level.HO
       ApplicationContainer.Instance.EventHolder.OnShowAutoHintEvent += NeedShowAutoHint;
       ApplicationContainer.Instance.EventHolder.OnBoxClickEvent += BoxClick;
       ApplicationContainer.Instance.EventHolder.OnBoxEnterEvent += BoxEnter;
-      ur = model;
-      m_hasSiluet = ur.Siluet > 0;
-      m_hasWord = ur.Word > 0;
-      m_hasBot = ur.BotSpeed > 0;
-      m_hasFalseCard = ur.FalseCard > 0;
-      m_hasCardSpot = ur.CardSpot > 0;
-      m_hasBoxes = ur.Boxes.Count > 0;
+      CurrentLevelModel = model;
+      m_hasSiluet = CurrentLevelModel.Siluet > 0;
+      m_hasWord = CurrentLevelModel.Word > 0;
+      m_hasBot = CurrentLevelModel.BotSpeed > 0;
+      m_hasFalseCard = CurrentLevelModel.FalseCard > 0;
+      m_hasCardSpot = CurrentLevelModel.CardSpot > 0;
+      m_hasBoxes = CurrentLevelModel.Boxes.Count > 0;
       if (model.IsColor)
       {
         m_isColor = true;
@@ -214,7 +214,7 @@ namespace Assets.Scripts.Core.Level.HO
       if (m_hasBot)
       {
 
-        ApplicationContainer.Instance.EventHolder.OnSetBotAvatar(ur.BotFighter);
+        ApplicationContainer.Instance.EventHolder.OnSetBotAvatar(CurrentLevelModel.BotFighter);
       }
 
       StartLevel();
@@ -234,7 +234,7 @@ namespace Assets.Scripts.Core.Level.HO
       m_onConpleteLaunched = false;
       base.OnRestart();
       ApplicationContainer.Instance.EventHolder.OnDestroyItem();
-      ApplicationContainer.Instance.EventHolder.OnLevelStart(ur);
+      ApplicationContainer.Instance.EventHolder.OnLevelStart(CurrentLevelModel);
       m_wordsList = null;
       StartLevel();
     }
@@ -251,7 +251,7 @@ namespace Assets.Scripts.Core.Level.HO
       // Outside heap levels the hint targets the largest key. Heap levels cycle through the keys
       // from the end using m_hintUsed. For example, with 4 keys the successive hints take keys[3],
       // keys[2], keys[1], keys[0], and then the counter wraps to 0.
-      if (ur.Type != "heap")
+      if (CurrentLevelModel.Type != "heap")
         itemKey = m_itemsDictionary.Keys.Max();
       else
       {
@@ -288,7 +288,7 @@ namespace Assets.Scripts.Core.Level.HO
           return null;
         }
 
-        if (ur.Type == "halves")
+        if (CurrentLevelModel.Type == "halves")
         {
           if (((HO_Halves)m_itemsDictionary[itemKey][0]).IsTargetedByBot)
           {
@@ -324,7 +324,7 @@ namespace Assets.Scripts.Core.Level.HO
           }
         }
       }
-      if (ur.Type == "halves")
+      if (CurrentLevelModel.Type == "halves")
       {
         m_itemsDictionary[itemKey][0].IsHinted = true;
         attachedItems = ((HO_Halves)(m_itemsDictionary[itemKey][0])).GetHintPos();
@@ -332,14 +332,14 @@ namespace Assets.Scripts.Core.Level.HO
         if (m_hasBoxes)
         {
           BoxType boxType = ((HO_Halves)(m_itemsDictionary[itemKey][0])).BoxType;
-          int boxIndex = ur.Boxes.FindIndex(item => item.Key == boxType);
+          int boxIndex = CurrentLevelModel.Boxes.FindIndex(item => item.Key == boxType);
           Vector2 boxPosition = ApplicationContainer.Instance.EventHolder.OnGetBoxPosition(boxIndex);
           attachedItems.Add(boxPosition);
         }
 
         return attachedItems;
       }
-      else if (ur.Type == "bigsmall")
+      else if (CurrentLevelModel.Type == "bigsmall")
       {
         // If the chosen key is below the smallest remaining key, the smallest remaining key is
         // used.
@@ -356,7 +356,7 @@ namespace Assets.Scripts.Core.Level.HO
         if (m_hasBoxes)
         {
           BoxType boxType = m_itemsDictionary[itemKey].Find(it => it.CurrentType == ElementType.HoElementBig).BoxType;
-          int boxIndex = ur.Boxes.FindIndex(item => item.Key == boxType);
+          int boxIndex = CurrentLevelModel.Boxes.FindIndex(item => item.Key == boxType);
           Vector2 boxPosition = ApplicationContainer.Instance.EventHolder.OnGetBoxPosition(boxIndex);
           itemPos.Add(boxPosition);
         }
@@ -371,7 +371,7 @@ namespace Assets.Scripts.Core.Level.HO
         foreach (HO_Element item in m_itemsDictionary[itemKey])
         {
           item.IsHinted = true;
-          if (ur.Type == "heap")
+          if (CurrentLevelModel.Type == "heap")
           {
             Vector3 movingPos = Vector3.zero;
             if (iter == 0)
@@ -379,11 +379,11 @@ namespace Assets.Scripts.Core.Level.HO
               // Heap hints pull the two items apart to opposite screen edges. In double mode they
               // go to opposite corners, and otherwise to mid-height. They are also lifted 100
               // units in z so they sit in front of the heap.
-              movingPos = ur.IsDouble ? new Vector3(ApplicationContainer.Instance.ScrenMinPoint.x, ApplicationContainer.Instance.ScrenMaxPoint.y, item.transform.localPosition.z - 100) : new Vector3(ApplicationContainer.Instance.ScrenMinPoint.x, 0, item.transform.localPosition.z - 100);
+              movingPos = CurrentLevelModel.IsDouble ? new Vector3(ApplicationContainer.Instance.ScrenMinPoint.x, ApplicationContainer.Instance.ScrenMaxPoint.y, item.transform.localPosition.z - 100) : new Vector3(ApplicationContainer.Instance.ScrenMinPoint.x, 0, item.transform.localPosition.z - 100);
             }
             else
             {
-              movingPos = ur.IsDouble ? new Vector3(ApplicationContainer.Instance.ScrenMaxPoint.x, ApplicationContainer.Instance.ScrenMinPoint.y, item.transform.localPosition.z - 100) : new Vector3(ApplicationContainer.Instance.ScrenMaxPoint.x, 0, item.transform.localPosition.z - 100);
+              movingPos = CurrentLevelModel.IsDouble ? new Vector3(ApplicationContainer.Instance.ScrenMaxPoint.x, ApplicationContainer.Instance.ScrenMinPoint.y, item.transform.localPosition.z - 100) : new Vector3(ApplicationContainer.Instance.ScrenMaxPoint.x, 0, item.transform.localPosition.z - 100);
             }
             item.MoveTo(movingPos, null, 0.4f);
             itemPos.Add(new Vector2(movingPos.x, movingPos.y));
@@ -397,21 +397,21 @@ namespace Assets.Scripts.Core.Level.HO
           if (m_hasBoxes)
           {
             BoxType boxType = item.BoxType;
-            int boxIndex = ur.Boxes.FindIndex(it => it.Key == boxType);
+            int boxIndex = CurrentLevelModel.Boxes.FindIndex(it => it.Key == boxType);
             Vector2 boxPosition = ApplicationContainer.Instance.EventHolder.OnGetBoxPosition(boxIndex);
             if (!itemPos.Contains(boxPosition))
             {
               itemPos.Add(boxPosition);
             }
           }
-          if ((ur.Type != "heap") && (!m_hasCardSpot))
+          if ((CurrentLevelModel.Type != "heap") && (!m_hasCardSpot))
           {
             // Items are lifted in z by 100 at most once. An item already at or below -100 keeps
             // its depth, so repeated hints do not push it further.
             float z = item.transform.localPosition.z > -100f ? item.transform.localPosition.z - 100 : item.transform.localPosition.z;
             item.transform.localPosition = new Vector3(item.transform.localPosition.x, item.transform.localPosition.y, z);
 
-            if (ur.IsMoving)
+            if (CurrentLevelModel.IsMoving)
             {
               // A hinted moving item stops its wandering, with RandomMoveItem as the continuation.
               item.StopMove(RandomMoveItem);
@@ -517,7 +517,7 @@ namespace Assets.Scripts.Core.Level.HO
       }
       int itemKey = m_itemsDictionary.Keys.Max();
 
-      if (ur.Type == "halves")
+      if (CurrentLevelModel.Type == "halves")
       {
         // For halves, a group is busy if either half is active or the group is hinted.
         if (((HO_Halves)m_itemsDictionary[itemKey][0]).IsActive_1 || ((HO_Halves)m_itemsDictionary[itemKey][0]).IsActive_2 || m_itemsDictionary[itemKey][0].IsHinted)
@@ -661,10 +661,10 @@ namespace Assets.Scripts.Core.Level.HO
       m_fakeItemsDictionary = new Dictionary<int, List<LevelItem>>();
       m_usedIndexSprites = new List<int>();
 
-      if (ur.IsColor)
+      if (CurrentLevelModel.IsColor)
         m_usedFakeIndexSprites = new List<int>();
 
-      if (ur.CountOfLeaves > 0)
+      if (CurrentLevelModel.CountOfLeaves > 0)
       {
         m_gridPos = new List<Vector2>();
         m_listLeavs = new List<LeavesHO>();
@@ -690,45 +690,45 @@ namespace Assets.Scripts.Core.Level.HO
         else if (m_isColor)
           needleRes = "_isColor";
 
-        if(!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.FIRST_LEVEL_ENTER + ur.Type + cardSpotRes + needleRes + falseCardRes))
+        if(!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.FIRST_LEVEL_ENTER + CurrentLevelModel.Type + cardSpotRes + needleRes + falseCardRes))
           boardAnim = true;
       }
 
-      switch (ur.Type)
+      switch (CurrentLevelModel.Type)
       {
         case "pairs":
           if (m_hasCardSpot && m_hasBot)
           {
             if(m_hasSiluet)
-              m_cardSpotBotBuilder.BuildCardSpotBot(ur, m_itemsDictionary, m_cardsController, ref m_cardsList, ref m_cardsListBot, ref m_centralCard, m_cardObject, m_levelItemObj, m_siluets);
+              m_cardSpotBotBuilder.BuildCardSpotBot(CurrentLevelModel, m_itemsDictionary, m_cardsController, ref m_cardsList, ref m_cardsListBot, ref m_centralCard, m_cardObject, m_levelItemObj, m_siluets);
             else
-              m_cardSpotBotBuilder.BuildCardSpotBot(ur, m_itemsDictionary, m_cardsController, ref m_cardsList, ref m_cardsListBot, ref m_centralCard, m_cardObject, m_levelItemObj, m_listSprits);
+              m_cardSpotBotBuilder.BuildCardSpotBot(CurrentLevelModel, m_itemsDictionary, m_cardsController, ref m_cardsList, ref m_cardsListBot, ref m_centralCard, m_cardObject, m_levelItemObj, m_listSprits);
           }
           else
           {
-            m_bilder.Build(ur, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2, m_gridPos, m_listLeavs, m_cristalForTutorial, m_cardObject, m_cardsList, m_cardsController, boardAnim);
+            m_bilder.Build(CurrentLevelModel, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2, m_gridPos, m_listLeavs, m_cristalForTutorial, m_cardObject, m_cardsList, m_cardsController, boardAnim);
           }
         break;
         case "tripples":
-          m_bilder.Build(ur, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 3, m_gridPos, m_listLeavs);
+          m_bilder.Build(CurrentLevelModel, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 3, m_gridPos, m_listLeavs);
           break;
         case "blackwhite":
-          m_bilder.Build(ur, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2,m_gridPos, m_listLeavs, m_cristalForTutorial, m_cardObject, m_cardsList, m_cardsController, boardAnim);
+          m_bilder.Build(CurrentLevelModel, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2,m_gridPos, m_listLeavs, m_cristalForTutorial, m_cardObject, m_cardsList, m_cardsController, boardAnim);
           break;
         case "heap":
-          m_bilder.BuildHeap(ur, m_levelItemObj, transform, m_itemsDictionary, GetSprite, GetCristalSprite, ur.IsDouble, ur.IsBlackWhite);
+          m_bilder.BuildHeap(CurrentLevelModel, m_levelItemObj, transform, m_itemsDictionary, GetSprite, GetCristalSprite, CurrentLevelModel.IsDouble, CurrentLevelModel.IsBlackWhite);
         break;
         case "tripplespairs":
-          m_bilder.Build(ur, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2, m_gridPos, m_listLeavs);
+          m_bilder.Build(CurrentLevelModel, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2, m_gridPos, m_listLeavs);
         break;
         case "bigsmall":
-          m_bilder.BuildBigSmall(ur, m_levelItemObj, transform, m_itemsDictionary, GetSprite, GetCristalSprite, ur.CountOfLeaves, m_dinamitSprite, m_leaves, m_gridPos, m_listLeavs);
+          m_bilder.BuildBigSmall(CurrentLevelModel, m_levelItemObj, transform, m_itemsDictionary, GetSprite, GetCristalSprite, CurrentLevelModel.CountOfLeaves, m_dinamitSprite, m_leaves, m_gridPos, m_listLeavs);
           break;
         case "halves":
-          m_bilder.BuildHalves(ur.PairCount, m_halvesObj, m_levelItemObj, transform, m_itemsDictionary, GetSpriteHalves, GetCristalSprite, ur.CountOfBombs, m_dinamitSprite,  ur.CountOfLeaves, m_leaves, m_gridPos, m_listLeavs);
+          m_bilder.BuildHalves(CurrentLevelModel.PairCount, m_halvesObj, m_levelItemObj, transform, m_itemsDictionary, GetSpriteHalves, GetCristalSprite, CurrentLevelModel.CountOfBombs, m_dinamitSprite,  CurrentLevelModel.CountOfLeaves, m_leaves, m_gridPos, m_listLeavs);
           break;
         case "homonym":
-          m_bilder.BuildHomonym(ur.PairCount, m_levelItemObj, transform, m_itemsDictionary, GetSpriteHomonym, GetCristalSprite, ur.CountOfBombs, m_dinamitSprite, ur.CountOfLeaves, m_leaves, m_gridPos, m_listLeavs);
+          m_bilder.BuildHomonym(CurrentLevelModel.PairCount, m_levelItemObj, transform, m_itemsDictionary, GetSpriteHomonym, GetCristalSprite, CurrentLevelModel.CountOfBombs, m_dinamitSprite, CurrentLevelModel.CountOfLeaves, m_leaves, m_gridPos, m_listLeavs);
           break;
       }
       if (m_timer == null)
@@ -748,7 +748,7 @@ namespace Assets.Scripts.Core.Level.HO
         m_timerCombo.Stop();
       }
 
-      if (m_timeRundomMove == null && ur.IsMoving)
+      if (m_timeRundomMove == null && CurrentLevelModel.IsMoving)
       {
         m_timeRundomMove = AddTimer();
         RandomMoveItem();
@@ -764,7 +764,7 @@ namespace Assets.Scripts.Core.Level.HO
         // Profile mode 1 uses the level time as is. Higher modes shorten it by
         // HARD_MOD_COOFICIENT. For example, 120 s with a coefficient of 0.25 gives 90 s. Mode 0
         // runs the timer without a limit.
-        float timerTime = ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 1 ? ur.Time : ur.Time - ur.Time * ApplicationContainer.Instance.GlobalConst.HARD_MOD_COOFICIENT;
+        float timerTime = ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 1 ? CurrentLevelModel.Time : CurrentLevelModel.Time - CurrentLevelModel.Time * ApplicationContainer.Instance.GlobalConst.HARD_MOD_COOFICIENT;
         m_timer.Init(timerTime, () =>
         {
           LoseLevel(LocalizationManager.GetTermTranslation("common/ho_time_over"));
@@ -785,18 +785,18 @@ namespace Assets.Scripts.Core.Level.HO
         ApplicationContainer.Instance.EventHolder.OnRestartBot();
         m_playerScore = 0;
         m_botScore = 0;
-        if (ur.CardSpot == 0)
+        if (CurrentLevelModel.CardSpot == 0)
         {
           // The bot target is a strict majority of the pairs when there are no cards. For example,
           // 9 pairs gives (9-1)/2 = 4. With cards, the target is the card count.
-          m_aimScoreForBot = (ur.PairCount - 1) / 2;
+          m_aimScoreForBot = (CurrentLevelModel.PairCount - 1) / 2;
         }
         else
         {
-          m_aimScoreForBot = ur.CardSpot;
+          m_aimScoreForBot = CurrentLevelModel.CardSpot;
         }
       }
-      if (ur.Type == "bigsmall")
+      if (CurrentLevelModel.Type == "bigsmall")
       {
         ApplicationContainer.Instance.EventHolder.OnChangePairInIngamePanel(CalculateCount());
       }
@@ -812,7 +812,7 @@ namespace Assets.Scripts.Core.Level.HO
       m_timer.OnChangeTimEvent += ChangeLevelTime;
       if (m_hasWord || m_hasSiluet)
       {
-        if (ur.CardSpot == 0)
+        if (CurrentLevelModel.CardSpot == 0)
         {
           // In word and silhouette modes without cards, every item starts blocked. Only the groups
           // named on the panel are unblocked by the first calculation below.
@@ -868,10 +868,10 @@ namespace Assets.Scripts.Core.Level.HO
         {
           m_siluetSprite = new List<Sprite>();
         }
-        // Walks the last ur.Siluet keys of the dictionary, newest first. For example, 6 keys with
+        // Walks the last CurrentLevelModel.Siluet keys of the dictionary, newest first. For example, 6 keys with
         // Siluet 3 visit indices 5, 4, 3. The i >= 0 guard covers dictionaries with fewer keys
         // than Siluet. Each visited group is unblocked so the player can select it.
-        for (int i = keys.Count - 1; i > keys.Count - 1 - ur.Siluet; i--)
+        for (int i = keys.Count - 1; i > keys.Count - 1 - CurrentLevelModel.Siluet; i--)
         {
           if (i >= 0)
           {
@@ -900,7 +900,7 @@ namespace Assets.Scripts.Core.Level.HO
 
         // Only bigsmall passes a slot index to update, and only while the matched pair still
         // exists, because a bigsmall group is removed one element at a time.
-        if (ur.Type == "bigsmall" && m_itemsDictionary.ContainsKey(keyPair))
+        if (CurrentLevelModel.Type == "bigsmall" && m_itemsDictionary.ContainsKey(keyPair))
         {
           updateIndex = m_siluetSprite.IndexOf(replace);
         }
@@ -909,7 +909,7 @@ namespace Assets.Scripts.Core.Level.HO
       }
       // This runs even when the calculation above was skipped, so that the blocked and unblocked
       // calls keep alternating.
-      if(ur.IsStaying)
+      if(CurrentLevelModel.IsStaying)
       {
         m_contrainsCalculationBlocked = false;
       }
@@ -933,10 +933,10 @@ namespace Assets.Scripts.Core.Level.HO
         }
         if (isFirstTime)
         {
-          // The first fill takes the last ur.Word groups. Each label is the localized
+          // The first fill takes the last CurrentLevelModel.Word groups. Each label is the localized
           // "Tools/<first word of the sprite name>", falling back to the raw name when no
           // translation exists.
-          for (int i = keys.Count - 1; i > keys.Count - 1 - ur.Word; i--)
+          for (int i = keys.Count - 1; i > keys.Count - 1 - CurrentLevelModel.Word; i--)
           {
             if (i >= 0)
             {
@@ -1000,13 +1000,13 @@ namespace Assets.Scripts.Core.Level.HO
           m_wordsList.Remove(replace);
         }
 
-        if (ur.Type == "bigsmall" && m_itemsDictionary.ContainsKey(keyPair))
+        if (CurrentLevelModel.Type == "bigsmall" && m_itemsDictionary.ContainsKey(keyPair))
         {
           updateIndex = m_wordsList.IndexOf(replace);
         }
         ApplicationContainer.Instance.EventHolder.OnChangeWord(m_wordsList, isFirstTime, updateIndex);
       }
-      if(ur.IsStaying)
+      if(CurrentLevelModel.IsStaying)
       {
         m_contrainsCalculationBlocked = false;
       }
@@ -1076,7 +1076,7 @@ namespace Assets.Scripts.Core.Level.HO
       }
       else
       {
-        if (ur.IsColor)
+        if (CurrentLevelModel.IsColor)
           sourcelist = m_listColorSprite;
         else if (m_hasSiluet)
           sourcelist = m_siluets;
@@ -1113,7 +1113,7 @@ namespace Assets.Scripts.Core.Level.HO
 
         // All indices of the triple are added to m_usedIndexSprites, so later groups never draw a
         // shade that belongs to an already picked triple.
-        if (ur.IsColor)
+        if (CurrentLevelModel.IsColor)
         {
           // In color mode the sprite list is read as consecutive triples of shades. The remainder
           // of the random index gives its place inside its triple, and the other two members are
@@ -1166,7 +1166,7 @@ namespace Assets.Scripts.Core.Level.HO
         return false;
       }
       List<LevelItem> itemsToCheck = m_itemsDictionary[key];
-      if (ur.Type == "bigsmall")
+      if (CurrentLevelModel.Type == "bigsmall")
       {
         // In bigsmall, only the active elements are compared, because a big-small pair is removed
         // from a shared group element by element.
@@ -1262,9 +1262,9 @@ namespace Assets.Scripts.Core.Level.HO
             if (m_hasBoxes)
             {
               m_boxLastActiveItem = (HO_Element)item;
-              if (((m_clickedBoxIndex < 0) || (ur.Boxes[m_clickedBoxIndex].Key != item.BoxType)))
+              if (((m_clickedBoxIndex < 0) || (CurrentLevelModel.Boxes[m_clickedBoxIndex].Key != item.BoxType)))
               {
-                if(m_clickedBoxIndex >= 0 && ur.Boxes[m_clickedBoxIndex].Key != item.BoxType)
+                if(m_clickedBoxIndex >= 0 && CurrentLevelModel.Boxes[m_clickedBoxIndex].Key != item.BoxType)
                 {
                   m_boxLastActiveItem = null;
                   ApplicationContainer.Instance.EventHolder.OnAllItemsDeactivate();
@@ -1383,7 +1383,7 @@ namespace Assets.Scripts.Core.Level.HO
     {
       ApplicationContainer.Instance.EventHolder.OnChangeTimInIngamePanel(string.Format("{0}:{1:00}", ((int)currentTime) / 60, ((int)currentTime) % 60));
       // Fills the timer bar with the remaining share of the level's base time.
-      ApplicationContainer.Instance.EventHolder.OnHoTimerFillImage((float)currentTime / ur.Time);
+      ApplicationContainer.Instance.EventHolder.OnHoTimerFillImage((float)currentTime / CurrentLevelModel.Time);
     }
 
     private void LittleTimeLeft()
@@ -1402,7 +1402,7 @@ namespace Assets.Scripts.Core.Level.HO
       }
       m_timerCombo.Init(5, () => { m_scoreBoneseFactor = 1; });
       ApplicationContainer.Instance.EventHolder.OnAddScore(m_currentScore);
-      if (ur.Type == "bigsmall")
+      if (CurrentLevelModel.Type == "bigsmall")
       {
         ApplicationContainer.Instance.EventHolder.OnChangePairInIngamePanel(CalculateCount());
       }
@@ -1426,7 +1426,7 @@ namespace Assets.Scripts.Core.Level.HO
       if(ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > 0)
       {
         int fasterModifier = 50;
-        if (ur.LevelNumber < 1)
+        if (CurrentLevelModel.LevelNumber < 1)
         {
           fasterModifier = 10;
         }
@@ -1441,29 +1441,29 @@ namespace Assets.Scripts.Core.Level.HO
         // In mode 0, the stars are based on the best bot score plus 150, which is why BotScore is
         // sorted in descending order first. The displayed score uses the elapsed time, clamped to
         // the range 0..Time.
-        ur.BotScore.Sort(delegate(KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b)
+        CurrentLevelModel.BotScore.Sort(delegate(KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b)
         {
           return (b.Value - a.Value);
         });
-        m_score = ur.BotScore[0].Value + 150;
+        m_score = CurrentLevelModel.BotScore[0].Value + 150;
         int fasterModifier = 50;
-        if (ur.LevelNumber < 1)
+        if (CurrentLevelModel.LevelNumber < 1)
         {
           fasterModifier = 10;
         }
-        m_scoreLevelComplete = m_currentScore + (int)(Mathf.Clamp(ur.Time - m_timer.CurrentTime, 0, ur.Time) * fasterModifier) + m_bonuseScore;
+        m_scoreLevelComplete = m_currentScore + (int)(Mathf.Clamp(CurrentLevelModel.Time - m_timer.CurrentTime, 0, CurrentLevelModel.Time) * fasterModifier) + m_bonuseScore;
       }
 
       // Three stars when the score beats TotalScore × the three-star constant, two when it beats
       // the two-star constant, and one otherwise.
-      int starCount = (ur.TotalScore) * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score ? 3 : ((ur.TotalScore) * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score ? 2 : 1);
+      int starCount = (CurrentLevelModel.TotalScore) * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score ? 3 : ((CurrentLevelModel.TotalScore) * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score ? 2 : 1);
       m_levelData.Score = m_scoreLevelComplete;
       m_levelData.CristalFound = m_cristalfound;
       m_levelData.TimeLeft = m_timer.CurrentTime;
       m_levelData.StarCount = starCount;
       m_levelData.NoHintBonuse = m_bonuseHint;
-      m_levelData.BotScore = ur.BotScore;
-      m_levelData.LevelNumber = ur.LevelNumber;
+      m_levelData.BotScore = CurrentLevelModel.BotScore;
+      m_levelData.LevelNumber = CurrentLevelModel.LevelNumber;
     }
 
     private void CalculateBonuseHint()
@@ -1496,7 +1496,7 @@ namespace Assets.Scripts.Core.Level.HO
       {
         fakeRandomKey = UnityEngine.Random.Range(m_fakeItemsDictionary.Keys.Min(), m_fakeItemsDictionary.Keys.Max());
       }
-      if (ur.Type == "halves")
+      if (CurrentLevelModel.Type == "halves")
       {
         m_timeRundomMove.Init(1f, () =>
         {
@@ -1677,52 +1677,52 @@ namespace Assets.Scripts.Core.Level.HO
       if (m_hasBot)
       {
         type = "bot";
-        forces.Add(ur.BotFighter.ToString());
+        forces.Add(CurrentLevelModel.BotFighter.ToString());
       }
       else
       {
-        type = ur.Type;
-        if (ur.IsBlackWhite)
+        type = CurrentLevelModel.Type;
+        if (CurrentLevelModel.IsBlackWhite)
         {
           forces.Add("isBW");
         }
-        if (ur.IsDouble)
+        if (CurrentLevelModel.IsDouble)
         {
           forces.Add("isDouble");
         }
-        if (ur.CountOfBombs > 0)
+        if (CurrentLevelModel.CountOfBombs > 0)
         {
           forces.Add("isBomb");
         }
-        if (ur.CountOfLeaves > 0)
+        if (CurrentLevelModel.CountOfLeaves > 0)
         {
           forces.Add("isLeaves");
         }
-        if (ur.IsColor)
+        if (CurrentLevelModel.IsColor)
         {
           forces.Add("isColor");
         }
-        if (ur.IsMoving)
+        if (CurrentLevelModel.IsMoving)
         {
           forces.Add("isMoving");
         }
-        if (ur.IsStaying)
+        if (CurrentLevelModel.IsStaying)
         {
           forces.Add("isStaying");
         }
-        if (ur.CardSpot > 0)
+        if (CurrentLevelModel.CardSpot > 0)
         {
           forces.Add("isCard");
         }
-        if (ur.Boxes.Count > 0)
+        if (CurrentLevelModel.Boxes.Count > 0)
         {
           forces.Add("isBoxes");
         }
-        if (ur.Siluet > 0)
+        if (CurrentLevelModel.Siluet > 0)
         {
           forces.Add("isSiluet");
         }
-        if (ur.Word > 0)
+        if (CurrentLevelModel.Word > 0)
         {
           forces.Add("isWord");
         }
@@ -1740,7 +1740,7 @@ namespace Assets.Scripts.Core.Level.HO
         }
         else if (!m_hasBot)
         {
-          ShowHintHelp(ur.Type);
+          ShowHintHelp(CurrentLevelModel.Type);
         }
         
       });
@@ -1755,8 +1755,8 @@ namespace Assets.Scripts.Core.Level.HO
       if(ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 0)
       {
         overAllBotCoefecent = ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.VSDifficulty;
-        botSpeedCoefficient = ur.BotSpeedCoef;
-        botWaitCoefficient = ur.BotWaitCoef;
+        botSpeedCoefficient = CurrentLevelModel.BotSpeedCoef;
+        botWaitCoefficient = CurrentLevelModel.BotWaitCoef;
         Debug.Log("overall "+overAllBotCoefecent);
         Debug.Log("botspeed " + botSpeedCoefficient);
         Debug.Log("botwait " + botWaitCoefficient);
@@ -1765,14 +1765,14 @@ namespace Assets.Scripts.Core.Level.HO
       // In mode 0, the bot speed is scaled by the profile difficulty and by the level coefficient.
       // Waiting grows by the shortfall of each factor below 1. For example, a 2 s wait with
       // difficulty 0.5 and a coefficient of 1 gives 2 + 1 + 0 = 3 s.
-      InitializeBotController(ur.BotSpeed * overAllBotCoefecent * botSpeedCoefficient, ur.BotWaitTime + ((ur.BotWaitTime * (1 - overAllBotCoefecent)) + (ur.BotWaitTime * (1 - botWaitCoefficient))));
+      InitializeBotController(CurrentLevelModel.BotSpeed * overAllBotCoefecent * botSpeedCoefficient, CurrentLevelModel.BotWaitTime + ((CurrentLevelModel.BotWaitTime * (1 - overAllBotCoefecent)) + (CurrentLevelModel.BotWaitTime * (1 - botWaitCoefficient))));
       m_timer.Resume();
       if (m_hasCardSpot){
         m_cardsController.ShiftFirstCardBot();
       }
       else
       {
-        ShowHintHelp(ur.Type);
+        ShowHintHelp(CurrentLevelModel.Type);
       }
     }
 
@@ -1782,9 +1782,9 @@ namespace Assets.Scripts.Core.Level.HO
       Debug.Log("READY TIME "+botWaitTime);
       if(m_botController == null){
         m_botController = Instantiate(m_botControllerObject, this.transform).GetComponent<BotController>();
-        m_botController.Initialize(OnHintForBot, botSpeed, botWaitTime, ur);
+        m_botController.Initialize(OnHintForBot, botSpeed, botWaitTime, CurrentLevelModel);
       } else{
-        m_botController.RestartBot(OnHintForBot, botSpeed, botWaitTime, ur);
+        m_botController.RestartBot(OnHintForBot, botSpeed, botWaitTime, CurrentLevelModel);
       }
     }
 
@@ -1807,7 +1807,7 @@ namespace Assets.Scripts.Core.Level.HO
           ApplicationContainer.Instance.UIController.ShowMessageDialog(message, () =>
           {
             message = string.Empty;
-            ApplicationContainer.Instance.UIController.ShowBotDifficulty(ur, () =>
+            ApplicationContainer.Instance.UIController.ShowBotDifficulty(CurrentLevelModel, () =>
             {
               base.LoseLevel(message);
             });
@@ -1943,7 +1943,7 @@ namespace Assets.Scripts.Core.Level.HO
 
     private void NeedShowAutoHint()
     {
-      ShowHintHelp(ur.Type);
+      ShowHintHelp(CurrentLevelModel.Type);
     }
 
     private void ShowHintHelp(string type)
@@ -1989,7 +1989,7 @@ namespace Assets.Scripts.Core.Level.HO
 
     private void RestartRandomMove()
     {
-      if (m_timeRundomMove == null && ur.IsMoving)
+      if (m_timeRundomMove == null && CurrentLevelModel.IsMoving)
       {
         m_timeRundomMove = AddTimer();
         RandomMoveItem();

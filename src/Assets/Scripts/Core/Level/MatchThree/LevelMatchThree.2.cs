@@ -36,7 +36,7 @@ public partial class LevelMatchThree : LevelBase
 
         // Each level branch tests one exact level number and no number repeats, so the order of
         // the branches has no effect.
-        if (ur.LevelNumber == 4)
+        if (CurrentLevelModel.LevelNumber == 4)
         {
             // Each step is gated by HasKey on TUTORIAL_STEP_NUMBER combined with the step number.
             // The branches form an else-if chain, so a later step shows only once every earlier
@@ -237,7 +237,7 @@ public partial class LevelMatchThree : LevelBase
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
             }
         }
-        else if (ur.LevelNumber == 9)
+        else if (CurrentLevelModel.LevelNumber == 9)
         {
             // Level 9 has two steps. This one disables erase and marks the items of all six cells,
             // with [3,1] last in the list.
@@ -331,7 +331,7 @@ public partial class LevelMatchThree : LevelBase
                 };
             }
         }
-        else if (ur.LevelNumber == 14)
+        else if (CurrentLevelModel.LevelNumber == 14)
         {
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 108))
             {
@@ -440,7 +440,7 @@ public partial class LevelMatchThree : LevelBase
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
             }
         }
-        else if (ur.LevelNumber == 19)
+        else if (CurrentLevelModel.LevelNumber == 19)
         {
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 111))
             {
@@ -514,7 +514,7 @@ public partial class LevelMatchThree : LevelBase
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
             }        
         }
-        else if (ur.LevelNumber == 5)
+        else if (CurrentLevelModel.LevelNumber == 5)
         {
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 114))
             {
@@ -601,7 +601,7 @@ public partial class LevelMatchThree : LevelBase
             }
         }
 
-        else if (ur.LevelNumber == 24)
+        else if (CurrentLevelModel.LevelNumber == 24)
         {
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 116))
             {
@@ -665,7 +665,7 @@ public partial class LevelMatchThree : LevelBase
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
             }
         } 
-        else if (ur.LevelNumber == 34)
+        else if (CurrentLevelModel.LevelNumber == 34)
         {
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 118))
             {
@@ -748,7 +748,7 @@ public partial class LevelMatchThree : LevelBase
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);                
             }          
         }
-        else if (ur.LevelNumber == 43)
+        else if (CurrentLevelModel.LevelNumber == 43)
         {
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 120))
             {
@@ -771,7 +771,7 @@ public partial class LevelMatchThree : LevelBase
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
             }
         }
-        else if (ur.LevelNumber == 53)
+        else if (CurrentLevelModel.LevelNumber == 53)
         {
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 121))
             {
@@ -881,7 +881,7 @@ public partial class LevelMatchThree : LevelBase
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
             } 
         }
-        else if (ur.LevelNumber == 63)
+        else if (CurrentLevelModel.LevelNumber == 63)
         {
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 124))
             {
@@ -981,7 +981,7 @@ public partial class LevelMatchThree : LevelBase
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
             }
         }
-        else if (ur.LevelNumber == 39)
+        else if (CurrentLevelModel.LevelNumber == 39)
         {
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 127))
             {
@@ -1029,7 +1029,7 @@ public partial class LevelMatchThree : LevelBase
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
             }
         }
-        else if (ur.LevelNumber == 49)
+        else if (CurrentLevelModel.LevelNumber == 49)
         {
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 128))
             {
@@ -1072,7 +1072,7 @@ public partial class LevelMatchThree : LevelBase
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
             }
         }
-        else if (ur.LevelNumber == 54)
+        else if (CurrentLevelModel.LevelNumber == 54)
         {
             // Level 54 uses step 128, the same key and text term as the first step of level 49.
             // Once 128 is recorded on either level, this branch goes straight to step 129.
@@ -1136,7 +1136,7 @@ public partial class LevelMatchThree : LevelBase
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
             }
         }
-        else if (ur.LevelNumber == 42)
+        else if (CurrentLevelModel.LevelNumber == 42)
         {
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 130))
             {
@@ -1241,7 +1241,7 @@ public partial class LevelMatchThree : LevelBase
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
             }
         }
-        else if (ur.LevelNumber == 50)
+        else if (CurrentLevelModel.LevelNumber == 50)
         {
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 133))
             {
@@ -1344,7 +1344,7 @@ public partial class LevelMatchThree : LevelBase
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
             }
         }
-        else if (ur.LevelNumber == 69)
+        else if (CurrentLevelModel.LevelNumber == 69)
         {
         }
     }

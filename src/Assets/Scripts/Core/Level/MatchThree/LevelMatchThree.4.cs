@@ -151,7 +151,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     {
                         // The bounds check keeps the row index inside the field. On the last row
                         // no neighbour below is collapsed.
-                        if (moveModel.EndCell.Row < ur.rowsCount - 1)
+                        if (moveModel.EndCell.Row < CurrentLevelModel.rowsCount - 1)
                             cellToSet = m_fieldCellsArray[moveModel.EndCell.Row + 1, moveModel.EndCell.Column];
                     }
                 }
@@ -387,7 +387,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
         /// </summary>
         void BombCollaps(MatchThreeCell currentCell, MatchThreeCell bCell)
         {
-            if (ur.LevelNumber == 1)
+            if (CurrentLevelModel.LevelNumber == 1)
             {
                 if (!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 103))
                 {
@@ -398,7 +398,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     ApplicationContainer.Instance.EventHolder.OnStartCheckForPotentialMatches();
                 }
             }
-            else if (ur.LevelNumber == 2)
+            else if (CurrentLevelModel.LevelNumber == 2)
             {
                 if (!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 106))
                 {
@@ -409,7 +409,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     ApplicationContainer.Instance.EventHolder.OnStartCheckForPotentialMatches();
                 }
             }
-            else if (ur.LevelNumber == 3)
+            else if (CurrentLevelModel.LevelNumber == 3)
             {
                 if (!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 109))
                 {
@@ -420,7 +420,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     ApplicationContainer.Instance.EventHolder.OnStartCheckForPotentialMatches();
                 }
             }
-            else if (ur.LevelNumber == 4)
+            else if (CurrentLevelModel.LevelNumber == 4)
             {
                 if (!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 111))
                 {
@@ -431,7 +431,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     ApplicationContainer.Instance.EventHolder.OnStartCheckForPotentialMatches();
                 }
             }
-            else if (ur.LevelNumber == 7)
+            else if (CurrentLevelModel.LevelNumber == 7)
             {
                 if (!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 114))
                 {
@@ -442,7 +442,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     ApplicationContainer.Instance.EventHolder.OnStartCheckForPotentialMatches();
                 }
             }
-            else if (ur.LevelNumber == 9)
+            else if (CurrentLevelModel.LevelNumber == 9)
             {
                 if (!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 107))
                 {
@@ -456,7 +456,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     ApplicationContainer.Instance.EventHolder.OnStartCheckForPotentialMatches();
                 }
             }
-            else if (ur.LevelNumber == 19)
+            else if (CurrentLevelModel.LevelNumber == 19)
             {
                 if (!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 112))
                 {
@@ -468,7 +468,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     ApplicationContainer.Instance.EventHolder.OnStartCheckForPotentialMatches();
                 }
             }
-            else if (ur.LevelNumber == 33)
+            else if (CurrentLevelModel.LevelNumber == 33)
             {
                 if (!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 129))
                 {
@@ -479,7 +479,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     ApplicationContainer.Instance.EventHolder.OnStartCheckForPotentialMatches();
                 }
             }
-            else if (ur.LevelNumber == 121)
+            else if (CurrentLevelModel.LevelNumber == 121)
             {
                 if (!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 131))
                 {

@@ -364,7 +364,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
         {
             // This tutorial step is closed only once, because its state key is set before the rest
             // of the step handling runs.
-            if (ur.LevelNumber == 5 && !Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 112))
+            if (CurrentLevelModel.LevelNumber == 5 && !Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 112))
             {
                 Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 112, 1);
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnCloseStep();

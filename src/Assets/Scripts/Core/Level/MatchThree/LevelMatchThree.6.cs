@@ -172,16 +172,16 @@ namespace Assets.Scripts.Core.Level.MatchThree
                         neighborCell.Add(m_fieldCellsArray[cell.Row, cell.Column - 1]);
                     }
                 }
-                // The bound checks compare against ur.columnsCount and ur.rowsCount. The array is
+                // The bound checks compare against CurrentLevelModel.columnsCount and CurrentLevelModel.rowsCount. The array is
                 // indexed as [row, column].
-                if (cell.Column != ur.columnsCount - 1)
+                if (cell.Column != CurrentLevelModel.columnsCount - 1)
                 {
                     if (m_fieldCellsArray[cell.Row, cell.Column + 1] != null && m_fieldCellsArray[cell.Row, cell.Column + 1].CellModel.CellType != TypeOfCell.Cell_Absent)
                     {
                         neighborCell.Add(m_fieldCellsArray[cell.Row, cell.Column + 1]);
                     }
                 }
-                if (cell.Row != ur.rowsCount - 1)
+                if (cell.Row != CurrentLevelModel.rowsCount - 1)
                 {
                     if (m_fieldCellsArray[cell.Row + 1, cell.Column] != null && m_fieldCellsArray[cell.Row + 1, cell.Column].CellModel.CellType != TypeOfCell.Cell_Absent)
                     {
@@ -418,7 +418,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
             {
                 // Rainbow progress is tracked only when the level number is zero or above, and
                 // only while some goal is still open.
-                if (ur.LevelNumber >= 0)
+                if (CurrentLevelModel.LevelNumber >= 0)
                 {
                     m_rainbowScore += score;
                     // Only one rainbow is granted per call. Any excess stays in m_rainbowScore, so
@@ -477,15 +477,15 @@ namespace Assets.Scripts.Core.Level.MatchThree
             }
         }
         /// <summary>
-        /// Converts leftover moves into level-complete score. It adds nothing when ur.movesCount is
+        /// Converts leftover moves into level-complete score. It adds nothing when CurrentLevelModel.movesCount is
         /// not above m_movesCount.
         /// </summary>
         private void MovesToScoreLevelComplete()
         {
             // The remaining-move count is taken as the level's configured moves minus
             // m_movesCount, so it is only positive when m_movesCount holds fewer moves than
-            // ur.movesCount.
-            int move_to_score_count = ur.movesCount - m_movesCount;
+            // CurrentLevelModel.movesCount.
+            int move_to_score_count = CurrentLevelModel.movesCount - m_movesCount;
             if (move_to_score_count > 0)
             {
                 int clip_count = move_to_score_count/2;
@@ -536,13 +536,13 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     m_scoreLevelComplete = m_score;
                     MovesToScoreLevelComplete();
                 }
-                ur.BotScore.Sort((a, b) => b.Value - a.Value);
+                CurrentLevelModel.BotScore.Sort((a, b) => b.Value - a.Value);
             }
-            // Stars come from comparing m_score against ur.TotalScore scaled by the two-star and
+            // Stars come from comparing m_score against CurrentLevelModel.TotalScore scaled by the two-star and
             // three-star factors. Both comparisons are strict, so a score exactly equal to a
             // threshold earns the lower star count.
-            var starResult = ur.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score ? 3 :
-                             ur.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score ? 2 : 1;
+            var starResult = CurrentLevelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score ? 3 :
+                             CurrentLevelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score ? 2 : 1;
             // Mode 0 always ends with three stars, whatever the score.
             if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 0)
             {
@@ -555,7 +555,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
             Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeHintCount(m_hintCount);
             m_levelData.Score = m_scoreLevelComplete;
             m_levelData.LevelNumber = m_levelModel.LevelNumber;
-            m_levelData.BotScore = ur.BotScore;
+            m_levelData.BotScore = CurrentLevelModel.BotScore;
             m_levelData.StarCount = starResult;
             m_levelData.HammerCount = m_hintCount;
             if (m_eraseActive)

@@ -30,8 +30,8 @@ namespace Assets.Scripts.Core.Level.MatchThree
             //Определяем область удаления с ограничением по границам игрового поля
             Int32 fromY = centerY - coef; if (fromY < 0) fromY = 0;
             Int32 fromX = centerX - coef; if (fromX < 0) fromX = 0;
-            Int32 toY = centerY + coef; if (toY >= ur.columnsCount) toY = ur.columnsCount - 1;
-            Int32 toX = centerX + coef; if (toX >= ur.rowsCount) toX = ur.rowsCount - 1;
+            Int32 toY = centerY + coef; if (toY >= CurrentLevelModel.columnsCount) toY = CurrentLevelModel.columnsCount - 1;
+            Int32 toX = centerX + coef; if (toX >= CurrentLevelModel.rowsCount) toX = CurrentLevelModel.rowsCount - 1;
 
             // [1] - Получаем матрицу взрыва
             Int32 sizeOfExplosionsMassive = coef * 2 + 1;

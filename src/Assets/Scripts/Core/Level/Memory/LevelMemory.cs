@@ -85,7 +85,7 @@ namespace Assets.Scripts.Core.Level.Memory
 
             // Each layer index from the level model becomes the key both into the prefab list and
             // into m_pair. The last layer built ends up as m_currentLayer and stays active.
-            foreach (int num in ur.Layers)
+            foreach (int num in CurrentLevelModel.Layers)
             {
                 int key = num;
                 MemoryLayer layer = Instantiate(m_layersObject[num], transform).GetComponent<MemoryLayer>();
@@ -118,7 +118,7 @@ namespace Assets.Scripts.Core.Level.Memory
             {
                 // Mode 1 uses the full time. Higher modes cut it by the coefficient; for example,
                 // 120 s with a coefficient of 0.25 gives 90 s.
-                float allTime = ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 1 ? ur.Time : ur.Time - (ur.Time * ApplicationContainer.Instance.GlobalConst.HARD_MOD_COOFICIENT);
+                float allTime = ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 1 ? CurrentLevelModel.Time : CurrentLevelModel.Time - (CurrentLevelModel.Time * ApplicationContainer.Instance.GlobalConst.HARD_MOD_COOFICIENT);
                 m_timer.Init(allTime, delegate
                 {
                     LoseLevel(LocalizationManager.GetTermTranslation("common/ho_time_over"));
@@ -219,25 +219,25 @@ namespace Assets.Scripts.Core.Level.Memory
             {
                 // Sorts the bot scores in descending order so that entry 0 is the best bot, and
                 // the player scores 150 above it.
-                ur.BotScore.Sort(delegate (KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b)
+                CurrentLevelModel.BotScore.Sort(delegate (KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b)
                 {
                     return b.Value - a.Value;
                 });
 
-                m_score = ur.BotScore[0].Value + 150;
+                m_score = CurrentLevelModel.BotScore[0].Value + 150;
 
                 // Elapsed time is clamped to the range 0 to Time before it is scaled by 50.
-                m_scoreLevelComplete = (int)(Mathf.Clamp((float)(ur.Time - m_timer.CurrentTime), 0, ur.Time) * 50) + m_bonuseScore;
+                m_scoreLevelComplete = (int)(Mathf.Clamp((float)(CurrentLevelModel.Time - m_timer.CurrentTime), 0, CurrentLevelModel.Time) * 50) + m_bonuseScore;
             }
 
             // Three stars when the score is above TotalScore times the three-star factor, two when
             // it is above the two-star factor, and one otherwise.
-            int star = ur.TotalScore * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score ? 3 : ur.TotalScore * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score ? 2 : 1;
+            int star = CurrentLevelModel.TotalScore * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score ? 3 : CurrentLevelModel.TotalScore * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score ? 2 : 1;
 
             m_levelData.Score = m_scoreLevelComplete;
-            m_levelData.LevelNumber = ur.LevelNumber;
+            m_levelData.LevelNumber = CurrentLevelModel.LevelNumber;
             m_levelData.StarCount = star;
-            m_levelData.BotScore = ur.BotScore;
+            m_levelData.BotScore = CurrentLevelModel.BotScore;
 
             base.OnComplete(true);
         }
@@ -282,7 +282,7 @@ namespace Assets.Scripts.Core.Level.Memory
                         
             // The timer stays stopped until the level-begin panel is closed, and the blocker is
             // lifted only then.
-            ApplicationContainer.Instance.EventHolder.OnShowLevelBegin(ur.Type, content, () =>
+            ApplicationContainer.Instance.EventHolder.OnShowLevelBegin(CurrentLevelModel.Type, content, () =>
             {
                 m_timer.Resume();
                 ShowHidBlocker(false);

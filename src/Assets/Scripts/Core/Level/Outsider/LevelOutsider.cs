@@ -79,13 +79,13 @@ namespace Assets.Scripts.Core.Level.Outsider
             this.m_isTimeOver = false;
             this.m_levelComplete = false;
             // Only the hard variant keeps the avatar after a correct pick.
-            this.m_useAvatarReplacement = ur.Type != "outsiderHard";
+            this.m_useAvatarReplacement = CurrentLevelModel.Type != "outsiderHard";
             this.m_wrongAnsvers = 0;
             this.m_bonuseScore = Singleton<ApplicationContainer>.Instance.GlobalConst.BONUS_SCORE;
             this.m_currentScore = 0;
             this.m_scoreBoneseFactor = 1;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnShowLoadingScreen(null);
-            this.m_builder.Build(ur, this.m_outsiderSlots, this.m_sprites, this.m_levelItemObj, ref this.m_outsiderItems, this.m_cardPrefab, this.m_cardsController);
+            this.m_builder.Build(CurrentLevelModel, this.m_outsiderSlots, this.m_sprites, this.m_levelItemObj, ref this.m_outsiderItems, this.m_cardPrefab, this.m_cardsController);
             Singleton<ApplicationContainer>.Instance.EventHolder.OnBuildLevelComplite();
             this.m_hitCount = 0;
             if (this.m_timer == null)
@@ -100,10 +100,10 @@ namespace Assets.Scripts.Core.Level.Outsider
             this.m_timer.OnChangeTimEvent += new Action<float>(this.ChangeLevelTime);
             if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > 0)
             {
-                // Mode 1 gets the full ur.Time. Every other positive mode cuts it by
+                // Mode 1 gets the full CurrentLevelModel.Time. Every other positive mode cuts it by
                 // HARD_MOD_COOFICIENT. With Time 120 and a coefficient of 0.25, the limit becomes
                 // 90 seconds.
-                float time = (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode != 1) ? (ur.Time - (ur.Time * Singleton<ApplicationContainer>.Instance.GlobalConst.HARD_MOD_COOFICIENT)) : ur.Time;
+                float time = (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode != 1) ? (CurrentLevelModel.Time - (CurrentLevelModel.Time * Singleton<ApplicationContainer>.Instance.GlobalConst.HARD_MOD_COOFICIENT)) : CurrentLevelModel.Time;
                 this.m_timer.Init(time, delegate {
                     this.LoseLevel(LocalizationManager.GetTermTranslation("common/ho_time_over", true, 0, true, false, null, null));
                     this.m_isTimeOver = true;
@@ -145,7 +145,7 @@ namespace Assets.Scripts.Core.Level.Outsider
             this.DestroyOutsiders();
             this.m_cardsController.DestroyAllStacks();
             Singleton<ApplicationContainer>.Instance.EventHolder.OnDestroyItem();
-            Singleton<ApplicationContainer>.Instance.EventHolder.OnLevelStart(ur);
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnLevelStart(CurrentLevelModel);
             this.StartLevel();
         }
 
@@ -187,7 +187,7 @@ namespace Assets.Scripts.Core.Level.Outsider
 
         private void ShowLevelBegin()
         {
-            Singleton<ApplicationContainer>.Instance.EventHolder.OnShowLevelBegin(ur.Type, new List<string>(), new Action(delegate {
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnShowLevelBegin(CurrentLevelModel.Type, new List<string>(), new Action(delegate {
                 this.m_timer.Resume();
                 this.m_cardsController.ShiftTopTop(0, 1, new Action(this.TutorialStep));
             }));
@@ -334,10 +334,10 @@ namespace Assets.Scripts.Core.Level.Outsider
             // of x. The copy therefore arcs inward before rising to the counter.
             base.StartCoroutine(Singleton<ApplicationContainer>.Instance.Utility.TransformAnimation.BezierMove(magicAnimation.transform, magicAnimation.transform.localPosition, new Vector3(magicAnimation.transform.localPosition.x + (4f * -Mathf.Sign(magicAnimation.transform.localPosition.x)), vector2.y + 5f, 0f), new Vector3(magicAnimation.transform.localPosition.x + (4f * -Mathf.Sign(magicAnimation.transform.localPosition.x)), vector2.y + 1f, 0f), vector2, 1.4f, delegate {
                 UnityEngine.Object.Destroy(magicAnimation);
-                Singleton<ApplicationContainer>.Instance.EventHolder.OnChangePairInIngamePanel(ur.CardSpot - this.m_hitCount);
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnChangePairInIngamePanel(CurrentLevelModel.CardSpot - this.m_hitCount);
                 // Completion waits until the last flying copy lands. It requires m_hitCount to
                 // reach CardSpot exactly.
-                if (ur.CardSpot == this.m_hitCount)
+                if (CurrentLevelModel.CardSpot == this.m_hitCount)
                 {
                     this.OnComplete();
                 }
@@ -356,15 +356,15 @@ namespace Assets.Scripts.Core.Level.Outsider
             this.UninitEvents();
             this.WinCalculateScore();
             // Records the first completion separately for each of the three variants.
-            if (ur.Type == "outsiderEasy")
+            if (CurrentLevelModel.Type == "outsiderEasy")
             {
                 Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState("outsiderEasyFirstComplete", 1);
             }
-            else if (ur.Type == "outsider")
+            else if (CurrentLevelModel.Type == "outsider")
             {
                 Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState("outsiderFirstComplete", 1);
             }
-            else if (ur.Type == "outsiderHard")
+            else if (CurrentLevelModel.Type == "outsiderHard")
             {
                 Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState("outsiderHardFirstComplete", 1);
             }
@@ -460,7 +460,7 @@ namespace Assets.Scripts.Core.Level.Outsider
             if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > 0)
             {
                 int num = 50;
-                if (ur.LevelNumber < 1)
+                if (CurrentLevelModel.LevelNumber < 1)
                 {
                     num = 10;
                 }
@@ -473,24 +473,24 @@ namespace Assets.Scripts.Core.Level.Outsider
             {
                 // Sorted from highest to lowest. The star score is set 150 above the best bot, so
                 // it throws when BotScore is empty. The displayed score instead uses elapsed time,
-                // clamped to the range 0 to ur.Time.
-                this.ur.BotScore.Sort((a,  b) => b.Value - a.Value);
-                this.m_score = this.ur.BotScore[0].Value + 150;
+                // clamped to the range 0 to CurrentLevelModel.Time.
+                this.CurrentLevelModel.BotScore.Sort((a,  b) => b.Value - a.Value);
+                this.m_score = this.CurrentLevelModel.BotScore[0].Value + 150;
                 int num2 = 50;
-                if (ur.LevelNumber < 1)
+                if (CurrentLevelModel.LevelNumber < 1)
                 {
                     num2 = 10;
                 }
-                this.m_scoreLevelComplete = (this.m_currentScore + ((int) (Mathf.Clamp(ur.Time - this.m_timer.CurrentTime, 0f, (float) ur.Time) * num2))) + this.m_bonuseScore;
+                this.m_scoreLevelComplete = (this.m_currentScore + ((int) (Mathf.Clamp(CurrentLevelModel.Time - this.m_timer.CurrentTime, 0f, (float) CurrentLevelModel.Time) * num2))) + this.m_bonuseScore;
             }
             // The comparisons are strict. A score exactly equal to a threshold falls to the lower
             // star count, and the minimum is 1 star.
-            int num3 = ((ur.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR) < this.m_score) ? 3 : (((ur.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR) < this.m_score) ? 2 : 1);
+            int num3 = ((CurrentLevelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR) < this.m_score) ? 3 : (((CurrentLevelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR) < this.m_score) ? 2 : 1);
             this.m_levelData.Score = this.m_scoreLevelComplete;
             this.m_levelData.TimeLeft = this.m_timer.CurrentTime;
             this.m_levelData.StarCount = num3;
-            this.m_levelData.BotScore = this.ur.BotScore;
-            this.m_levelData.LevelNumber = this.ur.LevelNumber;
+            this.m_levelData.BotScore = this.CurrentLevelModel.BotScore;
+            this.m_levelData.LevelNumber = this.CurrentLevelModel.LevelNumber;
         }
 
         private void ChangeLevelTime(float currentTime)
