@@ -307,7 +307,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
             // While collecting task items, hints whose first item has a task type with a counter
             // of zero or more come first. Every other candidate is dropped, but only when at least
             // one such hint exists, so a hint is still offered otherwise.
-            if (this.m_isСollectingMatch)
+            if (this.m_isCollectingMatch)
             {
                 bool needTaskelement = false;
 

@@ -93,7 +93,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
 
         private List<MatchThreeItem> m_potentialMatches;
 
-        private bool m_isСollectingMatch;
+        private bool m_isCollectingMatch;
 
         private bool m_onComplete;
 
@@ -318,7 +318,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
             // or remove "Chip" changes this behaviour. The flag is only ever set to true here.
             if (m_taskOneType.ToString().Contains("Chip") || m_taskTwoType.ToString().Contains("Chip"))
             {
-                m_isСollectingMatch = true;
+                m_isCollectingMatch = true;
             }
 
             // bomb preload
@@ -484,7 +484,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
 
             if (m_taskOneType.ToString().Contains("Chip") || m_taskTwoType.ToString().Contains("Chip"))
             {
-                m_isСollectingMatch = true;
+                m_isCollectingMatch = true;
             }
 
             // bomb preload
