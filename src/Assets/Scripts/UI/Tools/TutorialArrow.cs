@@ -36,7 +36,7 @@ namespace Assets.Scripts.UI.Tools
     {
       // The base size is 100×100 at 1080 px height; for example, a 720 px screen gives about
       // 66.7×66.7, and width does not affect it.
-      this.m_tutorialArrowRect.sizeDelta = new Vector2(100f, 100f) * (float) Screen.height / 1080f;
+      this.m_tutorialArrowRect.sizeDelta = new Vector2(100f, 100f) * Screen.height / 1080f;
     }
 
     [SerializeField]

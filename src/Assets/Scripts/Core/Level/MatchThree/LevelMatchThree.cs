@@ -298,18 +298,16 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 // outside MatchThreeElementType stays a bare number.
                 m_taskOneType = (MatchThreeElementType) Enum.ToObject(typeof(MatchThreeElementType), levelModel.ModelForMatchTree.TaskOneType);
                 m_taskOneCounter = levelModel.ModelForMatchTree.TaskOneCount;
-                MatchThreeElementType element = m_taskOneType;
                 taskCounters.Add(m_taskOneCounter);
-                spriteResource.Add(GetSprite(element));
+                spriteResource.Add(GetSprite(m_taskOneType));
             }
 
             if (levelModel.ModelForMatchTree.TaskTwoCount > 0)
             {
                 m_taskTwoType = (MatchThreeElementType) Enum.ToObject(typeof(MatchThreeElementType), levelModel.ModelForMatchTree.TaskTwoType);
                 m_taskTwoCounter = levelModel.ModelForMatchTree.TaskTwoCount;
-                MatchThreeElementType element = m_taskTwoType;
                 taskCounters.Add(m_taskTwoCounter);
-                spriteResource.Add(GetSprite(element));
+                spriteResource.Add(GetSprite(m_taskTwoType));
             }
 
             Singleton<ApplicationContainer>.Instance.EventHolder.OnSetTaskMatchThree(taskCounters.ToArray(), spriteResource.ToArray());
@@ -466,18 +464,16 @@ namespace Assets.Scripts.Core.Level.MatchThree
             {
                 m_taskOneType = (MatchThreeElementType) Enum.ToObject(typeof(MatchThreeElementType), m_levelModel.ModelForMatchTree.TaskOneType);
                 m_taskOneCounter = m_levelModel.ModelForMatchTree.TaskOneCount;
-                MatchThreeElementType element = m_taskOneType;
                 taskCounters.Add(m_taskOneCounter);
-                spriteResource.Add(GetSprite(element));
+                spriteResource.Add(GetSprite(m_taskOneType));
             }
 
             if (m_levelModel.ModelForMatchTree.TaskTwoCount > 0)
             {
                 m_taskTwoType = (MatchThreeElementType) Enum.ToObject(typeof(MatchThreeElementType), m_levelModel.ModelForMatchTree.TaskTwoType);
                 m_taskTwoCounter = m_levelModel.ModelForMatchTree.TaskTwoCount;
-                MatchThreeElementType element = m_taskTwoType;
                 taskCounters.Add(m_taskTwoCounter);
-                spriteResource.Add(GetSprite(element));
+                spriteResource.Add(GetSprite(m_taskTwoType));
             }
 
             Singleton<ApplicationContainer>.Instance.EventHolder.OnSetTaskMatchThree(taskCounters.ToArray(), spriteResource.ToArray());

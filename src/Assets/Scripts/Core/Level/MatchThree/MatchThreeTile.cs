@@ -74,8 +74,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
         /// </summary>
         public virtual bool TileDestroyAction(Sprite tileImage)
         {
-            bool isTileDestroyed = false;
-            return isTileDestroyed;
+            return false;
         }
     }
 }

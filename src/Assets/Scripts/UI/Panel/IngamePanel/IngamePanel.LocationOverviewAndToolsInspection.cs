@@ -152,7 +152,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 			}
 			// The open position sits 500 reference pixels to the left of the closed one, scaled by
 			// screen height over 1080. At 2160 px tall, that offset is -1000.
-			this.m_openPosCommentHolder = this.m_closePosLOCommentHolder + (float)UnityEngine.Screen.height / 1080f * new UnityEngine.Vector3(-500f, 0f, 0f);
+			this.m_openPosCommentHolder = this.m_closePosLOCommentHolder + UnityEngine.Screen.height / 1080f * new UnityEngine.Vector3(-500f, 0f, 0f);
 			this.m_toolsListLocOver = toolsList;
 			// Uses m_wordsList by index, so m_wordsList must hold at least as many entries as
 			// toolsList. Each word is renamed to its tool's name because CollectToolAction later
@@ -162,7 +162,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 				this.m_wordsList[i].gameObject.SetActive(true);
 				this.m_wordsList[i].name = toolsList[i].name;
 				this.m_wordsList[i].text = I2.Loc.LocalizationManager.GetTranslation("LocationOverview/" + toolsList[i].name, true, 0, true, false, null, null);
-				this.m_wordsList[i].fontSizeMax = 36f * (float)UnityEngine.Screen.width / 1920f;
+				this.m_wordsList[i].fontSizeMax = 36f * UnityEngine.Screen.width / 1920f;
 				// Passes true for isInitialaze, so tools that are already collected get their
 				// cross line at once, with no fly-in animation and without opening the comment
 				// panel. Any comment it adds sets m_haveComment, which the check below reads.
@@ -200,7 +200,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 				{
 					UnityEngine.UI.Image component = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(this.m_crossLinePrefab, toolWordObject.transform).GetComponent<UnityEngine.UI.Image>();
 					component.fillAmount = 1f;
-					component.transform.localScale = UnityEngine.Vector3.one * (float)UnityEngine.Screen.height / 1080f;
+					component.transform.localScale = UnityEngine.Vector3.one * UnityEngine.Screen.height / 1080f;
 					if (isSpecialTool && Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(toolName + "_comment"))
 					{
 						// Takes the first inactive comment slot. If every slot is already active,
@@ -212,8 +212,8 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 						// characters, rounded down, plus one step. A 100-character comment gives
 						// (100/45 + 1) * 35 = (2 + 1) * 35 = 105, then scaled by screen height
 						// over 1080.
-						textMeshProUGUI.rectTransform.sizeDelta = new UnityEngine.Vector2(textMeshProUGUI.rectTransform.rect.width, (float)((textMeshProUGUI.text.Length / 45 + 1) * 35) * (float)UnityEngine.Screen.height / 1080f);
-						textMeshProUGUI.fontSizeMax = (float)(28 * UnityEngine.Screen.height) / 1080f;
+						textMeshProUGUI.rectTransform.sizeDelta = new UnityEngine.Vector2(textMeshProUGUI.rectTransform.rect.width, (float)((textMeshProUGUI.text.Length / 45 + 1) * 35) * UnityEngine.Screen.height / 1080f);
+						textMeshProUGUI.fontSizeMax = 28 * UnityEngine.Screen.height / 1080f;
 						this.m_haveComment = true;
 						if (!isInitialaze)
 						{
@@ -310,7 +310,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 			{
 				num = 365f;
 			}
-			this.m_openPosCommentHolder = this.m_closePosTICommentHolder + (float)UnityEngine.Screen.height / 1080f * new UnityEngine.Vector3(num, 0f, 0f);
+			this.m_openPosCommentHolder = this.m_closePosTICommentHolder + UnityEngine.Screen.height / 1080f * new UnityEngine.Vector3(num, 0f, 0f);
 			this.m_tiCommentsPanelOpen = false;
 			this.m_tiCommentHolderPanel.transform.localPosition = this.m_closePosTICommentHolder;
 		}
@@ -391,10 +391,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 				tutData.NeedOkBtn = false;
 				tutData.Step = num;
 				tutData.IsHidPanel = true;
-				Assets.Scripts.DataTools.TutorialData tutorialData = tutData;
-				global::System.Collections.Generic.List<string> list = new global::System.Collections.Generic.List<string>();
-				list.Add(I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", num), true, 0, true, false, null, null));
-				tutorialData.Texts = list;
+				tutData.Texts = new global::System.Collections.Generic.List<string> { I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", num), true, 0, true, false, null, null) };
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutData);
 				// Step 147 is marked done as soon as it is shown.
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 147, 1);
@@ -417,10 +414,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 				tutData2.NeedOkBtn = false;
 				tutData2.Step = num2;
 				tutData2.IsHidPanel = true;
-				Assets.Scripts.DataTools.TutorialData tutorialData2 = tutData2;
-				global::System.Collections.Generic.List<string> list2 = new global::System.Collections.Generic.List<string>();
-				list2.Add(I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", num2), true, 0, true, false, null, null));
-				tutorialData2.Texts = list2;
+				tutData2.Texts = new global::System.Collections.Generic.List<string> { I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", num2), true, 0, true, false, null, null) };
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutData2);
 			}
 			else if (!Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 190))
@@ -434,10 +428,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 				tutData3.NeedOkBtn = false;
 				tutData3.Step = num3;
 				tutData3.IsHidPanel = true;
-				Assets.Scripts.DataTools.TutorialData tutorialData3 = tutData3;
-				global::System.Collections.Generic.List<string> list3 = new global::System.Collections.Generic.List<string>();
-				list3.Add(I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", num3), true, 0, true, false, null, null));
-				tutorialData3.Texts = list3;
+				tutData3.Texts = new global::System.Collections.Generic.List<string> { I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", num3), true, 0, true, false, null, null) };
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutData3);
 			}
 		}

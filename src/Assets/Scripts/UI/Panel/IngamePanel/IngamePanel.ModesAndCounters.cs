@@ -397,7 +397,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
                 // 0.181 = 0.0905. Past one star the value keeps growing at the same rate, and
                 // Image clamps it to 1. If TotalScore or the one-star constant is zero, onestar is
                 // zero, so the ratio becomes infinity (score > 0) or NaN (score = 0).
-                float ScoreCoef = (float)score / (float)onestar;
+                float ScoreCoef = score / onestar;
                 ScoreCoef *= FirstDist;
                 m_proggersLine.fillAmount = ScoreCoef;
             }

@@ -186,11 +186,10 @@ namespace Assets.Scripts.UI.Panel.MirrorsHallWhitch
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 14))
             {
                 this.m_menuButton.interactable = false;
-                int num = 0;
                 texts = new List<string> {
                     LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", 14), true, 0, true, false, null, null)
                 };
-                this.InitTutorialPanel((ShowTutorialWindow) num, texts, delegate {
+                this.InitTutorialPanel(ShowTutorialWindow.Top, texts, delegate {
                     Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 14, 1);
                     this.ClosePanelTutorial();
                 }, false, -1, false, false, 0);
@@ -201,11 +200,10 @@ namespace Assets.Scripts.UI.Panel.MirrorsHallWhitch
             else if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 18))
             {
                 this.m_menuButton.interactable = false;
-                int num2 = 1;
                 texts = new List<string> {
                     LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", 18), true, 0, true, false, null, null)
                 };
-                this.InitTutorialPanel((ShowTutorialWindow) num2, texts, delegate {
+                this.InitTutorialPanel(ShowTutorialWindow.Bottom, texts, delegate {
                     Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 18, 1);
                     this.ClosePanelTutorial();
                 }, false, -1, false, false, 0);

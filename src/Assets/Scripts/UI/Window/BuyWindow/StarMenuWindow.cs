@@ -76,7 +76,7 @@ namespace Assets.Scripts.UI.Window.BuyWindow
                     m_taskItems[i].ItemTaskText.text = LocalizationManager.GetTranslation("Quest/" + m_itemMenuData[i].LocationName + "_" + m_itemMenuData[i].PictureName + "_" + m_itemMenuData[i].ItemName);
                     // Fill shows completed upgrade steps, e.g. level 1 of 3 gives 0.33; a
                     // MaximalUpgradeLevel of zero gives a non-finite fill.
-                    m_taskItems[i].ProgressBarImage.fillAmount = (float)m_itemMenuData[i].CurrentUpgradeLevel / (float)m_itemMenuData[i].MaximalUpgradeLevel;
+                    m_taskItems[i].ProgressBarImage.fillAmount = (float)m_itemMenuData[i].CurrentUpgradeLevel / m_itemMenuData[i].MaximalUpgradeLevel;
                     // The overlays split the bar into segments: none for one level, the middle one
                     // for two, the outer two for three; other values leave the overlays as they
                     // were.
@@ -346,7 +346,7 @@ namespace Assets.Scripts.UI.Window.BuyWindow
             {
                 // Grows the bar by exactly one upgrade step over m_fillTime, e.g. from 1/3 toward
                 // 2/3; the last frame may stop slightly short.
-                m_taskItems[m_buttonIndex].ProgressBarImage.fillAmount = (float)m_itemMenuData[m_buttonIndex].CurrentUpgradeLevel / (float)m_itemMenuData[m_buttonIndex].MaximalUpgradeLevel + (Time.time - startTime) / (m_fillTime * m_itemMenuData[m_buttonIndex].MaximalUpgradeLevel);
+                m_taskItems[m_buttonIndex].ProgressBarImage.fillAmount = (float)m_itemMenuData[m_buttonIndex].CurrentUpgradeLevel / m_itemMenuData[m_buttonIndex].MaximalUpgradeLevel + (Time.time - startTime) / (m_fillTime * m_itemMenuData[m_buttonIndex].MaximalUpgradeLevel);
                 yield return null;
             }
             yield return new WaitForSeconds(0.5f); 
