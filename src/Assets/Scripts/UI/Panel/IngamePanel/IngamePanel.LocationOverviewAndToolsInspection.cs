@@ -64,24 +64,24 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 			{
 				return;
 			}
-			foreach (TMPro.TextMeshProUGUI textMeshProUGUI in this.m_wordsList)
+			foreach (TMPro.TextMeshProUGUI word in this.m_wordsList)
 			{
-				if (textMeshProUGUI == null)
+				if (word == null)
 				{
 					return;
 				}
-				textMeshProUGUI.gameObject.SetActive(false);
-				if (textMeshProUGUI.transform.childCount > 0)
+				word.gameObject.SetActive(false);
+				if (word.transform.childCount > 0)
 				{
 					// Destroy takes effect only at the end of the frame. childCount stays the same
 					// during this loop, so every cross line child is visited.
-					for (int j = 0; j < textMeshProUGUI.transform.childCount; j++)
+					for (int j = 0; j < word.transform.childCount; j++)
 					{
-						if (textMeshProUGUI.transform.GetChild(j).gameObject == null)
+						if (word.transform.GetChild(j).gameObject == null)
 						{
 							return;
 						}
-						UnityEngine.Object.Destroy(textMeshProUGUI.transform.GetChild(j).gameObject);
+						UnityEngine.Object.Destroy(word.transform.GetChild(j).gameObject);
 					}
 				}
 			}
@@ -89,13 +89,13 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 			{
 				return;
 			}
-			foreach (TMPro.TextMeshProUGUI textMeshProUGUI2 in this.m_commentsList)
+			foreach (TMPro.TextMeshProUGUI comment in this.m_commentsList)
 			{
-				if (textMeshProUGUI2 == null)
+				if (comment == null)
 				{
 					return;
 				}
-				textMeshProUGUI2.gameObject.SetActive(false);
+				comment.gameObject.SetActive(false);
 			}
 			this.m_leftScroll.gameObject.SetActive(false);
 			this.m_rightScroll.gameObject.SetActive(false);
@@ -198,29 +198,29 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 				// that key, no cross line is drawn, but the all-collected check still runs.
 				if (Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(toolName))
 				{
-					UnityEngine.UI.Image component = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(this.m_crossLinePrefab, toolWordObject.transform).GetComponent<UnityEngine.UI.Image>();
-					component.fillAmount = 1f;
-					component.transform.localScale = UnityEngine.Vector3.one * UnityEngine.Screen.height / 1080f;
+					UnityEngine.UI.Image crossLine = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(this.m_crossLinePrefab, toolWordObject.transform).GetComponent<UnityEngine.UI.Image>();
+					crossLine.fillAmount = 1f;
+					crossLine.transform.localScale = UnityEngine.Vector3.one * UnityEngine.Screen.height / 1080f;
 					if (isSpecialTool && Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(toolName + "_comment"))
 					{
 						// Takes the first inactive comment slot. If every slot is already active,
 						// Find returns null.
-						TMPro.TextMeshProUGUI textMeshProUGUI = this.m_commentsList.Find((TMPro.TextMeshProUGUI x) => !x.gameObject.activeSelf);
-						textMeshProUGUI.gameObject.SetActive(true);
-						textMeshProUGUI.text = "- " + I2.Loc.LocalizationManager.GetTranslation("LocationOverview/" + toolName + "_comment", true, 0, true, false, null, null);
+						TMPro.TextMeshProUGUI comment = this.m_commentsList.Find((TMPro.TextMeshProUGUI x) => !x.gameObject.activeSelf);
+						comment.gameObject.SetActive(true);
+						comment.text = "- " + I2.Loc.LocalizationManager.GetTranslation("LocationOverview/" + toolName + "_comment", true, 0, true, false, null, null);
 						// Comment box height grows in steps of 35 reference pixels for every 45
 						// characters, rounded down, plus one step. A 100-character comment gives
 						// (100/45 + 1) * 35 = (2 + 1) * 35 = 105, then scaled by screen height
 						// over 1080.
-						textMeshProUGUI.rectTransform.sizeDelta = new UnityEngine.Vector2(textMeshProUGUI.rectTransform.rect.width, (float)((textMeshProUGUI.text.Length / 45 + 1) * 35) * UnityEngine.Screen.height / 1080f);
-						textMeshProUGUI.fontSizeMax = 28 * UnityEngine.Screen.height / 1080f;
+						comment.rectTransform.sizeDelta = new UnityEngine.Vector2(comment.rectTransform.rect.width, (float)((comment.text.Length / 45 + 1) * 35) * UnityEngine.Screen.height / 1080f);
+						comment.fontSizeMax = 28 * UnityEngine.Screen.height / 1080f;
 						this.m_haveComment = true;
 						if (!isInitialaze)
 						{
 							// The particle object is parented to the comment, then placed at the
 							// word's world position. It flies to the comment's local origin over 1
 							// s and is destroyed when it arrives.
-							UnityEngine.GameObject particalObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(this.m_particalsLOPrefab, textMeshProUGUI.transform);
+							UnityEngine.GameObject particalObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(this.m_particalsLOPrefab, comment.transform);
 							particalObject.transform.position = toolWordObject.transform.position;
 							base.StartCoroutine(Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.Utility.TransformAnimation.SinusMove(particalObject.transform, particalObject.transform.localPosition, UnityEngine.Vector3.zero, 1f, delegate()
 							{
@@ -303,14 +303,14 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 			// Places the world camera at a fixed z of -1000 for the inspection view.
 			Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.WorldCamera.transform.position = new UnityEngine.Vector3(0f, 0f, -1000f);
 			this.ActiveElementsForToolsInspection();
-			float num = 530f;
+			float openOffsetX = 530f;
 			// With an aspect ratio of exactly 1.25, the comment panel opens 365 reference pixels
 			// instead of 530, scaled by screen height over 1080.
 			if (Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.AspectRatio == 1.25f)
 			{
-				num = 365f;
+				openOffsetX = 365f;
 			}
-			this.m_openPosCommentHolder = this.m_closePosTICommentHolder + UnityEngine.Screen.height / 1080f * new UnityEngine.Vector3(num, 0f, 0f);
+			this.m_openPosCommentHolder = this.m_closePosTICommentHolder + UnityEngine.Screen.height / 1080f * new UnityEngine.Vector3(openOffsetX, 0f, 0f);
 			this.m_tiCommentsPanelOpen = false;
 			this.m_tiCommentHolderPanel.transform.localPosition = this.m_closePosTICommentHolder;
 		}
@@ -385,14 +385,14 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 				this.m_loupeButton.transform.parent = this.m_rotateButton.transform.parent;
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnCloseStep();
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 145, 1);
-				int num = 147;
-				UnityEngine.Debug.Log("call step " + num);
-				Assets.Scripts.DataTools.TutorialData tutData = new Assets.Scripts.DataTools.TutorialData();
-				tutData.NeedOkBtn = false;
-				tutData.Step = num;
-				tutData.IsHidPanel = true;
-				tutData.Texts = new global::System.Collections.Generic.List<string> { I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", num), true, 0, true, false, null, null) };
-				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutData);
+				int step = 147;
+				UnityEngine.Debug.Log("call step " + step);
+				Assets.Scripts.DataTools.TutorialData tutorialData = new Assets.Scripts.DataTools.TutorialData();
+				tutorialData.NeedOkBtn = false;
+				tutorialData.Step = step;
+				tutorialData.IsHidPanel = true;
+				tutorialData.Texts = new global::System.Collections.Generic.List<string> { I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", step), true, 0, true, false, null, null) };
+				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
 				// Step 147 is marked done as soon as it is shown.
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 147, 1);
 				Assets.Scripts.UI.Tools.NeonTutorialArrow neonTutorialArrow = new Assets.Scripts.UI.Tools.NeonTutorialArrow();
@@ -408,28 +408,28 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 				this.m_loupeButton.transform.parent = this.m_rotateButton.transform.parent;
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnCloseStep();
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 188, 1);
-				int num2 = 188;
-				UnityEngine.Debug.Log("call step " + num2);
-				Assets.Scripts.DataTools.TutorialData tutData2 = new Assets.Scripts.DataTools.TutorialData();
-				tutData2.NeedOkBtn = false;
-				tutData2.Step = num2;
-				tutData2.IsHidPanel = true;
-				tutData2.Texts = new global::System.Collections.Generic.List<string> { I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", num2), true, 0, true, false, null, null) };
-				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutData2);
+				int step = 188;
+				UnityEngine.Debug.Log("call step " + step);
+				Assets.Scripts.DataTools.TutorialData tutorialData = new Assets.Scripts.DataTools.TutorialData();
+				tutorialData.NeedOkBtn = false;
+				tutorialData.Step = step;
+				tutorialData.IsHidPanel = true;
+				tutorialData.Texts = new global::System.Collections.Generic.List<string> { I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", step), true, 0, true, false, null, null) };
+				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
 			}
 			else if (!Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 190))
 			{
 				this.m_loupeButton.transform.parent = this.m_rotateButton.transform.parent;
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnCloseStep();
 				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 190, 1);
-				int num3 = 190;
-				UnityEngine.Debug.Log("call step " + num3);
-				Assets.Scripts.DataTools.TutorialData tutData3 = new Assets.Scripts.DataTools.TutorialData();
-				tutData3.NeedOkBtn = false;
-				tutData3.Step = num3;
-				tutData3.IsHidPanel = true;
-				tutData3.Texts = new global::System.Collections.Generic.List<string> { I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", num3), true, 0, true, false, null, null) };
-				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutData3);
+				int step = 190;
+				UnityEngine.Debug.Log("call step " + step);
+				Assets.Scripts.DataTools.TutorialData tutorialData = new Assets.Scripts.DataTools.TutorialData();
+				tutorialData.NeedOkBtn = false;
+				tutorialData.Step = step;
+				tutorialData.IsHidPanel = true;
+				tutorialData.Texts = new global::System.Collections.Generic.List<string> { I2.Loc.LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", step), true, 0, true, false, null, null) };
+				Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
 			}
 		}
 

@@ -524,14 +524,14 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
                 // If the saved level is not in this chapter's hub list, Find returns null and
                 // IndexOf gives -1. The index then becomes 0, so the first level of the chapter is
                 // offered.
-                var ccl = tempHubList.Find(x => x.LevelNumber == currentLevelNumber);
-                var cclIndex = tempHubList.IndexOf(ccl) + 1;
+                var lastLevel = tempHubList.Find(x => x.LevelNumber == currentLevelNumber);
+                var nextIndex = tempHubList.IndexOf(lastLevel) + 1;
 
                 // A last-completed level at the end of the chapter list leaves no successor, which
                 // gives the same -1 state as the outer else branch.
-                if (cclIndex < tempHubList.Count)
+                if (nextIndex < tempHubList.Count)
                 {
-                    m_nextLevelNumber = tempHubList[cclIndex].LevelNumber;
+                    m_nextLevelNumber = tempHubList[nextIndex].LevelNumber;
                     m_playButton.interactable = true;
                     m_playButtonNonInteractable.interactable = true;
                 }

@@ -46,11 +46,11 @@ namespace Assets.Scripts.UI.Panel.MirrorsHallWhitch
         {
         }
 
-        protected void ActivateMirrorParts(bool flag)
+        protected void ActivateMirrorParts(bool active)
         {
             foreach (Image image in this.m_partsMirror)
             {
-                image.gameObject.SetActive(flag);
+                image.gameObject.SetActive(active);
             }
         }
 
@@ -102,9 +102,9 @@ namespace Assets.Scripts.UI.Panel.MirrorsHallWhitch
                 if ((this.m_chapterNumber > 0) && !Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.DataBaseHolder.LevelDataController.CurrentProgresType + Singleton<ApplicationContainer>.Instance.GlobalConst.ALL_MIRROR_ANIM + this.m_chapterNumber))
                 {
                     Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.DataBaseHolder.LevelDataController.CurrentProgresType + Singleton<ApplicationContainer>.Instance.GlobalConst.ALL_MIRROR_ANIM + this.m_chapterNumber, 1);
-                    GameObject obj2 = Instantiate(this.m_animAllMirror, base.transform);
+                    GameObject allMirrorAnim = Instantiate(this.m_animAllMirror, base.transform);
                     Singleton<ApplicationContainer>.Instance.AudioController.PlaySound("mirror/All Mirror Ready");
-                    DestroyObject(obj2, 1.5f);
+                    DestroyObject(allMirrorAnim, 1.5f);
                 }
                 // A chapter is playable only when the previous chapter has an end key under the
                 // current progress type. Chapter 1 (index 0) needs no predecessor.
@@ -141,9 +141,9 @@ namespace Assets.Scripts.UI.Panel.MirrorsHallWhitch
                     if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.DataBaseHolder.LevelDataController.CurrentProgresType + Singleton<ApplicationContainer>.Instance.GlobalConst.PART_MIRROR_PLAYANIM + this.m_chapterNumber + "_" + i))
                     {
                         Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.DataBaseHolder.LevelDataController.CurrentProgresType + Singleton<ApplicationContainer>.Instance.GlobalConst.PART_MIRROR_PLAYANIM + this.m_chapterNumber + "_" + i, 1);
-                        GameObject obj3 = Instantiate(this.m_animPart, this.m_partsMirror[i].transform);
+                        GameObject partAnim = Instantiate(this.m_animPart, this.m_partsMirror[i].transform);
                         Singleton<ApplicationContainer>.Instance.AudioController.PlaySound("mirror/Shard In");
-                        DestroyObject(obj3, 1.5f);
+                        DestroyObject(partAnim, 1.5f);
                     }
                 }
             }

@@ -34,11 +34,11 @@ namespace Assets.Scripts.UI.Panel.MirrorsHallWhitch
             }
         }
 
-        private void ShowHideBorderElenments(List<Image> colection, bool flag)
+        private void ShowHideBorderElenments(List<Image> colection, bool visible)
         {
             foreach (Image image in colection)
             {
-                image.gameObject.SetActive(flag);
+                image.gameObject.SetActive(visible);
             }
         }
 

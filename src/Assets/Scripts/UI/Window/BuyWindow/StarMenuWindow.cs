@@ -160,10 +160,10 @@ namespace Assets.Scripts.UI.Window.BuyWindow
                 
                 TutorialData data;
                 data = new TutorialData();
-                string text1 = LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", 3));
+                string tutorialText = LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", 3));
                 data.objects = objects;
                 data.Indexes = null;
-                data.Texts = new List<string>() {text1};
+                data.Texts = new List<string>() {tutorialText};
                 data.Z = 200.0f;
                 data.Step = 3;
                 data.IsArrow = true;
@@ -206,10 +206,10 @@ namespace Assets.Scripts.UI.Window.BuyWindow
                 
                 TutorialData data;
                 data = new TutorialData();
-                string text1 = LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", 15));
+                string tutorialText = LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", 15));
                 data.objects = objects;
                 data.Indexes = null;
-                data.Texts = new List<string>() {text1};
+                data.Texts = new List<string>() {tutorialText};
                 data.Z = 200.0f;
                 data.Step = 15;
                 data.IsArrow = true;
@@ -250,10 +250,10 @@ namespace Assets.Scripts.UI.Window.BuyWindow
                 
                 TutorialData data;
                 data = new TutorialData();
-                string text1 = LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", 22));
+                string tutorialText = LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", 22));
                 data.objects = objects;
                 data.Indexes = null;
-                data.Texts = new List<string>() {text1};
+                data.Texts = new List<string>() {tutorialText};
                 data.Z = 200.0f;
                 data.Step = 22;
                 data.IsArrow = true;

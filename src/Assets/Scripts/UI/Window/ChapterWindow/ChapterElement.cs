@@ -134,20 +134,20 @@ namespace Assets.Scripts.UI.Window.ChapterWindow
         
         private void ShowStar()
         {
-            LevelModel lm = ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetLevelModel(m_levelNumber, m_chapterID, ProgresType.HiddenObject);
+            LevelModel levelModel = ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetLevelModel(m_levelNumber, m_chapterID, ProgresType.HiddenObject);
             int maxStarsScore;
             // A score at or below zero, or a level without sublevels, uses the level's own
             // TotalScore.
-            if (lm.SubLevels.Count == 0 || m_score <= 0)
+            if (levelModel.SubLevels.Count == 0 || m_score <= 0)
             {
-                maxStarsScore = lm.TotalScore;
+                maxStarsScore = levelModel.TotalScore;
             }
             else
             {
                 // The first decimal digit of the score picks a sublevel, counting from 1: a score
                 // of 120.2 uses SubLevels[1]; a zero digit gives index -1 and throws.
                 int scoreDigit = Mathf.RoundToInt((m_score - (int)m_score) * 10) - 1;
-                maxStarsScore = lm.SubLevels[scoreDigit].TotalScore;
+                maxStarsScore = levelModel.SubLevels[scoreDigit].TotalScore;
             }
             
             // Thresholds are fractions of the maximum score; a star lights only when the score is

@@ -431,19 +431,19 @@ namespace Assets.Scripts.UI.Window.TaskWindow {
 
         public void OnPointerEnter(int index) {
             if (index != (int)m_currentTab) {
-                Transform bm = null;
+                Transform bookmark = null;
 
                 switch ((TaskWindowTab)index) {
                     case TaskWindowTab.Quest:
-                        bm = m_questBookmark.transform;
+                        bookmark = m_questBookmark.transform;
                         break;
 
                     case TaskWindowTab.Task:
-                        bm = m_taskBookmark.transform;
+                        bookmark = m_taskBookmark.transform;
                         break;
 
                     case TaskWindowTab.Journal:
-                        bm = m_journalBookmark.transform;
+                        bookmark = m_journalBookmark.transform;
                         break;
                 }
 
@@ -454,26 +454,26 @@ namespace Assets.Scripts.UI.Window.TaskWindow {
                 }
 
                 // The lambda captures index, so on finish it clears only this bookmark's slot.
-                m_bookmarkAnimation[index] = BookmarkAnimation (bm, m_bookmarkOpenedX[index],
+                m_bookmarkAnimation[index] = BookmarkAnimation (bookmark, m_bookmarkOpenedX[index],
                     () => { m_bookmarkAnimation[index] = null; });
             }
         }
 
         public void OnPointerExit(int index) {
             if (index != (int)m_currentTab) {
-                Transform bm = null;
+                Transform bookmark = null;
 
                 switch ((TaskWindowTab)index) {
                     case TaskWindowTab.Quest:
-                        bm = m_questBookmark.transform;
+                        bookmark = m_questBookmark.transform;
                         break;
 
                     case TaskWindowTab.Task:
-                        bm = m_taskBookmark.transform;
+                        bookmark = m_taskBookmark.transform;
                         break;
 
                     case TaskWindowTab.Journal:
-                        bm = m_journalBookmark.transform;
+                        bookmark = m_journalBookmark.transform;
                         break;
                 }
 
@@ -483,7 +483,7 @@ namespace Assets.Scripts.UI.Window.TaskWindow {
                     StopCoroutine (m_bookmarkAnimation[index]);
                 }
 
-                m_bookmarkAnimation[index] = BookmarkAnimation (bm, m_bookmarkClosedX[index],
+                m_bookmarkAnimation[index] = BookmarkAnimation (bookmark, m_bookmarkClosedX[index],
                     () => { m_bookmarkAnimation[index] = null; });
             }
         }
