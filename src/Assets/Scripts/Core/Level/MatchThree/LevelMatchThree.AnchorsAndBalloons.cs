@@ -92,11 +92,11 @@ namespace Assets.Scripts.Core.Level.MatchThree
         /// <summary>
         /// Coins are added only after all goals are done, unless needToCalculate forces the count.
         /// </summary>
-        private void CalculateCoinsCount(int coef, bool needToCalculate = false)
+        private void CalculateCoinsCount(int coins, bool needToCalculate = false)
         {
             if (MatchThreeLineModel.IsAllGoalsComplete || needToCalculate)
             {
-                m_coinsCount += coef;
+                m_coinsCount += coins;
             }
         }
         

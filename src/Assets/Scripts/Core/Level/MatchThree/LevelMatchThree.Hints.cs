@@ -313,9 +313,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
 
                 // Iterating over a ToList copy lets the loop below remove entries from the
                 // original list.
-                foreach (List<MatchThreeItem> potentialMatchesList1 in allPotentionalMatchesList.ToList())
+                foreach (List<MatchThreeItem> candidate in allPotentionalMatchesList.ToList())
                 {
-                    if (potentialMatchesList1.First().CurrentMatchThreeType == this.m_taskOneType && this.m_taskOneCounter >= 0 || potentialMatchesList1.First().CurrentMatchThreeType == this.m_taskTwoType && this.m_taskTwoCounter >= 0)
+                    if (candidate.First().CurrentMatchThreeType == this.m_taskOneType && this.m_taskOneCounter >= 0 || candidate.First().CurrentMatchThreeType == this.m_taskTwoType && this.m_taskTwoCounter >= 0)
                     {
                         needTaskelement = true;
                         break;
@@ -324,11 +324,11 @@ namespace Assets.Scripts.Core.Level.MatchThree
 
                 if (needTaskelement)
                 {
-                    foreach (List<MatchThreeItem> potentialMatchesList1 in allPotentionalMatchesList.ToList())
+                    foreach (List<MatchThreeItem> candidate in allPotentionalMatchesList.ToList())
                     {
-                        if (!(potentialMatchesList1.First().CurrentMatchThreeType == this.m_taskOneType && this.m_taskOneCounter >= 0 || potentialMatchesList1.First().CurrentMatchThreeType == this.m_taskTwoType && this.m_taskTwoCounter >= 0))
+                        if (!(candidate.First().CurrentMatchThreeType == this.m_taskOneType && this.m_taskOneCounter >= 0 || candidate.First().CurrentMatchThreeType == this.m_taskTwoType && this.m_taskTwoCounter >= 0))
                         {
-                            allPotentionalMatchesList.Remove(potentialMatchesList1);
+                            allPotentionalMatchesList.Remove(candidate);
                         }
                     }
                 }
@@ -354,28 +354,28 @@ namespace Assets.Scripts.Core.Level.MatchThree
             List<MatchThreeItem> amaxAmountMathchList = new List<MatchThreeItem>();
             int maxAmount = 4;
 
-            foreach (List<MatchThreeItem> sf1 in allPotentionalMatchesList.ToList())
+            foreach (List<MatchThreeItem> candidate in allPotentionalMatchesList.ToList())
             {
-                if (sf1.Count > maxAmount)
+                if (candidate.Count > maxAmount)
                 { 
-                    maxAmount = sf1.Count;
+                    maxAmount = candidate.Count;
                 } 
 
                 // During this pass, lists seen before the maximum rose are not yet removed, so the
                 // second pass below clears them against the final maximum.
-                if (sf1.Count < maxAmount)
+                if (candidate.Count < maxAmount)
                 {
-                    allPotentionalMatchesList.Remove(sf1);
+                    allPotentionalMatchesList.Remove(candidate);
                 } 
             }
 
             if (maxAmount > 4)
             {
-                foreach (List<MatchThreeItem> sf1 in allPotentionalMatchesList.ToList())
+                foreach (List<MatchThreeItem> candidate in allPotentionalMatchesList.ToList())
                 {
-                    if (sf1.Count < maxAmount)
+                    if (candidate.Count < maxAmount)
                     {
-                        allPotentionalMatchesList.Remove(sf1);
+                        allPotentionalMatchesList.Remove(candidate);
                     } 
                 }
 

@@ -304,11 +304,11 @@ namespace Assets.Scripts.Core.Level.MatchThree
         }
 
         /// <summary>
-        /// coef is the match length. 4, 5, 6 and 7 map to M3_Bomb_1 to M3_Bomb_4 and sprite
+        /// matchLength, the match length, 4, 5, 6 or 7, maps to M3_Bomb_1 to M3_Bomb_4 and sprite
         /// BombIdlePath + 1..4; for example, a 5-match gives M3_Bomb_2. A cell that already holds a
         /// bomb is left unchanged.
         /// </summary>
-        void CreateBomb(MatchThreeCell currentCell, int coef)
+        void CreateBomb(MatchThreeCell currentCell, int matchLength)
         {
             if (currentCell.CellModel.BombOnCell == null)
             {
@@ -320,7 +320,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 SpriteRenderer bombRenderer = null;
                 MatchThreeElementType type = MatchThreeElementType.M3_None;
 
-                switch (coef)
+                switch (matchLength)
                 {
                     case 4:
                         type = MatchThreeElementType.M3_Bomb_1;

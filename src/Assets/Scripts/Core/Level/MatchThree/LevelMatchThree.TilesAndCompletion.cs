@@ -130,9 +130,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 TotalCollapse(cellReload, true, false, true);
             };
         }
-        private void SetMoveStart(bool coef)
+        private void SetMoveStart(bool started)
         {
-            m_startMove = coef;
+            m_startMove = started;
         }
         private GameObject CreateHammerAnimation(MatchThreeCell currentCell)
         {

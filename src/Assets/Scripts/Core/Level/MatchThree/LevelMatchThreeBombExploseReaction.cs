@@ -18,9 +18,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
         /// <summary>
         /// Запуск механизма устранения сцепки
         /// </summary>
-        /// <param name="coef">Какому взрыванию соответствует бомба (1,2,3,4)</param>
+        /// <param name="radius">Какому взрыванию соответствует бомба (1,2,3,4)</param>
         /// <param name="currentCell">Ячейка под цетром взрыва</param>
-        private List<MatchThreeCell> BombExplosion(MatchThreeCell currentCell, Int32 coef)
+        private List<MatchThreeCell> BombExplosion(MatchThreeCell currentCell, Int32 radius)
         {
             List<MatchThreeCell> listOfDestroyedCels = new List<MatchThreeCell>();
             // Определяем координаты центра
@@ -28,18 +28,18 @@ namespace Assets.Scripts.Core.Level.MatchThree
             Int32 centerY = currentCell.Column;
 
             //Определяем область удаления с ограничением по границам игрового поля
-            Int32 fromY = centerY - coef; if (fromY < 0) fromY = 0;
-            Int32 fromX = centerX - coef; if (fromX < 0) fromX = 0;
-            Int32 toY = centerY + coef; if (toY >= CurrentLevelModel.columnsCount) toY = CurrentLevelModel.columnsCount - 1;
-            Int32 toX = centerX + coef; if (toX >= CurrentLevelModel.rowsCount) toX = CurrentLevelModel.rowsCount - 1;
+            Int32 fromY = centerY - radius; if (fromY < 0) fromY = 0;
+            Int32 fromX = centerX - radius; if (fromX < 0) fromX = 0;
+            Int32 toY = centerY + radius; if (toY >= CurrentLevelModel.columnsCount) toY = CurrentLevelModel.columnsCount - 1;
+            Int32 toX = centerX + radius; if (toX >= CurrentLevelModel.rowsCount) toX = CurrentLevelModel.rowsCount - 1;
 
             // [1] - Получаем матрицу взрыва
-            Int32 sizeOfExplosionsMassive = coef * 2 + 1;
+            Int32 sizeOfExplosionsMassive = radius * 2 + 1;
             Int32[,] resultMatrix = new Int32[sizeOfExplosionsMassive, sizeOfExplosionsMassive];
-            // ExplosionsMarkup is indexed by coef - 1, so coef must be 1..4 for the four bomb
-            // sizes; each entry must hold at least (2*coef+1)^2 values, read row by row. For coef
+            // ExplosionsMarkup is indexed by radius - 1, so radius must be 1..4 for the four bomb
+            // sizes; each entry must hold at least (2*radius+1)^2 values, read row by row. For radius
             // 2 that is a 5x5 mask of 25 values.
-            List<Int32> listOfExplosions = m_bombsExplosionsModel.ExplosionsMarkup[coef - 1];
+            List<Int32> listOfExplosions = m_bombsExplosionsModel.ExplosionsMarkup[radius - 1];
             Int32 listCount = 0;
             for (Int32 row = 0; row < sizeOfExplosionsMassive; row++)
             {
@@ -68,12 +68,12 @@ namespace Assets.Scripts.Core.Level.MatchThree
             {
                 for (Int32 column = fromY, column0 = 0; column <= toY; column++, column0++)
                 {
-                    // Maps a board cell back into the mask: the centre cell always lands on [coef,
-                    // coef]. With coef 2, centre (3,3) and board cell (1,4) this gives mask index
+                    // Maps a board cell back into the mask: the centre cell always lands on [radius,
+                    // radius]. With radius 2, centre (3,3) and board cell (1,4) this gives mask index
                     // (0,3). Clamping to the board edges only trims the loop, so the indices never
                     // leave the mask.
-                    Int32 resRow = (row - centerX) + coef;
-                    Int32 resColumn = (column - centerY) + coef;
+                    Int32 resRow = (row - centerX) + radius;
+                    Int32 resColumn = (column - centerY) + radius;
 
                     // A mask value of zero or less leaves the cell untouched, which is how a bomb
                     // gets a non-square shape.
@@ -112,7 +112,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                                         // was already set to M3_None, which is what stops endless
                                         // recursion.
                                         listOfDestroyedCels.AddRange(BombExplosion(tempCell, 1));
-                                        // The effect scale is coef + 0.5, delayed by 0.15 s
+                                        // The effect scale is radius + 0.5, delayed by 0.15 s
                                         // through the timer overload.
                                         CreateBombAnimExplosion(tempCell, 1.5f, null, 0.15f);
                                         // This adds the bomb-1 rainbow score twice. The larger
@@ -199,7 +199,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
         /// float-time overload below. Overload resolution depends on argument order: (cell, scale,
         /// Action, float) comes here and (cell, scale, float, Action) goes to the timer helper.
         /// </summary>
-        private void CreateBombAnimExplosion(MatchThreeCell currentCell, float inxres, Action onFinish = null, float time = 0)
+        private void CreateBombAnimExplosion(MatchThreeCell currentCell, float scale, Action onFinish = null, float time = 0)
         {
             if (time == 0)
             {
@@ -209,7 +209,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 explosion.transform.localPosition = new Vector3(0, 0, -50);
                 // The effect is a child of the cell at local z -50, which places it in front of
                 // the board on the z axis. Only x and y are scaled.
-                explosion.transform.localScale = new Vector3(inxres, inxres, 1f);
+                explosion.transform.localScale = new Vector3(scale, scale, 1f);
                 if (onFinish != null)
                 {
                     explosion.OnTimeTrigger = onFinish;
@@ -217,18 +217,18 @@ namespace Assets.Scripts.Core.Level.MatchThree
             }
             else
             {
-                CreateBombAnimExplosion(currentCell, inxres, time, onFinish);
+                CreateBombAnimExplosion(currentCell, scale, time, onFinish);
             }
         }
 
-        void CreateBombAnimExplosion(MatchThreeCell currentCell, float inxres, float time, Action onFinish = null)//вспомогательный метод для функции выше
+        void CreateBombAnimExplosion(MatchThreeCell currentCell, float scale, float time, Action onFinish = null)//вспомогательный метод для функции выше
         {
             var t = AddTimer();
             t.Init(time, () =>
             {
                 // When the timer fires, this call has only three arguments, so it resolves to the
                 // Action overload with time 0 and spawns immediately instead of looping.
-                CreateBombAnimExplosion(currentCell, inxres, onFinish);
+                CreateBombAnimExplosion(currentCell, scale, onFinish);
             });
         }
 

@@ -662,9 +662,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
             }
 
 
-            IEnumerable<MatchThreeTile> ts = cell.CellModel.TilesOnCell.OrderBy(t => t.Priority);
+            IEnumerable<MatchThreeTile> tiles = cell.CellModel.TilesOnCell.OrderBy(t => t.Priority);
 
-            if (ts.Last().Priority < priority)
+            if (tiles.Last().Priority < priority)
             {
                 return true;
             }

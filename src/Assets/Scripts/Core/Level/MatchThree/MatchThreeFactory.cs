@@ -150,14 +150,14 @@ namespace Assets.Scripts.Core.Level.MatchThree
 			{
 				// Random.Range with int bounds excludes the upper bound, so Count 4 gives 0..3.
 				int rand = Random.Range(0, levelColors.Count());
-				string test2 = Enum.GetName(typeof(MatchThreeElementType), levelColors[rand]);
-				typeForInit = (MatchThreeElementType)Enum.Parse(typeof(MatchThreeElementType), test2);
+				string elementName = Enum.GetName(typeof(MatchThreeElementType), levelColors[rand]);
+				typeForInit = (MatchThreeElementType)Enum.Parse(typeof(MatchThreeElementType), elementName);
 			}
 			else
 			{
 				int intTypeCurrentColor = 200;
-				string test = Enum.GetName(typeof(MatchThreeElementType), intTypeCurrentColor);
-				typeForInit = (MatchThreeElementType)Enum.Parse(typeof(MatchThreeElementType), test);
+				string elementName = Enum.GetName(typeof(MatchThreeElementType), intTypeCurrentColor);
+				typeForInit = (MatchThreeElementType)Enum.Parse(typeof(MatchThreeElementType), elementName);
 			}
 			return typeForInit;
 		}
@@ -169,11 +169,11 @@ namespace Assets.Scripts.Core.Level.MatchThree
 		{
 			// Read before Calc_Gener_Incr so this call uses the current entry, not the next one.
 			int gIncr = currentFactory.CellModel.GeneratorIncrement;
-			int test = currentFactory.CellModel.GeneratorPatern[gIncr];
+			int elementCode = currentFactory.CellModel.GeneratorPatern[gIncr];
 			currentFactory.Calc_Gener_Incr();
 			MatchThreeElementType itemType = MatchThreeElementType.M3_None;
-			string test2 = Enum.GetName(typeof(MatchThreeElementType), test);
-			itemType = (MatchThreeElementType)Enum.Parse(typeof(MatchThreeElementType), test2);
+			string elementName = Enum.GetName(typeof(MatchThreeElementType), elementCode);
+			itemType = (MatchThreeElementType)Enum.Parse(typeof(MatchThreeElementType), elementName);
 			_typeFromGenerator = itemType;
 			switch (itemType)
 			{
