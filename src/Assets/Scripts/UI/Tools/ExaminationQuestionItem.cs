@@ -101,7 +101,7 @@ namespace Assets.Scripts.UI.Tools
 
                 // Star cost is the value of a Var condition named goldStar; a missing or
                 // unparsable value leaves stars at -1 or 0.
-                var starCondition = data.Conditions.Find(x => x.Type == StoryConditionType.PaidByCurrency && x.Name == "goldStar");
+                var starCondition = data.Conditions.Find(x => x.Type == StoryConditionType.PaidByCurrency && x.Name == ApplicationContainer.Instance.GlobalConst.GOLD_STAR);
                 int stars = -1;
 
                 if (starCondition != null)
@@ -123,7 +123,7 @@ namespace Assets.Scripts.UI.Tools
 
                 // With stars = -1 any stored value passes, so no-star options are never blocked
                 // here.
-                if (ApplicationContainer.Instance.StorylineController.GetVariable("goldStar") < stars)
+                if (ApplicationContainer.Instance.StorylineController.GetVariable(ApplicationContainer.Instance.GlobalConst.GOLD_STAR) < stars)
                 {
                     m_interactable          = false;
                     m_starNoise.gameObject.SetActive(true);

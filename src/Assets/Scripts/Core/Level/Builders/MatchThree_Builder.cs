@@ -272,7 +272,7 @@ namespace Assets.Scripts.Core.Level.Builders
                         item.transform.localScale = Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_NORMAL_ITEM_SCALE;
 						// A z of -3 keeps items in front of cells at z 0.
 						item.transform.localPosition = GetCurrentGoPosition(i, j)
-							+ new Vector3(0, 0, -3f);
+							+ Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_ITEM_CORRECT_POSITION;
 
 						if (elementType == MatchThreeElementType.M3_Rainbow)
 						{
@@ -355,7 +355,7 @@ namespace Assets.Scripts.Core.Level.Builders
 						tempGo.m_spriteRenderer.sprite = null;
                         tempGo.transform.localScale = Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_NORMAL_ITEM_SCALE;
 						tempGo.transform.localPosition = GetCurrentGoPosition(i, j)
-							+ new Vector3(0, 0, -3f);
+							+ Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_ITEM_CORRECT_POSITION;
 
 						// The piece is placed in the grid before the match check so the analyzer
 						// sees it; on a match the color is rolled again and the loop repeats.

@@ -143,7 +143,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 {
                     if (go != null)
                     {
-                        go.transform.localScale = new Vector3(0.7f, 0.7f, 1);
+                        go.transform.localScale = Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_NORMAL_ITEM_SCALE;
                     }
                 }
             }
@@ -567,7 +567,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                         Singleton<ApplicationContainer>.Instance.EventHolder.OnStopFade(this.m_fieldCellsArray[row1, col1].CellModel.ItemOnCell);
                         this.m_fieldCellsArray[row1, col1].CellModel.ItemOnCell.FadeInTo(.3f, null, .4f);
                         this.m_fieldCellsArray[row1, col1].CellModel.ItemOnCell.MoveToMatchThreeLocal(
-                            this.m_fieldCellsArray[row1, col1].transform.localPosition + new Vector3(0, 0, -3), 
+                            this.m_fieldCellsArray[row1, col1].transform.localPosition + Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_ITEM_CORRECT_POSITION, 
                             null, 
                             t => {
                                 tempTempList.Remove(tempObject.CellModel.ItemOnCell);

@@ -612,9 +612,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
         // reset item scale
         void ResetScaleForItem(GameObject go)
         {
-            // 0.7 is the resting scale that ReScaleItem compares against. Changing it requires
-            // changing both places.
-            go.transform.localScale = new Vector3(0.7f, 0.7f, 1);
+            // MATCHTHREE_NORMAL_ITEM_SCALE (0.7) is the resting scale that ReScaleItem compares
+            // against. Changing it requires changing both places.
+            go.transform.localScale = Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_NORMAL_ITEM_SCALE;
         }
 
         // SWAP A_OBJECT WITH B_OBJECT
@@ -637,9 +637,10 @@ namespace Assets.Scripts.Core.Level.MatchThree
             // the start from the cells, not from the moving pieces.
             bool move = true;
 
-            // The -3 on z keeps the moving pieces drawn in front of the board cells.
-            Vector3 A_start_pos = A_item.CurrentCell.transform.position + new Vector3(0,0,-3);
-            Vector3 B_start_pos = B_item.CurrentCell.transform.position + new Vector3(0, 0, -3);
+            // The -3 on z of MATCHTHREE_ITEM_CORRECT_POSITION keeps the moving pieces drawn in front
+            // of the board cells.
+            Vector3 A_start_pos = A_item.CurrentCell.transform.position + Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_ITEM_CORRECT_POSITION;
+            Vector3 B_start_pos = B_item.CurrentCell.transform.position + Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_ITEM_CORRECT_POSITION;
             while (move)
             {
                 // force multiplies the speed every frame. 1 keeps it constant, and for example 1.1

@@ -47,8 +47,8 @@ namespace Assets.Scripts.UI.Panel.CharactersPanel
 
 			// The sprite's pixel size is scaled by screen width against a 1920 reference. For
 			// example, a 400 px sprite on a 1280-wide screen becomes about 266.7.
-			this.m_avatarRect.sizeDelta = avatar.rect.size * Screen.width / 1920F;
-			this.m_shadowRect.sizeDelta = this.m_shadow.sprite.rect.size * Screen.width / 1920F;
+			this.m_avatarRect.sizeDelta = avatar.rect.size * Screen.width / Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_WIDTH;
+			this.m_shadowRect.sizeDelta = this.m_shadow.sprite.rect.size * Screen.width / Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_WIDTH;
 
 			this.m_key = key;
 			// The list is copied, so later changes to the caller's list do not reach this element.

@@ -144,7 +144,7 @@ namespace Assets.Scripts.UI.Panel.DialogPanel
 
             // Plate offsets are authored for a 1080 px tall screen and scaled to the current
             // height. At 720 px the top plate hides 140 * 0.667 ≈ 93 units up.
-            float proportion = Screen.height / 1080f;
+            float proportion = Screen.height / ApplicationContainer.Instance.GlobalConst.BASE_SCREEN_HEIGHT;
 
             // Opened and closed positions are taken from the scene layout as it stands now, so
             // this must run before anything moves these plates.
@@ -547,8 +547,8 @@ namespace Assets.Scripts.UI.Panel.DialogPanel
                             // reference. A 120-character fact gets 3 lines, which is 120 units at
                             // 1080 px. The narrow layout scales from a 1728-wide reference
                             // instead.
-                            m_factTextsRect[factIndex].sizeDelta = new Vector2(m_factTextsRect[factIndex].rect.width, ((factString.Length / 55) + 1) * 40 * Screen.height / 1080f);
-                            m_factTexts[factIndex].fontSizeMax = 32 * Screen.height / 1080f;
+                            m_factTextsRect[factIndex].sizeDelta = new Vector2(m_factTextsRect[factIndex].rect.width, ((factString.Length / 55) + 1) * 40 * Screen.height / ApplicationContainer.Instance.GlobalConst.BASE_SCREEN_HEIGHT);
+                            m_factTexts[factIndex].fontSizeMax = 32 * Screen.height / ApplicationContainer.Instance.GlobalConst.BASE_SCREEN_HEIGHT;
                         }
                         else
                         {
@@ -589,7 +589,7 @@ namespace Assets.Scripts.UI.Panel.DialogPanel
                     m_completeExaminationButton.SetActive(false);
                 }
 
-                m_starCountText.text = ApplicationContainer.Instance.StorylineController.GetVariable("goldStar").ToString();
+                m_starCountText.text = ApplicationContainer.Instance.StorylineController.GetVariable(ApplicationContainer.Instance.GlobalConst.GOLD_STAR).ToString();
 
                 if (isFactFirsrShow && !m_factPlateOpened)
                     OnFactPlateButtonClick();
@@ -753,7 +753,7 @@ namespace Assets.Scripts.UI.Panel.DialogPanel
                         if (ApplicationContainer.Instance.StorylineController.TryToAsk(question.Data))
                             ApplicationContainer.Instance.EventHolder.DialogClick();
                     });
-                    m_starCountText.text = (ApplicationContainer.Instance.StorylineController.GetVariable("goldStar") - needStar).ToString();
+                    m_starCountText.text = (ApplicationContainer.Instance.StorylineController.GetVariable(ApplicationContainer.Instance.GlobalConst.GOLD_STAR) - needStar).ToString();
                 }
                 else if (ApplicationContainer.Instance.StorylineController.TryToAsk(question.Data))
                     ApplicationContainer.Instance.EventHolder.DialogClick();

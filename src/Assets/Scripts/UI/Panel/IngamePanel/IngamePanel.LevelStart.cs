@@ -131,8 +131,8 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
             {
                 // Sizes are scaled from a 1080-pixel reference height. For example, a
                 // 720-pixel-high screen gives 720 * 264 / 1080 = 176 by about 186.7.
-                m_rectWidth = Screen.height * 264 / 1080f;
-                m_rectHeight = Screen.height * 280 / 1080f;
+                m_rectWidth = Screen.height * 264 / ApplicationContainer.Instance.GlobalConst.BASE_SCREEN_HEIGHT;
+                m_rectHeight = Screen.height * 280 / ApplicationContainer.Instance.GlobalConst.BASE_SCREEN_HEIGHT;
                 foreach (RectTransform rect in m_siluetRects)
                 {
                     rect.sizeDelta = new Vector2(m_rectWidth, m_rectHeight);

@@ -152,7 +152,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 			}
 			// The open position sits 500 reference pixels to the left of the closed one, scaled by
 			// screen height over 1080. At 2160 px tall, that offset is -1000.
-			this.m_openPosCommentHolder = this.m_closePosLOCommentHolder + UnityEngine.Screen.height / 1080f * new UnityEngine.Vector3(-500f, 0f, 0f);
+			this.m_openPosCommentHolder = this.m_closePosLOCommentHolder + UnityEngine.Screen.height / Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT * new UnityEngine.Vector3(-500f, 0f, 0f);
 			this.m_toolsListLocOver = toolsList;
 			// Uses m_wordsList by index, so m_wordsList must hold at least as many entries as
 			// toolsList. Each word is renamed to its tool's name because CollectToolAction later
@@ -162,7 +162,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 				this.m_wordsList[i].gameObject.SetActive(true);
 				this.m_wordsList[i].name = toolsList[i].name;
 				this.m_wordsList[i].text = I2.Loc.LocalizationManager.GetTranslation("LocationOverview/" + toolsList[i].name, true, 0, true, false, null, null);
-				this.m_wordsList[i].fontSizeMax = 36f * UnityEngine.Screen.width / 1920f;
+				this.m_wordsList[i].fontSizeMax = 36f * UnityEngine.Screen.width / Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_WIDTH;
 				// Passes true for isInitialaze, so tools that are already collected get their
 				// cross line at once, with no fly-in animation and without opening the comment
 				// panel. Any comment it adds sets m_haveComment, which the check below reads.
@@ -200,7 +200,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 				{
 					UnityEngine.UI.Image crossLine = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(this.m_crossLinePrefab, toolWordObject.transform).GetComponent<UnityEngine.UI.Image>();
 					crossLine.fillAmount = 1f;
-					crossLine.transform.localScale = UnityEngine.Vector3.one * UnityEngine.Screen.height / 1080f;
+					crossLine.transform.localScale = UnityEngine.Vector3.one * UnityEngine.Screen.height / Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT;
 					if (isSpecialTool && Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(toolName + "_comment"))
 					{
 						// Takes the first inactive comment slot. If every slot is already active,
@@ -212,8 +212,8 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 						// characters, rounded down, plus one step. A 100-character comment gives
 						// (100/45 + 1) * 35 = (2 + 1) * 35 = 105, then scaled by screen height
 						// over 1080.
-						comment.rectTransform.sizeDelta = new UnityEngine.Vector2(comment.rectTransform.rect.width, (float)((comment.text.Length / 45 + 1) * 35) * UnityEngine.Screen.height / 1080f);
-						comment.fontSizeMax = 28 * UnityEngine.Screen.height / 1080f;
+						comment.rectTransform.sizeDelta = new UnityEngine.Vector2(comment.rectTransform.rect.width, (float)((comment.text.Length / 45 + 1) * 35) * UnityEngine.Screen.height / Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT);
+						comment.fontSizeMax = 28 * UnityEngine.Screen.height / Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT;
 						this.m_haveComment = true;
 						if (!isInitialaze)
 						{
@@ -310,7 +310,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 			{
 				openOffsetX = 365f;
 			}
-			this.m_openPosCommentHolder = this.m_closePosTICommentHolder + UnityEngine.Screen.height / 1080f * new UnityEngine.Vector3(openOffsetX, 0f, 0f);
+			this.m_openPosCommentHolder = this.m_closePosTICommentHolder + UnityEngine.Screen.height / Singleton<Assets.Scripts.System.Application.ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT * new UnityEngine.Vector3(openOffsetX, 0f, 0f);
 			this.m_tiCommentsPanelOpen = false;
 			this.m_tiCommentHolderPanel.transform.localPosition = this.m_closePosTICommentHolder;
 		}

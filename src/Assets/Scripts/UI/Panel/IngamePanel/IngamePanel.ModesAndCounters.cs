@@ -113,7 +113,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
             // Scales a 150-unit offset from a 1080-pixel-high reference to the current screen
             // height. Example: at 2160 px, coef = 2, so the opened note sits 300 units below the
             // closed one.
-            float coef = Screen.height / 1080f;
+            float coef = Screen.height / Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT;
             // The closed position is read from wherever the note is when this runs. Calling this
             // while the note is opened would record the opened spot as "closed".
             m_decryptionNoteClosedPosition = m_decryptionNote.localPosition;

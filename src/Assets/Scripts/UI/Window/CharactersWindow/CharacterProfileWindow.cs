@@ -71,7 +71,7 @@ namespace Assets.Scripts.UI.Window.CharactersWindow
 			m_mainImage.SetNativeSize();
 			// The sprite keeps its native size and is then scaled by screen height against 1080.
 			// For example, a 720-high screen gives a scale of about 0.667.
-			m_mainImage.transform.localScale = Vector3.one * Screen.height / 1080F;
+			m_mainImage.transform.localScale = Vector3.one * Screen.height / Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT;
 
 			// Without a fingerprint, both the image and its caption are cleared.
 			if (fingerprint != null)

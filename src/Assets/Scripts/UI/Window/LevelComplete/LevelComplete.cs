@@ -73,8 +73,8 @@ namespace Assets.Scripts.UI.Window.LevelComplete
 
       // Portrait sizes are scaled from a 1080-pixel reference height. For example, a
       // 720-pixel-high screen gives 200 by about 266.7.
-      m_portraitWidth = 300f * Screen.height / 1080f;
-      m_portraitHeight = 400f * Screen.height / 1080f;
+      m_portraitWidth = 300f * Screen.height / Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT;
+      m_portraitHeight = 400f * Screen.height / Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT;
 
       // The hidden-object layout is shown whenever the progress type is HiddenObject. It is also
       // shown for other types until that tutorial key exists.

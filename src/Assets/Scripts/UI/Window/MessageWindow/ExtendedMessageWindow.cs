@@ -86,7 +86,7 @@ namespace Assets.Scripts.UI.Window.MessageWindow
 					this.m_image.SetNativeSize();
 					// After SetNativeSize, the image is scaled to screen height relative to 1080.
 					// Example: a 720 px high screen gives a scale of 0.667.
-					this.m_image.transform.localScale = Vector3.one * (Screen.height / 1080f);
+					this.m_image.transform.localScale = Vector3.one * (Screen.height / Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT);
 				}
 			}
 		}

@@ -42,7 +42,7 @@ namespace Assets.Scripts.UI.Window.TaskWindow
 			m_starCountText.text = m_starCount.ToString();
 			// The size scales with screen height against BASE_SCREEN_HEIGHT. When Screen.height
 			// equals BASE_SCREEN_HEIGHT the row is 920x180. At half that height it is 460x90.
-			m_rectTransform.sizeDelta = new Vector2(920f * Screen.height / ApplicationContainer.Instance.GlobalConst.BASE_SCREEN_HEIGHT, 180f * Screen.height / ApplicationContainer.Instance.GlobalConst.BASE_SCREEN_HEIGHT);
+			m_rectTransform.sizeDelta = new Vector2(BASE_WIDTH * Screen.height / ApplicationContainer.Instance.GlobalConst.BASE_SCREEN_HEIGHT, BASE_HEIGHT * Screen.height / ApplicationContainer.Instance.GlobalConst.BASE_SCREEN_HEIGHT);
 		}
 
 		public void OnBuyButtonClick()
