@@ -139,7 +139,6 @@ namespace Assets.Scripts.Core.Level.HO
 
     private HO_Element m_boxLastActiveItem = null;
 
-    private int aaa = 0;
     private bool m_onConpleteLaunched = false;
     private BoxType m_boxType = BoxType.Sand;
 

@@ -17,7 +17,6 @@ namespace Assets.Scripts.Core.Level.Pepline
     private bool m_isRotate;
     [SerializeField]
     private Peplet m_myPeplet;
-    private PeplineItem m_temp;
 
     public List<Collider2D> usedColliders = new List<Collider2D>();
     private Peplet m_triggerPeplet;
