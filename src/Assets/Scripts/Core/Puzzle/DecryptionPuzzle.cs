@@ -47,7 +47,7 @@ namespace Assets.Scripts.Core.Puzzle
 
         private const float CHANGE_LETTER_ANIM_DURATION = 0.1f;
 
-        private GeometricAnalysis m_GAnalyser = new GeometricAnalysis();
+        private GeometricAnalysis m_geometricAnalysis = new GeometricAnalysis();
 
         [SerializeField]
         private SpriteContainer m_glyphAlfabet;
@@ -221,7 +221,7 @@ namespace Assets.Scripts.Core.Puzzle
             List<Vector2> outside = new List<Vector2>();
             foreach(var point in shapeA)
             {
-                if(m_GAnalyser.IsInside(point, shapeB))
+                if(m_geometricAnalysis.IsInside(point, shapeB))
                 {
                     inside.Add(point);
                 }
@@ -238,7 +238,7 @@ namespace Assets.Scripts.Core.Puzzle
         {
             for(int i = 0; i < shapeA.Length; i++)
             {
-                if(m_GAnalyser.IsInside(shapeA[i], shapeB))
+                if(m_geometricAnalysis.IsInside(shapeA[i], shapeB))
                 {
                     return true;
                 }
@@ -254,13 +254,13 @@ namespace Assets.Scripts.Core.Puzzle
             // back to the first.
             for(int i = 0; i < path.Length - 1; i++)
             {
-                temp = m_GAnalyser.Distance(point, path[i], path[i + 1]);
+                temp = m_geometricAnalysis.Distance(point, path[i], path[i + 1]);
                 if(temp < result)
                 {
                     result = temp;
                 }
             }
-            temp = m_GAnalyser.Distance(point, path[path.Length - 1], path[0]);
+            temp = m_geometricAnalysis.Distance(point, path[path.Length - 1], path[0]);
             if(temp < result)
             {
                 result = temp;
@@ -307,7 +307,7 @@ namespace Assets.Scripts.Core.Puzzle
             {
                 for(int j = 0; j < shapeB.Length - 1; j++)
                 {
-                    if(m_GAnalyser.IsCrossed(shapeA[i], shapeA[i + 1], shapeB[j], shapeB[j + 1]))
+                    if(m_geometricAnalysis.IsCrossed(shapeA[i], shapeA[i + 1], shapeB[j], shapeB[j + 1]))
                     {
                         return true;
                     }

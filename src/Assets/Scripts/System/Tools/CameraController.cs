@@ -350,7 +350,7 @@ namespace Assets.Scripts.System.Tools
             m_borderRealMax = m_borderMax - borderDelta;
         }
 
-        private bool m_flag = true;
+        private bool m_isNewPress = true;
         private Vector3 m_mousePos = Vector3.zero;
 
         private void PanCamera(Vector3 newPanPosition)
@@ -466,19 +466,19 @@ namespace Assets.Scripts.System.Tools
 
             if (Input.GetMouseButton(0))
             {
-                // m_flag latches the press position once per press; it is reset when the button is
+                // m_isNewPress latches the press position once per press; it is reset when the button is
                 // released.
-                if (m_flag)
+                if (m_isNewPress)
                 {
                     m_mousePos = Input.mousePosition;
-                    m_flag = false;
+                    m_isNewPress = false;
                 }
 
                 PanCamera(Input.mousePosition);
             }
             else
             {
-                m_flag = true;
+                m_isNewPress = true;
                 // Kept at the cursor while released, so the first held frame has a zero delta.
                 m_lastPanPosition = Input.mousePosition;
                 PanCamera();

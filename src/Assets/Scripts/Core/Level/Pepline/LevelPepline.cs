@@ -36,7 +36,7 @@ namespace Assets.Scripts.Core.Level.Pepline
 
 		private Assets.Scripts.System.DataBase.Models.Level.LevelModel m_currentLevelModel;
 
-        private Timer m_timNOP;
+        private Timer m_contactCheckTimer;
 
         private bool m_isWin;
 
@@ -56,7 +56,7 @@ namespace Assets.Scripts.Core.Level.Pepline
             m_builder = new PeplineBuilder();
 			m_builder.Build(levelModel, m_peplitesObject, m_fieldParent.transform, m_fildLogic, m_startItems, m_fishItems, GetSprite);
 
-            m_timNOP = AddTimer();
+            m_contactCheckTimer = AddTimer();
 			base.Initialize ( levelModel );
             InitEvents();
             Singleton<ApplicationContainer>.Instance.EventHolder.OnBuildLevelComplite();
@@ -215,7 +215,7 @@ namespace Assets.Scripts.Core.Level.Pepline
 
             float time = 0.2f;
 
-            m_timNOP.Init(time, () =>
+            m_contactCheckTimer.Init(time, () =>
             {
                 // Resets every finish to false before propagation, so OnCheckFinish calls during
                 // ChekElements decide the win from current contacts only.
