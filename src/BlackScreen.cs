@@ -25,18 +25,18 @@ public class BlackScreen : InfoWindow
     private float m_waitingTime = 2f;
 
     /// <summary>
-    /// Single-line form: only the second slot is used, and input1 being null leaves every line
+    /// Single-line form: only the second slot is used, and key being null leaves every line
     /// hidden.
     /// </summary>
-    public void Initialize(string input1, System.Action onFinish, float waiting = 3)
+    public void Initialize(string key, System.Action onFinish, float waiting = 3)
     {
         m_onClose = onFinish;
         m_label1.gameObject.SetActive(false);
         m_waitingTime = waiting;
 
-        if (input1 != null)
+        if (key != null)
         {
-            var text = I2.Loc.LocalizationManager.GetTranslation("Dialog/" + input1);
+            var text = I2.Loc.LocalizationManager.GetTranslation("Dialog/" + key);
             // Texts of 70 characters or more go to the big label, since the normal one is sized
             // for short lines.
             if (text.Length < 70)
@@ -51,7 +51,7 @@ public class BlackScreen : InfoWindow
             }
             // Only m_key2 is set here, so Show takes the branch that fades in line two and then
             // line three if a key exists.
-            m_key2 = input1;
+            m_key2 = key;
         }
         else
         {

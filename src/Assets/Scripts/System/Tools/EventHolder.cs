@@ -1088,10 +1088,10 @@ namespace Assets.Scripts.System.Tools
                 OnRotatePepletStartEvent();
         }
 
-        public void OnCheckFinish(PeplineItem item, bool flag)
+        public void OnCheckFinish(PeplineItem item, bool sameColor)
         {
             if (OnCheckFinishEvent != null)
-                OnCheckFinishEvent(item, flag);
+                OnCheckFinishEvent(item, sameColor);
         }
 
         public void OnMirrorFragment(int chapter, int maxChapterFragments)
@@ -1393,10 +1393,10 @@ namespace Assets.Scripts.System.Tools
                 OnPepletClickEvent();
         }
 
-        public void OnShowHidBlock(bool flag)
+        public void OnShowHidBlock(bool show)
         {
             if (OnShowHidBlockEvent != null)
-                OnShowHidBlockEvent(flag);
+                OnShowHidBlockEvent(show);
         }
 
         public void OnAnimUnlockComplite()

@@ -340,10 +340,10 @@ namespace Assets.Scripts.Core.Level.Builders
             return new Vector3(x, y, -1);
         }
 
-        private Vector3 RandomPos(HO_Element item, bool flag)
+        private Vector3 RandomPos(HO_Element item, bool rightHalf)
         {
             float x = 0f, y = 0f;
-            if (!flag)
+            if (!rightHalf)
             {
                 x = UnityEngine.Random.Range(m_minPoint.x, 0);
             }

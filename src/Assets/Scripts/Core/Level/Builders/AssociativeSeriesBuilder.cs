@@ -275,16 +275,16 @@ namespace Assets.Scripts.Core.Level.Builders
         }
 
     /// <summary>
-    /// When flag is false, x is taken from the left half of the screen, up to x=0. Otherwise it
+    /// When rightHalf is false, x is taken from the left half of the screen, up to x=0. Otherwise it
     /// comes from the right half.
     /// </summary>
-    private Vector3 RandomPos(HO_Element item, bool flag)
+    private Vector3 RandomPos(HO_Element item, bool rightHalf)
         {
             float x = 0;
             float y = 0;
 
             
-                if (!flag)
+                if (!rightHalf)
                     x = UnityEngine.Random.Range(m_minPoint.x, 0);
                 else
                     x = UnityEngine.Random.Range(0, m_maxPoint.x);

@@ -1231,15 +1231,15 @@ namespace Assets.Scripts.Core.Level.Builders
         }
 
         /// <summary>
-        /// Black-and-white split: flag false draws x between minPoint.x and 0, and true draws it
+        /// Black-and-white split: rightHalf false draws x between minPoint.x and 0, and true draws it
         /// between 0 and maxPoint.x. y spans the whole area and the item's current z is kept.
         /// </summary>
-        private Vector3 RandomPos(HO_Element item, bool flag)
+        private Vector3 RandomPos(HO_Element item, bool rightHalf)
         {
             float x = 0;
             float y = 0;
 
-            if (!flag)
+            if (!rightHalf)
             {
                 x = UnityEngine.Random.Range(m_minPoint.x, 0);
             }

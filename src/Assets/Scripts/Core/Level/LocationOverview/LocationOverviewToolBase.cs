@@ -26,9 +26,9 @@ namespace Assets.Scripts.Core.Level.LocationOverview
             }));
         }
 
-        public void ActivTool(bool flag) 
+        public void ActivTool(bool active) 
         {
-            m_polygonCollider2D.enabled = flag;
+            m_polygonCollider2D.enabled = active;
         }
     }
 }

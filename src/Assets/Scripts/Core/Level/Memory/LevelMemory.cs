@@ -289,9 +289,9 @@ namespace Assets.Scripts.Core.Level.Memory
             });
         }
 
-        private void ShowHidBlocker(bool flag)
+        private void ShowHidBlocker(bool show)
         {
-            m_block.SetActive(flag);
+            m_block.SetActive(show);
         }
 
         public override void UnloadData()

@@ -82,11 +82,11 @@ namespace Assets.Scripts.Core.Level.Memory
         /// <summary>
         /// Enables or disables clicks on the layer by toggling every card's BoxCollider.
         /// </summary>
-        public void ActiveLayer(bool flag)
+        public void ActiveLayer(bool active)
         {
             foreach (MemoryItem it in m_items)
             {
-                it.GetComponent<BoxCollider>().enabled = flag;
+                it.GetComponent<BoxCollider>().enabled = active;
             }
         }
     }

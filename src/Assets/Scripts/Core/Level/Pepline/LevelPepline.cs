@@ -262,13 +262,13 @@ namespace Assets.Scripts.Core.Level.Pepline
             });
         }
 
-        private void CheckFinish(PeplineItem item, bool flag)
+        private void CheckFinish(PeplineItem item, bool sameColor)
         {
             if (m_isWin) return;
 
             // The win is declared only when every finish has reported true; one false or missing
             // report keeps waiting.
-            m_fishItems[item] = flag;
+            m_fishItems[item] = sameColor;
 
             foreach (var pair in m_fishItems)
             {

@@ -55,22 +55,22 @@ namespace Assets.Scripts.Core.Level.Pepline
             m_enteredColor = new List<Color32>();
         }
 
-        public void SetRotate(bool flag)
+        public void SetRotate(bool canRotate)
         {
             foreach (var item in m_elements)
             {
-                item.IsRotate = flag;
+                item.IsRotate = canRotate;
             }
         }
 
-        public void ActiveColider(bool flag)
+        public void ActiveColider(bool active)
         {
             foreach (var item in m_elements)
             {
                 // Moving the element away and back around the collider toggle appears meant to
                 // make physics register trigger enter and exit again.
                 item.transform.localPosition += Vector3.one;
-                item.ActiveColoder(flag);
+                item.ActiveColoder(active);
                 item.transform.localPosition -= Vector3.one;
             }
         }

@@ -63,9 +63,9 @@ namespace Assets.Scripts.Core.Level.Pepline
         this.m_triggerPeplet = coll.GetComponent<PepletElement>().MyPeplet;
     }
 
-    public void ActiveColoder(bool flag)
+    public void ActiveColoder(bool active)
     {
-      this.m_colider.enabled = flag;
+      this.m_colider.enabled = active;
     }
   }
 }

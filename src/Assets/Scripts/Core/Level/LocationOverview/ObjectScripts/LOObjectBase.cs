@@ -64,11 +64,11 @@ namespace Assets.Scripts.Core.Level.LocationOverview.ObjectScripts
             }
         }
 
-        public void SetActiveColider(bool flag) 
+        public void SetActiveColider(bool active) 
         {
             foreach (LocationOverviewToolBase lovb in m_locationOverviewAllTools)
             {
-                lovb.ActivTool(flag);
+                lovb.ActivTool(active);
             }
         }
 
