@@ -92,13 +92,13 @@ namespace Assets.Scripts.Core.Puzzle
 
                     // Random.Range with ints excludes the upper bound, so the result is always 1
                     // or 2.
-                    int r = UnityEngine.Random.Range(1, 3);
-                    Singleton<ApplicationContainer>.Instance.AudioController.PlaySound(string.Format("puzzle/Puzzle_paper_correct{0}", r));
+                    int correctVariant = UnityEngine.Random.Range(1, 3);
+                    Singleton<ApplicationContainer>.Instance.AudioController.PlaySound(string.Format("puzzle/Puzzle_paper_correct{0}", correctVariant));
                     return;
                 }
             }
-            int rr = UnityEngine.Random.Range(1, 3);
-            Singleton<ApplicationContainer>.Instance.AudioController.PlaySound(string.Format("puzzle/Puzzle_paper_wrong{0}", rr));
+            int wrongVariant = UnityEngine.Random.Range(1, 3);
+            Singleton<ApplicationContainer>.Instance.AudioController.PlaySound(string.Format("puzzle/Puzzle_paper_wrong{0}", wrongVariant));
         }
         private void SetAsPlased(AssemblyPuzzleItem tile)
         {

@@ -451,9 +451,9 @@ namespace Assets.Scripts.Core.Storyline
                     string[] temp = parameter.Split(',');
 
 
-                    var text1 = LocalizationManager.GetTranslation("Dialog/" + temp[0]);
-                    var text2 = LocalizationManager.GetTranslation("Dialog/" + temp[1]);
-                    ApplicationContainer.Instance.UIController.ShowExpertOpinion(text1, text2, ShowNext);
+                    var header = LocalizationManager.GetTranslation("Dialog/" + temp[0]);
+                    var message = LocalizationManager.GetTranslation("Dialog/" + temp[1]);
+                    ApplicationContainer.Instance.UIController.ShowExpertOpinion(header, message, ShowNext);
                     ApplicationContainer.Instance.DataBaseHolder.GameState.SetState("Emet_BEO", temp[1]);
                     break;
                 case DialogActionType.ShowZoom:

@@ -173,10 +173,10 @@ namespace Assets.Scripts.System.Application
         static string CommandGetAllResolutions(string[] commandInput)
         {
             var res = string.Empty;
-            foreach (var rsl in Screen.resolutions)
+            foreach (var resolution in Screen.resolutions)
             {
                 // Each resolution goes on its own line; the result ends with a newline.
-                res += string.Format("W: {0}; H: {1} \n", rsl.width, rsl.height);
+                res += string.Format("W: {0}; H: {1} \n", resolution.width, resolution.height);
             }
 
             return res;
@@ -318,11 +318,11 @@ namespace Assets.Scripts.System.Application
         {
             // Uses IMGUI's state object for the focused control to reach its TextEditor, so
             // completion can move the caret after the replaced text.
-            TextEditor te =
+            TextEditor editor =
                 (TextEditor) GUIUtility.GetStateObject(typeof (TextEditor), GUIUtility.keyboardControl); // dirty hack
-            if (te != null)
+            if (editor != null)
             {
-                te.MoveLineEnd();
+                editor.MoveLineEnd();
             }
         }
 

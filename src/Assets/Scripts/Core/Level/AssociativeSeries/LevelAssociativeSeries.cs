@@ -249,15 +249,15 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			List<Vector2> output = new List<Vector2>();
 			// A hint needs exactly two copies of the out-of-line sprite on the field; with any
 			// other count no positions are returned, and no leaves are moved.
-			List<Associations_Element> list = m_instants.FindAll((Associations_Element x) => x.SpriteRenderer.sprite == m_seriesPool[m_currentObjective].GetOutOfLineSprite());
-			if (list.Count == 2)
+			List<Associations_Element> outOfLine = m_instants.FindAll((Associations_Element x) => x.SpriteRenderer.sprite == m_seriesPool[m_currentObjective].GetOutOfLineSprite());
+			if (outOfLine.Count == 2)
 			{
-				output.Add(list[0].transform.localPosition);
-				output.Add(list[1].transform.localPosition);
+				output.Add(outOfLine[0].transform.localPosition);
+				output.Add(outOfLine[1].transform.localPosition);
 			}
 			if (m_leavesList != null && m_leavesList.Count > 0)
 			{
-				List<LeavesHO> list2 = new List<LeavesHO>();
+				List<LeavesHO> leavesToMove = new List<LeavesHO>();
 				for (int j = 0; j < output.Count; j++)
 				{
 					for (int k = 0; k < m_leavesList.Count; k++)
@@ -266,41 +266,41 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 						// aside; a leaf near both items is added twice.
 						if (Vector2.Distance(output[j], new Vector2(m_leavesList[k].gameObject.transform.position.x, m_leavesList[k].gameObject.transform.position.y)) < 2.5f)
 						{
-							list2.Add(m_leavesList[k]);
+							leavesToMove.Add(m_leavesList[k]);
 						}
 					}
 				}
-				List<Vector2> list3 = new List<Vector2>();
+				List<Vector2> freeCells = new List<Vector2>();
 				foreach (Vector2 item in m_leavesGrid)
 				{
 					// Free grid cells are those with no leaf at exactly that position; the exact
 					// float compare relies on leaves sitting on grid points.
 					if (!m_leavesList.Find((LeavesHO it) => it.transform.position.x == item.x && it.transform.position.y == item.y))
 					{
-						list3.Add(item);
+						freeCells.Add(item);
 					}
 				}
 				for (int l = 0; l < output.Count; l++)
 				{
 					// Free cells within 2.5 units of a hinted item are dropped so the moved leaves
 					// do not cover it again.
-					list3.RemoveAll((Vector2 x) => Vector2.Distance(output[l], x) < 2.5f);
+					freeCells.RemoveAll((Vector2 x) => Vector2.Distance(output[l], x) < 2.5f);
 				}
-				int num5 = 0;
-				foreach (LeavesHO item2 in list2)
+				int freeIndex = 0;
+				foreach (LeavesHO leaf in leavesToMove)
 				{
 					// If there are fewer free cells than leaves to move, the leftover leaves stay
 					// in place.
-					if (num5 >= list3.Count)
+					if (freeIndex >= freeCells.Count)
 					{
 						break;
 					}
-					Vector2 vector = list3[num5];
+					Vector2 target = freeCells[freeIndex];
 					// Random.Range with int arguments excludes the upper bound, so this always
 					// picks 1.
 					ApplicationContainer.Instance.AudioController.PlaySound("ho/leaves_move_" + Random.Range(1, 2));
-					item2.SinusMove(new Vector3(vector.x, vector.y, item2.transform.localPosition.z), 1f, null);
-					num5++;
+					leaf.SinusMove(new Vector3(target.x, target.y, leaf.transform.localPosition.z), 1f, null);
+					freeIndex++;
 				}
 			}
 			return output;
@@ -373,29 +373,29 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 
 		private void OnItemActive(LevelItem item)
 		{
-			bool flag = false;
+			bool matched = false;
 			if (!item.IsBlocked)
 			{
 				// A blocked item is never matched, but it still takes part in the deactivation of
 				// other player selections below.
-				flag = TryMatchItem(item.IsActiveByBot);
+				matched = TryMatchItem(item.IsActiveByBot);
 			}
-			if (flag || item.IsActiveByBot)
+			if (matched || item.IsActiveByBot)
 			{
 				return;
 			}
 			// A failed player pick leaves only the newly touched item selected; the bot's
 			// selections are left alone.
-			List<Associations_Element> list = m_instants.FindAll((Associations_Element x) => x.IsActive);
-			if (list.Count <= 1)
+			List<Associations_Element> activeItems = m_instants.FindAll((Associations_Element x) => x.IsActive);
+			if (activeItems.Count <= 1)
 			{
 				return;
 			}
-			foreach (Associations_Element item2 in list)
+			foreach (Associations_Element other in activeItems)
 			{
-				if (!(item2 == item) && !item2.IsActiveByBot)
+				if (!(other == item) && !other.IsActiveByBot)
 				{
-					item2.DeactivateItem();
+					other.DeactivateItem();
 				}
 			}
 		}
@@ -463,20 +463,20 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			}
 			// Tripling the local position sends each item outward from the centre and off screen
 			// before it is destroyed.
-			Vector3 vector = new Vector3(serieInstants[0].transform.localPosition.x * 3f, serieInstants[0].transform.localPosition.y * 3f, serieInstants[0].transform.localPosition.z);
+			Vector3 flyOutPosition = new Vector3(serieInstants[0].transform.localPosition.x * 3f, serieInstants[0].transform.localPosition.y * 3f, serieInstants[0].transform.localPosition.z);
 			serieInstants[0].IsMatchItem = true;
 			// Only the first item carries the callback, which destroys the whole group once its
 			// move ends; all items share one duration.
-			serieInstants[0].MoveTo(vector, delegate
+			serieInstants[0].MoveTo(flyOutPosition, delegate
 			{
 				DestroyItems(serieInstants);
 			}, ApplicationContainer.Instance.GlobalConst.MOVE_AND_ROTATE_DURATION);
 			m_instants.Remove(serieInstants[0]);
 			for (int j = 1; j < serieInstants.Count; j++)
 			{
-				vector = new Vector3(serieInstants[j].transform.localPosition.x * 3f, serieInstants[j].transform.localPosition.y * 3f, serieInstants[j].transform.localPosition.z);
+				flyOutPosition = new Vector3(serieInstants[j].transform.localPosition.x * 3f, serieInstants[j].transform.localPosition.y * 3f, serieInstants[j].transform.localPosition.z);
 				serieInstants[j].IsMatchItem = true;
-				serieInstants[j].MoveTo(vector, null, ApplicationContainer.Instance.GlobalConst.MOVE_AND_ROTATE_DURATION);
+				serieInstants[j].MoveTo(flyOutPosition, null, ApplicationContainer.Instance.GlobalConst.MOVE_AND_ROTATE_DURATION);
 				m_instants.Remove(serieInstants[j]);
 			}
 		}
@@ -524,14 +524,14 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 		{
 			if (ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > 0)
 			{
-				int num = 50;
+				int pointsPerSecond = 50;
 				if (CurrentLevelModel.LevelNumber < 1)
 				{
-					num = 10;
+					pointsPerSecond = 10;
 				}
 				// In timed modes the timer counts down, so the remaining seconds earn 50 points
 				// each, or 10 on levels numbered below 1.
-				m_score = m_currentScore + (int)(m_timer.CurrentTime * (float)num) + m_bonuseScore;
+				m_score = m_currentScore + (int)(m_timer.CurrentTime * (float)pointsPerSecond) + m_bonuseScore;
 				m_scoreLevelComplete = m_score;
 			}
 			else
@@ -540,22 +540,22 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 				// list in descending order in place.
 				CurrentLevelModel.BotScore.Sort((KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b) => b.Value - a.Value);
 				m_score = CurrentLevelModel.BotScore[0].Value + 150;
-				int num2 = 50;
+				int pointsPerSecond = 50;
 				if (CurrentLevelModel.LevelNumber < 1)
 				{
-					num2 = 10;
+					pointsPerSecond = 10;
 				}
 				// In mode 0 the timer counts up, so the bonus uses time left under CurrentLevelModel.Time,
 				// clamped so overtime never goes negative.
-				m_scoreLevelComplete = m_currentScore + (int)(Mathf.Clamp(CurrentLevelModel.Time - m_timer.CurrentTime, 0f, CurrentLevelModel.Time) * (float)num2) + m_bonuseScore;
+				m_scoreLevelComplete = m_currentScore + (int)(Mathf.Clamp(CurrentLevelModel.Time - m_timer.CurrentTime, 0f, CurrentLevelModel.Time) * (float)pointsPerSecond) + m_bonuseScore;
 			}
 			// Stars: 3 when the score beats TotalScore times the three-star factor, 2 when it
 			// beats the two-star factor, else 1.
-			int num3 = ((CurrentLevelModel.TotalScore * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score) ? 3 : ((CurrentLevelModel.TotalScore * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score) ? 2 : 1));
+			int starCount = ((CurrentLevelModel.TotalScore * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score) ? 3 : ((CurrentLevelModel.TotalScore * ApplicationContainer.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score) ? 2 : 1));
 			m_levelData.Score = m_scoreLevelComplete;
 			m_levelData.CristalFound = m_cristalfound;
 			m_levelData.TimeLeft = m_timer.CurrentTime;
-			m_levelData.StarCount = num3;
+			m_levelData.StarCount = starCount;
 			m_levelData.NoHintBonuse = m_bonuseHint;
 			m_levelData.BotScore = CurrentLevelModel.BotScore;
 			m_levelData.LevelNumber = CurrentLevelModel.LevelNumber;
@@ -612,17 +612,17 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 
 		private Vector2 EndDragLeaves(Vector2 pos)
 		{
-			float num = 1000f;
+			float nearestDistance = 1000f;
 			Vector2 result = pos;
 			foreach (Vector2 item in m_leavesGrid)
 			{
 				// Picks the nearest grid cell with no leaf on it; if every cell is taken, the drop
 				// position is returned unchanged.
-				if (!(Vector2.Distance(item, pos) < num) || m_leavesList.Find((LeavesHO it) => it.transform.position.x == item.x && it.transform.position.y == item.y))
+				if (!(Vector2.Distance(item, pos) < nearestDistance) || m_leavesList.Find((LeavesHO it) => it.transform.position.x == item.x && it.transform.position.y == item.y))
 				{
 					continue;
 				}
-				num = Vector2.Distance(item, pos);
+				nearestDistance = Vector2.Distance(item, pos);
 				result = item;
 			}
 			return result;
@@ -641,34 +641,34 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			{
 				m_timer.Stop();
 			}
-			List<string> list = new List<string>();
+			List<string> typesOfBattle = new List<string>();
 			string type = string.Empty;
 			if (m_hasBot)
 			{
 				type = "bot";
-				list.Add("0");
+				typesOfBattle.Add("0");
 			}
 			else
 			{
 				type = CurrentLevelModel.Type;
 				if (CurrentLevelModel.CountOfBombs > 0)
 				{
-					list.Add("isBomb");
+					typesOfBattle.Add("isBomb");
 				}
 				if (CurrentLevelModel.CountOfLeaves > 0)
 				{
-					list.Add("isLeaves");
+					typesOfBattle.Add("isLeaves");
 				}
 				if (CurrentLevelModel.IsMoving)
 				{
-					list.Add("isMoving");
+					typesOfBattle.Add("isMoving");
 				}
 				if (CurrentLevelModel.IsStaying)
 				{
-					list.Add("isStaying");
+					typesOfBattle.Add("isStaying");
 				}
 			}
-			ApplicationContainer.Instance.EventHolder.OnShowLevelBegin(type, list, delegate
+			ApplicationContainer.Instance.EventHolder.OnShowLevelBegin(type, typesOfBattle, delegate
 			{
 				m_timer.Resume();
 				TutorialStep();
@@ -685,14 +685,14 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 
 		private void StartBot()
 		{
-			float num = 1f;
+			float botSpeedFactor = 1f;
 			if (ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 0)
 			{
-				num = 0.8f;
+				botSpeedFactor = 0.8f;
 			}
 			// Mode 0 runs the bot at 80 % speed and adds 20 % to its wait, e.g. a 2 s wait becomes
 			// 2.4 s.
-			InitializeBotController(CurrentLevelModel.BotSpeed * num, CurrentLevelModel.BotWaitTime + CurrentLevelModel.BotWaitTime * (1f - num));
+			InitializeBotController(CurrentLevelModel.BotSpeed * botSpeedFactor, CurrentLevelModel.BotWaitTime + CurrentLevelModel.BotWaitTime * (1f - botSpeedFactor));
 			m_timer.Resume();
 			ShowHintHelp(CurrentLevelModel.Type);
 		}
@@ -755,21 +755,21 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 			if (m_tutorialActive)
 			{
 				TutorialData tutorialData = new TutorialData();
-				List<Associations_Element> list = m_instants.FindAll((Associations_Element x) => m_seriesPool[m_currentObjective].Serie.Contains(x.SpriteRenderer.sprite));
-				List<GameObject> list2 = new List<GameObject>();
-				foreach (Associations_Element item in list)
+				List<Associations_Element> seriesItems = m_instants.FindAll((Associations_Element x) => m_seriesPool[m_currentObjective].Serie.Contains(x.SpriteRenderer.sprite));
+				List<GameObject> objects = new List<GameObject>();
+				foreach (Associations_Element item in seriesItems)
 				{
-					list2.Add(item.gameObject);
+					objects.Add(item.gameObject);
 				}
-				tutorialData.objects = list2.ToArray();
+				tutorialData.objects = objects.ToArray();
 				tutorialData.IsArrow = false;
 				tutorialData.Step = 180;
 				tutorialData.Z = 220f;
 				tutorialData.NeedOkBtn = false;
 				TutorialData tutorialData2 = tutorialData;
-				List<string> list3 = new List<string>();
-				list3.Add(LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", 180)));
-				tutorialData2.Texts = list3;
+				List<string> texts = new List<string>();
+				texts.Add(LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", 180)));
+				tutorialData2.Texts = texts;
 				ApplicationContainer.Instance.EventHolder.OnShowTutorial(tutorialData);
 				// The timer is stopped while the tutorial is shown; TryMatchItem resumes it on the
 				// first correct match.
@@ -789,22 +789,22 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 
 		private void ShowHintHelp(string type)
 		{
-			string text = string.Empty;
-			string text2 = string.Empty;
-			string text3 = string.Empty;
+			string botSuffix = string.Empty;
+			string siluetSuffix = string.Empty;
+			string timerSuffix = string.Empty;
 			if (m_hasBot)
 			{
-				text = "_bot";
+				botSuffix = "_bot";
 			}
 			if (m_hasSiluet)
 			{
-				text2 = "_siluet";
+				siluetSuffix = "_siluet";
 			}
 			// The help is given once per level type, bot and silhouette combination; the first
 			// time it also grants one hint and sets the bonus score to 500.
-			if (!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.FIRST_LEVEL_ENTER + type + text + text2 + text3))
+			if (!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.FIRST_LEVEL_ENTER + type + botSuffix + siluetSuffix + timerSuffix))
 			{
-				ApplicationContainer.Instance.DataBaseHolder.GameState.SetState(ApplicationContainer.Instance.GlobalConst.FIRST_LEVEL_ENTER + type + text + text2 + text3, 1);
+				ApplicationContainer.Instance.DataBaseHolder.GameState.SetState(ApplicationContainer.Instance.GlobalConst.FIRST_LEVEL_ENTER + type + botSuffix + siluetSuffix + timerSuffix, 1);
 				m_hintCount++;
 				ApplicationContainer.Instance.EventHolder.OnHintButtonClick();
 				m_bonuseScore = 500;

@@ -583,7 +583,7 @@ namespace Assets.Scripts.Core.Level.Builders
                     {
                         pairs.Add(i, new List<LevelItem>());
                     }
-                    HO_Element prev1 = null;
+                    HO_Element previous = null;
                     for (int j = 0; j < 2; j++)
                     {
                         var small = UnityEngine.Object.Instantiate(itemObject, parent).GetComponent<HO_Element>();
@@ -602,8 +602,8 @@ namespace Assets.Scripts.Core.Level.Builders
 
                         float z = UnityEngine.Random.Range(0, 361);
                         small.transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
-                        var pos = RandomPos(prev1);
-                        prev1 = small;
+                        var pos = RandomPos(previous);
+                        previous = small;
                         // Within a group each further item moves 0.1 in depth, so items of one
                         // group never z-fight.
                         var step = m_stepZ + j / 10f;
@@ -636,7 +636,7 @@ namespace Assets.Scripts.Core.Level.Builders
                     {
                         pairs.Add(i, new List<LevelItem>());
                     }
-                    HO_Element prev1 = null;
+                    HO_Element previous = null;
                     for (int j = 0; j < 4; j++)
                     {
                         var small = UnityEngine.Object.Instantiate(itemObject, parent).GetComponent<HO_Element>();
@@ -653,8 +653,8 @@ namespace Assets.Scripts.Core.Level.Builders
 
                         float z = UnityEngine.Random.Range(0, 361);
                         small.transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
-                        var pos = RandomPos(prev1);
-                        prev1 = small;
+                        var pos = RandomPos(previous);
+                        previous = small;
                         var step = m_stepZ + j / 10f;
                         small.transform.localPosition = new Vector3(pos.x, pos.y, pos.z + m_stepZ * i + step);
                         if (i % 2 == 0 && j == 0)
@@ -730,10 +730,10 @@ namespace Assets.Scripts.Core.Level.Builders
                     }
                     else
                     {
-                        bool flag = false;
+                        bool typeTaken = false;
                         do
                         {
-                            flag = false;
+                            typeTaken = false;
                             // A decoy gets a random box type that no real box uses. The last enum
                             // value is never drawn. This loop only ends if at least one drawable
                             // type is missing from m_boxes.
@@ -742,11 +742,11 @@ namespace Assets.Scripts.Core.Level.Builders
                             {
                                 if (box.Key == type)
                                 {
-                                    flag = true;
+                                    typeTaken = true;
                                     break;
                                 }
                             }
-                        } while (flag);
+                        } while (typeTaken);
                     }
                 }
 
@@ -864,20 +864,20 @@ namespace Assets.Scripts.Core.Level.Builders
                     }
                     else
                     {
-                        bool flag = false;
+                        bool typeTaken = false;
                         do
                         {
-                            flag = false;
+                            typeTaken = false;
                             type = (BoxType)Enum.ToObject(typeof(BoxType), UnityEngine.Random.Range(0, Enum.GetNames(typeof(BoxType)).Length - 1));
                             foreach (var box in m_boxes)
                             {
                                 if (box.Key == type)
                                 {
-                                    flag = true;
+                                    typeTaken = true;
                                     break;
                                 }
                             }
-                        } while (flag);
+                        } while (typeTaken);
                     }
                 }
 
@@ -1039,31 +1039,31 @@ namespace Assets.Scripts.Core.Level.Builders
                     pairs.Add(i, new List<LevelItem>());
                 }
 
-                HO_Element prev1 = null;
-                var obj1 = UnityEngine.Object.Instantiate(itemObject, parent).GetComponent<HO_Element>();
+                HO_Element previous = null;
+                var first = UnityEngine.Object.Instantiate(itemObject, parent).GetComponent<HO_Element>();
                 float z = UnityEngine.Random.Range(0, 361);
-                obj1.transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
-                var pos = RandomPos(prev1);
-                prev1 = obj1;
-                obj1.transform.localPosition = new Vector3(pos.x, pos.y, pos.z + m_stepZ * i + 0.1f);
-                obj1.KeyPair = i;
+                first.transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
+                var pos = RandomPos(previous);
+                previous = first;
+                first.transform.localPosition = new Vector3(pos.x, pos.y, pos.z + m_stepZ * i + 0.1f);
+                first.KeyPair = i;
 
-                obj1.Initialize(list[0], ElementType.HoElement, BoxType.none, false);
+                first.Initialize(list[0], ElementType.HoElement, BoxType.none, false);
 
-                var obj2 = UnityEngine.Object.Instantiate(itemObject, parent).GetComponent<HO_Element>();
+                var second = UnityEngine.Object.Instantiate(itemObject, parent).GetComponent<HO_Element>();
                 z = UnityEngine.Random.Range(0, 361);
-                obj2.transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
-                pos = RandomPos(prev1);
-                prev1 = obj2;
-                obj2.transform.localPosition = new Vector3(pos.x, pos.y, pos.z + m_stepZ * i + 0.2f);
-                obj2.KeyPair = i;
+                second.transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
+                pos = RandomPos(previous);
+                previous = second;
+                second.transform.localPosition = new Vector3(pos.x, pos.y, pos.z + m_stepZ * i + 0.2f);
+                second.KeyPair = i;
 
-                obj2.Initialize(list[1], ElementType.HoElement, BoxType.none, false);
+                second.Initialize(list[1], ElementType.HoElement, BoxType.none, false);
 
                 if (pairs != null)
                 {
-                    pairs[i].Add(obj1);
-                    pairs[i].Add(obj2);
+                    pairs[i].Add(first);
+                    pairs[i].Add(second);
                 }
 
                 if (i % 2 == 0)
@@ -1072,7 +1072,7 @@ namespace Assets.Scripts.Core.Level.Builders
                     obj.Initialize(m_getCristal.Invoke(), ElementType.Cristal, BoxType.none, false, false);
                     // The crystal takes x from the first item and y from the second, so it usually
                     // sits away from both of them.
-                    obj.transform.localPosition = new Vector3(obj1.transform.localPosition.x, obj2.transform.localPosition.y, obj1.transform.localPosition.z - m_stepZ);
+                    obj.transform.localPosition = new Vector3(first.transform.localPosition.x, second.transform.localPosition.y, first.transform.localPosition.z - m_stepZ);
                     obj.transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
                     obj.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
                 }
@@ -1258,14 +1258,14 @@ namespace Assets.Scripts.Core.Level.Builders
         /// </summary>
         private float RandomZ(float min, float max)
         {
-            float num = -1f;
+            float z = -1f;
             do
             {
-                num = UnityEngine.Random.Range(min, max);
-            } while (m_listIndex.Contains(num));
-            m_listIndex.Add(num);
+                z = UnityEngine.Random.Range(min, max);
+            } while (m_listIndex.Contains(z));
+            m_listIndex.Add(z);
 
-            return num;
+            return z;
         }
 
         private void BuildCristal(int count, GameObject cristalObj, Transform parent, bool isDouble)
@@ -1320,15 +1320,15 @@ namespace Assets.Scripts.Core.Level.Builders
             BuildGridForLeaves(listPos);
             for (int i = 0; i < count; i++)
             {
-                var leav = UnityEngine.Object.Instantiate(leavsObj, parent).GetComponent<LeavesHO>();
-                leav.Initialize(null, ElementType.List, true);
+                var leaf = UnityEngine.Object.Instantiate(leavsObj, parent).GetComponent<LeavesHO>();
+                leaf.Initialize(null, ElementType.List, true);
                 Vector3 pos = new Vector3(listPos[i].x, listPos[i].y, z + i * m_stepZ);
-                leav.transform.localPosition = pos;
-                float num = UnityEngine.Random.Range(0, 361);
-                leav.transform.rotation = Quaternion.Euler(new Vector3(0, 0, num));
-                leav.transform.localScale = scale;
+                leaf.transform.localPosition = pos;
+                float angle = UnityEngine.Random.Range(0, 361);
+                leaf.transform.rotation = Quaternion.Euler(new Vector3(0, 0, angle));
+                leaf.transform.localScale = scale;
 
-                listLeavs.Add(leav);
+                listLeavs.Add(leaf);
             }
         }
 

@@ -424,14 +424,14 @@ namespace Assets.Scripts.Core.Level.HO
         {
             if (item != this)
             {
-                var itm = item as HO_Element;
-                if (itm)
+                var other = item as HO_Element;
+                if (other)
                 {
                     // Another active item with the same non-negative KeyPair keeps this one
                     // active, so both halves of a pair can be selected together; the extra type
                     // test drops that exemption when both items share a non-default type.
-                    if (itm.KeyPair >= 0 && itm.KeyPair == KeyPair && !IsBlocked
-                        && !(m_currentType != default(ElementType) && itm.CurrentType == m_currentType))
+                    if (other.KeyPair >= 0 && other.KeyPair == KeyPair && !IsBlocked
+                        && !(m_currentType != default(ElementType) && other.CurrentType == m_currentType))
                     {
                         return;
                     }

@@ -70,11 +70,11 @@ namespace Assets.Scripts.Core.Level.LocationOverview
 
         private void SetActiveToolOnLocation()
         {
-            foreach (LocationOverviewToolBase loEl in m_loCurrentBranchTools)
+            foreach (LocationOverviewToolBase tool in m_loCurrentBranchTools)
             {
-                if (ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(loEl.name))
+                if (ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(tool.name))
                 {
-                    loEl.gameObject.SetActive(false);
+                    tool.gameObject.SetActive(false);
                 }
             }
         }

@@ -85,13 +85,12 @@ namespace Assets.Scripts.Core.Level.Memory
 
             // Each layer index from the level model becomes the key both into the prefab list and
             // into m_pair. The last layer built ends up as m_currentLayer and stays active.
-            foreach (int num in CurrentLevelModel.Layers)
+            foreach (int layerIndex in CurrentLevelModel.Layers)
             {
-                int key = num;
-                MemoryLayer layer = Instantiate(m_layersObject[num], transform).GetComponent<MemoryLayer>();
-                m_pair.Add(key, new List<MemoryItem>());
-                layer.Initialize(GetSprite, m_pair[key]);
-                m_currentLayer = key;
+                MemoryLayer layer = Instantiate(m_layersObject[layerIndex], transform).GetComponent<MemoryLayer>();
+                m_pair.Add(layerIndex, new List<MemoryItem>());
+                layer.Initialize(GetSprite, m_pair[layerIndex]);
+                m_currentLayer = layerIndex;
                 m_layers.Add(layer);
                 if (m_layers.Count > 1)
                 {
@@ -246,11 +245,11 @@ namespace Assets.Scripts.Core.Level.Memory
         {
             // Hints the last remaining card on the top layer and its partner with the same key.
             // Throws if the layer is empty.
-            MemoryItem temp = m_pair[m_currentLayer][m_pair[m_currentLayer].Count - 1];
+            MemoryItem card = m_pair[m_currentLayer][m_pair[m_currentLayer].Count - 1];
             List<Vector2> v2List = base.OnHint();
-            v2List.Add(new Vector2(temp.transform.localPosition.x, temp.transform.localPosition.y));
-            temp = m_pair[m_currentLayer].Find(it => it.Key == temp.Key && it != temp );
-            v2List.Add(new Vector2(temp.transform.localPosition.x, temp.transform.localPosition.y));
+            v2List.Add(new Vector2(card.transform.localPosition.x, card.transform.localPosition.y));
+            card = m_pair[m_currentLayer].Find(it => it.Key == card.Key && it != card );
+            v2List.Add(new Vector2(card.transform.localPosition.x, card.transform.localPosition.y));
             return v2List;
         }
 

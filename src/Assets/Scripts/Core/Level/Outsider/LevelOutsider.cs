@@ -49,11 +49,11 @@ namespace Assets.Scripts.Core.Level.Outsider
             base.Initialize(levelModel);
             Singleton<ApplicationContainer>.Instance.AudioController.PlaySelectedRandomMusic(new List<string> { "HO_Game_1", "HO_Game_2", "HO_Game_3" });
             // Ratio of the screen aspect to the base aspect. With a 9:16 base and a 9:19.5 screen,
-            // num = (16*9)/(9*19.5) ≈ 0.82, so the panel shrinks to 0.6*0.82 ≈ 0.49 and the back
+            // aspectScale = (16*9)/(9*19.5) ≈ 0.82, so the panel shrinks to 0.6*0.82 ≈ 0.49 and the back
             // frame narrows to 0.82 width.
-            float num = (Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT * ((float)Screen.width)) / (Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_WIDTH * ((float)Screen.height));
-            this.m_outsidersPanel.localScale = (Vector3.one * 0.6f) * num;
-            this.m_backFrame.localScale = new Vector3(num, 1f, 1f);
+            float aspectScale = (Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT * ((float)Screen.width)) / (Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_WIDTH * ((float)Screen.height));
+            this.m_outsidersPanel.localScale = (Vector3.one * 0.6f) * aspectScale;
+            this.m_backFrame.localScale = new Vector3(aspectScale, 1f, 1f);
             this.InitEvents();
             this.StartLevel();
         }
@@ -328,11 +328,11 @@ namespace Assets.Scripts.Core.Level.Outsider
             GameObject magicAnimation = UnityEngine.Object.Instantiate<GameObject>(item.gameObject, item.transform.position, Quaternion.identity, base.transform);
             magicAnimation.transform.localScale = item.transform.localScale;
             magicAnimation.GetComponent<SpriteRenderer>().sortingOrder = 0x73;
-            Vector3 vector2 = new Vector3(Singleton<ApplicationContainer>.Instance.UIController.MatchCounterPosition.x, Singleton<ApplicationContainer>.Instance.UIController.MatchCounterPosition.y, 100f);
+            Vector3 counterPosition = new Vector3(Singleton<ApplicationContainer>.Instance.UIController.MatchCounterPosition.x, Singleton<ApplicationContainer>.Instance.UIController.MatchCounterPosition.y, 100f);
             base.StartCoroutine(Singleton<ApplicationContainer>.Instance.Utility.TransformAnimation.SinusScale(magicAnimation.transform, magicAnimation.transform.localScale, magicAnimation.transform.localScale * 0.2f, 1.4f, null));
             // Both control points are pushed 4 units toward the screen centre, opposite the sign
             // of x. The copy therefore arcs inward before rising to the counter.
-            base.StartCoroutine(Singleton<ApplicationContainer>.Instance.Utility.TransformAnimation.BezierMove(magicAnimation.transform, magicAnimation.transform.localPosition, new Vector3(magicAnimation.transform.localPosition.x + (4f * -Mathf.Sign(magicAnimation.transform.localPosition.x)), vector2.y + 5f, 0f), new Vector3(magicAnimation.transform.localPosition.x + (4f * -Mathf.Sign(magicAnimation.transform.localPosition.x)), vector2.y + 1f, 0f), vector2, 1.4f, delegate {
+            base.StartCoroutine(Singleton<ApplicationContainer>.Instance.Utility.TransformAnimation.BezierMove(magicAnimation.transform, magicAnimation.transform.localPosition, new Vector3(magicAnimation.transform.localPosition.x + (4f * -Mathf.Sign(magicAnimation.transform.localPosition.x)), counterPosition.y + 5f, 0f), new Vector3(magicAnimation.transform.localPosition.x + (4f * -Mathf.Sign(magicAnimation.transform.localPosition.x)), counterPosition.y + 1f, 0f), counterPosition, 1.4f, delegate {
                 UnityEngine.Object.Destroy(magicAnimation);
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnChangePairInIngamePanel(CurrentLevelModel.CardSpot - this.m_hitCount);
                 // Completion waits until the last flying copy lands. It requires m_hitCount to
@@ -385,8 +385,8 @@ namespace Assets.Scripts.Core.Level.Outsider
         {
             // A candidate fits only if no shape on the card uses its sprite and none uses its
             // colour. Both must hold.
-            bool flag = card.CardItems.FindAll(x => ((Outsider_Element) x).Sprite == ((Outsider_Element) item).Sprite).Count == 0;
-            return (flag && ((card.CardItems.FindAll(x => ((Outsider_Element) x).Color.Equals(((Outsider_Element) item).Color)).Count == 0)));
+            bool spriteUnique = card.CardItems.FindAll(x => ((Outsider_Element) x).Sprite == ((Outsider_Element) item).Sprite).Count == 0;
+            return (spriteUnique && ((card.CardItems.FindAll(x => ((Outsider_Element) x).Color.Equals(((Outsider_Element) item).Color)).Count == 0)));
         }
 
         private void HighliteMatch(LevelItem ansver, Action onFinish)
@@ -414,12 +414,12 @@ namespace Assets.Scripts.Core.Level.Outsider
             // The step is drawn from 1 to Count-2, because Random.Range with ints excludes the
             // maximum. With Count 3 the step is always 1. With Count 5 and step 2 the slots cycle
             // 0,2,4,1,3. Only slot positions move; the list order stays the same.
-            int num3 = UnityEngine.Random.Range(1, this.m_outsiderItems.Count - 1);
+            int step = UnityEngine.Random.Range(1, this.m_outsiderItems.Count - 1);
             for (int i = 0; i < this.m_outsiderItems.Count; i++)
             {
-                int num4 = (index + num3) % this.m_outsiderItems.Count;
-                this.SinusMoveTo(this.m_outsiderSlots[index].transform, this.m_outsiderSlots[num4].transform.localPosition, 1f, null);
-                index = num4;
+                int nextIndex = (index + step) % this.m_outsiderItems.Count;
+                this.SinusMoveTo(this.m_outsiderSlots[index].transform, this.m_outsiderSlots[nextIndex].transform.localPosition, 1f, null);
+                index = nextIndex;
             }
         }
 
@@ -459,14 +459,14 @@ namespace Assets.Scripts.Core.Level.Outsider
         {
             if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > 0)
             {
-                int num = 50;
+                int pointsPerSecond = 50;
                 if (CurrentLevelModel.LevelNumber < 1)
                 {
-                    num = 10;
+                    pointsPerSecond = 10;
                 }
                 // Timed modes add 50 points per remaining second, or 10 when LevelNumber is below
                 // 1. A score of 20 with 30.5 s left gives 20 + 1525 + bonus.
-                this.m_score = (this.m_currentScore + ((int) (this.m_timer.CurrentTime * num))) + this.m_bonuseScore;
+                this.m_score = (this.m_currentScore + ((int) (this.m_timer.CurrentTime * pointsPerSecond))) + this.m_bonuseScore;
                 this.m_scoreLevelComplete = this.m_score;
             }
             else
@@ -476,19 +476,19 @@ namespace Assets.Scripts.Core.Level.Outsider
                 // clamped to the range 0 to CurrentLevelModel.Time.
                 this.CurrentLevelModel.BotScore.Sort((a,  b) => b.Value - a.Value);
                 this.m_score = this.CurrentLevelModel.BotScore[0].Value + 150;
-                int num2 = 50;
+                int pointsPerSecond = 50;
                 if (CurrentLevelModel.LevelNumber < 1)
                 {
-                    num2 = 10;
+                    pointsPerSecond = 10;
                 }
-                this.m_scoreLevelComplete = (this.m_currentScore + ((int) (Mathf.Clamp(CurrentLevelModel.Time - this.m_timer.CurrentTime, 0f, (float) CurrentLevelModel.Time) * num2))) + this.m_bonuseScore;
+                this.m_scoreLevelComplete = (this.m_currentScore + ((int) (Mathf.Clamp(CurrentLevelModel.Time - this.m_timer.CurrentTime, 0f, (float) CurrentLevelModel.Time) * pointsPerSecond))) + this.m_bonuseScore;
             }
             // The comparisons are strict. A score exactly equal to a threshold falls to the lower
             // star count, and the minimum is 1 star.
-            int num3 = ((CurrentLevelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR) < this.m_score) ? 3 : (((CurrentLevelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR) < this.m_score) ? 2 : 1);
+            int starCount = ((CurrentLevelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR) < this.m_score) ? 3 : (((CurrentLevelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR) < this.m_score) ? 2 : 1);
             this.m_levelData.Score = this.m_scoreLevelComplete;
             this.m_levelData.TimeLeft = this.m_timer.CurrentTime;
-            this.m_levelData.StarCount = num3;
+            this.m_levelData.StarCount = starCount;
             this.m_levelData.BotScore = this.CurrentLevelModel.BotScore;
             this.m_levelData.LevelNumber = this.CurrentLevelModel.LevelNumber;
         }

@@ -131,7 +131,7 @@ namespace Assets.Scripts.Core.Level.ToolsInspection
                 var step = 185;
                 Debug.Log("call step " + step);
 
-                var td = new TutorialData
+                var tutorialData = new TutorialData
                     {
                         NeedOkBtn = false,
                         Step = step,
@@ -140,7 +140,7 @@ namespace Assets.Scripts.Core.Level.ToolsInspection
                     };
 
 
-                Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(td);
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
                 // The comments panel closes 3 seconds after the tip is shown. The timer runs as a
                 // coroutine on this object, so it stops if the object is disabled or destroyed.
                 SetTimer(
@@ -161,7 +161,7 @@ namespace Assets.Scripts.Core.Level.ToolsInspection
                 var step = 187;
                 Debug.Log("call step " + step);
 
-                var td = new TutorialData
+                var tutorialData = new TutorialData
                     {
                         NeedOkBtn = false,
                         Step = step,
@@ -169,7 +169,7 @@ namespace Assets.Scripts.Core.Level.ToolsInspection
                         Texts = new List<string> { I2.Loc.LocalizationManager.GetTranslation("Tutorial/Tutorial_step_" + step) }
                     };
 
-                Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(td);
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
                 SetTimer(
                     3f,
                     () => { Singleton<ApplicationContainer>.Instance.EventHolder.OnTIComentsPanelClose(); });
@@ -188,7 +188,7 @@ namespace Assets.Scripts.Core.Level.ToolsInspection
                 var step = 190;
                 Debug.Log("call step " + step);
 
-                var td = new TutorialData
+                var tutorialData = new TutorialData
                     {
                         NeedOkBtn = false,
                         Step = step,
@@ -196,7 +196,7 @@ namespace Assets.Scripts.Core.Level.ToolsInspection
                         Texts = new List<string> { I2.Loc.LocalizationManager.GetTranslation("Tutorial/Tutorial_step_" + step) }
                     };
 
-                Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(td);
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
                 SetTimer(
                     3f,
                     () => { Singleton<ApplicationContainer>.Instance.EventHolder.OnTIComentsPanelClose(); });
@@ -218,7 +218,7 @@ namespace Assets.Scripts.Core.Level.ToolsInspection
                 var step = 192;
                 Debug.Log("call step " + step);
 
-                var td = new TutorialData
+                var tutorialData = new TutorialData
                 {
                     NeedOkBtn = false,
                     Step = step,
@@ -226,7 +226,7 @@ namespace Assets.Scripts.Core.Level.ToolsInspection
                     Texts = new List<string> { I2.Loc.LocalizationManager.GetTranslation("Tutorial/Tutorial_step_" + step) }
                 };
 
-                Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(td);
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
             }
             else if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(
                     Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 147))

@@ -886,9 +886,9 @@ namespace Assets.Scripts.System.DataBase.Tools
                 List<int> _parseLayes = new List<int>();
                 // Each character is one layer digit, so "120" gives 1, 2, 0. Non-digits, such as a
                 // comma, become 0.
-                foreach (char numb in _xmlStr)
+                foreach (char digit in _xmlStr)
                 {
-                    int.TryParse(numb.ToString(), out tempNumber);
+                    int.TryParse(digit.ToString(), out tempNumber);
                     _parseLayes.Add(tempNumber);
                 }
                 model.Layers = _parseLayes;

@@ -66,29 +66,29 @@ namespace Assets.Scripts.Core.Level.LocationOverview.ObjectScripts
 
         public void SetActiveColider(bool active) 
         {
-            foreach (LocationOverviewToolBase lovb in m_locationOverviewAllTools)
+            foreach (LocationOverviewToolBase tool in m_locationOverviewAllTools)
             {
-                lovb.ActivTool(active);
+                tool.ActivTool(active);
             }
         }
 
         private void InitToolsList(GameObject[] objectsToOff)
         {
-            foreach (LocationOverviewToolBase el in m_locationOverviewAllTools)
+            foreach (LocationOverviewToolBase tool in m_locationOverviewAllTools)
             {
                 // A listed object that is not a tool is still switched off but has no effect on
                 // which tools are chosen.
-                if (!objectsToOff.Contains(el.gameObject))
+                if (!objectsToOff.Contains(tool.gameObject))
                 {
-                    el.ActivTool(true);
-                    locationOverviewToolBases.Add(el);
+                    tool.ActivTool(true);
+                    locationOverviewToolBases.Add(tool);
                 }
             }
             // Hiding runs after the selection, so a listed tool ends up inactive even though it
             // was never enabled.
-            foreach (GameObject el2 in objectsToOff)
+            foreach (GameObject hidden in objectsToOff)
             {
-                el2.SetActive(false);
+                hidden.SetActive(false);
             }
         }
     }
