@@ -37,8 +37,7 @@ namespace QuestEditor
             using (var memoryStrem = new MemoryStream(bytes))
             using (XmlReader reader = XmlReader.Create(memoryStrem, settings))
             {
-                Chain result = serializer.Deserialize(reader) as Chain;                
-                return result;
+                return serializer.Deserialize(reader) as Chain;
             }
             
         }

@@ -107,9 +107,7 @@ namespace Assets.Scripts.System.Tools
 
             cross = new Vector2(CrossX, CrossY);
 
-            bool res = (BelongTo(Abegin, Aend, cross) && BelongTo(Bbegin, Bend, cross));
-
-            return res;
+            return BelongTo(Abegin, Aend, cross) && BelongTo(Bbegin, Bend, cross);
         }
 
         /// <summary>
@@ -174,15 +172,12 @@ namespace Assets.Scripts.System.Tools
         /// </summary>
         public bool BelongTo(Vector2 line, Vector2 point)
         {
-            bool res = (point.x * line.y == point.y * line.x);
-            return res;
+            return point.x * line.y == point.y * line.x;
         }
 
         public bool BelongTo(Vector2 begin, Vector2 end, Vector2 point)
         {
-            bool res = (BelongTo(end - begin, point - begin) && InRange(begin.x, end.x, point.x) && InRange(begin.y, end.y, point.y));
-
-            return res;
+            return BelongTo(end - begin, point - begin) && InRange(begin.x, end.x, point.x) && InRange(begin.y, end.y, point.y);
         }
 
         /// <summary>

@@ -766,10 +766,9 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 				tutorialData.Step = 180;
 				tutorialData.Z = 220f;
 				tutorialData.NeedOkBtn = false;
-				TutorialData tutorialData2 = tutorialData;
 				List<string> texts = new List<string>();
 				texts.Add(LocalizationManager.GetTranslation(string.Format("Tutorial/Tutorial_step_{0}", 180)));
-				tutorialData2.Texts = texts;
+				tutorialData.Texts = texts;
 				ApplicationContainer.Instance.EventHolder.OnShowTutorial(tutorialData);
 				// The timer is stopped while the tutorial is shown; TryMatchItem resumes it on the
 				// first correct match.

@@ -1149,8 +1149,7 @@ namespace Assets.Scripts.Core.Level.HO
 
     private Sprite GetCristalSprite()
     {
-      Sprite cristalSprite = m_spriteCristal[UnityEngine.Random.Range(0, m_spriteCristal.Count)];
-      return cristalSprite;
+      return m_spriteCristal[UnityEngine.Random.Range(0, m_spriteCristal.Count)];
     }
 
     /// <summary>

@@ -151,12 +151,9 @@ namespace Assets.Scripts.Core.Level.Outsider
 
         private void DestroyOutsiders()
         {
-            using (List<Outsider_Element>.Enumerator enumerator = this.m_outsiderItems.GetEnumerator())
+            foreach (Outsider_Element outsider in this.m_outsiderItems)
             {
-                while (enumerator.MoveNext())
-                {
-                    UnityEngine.Object.Destroy(enumerator.Current.gameObject);
-                }
+                UnityEngine.Object.Destroy(outsider.gameObject);
             }
         }
 

@@ -109,8 +109,6 @@ namespace Assets.Scripts.Core.Level.Pepline
                 m_isCheck = true;
             }
 
-            bool flag = true;
-
             foreach (var item in m_elements)
             {
                 if (item == null) continue;
@@ -124,7 +122,6 @@ namespace Assets.Scripts.Core.Level.Pepline
                         {
                             item.triggerPeplet.SetColor(m_currentColor);
                             item.triggerPeplet.isActive = true;
-                            flag = false;
                         }
                     }
 

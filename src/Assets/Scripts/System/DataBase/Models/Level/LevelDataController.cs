@@ -207,9 +207,7 @@ namespace Assets.Scripts.System.DataBase.Models.Level
         /// </summary>
         public List<LevelModel> GetLevelMapHub(string blockId)
         {
-            List<LevelModel> levels = new List<LevelModel>();
-            levels = m_levels.FindAll(t => t.MapHubChapterId == blockId);
-            return levels;
+            return m_levels.FindAll(t => t.MapHubChapterId == blockId);
 
 
         }
