@@ -320,7 +320,7 @@ namespace Assets.Scripts.System.Application
       m_isMobile = false;
 
       // For example, 1920x1080 gives about 1.78.
-      m_aspectRatio = (float)Screen.width / (float)Screen.height;
+      m_aspectRatio = (float)Screen.width / Screen.height;
       // Playable bounds in world units, pulled in 1.8 from each side. At 1.78, x runs from about
       // -7.8 to 7.8 and y from -3.4 to 3.4.
       m_minPoint = new Vector2(-5.4f * m_aspectRatio + 1.8f, -3.4f);

@@ -531,7 +531,7 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 				}
 				// In timed modes the timer counts down, so the remaining seconds earn 50 points
 				// each, or 10 on levels numbered below 1.
-				m_score = m_currentScore + (int)(m_timer.CurrentTime * (float)pointsPerSecond) + m_bonuseScore;
+				m_score = m_currentScore + (int)(m_timer.CurrentTime * pointsPerSecond) + m_bonuseScore;
 				m_scoreLevelComplete = m_score;
 			}
 			else
@@ -547,7 +547,7 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 				}
 				// In mode 0 the timer counts up, so the bonus uses time left under CurrentLevelModel.Time,
 				// clamped so overtime never goes negative.
-				m_scoreLevelComplete = m_currentScore + (int)(Mathf.Clamp(CurrentLevelModel.Time - m_timer.CurrentTime, 0f, CurrentLevelModel.Time) * (float)pointsPerSecond) + m_bonuseScore;
+				m_scoreLevelComplete = m_currentScore + (int)(Mathf.Clamp(CurrentLevelModel.Time - m_timer.CurrentTime, 0f, CurrentLevelModel.Time) * pointsPerSecond) + m_bonuseScore;
 			}
 			// Stars: 3 when the score beats TotalScore times the three-star factor, 2 when it
 			// beats the two-star factor, else 1.

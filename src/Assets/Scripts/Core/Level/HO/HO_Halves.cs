@@ -256,13 +256,13 @@ namespace Assets.Scripts.Core.Level.HO
             m_isActive_1 = false;
             m_isActive_2 = false;
 
-            if ((object)m_oscillation_1!=null)
+            if (m_oscillation_1!=null)
             {
                 StopCoroutine(m_oscillation_1);
                 m_oscillation_1 = null;
             }
 
-            if ((object)m_oscillation_2!=null)
+            if (m_oscillation_2!=null)
             {
                 StopCoroutine(m_oscillation_2);
                 m_oscillation_2 = null;
@@ -334,14 +334,14 @@ namespace Assets.Scripts.Core.Level.HO
                 m_isMatchItem = true;
                 transform.localPosition = new Vector3(transform.localPosition.x,transform.localPosition.y,transform.localPosition.z - 20);
                 m_isActive = true;
-                if ((object)m_oscillation_1!=null)
+                if (m_oscillation_1!=null)
                 {
                     
                     StopCoroutine(m_oscillation_1);
                     m_oscillation_1 = null;
                 }
 
-                if ((object)m_oscillation_2!=null)
+                if (m_oscillation_2!=null)
                 {
                     StopCoroutine(m_oscillation_2);
                     m_oscillation_2 = null;

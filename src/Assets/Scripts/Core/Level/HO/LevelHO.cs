@@ -1381,7 +1381,7 @@ namespace Assets.Scripts.Core.Level.HO
     {
       ApplicationContainer.Instance.EventHolder.OnChangeTimInIngamePanel(string.Format("{0}:{1:00}", ((int)currentTime) / 60, ((int)currentTime) % 60));
       // Fills the timer bar with the remaining share of the level's base time.
-      ApplicationContainer.Instance.EventHolder.OnHoTimerFillImage((float)currentTime / CurrentLevelModel.Time);
+      ApplicationContainer.Instance.EventHolder.OnHoTimerFillImage(currentTime / CurrentLevelModel.Time);
     }
 
     private void LittleTimeLeft()

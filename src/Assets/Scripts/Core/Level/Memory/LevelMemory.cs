@@ -226,7 +226,7 @@ namespace Assets.Scripts.Core.Level.Memory
                 m_score = CurrentLevelModel.BotScore[0].Value + 150;
 
                 // Elapsed time is clamped to the range 0 to Time before it is scaled by 50.
-                m_scoreLevelComplete = (int)(Mathf.Clamp((float)(CurrentLevelModel.Time - m_timer.CurrentTime), 0, CurrentLevelModel.Time) * 50) + m_bonuseScore;
+                m_scoreLevelComplete = (int)(Mathf.Clamp(CurrentLevelModel.Time - m_timer.CurrentTime, 0, CurrentLevelModel.Time) * 50) + m_bonuseScore;
             }
 
             // Three stars when the score is above TotalScore times the three-star factor, two when

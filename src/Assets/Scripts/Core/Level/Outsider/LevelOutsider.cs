@@ -51,7 +51,7 @@ namespace Assets.Scripts.Core.Level.Outsider
             // Ratio of the screen aspect to the base aspect. With a 9:16 base and a 9:19.5 screen,
             // aspectScale = (16*9)/(9*19.5) ≈ 0.82, so the panel shrinks to 0.6*0.82 ≈ 0.49 and the back
             // frame narrows to 0.82 width.
-            float aspectScale = (Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT * ((float)Screen.width)) / (Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_WIDTH * ((float)Screen.height));
+            float aspectScale = (Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_HEIGHT * Screen.width) / (Singleton<ApplicationContainer>.Instance.GlobalConst.BASE_SCREEN_WIDTH * Screen.height);
             this.m_outsidersPanel.localScale = (Vector3.one * 0.6f) * aspectScale;
             this.m_backFrame.localScale = new Vector3(aspectScale, 1f, 1f);
             this.InitEvents();
@@ -478,7 +478,7 @@ namespace Assets.Scripts.Core.Level.Outsider
                 {
                     pointsPerSecond = 10;
                 }
-                this.m_scoreLevelComplete = (this.m_currentScore + ((int) (Mathf.Clamp(CurrentLevelModel.Time - this.m_timer.CurrentTime, 0f, (float) CurrentLevelModel.Time) * pointsPerSecond))) + this.m_bonuseScore;
+                this.m_scoreLevelComplete = (this.m_currentScore + ((int) (Mathf.Clamp(CurrentLevelModel.Time - this.m_timer.CurrentTime, 0f, CurrentLevelModel.Time) * pointsPerSecond))) + this.m_bonuseScore;
             }
             // The comparisons are strict. A score exactly equal to a threshold falls to the lower
             // star count, and the minimum is 1 star.

@@ -127,7 +127,7 @@ namespace Assets.Scripts.Core.Level.Pepline
 
       // Unity's integer Range excludes the max, so this picks one of three spin sounds, 1 to 3.
       int rnd = UnityEngine.Random.Range(1, 4);
-      ApplicationContainer.Instance.AudioController.PlaySound(string.Format("pipeline/Pipes_tube_spin{0}", (object) rnd));
+      ApplicationContainer.Instance.AudioController.PlaySound(string.Format("pipeline/Pipes_tube_spin{0}", rnd));
 
       // The tutorial step is closed and the timer resumed only while the step key
       // (TUTORIAL_STEP_NUMBER plus 51) is absent from the saved state.
