@@ -947,7 +947,7 @@ namespace Assets.Scripts.Core.Level.Associations
                 Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_LEVEL_ENTER + type + showBotKey + hasSiluet + hasTimer, 1);
                 m_hintCount++;
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnHintButtonClick();
-                m_bonuseScore = 500;
+                m_bonuseScore = Singleton<ApplicationContainer>.Instance.GlobalConst.BONUS_SCORE;
             }
         }
 

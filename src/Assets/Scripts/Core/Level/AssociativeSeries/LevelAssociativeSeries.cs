@@ -806,7 +806,7 @@ namespace Assets.Scripts.Core.Level.AssociativeSeries
 				ApplicationContainer.Instance.DataBaseHolder.GameState.SetState(ApplicationContainer.Instance.GlobalConst.FIRST_LEVEL_ENTER + type + botSuffix + siluetSuffix + timerSuffix, 1);
 				m_hintCount++;
 				ApplicationContainer.Instance.EventHolder.OnHintButtonClick();
-				m_bonuseScore = 500;
+				m_bonuseScore = ApplicationContainer.Instance.GlobalConst.BONUS_SCORE;
 			}
 		}
 

@@ -653,7 +653,7 @@ namespace Assets.Scripts.Core.Level.HO
       m_siluetSprite = null;
       ApplicationContainer.Instance.EventHolder.OnShowLoadingScreen();
       m_currentScore = 0;
-      m_bonuseScore = 500;
+      m_bonuseScore = ApplicationContainer.Instance.GlobalConst.BONUS_SCORE;
       m_bonuseHint = 0;
       m_scoreBoneseFactor = 1;
       m_itemsDictionary = new Dictionary<int, List<LevelItem>>();
@@ -1981,7 +1981,7 @@ namespace Assets.Scripts.Core.Level.HO
         ApplicationContainer.Instance.DataBaseHolder.GameState.SetState(ApplicationContainer.Instance.GlobalConst.FIRST_LEVEL_ENTER + type + cardSpotRes + needleRes + suffixRes, 1);
         ++m_hintCount;
         ApplicationContainer.Instance.EventHolder.OnHintButtonClick();
-        m_bonuseScore = 500;
+        m_bonuseScore = ApplicationContainer.Instance.GlobalConst.BONUS_SCORE;
       }
     }
 
