@@ -174,9 +174,9 @@ namespace Assets.Scripts.Core.Level.Outsider
             }
             Singleton<ApplicationContainer>.Instance.EventHolder.OnAddScore(this.m_currentScore, false);
             Singleton<ApplicationContainer>.Instance.EventHolder.OnChangePairInIngamePanel(this.m_cardsController.GetCount(0));
-            // The tutorial is keyed by step 0x8a and runs until the state is written when the
+            // The tutorial is keyed by step 138 and runs until the state is written when the
             // first correct tutorial pick is made.
-            if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 0x8a))
+            if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 138))
             {
                 this.PrepareForTutorial();
             }
@@ -217,10 +217,10 @@ namespace Assets.Scripts.Core.Level.Outsider
                 TutorialData data = new TutorialData {
                     objects = new GameObject[] { this.m_outsiderItems[0].transform.parent.gameObject, this.m_outsiderItems[1].transform.parent.gameObject, this.m_outsiderItems[2].transform.parent.gameObject, this.m_cardsController.GetTop(1).CardItems[0].gameObject },
                     IsArrow = false,
-                    Step = 0x8a,
+                    Step = 138,
                     Z = 220f,
                     NeedOkBtn = false,
-                    Texts = new List<string> { LocalizationManager.GetTranslation("Tutorial/Tutorial_step_" + 0x8a, true, 0, true, false, null, null) }
+                    Texts = new List<string> { LocalizationManager.GetTranslation("Tutorial/Tutorial_step_" + 138, true, 0, true, false, null, null) }
                 };
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(data);
                 this.m_timer.Stop();
@@ -279,7 +279,7 @@ namespace Assets.Scripts.Core.Level.Outsider
                     this.m_wrongAnsvers = 0;
                     if (this.m_tutorialActive)
                     {
-                        Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 0x8a, 1);
+                        Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 138, 1);
                         Singleton<ApplicationContainer>.Instance.EventHolder.OnCloseStep();
                         this.m_tutorialActive = false;
                         // Set just after the tutorial answer, so the very first wrong pick
@@ -324,7 +324,7 @@ namespace Assets.Scripts.Core.Level.Outsider
             }));
             GameObject magicAnimation = UnityEngine.Object.Instantiate<GameObject>(item.gameObject, item.transform.position, Quaternion.identity, base.transform);
             magicAnimation.transform.localScale = item.transform.localScale;
-            magicAnimation.GetComponent<SpriteRenderer>().sortingOrder = 0x73;
+            magicAnimation.GetComponent<SpriteRenderer>().sortingOrder = 115;
             Vector3 counterPosition = new Vector3(Singleton<ApplicationContainer>.Instance.UIController.MatchCounterPosition.x, Singleton<ApplicationContainer>.Instance.UIController.MatchCounterPosition.y, 100f);
             base.StartCoroutine(Singleton<ApplicationContainer>.Instance.Utility.TransformAnimation.SinusScale(magicAnimation.transform, magicAnimation.transform.localScale, magicAnimation.transform.localScale * 0.2f, 1.4f, null));
             // Both control points are pushed 4 units toward the screen centre, opposite the sign
