@@ -51,6 +51,13 @@ namespace Game.Tests
             Assert.Equal(0.7f, rain.volume, 2);
             Assert.True(app.AudioController.IsPlaying("rain_menu2"));
 
+            // Music stopped and asked for again while it fades out plays on, faded back in.
+            app.AudioController.StopMusic();
+            Game.Frames(5);
+            app.AudioController.PlayMusic("Main_Menu");
+            Game.Frames(60);
+            Assert.Equal(0.7f, Playing(app, "Main_Menu").volume);
+
             // A one-shot sound plays at the sound volume for its clip's length, then goes.
             app.AudioController.PlaySound("btn_click_sound");
             Assert.Equal(0.7f, Playing(app, "btn_click_sound").volume, 2);

@@ -20,6 +20,7 @@ namespace Assets.Scripts.System.Application
 
         private bool m_isMusicPaused = false;
         private bool m_musicIsPlayed = false;
+        private Coroutine m_musicFadeOut;
 
         private List<AudioSource> m_soundsSource = new List<AudioSource>();
         private List<AudioSource> m_ambientsSource = new List<AudioSource>();
@@ -59,8 +60,12 @@ namespace Assets.Scripts.System.Application
 
         public void PlayMusic(AudioClip clip)
         {
+            // A stop still fading out is called off, so its end does not stop this request.
+            if (m_musicFadeOut != null)
+                StopCoroutine(m_musicFadeOut);
+
             // Same clip: restart only when stopped, keeping the current position; a clip that is
-            // already playing is left untouched.
+            // already playing is left untouched, or faded back in when it was being stopped.
             if (m_musikSource.clip == clip)
             {
                 if (!m_musikSource.isPlaying)
@@ -68,6 +73,11 @@ namespace Assets.Scripts.System.Application
                     m_musicIsPlayed = true;
                     m_musikSource.Play();
 
+                    FadeIn(m_musikSource);
+                }
+                else if (!m_musicIsPlayed)
+                {
+                    m_musicIsPlayed = true;
                     FadeIn(m_musikSource);
                 }
             }
@@ -121,7 +131,7 @@ namespace Assets.Scripts.System.Application
         {
             if (m_musikSource.isPlaying)
             {
-                FadeOut(m_musikSource, 2, () => { m_musikSource.Stop(); });
+                m_musicFadeOut = FadeOut(m_musikSource, 2, () => { m_musikSource.Stop(); });
                 // Cleared at once rather than after the fade, so a focus change during the fade
                 // will not restart the music.
                 m_musicIsPlayed = false;
@@ -288,13 +298,13 @@ namespace Assets.Scripts.System.Application
             }
         }
 
-        void FadeOut(AudioSource audioSource, int speed = 1, Action onFinish = null)
+        Coroutine FadeOut(AudioSource audioSource, int speed = 1, Action onFinish = null)
         {
             // Duration equals the volume difference, so fades run at one volume unit per second;
             // the speed argument is never read.
             float duration = Mathf.Abs(0.0f - audioSource.volume);
 
-            StartCoroutine(ChangeVolume(audioSource, 0.0f, duration, onFinish));
+            return StartCoroutine(ChangeVolume(audioSource, 0.0f, duration, onFinish));
         }
 
         void FadeIn(AudioSource audioSource, int speed = 1, Action onFinish = null)
