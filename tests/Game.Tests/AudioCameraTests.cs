@@ -117,6 +117,11 @@ namespace Game.Tests
             Input.mouseScrollDelta = new Vector2(0f, -1f);
             Game.Frames(1);
             Assert.Equal(2.96f, app.WorldCamera.orthographicSize, 2);
+            // The zoom-in and zoom-out events step the same way as the wheel.
+            app.EventHolder.OnCameraZoomIn();
+            Assert.Equal(2.86f, app.WorldCamera.orthographicSize, 2);
+            app.EventHolder.OnCameraZoomOut();
+            Assert.Equal(2.96f, app.WorldCamera.orthographicSize, 2);
             for (int i = 0; i < 30; i++)
             {
                 Input.mouseScrollDelta = new Vector2(0f, -1f);
@@ -154,6 +159,21 @@ namespace Game.Tests
             Game.Frames(30);
             Assert.Equal(20f - 2.86f * 1920f / 1080f, camera.position.x, 2);
             Assert.Equal(10f - 2.86f, camera.position.y, 2);
+
+            // A move asked for during another glides for its whole second from where the camera
+            // is; both moves' finishes run once, when it ends.
+            int finished = 0;
+            app.EventHolder.CameraMoveTo(Vector3.zero, 1, () => finished++);
+            Game.Frames(15);
+            Vector3 destination = new Vector3(5f, 3f, -10f);
+            app.EventHolder.CameraMoveTo(destination, 1, () => finished += 10);
+            Game.Frames(20);
+            Assert.NotEqual(destination.x, camera.position.x);
+            Assert.Equal(0, finished);
+            Assert.True(Game.Until(() => finished > 0, 15));
+            Assert.Equal(destination.x, camera.position.x);
+            Assert.Equal(destination.y, camera.position.y);
+            Assert.Equal(11, finished);
         }
     }
 }

@@ -55,6 +55,7 @@ namespace Assets.Scripts.System.Tools
         /// </summary>
         private float m_movingTime = -1f;
         private float m_movingDuration = 1f;
+        private Action m_movingFinish;
 
         private float m_zoomStart;
         private float m_zoomTime = -1f;
@@ -182,6 +183,13 @@ namespace Assets.Scripts.System.Tools
                     Mathf.Clamp(destination.x, m_borderRealMin.x, m_borderRealMax.x),
                     Mathf.Clamp(destination.y, m_borderRealMin.y, m_borderRealMax.y),
                     Mathf.Clamp(destination.z, m_borderRealMin.z, m_borderRealMax.z));
+                // A move still running gives way to this one; its finish runs when this one ends.
+                if (m_movingTime >= 0f)
+                {
+                    StopCoroutine(m_movingHandler);
+                    onMoveFinish = m_movingFinish + onMoveFinish;
+                }
+                m_movingFinish = onMoveFinish;
                 m_movingTime = 0f;
                 m_movingDuration = duration;
 
@@ -306,12 +314,12 @@ namespace Assets.Scripts.System.Tools
 
         private void ZoomIn()
         {
-            SetCameraZoomClamped(m_currentZoom + ApplicationContainer.Instance.GlobalConst.CAMERA_ZOOM_SPEED);
+            SetCameraZoomClamped(m_currentZoom - ApplicationContainer.Instance.GlobalConst.CAMERA_ZOOM_SPEED);
         }
 
         private void ZoomOut()
         {
-            SetCameraZoomClamped(m_currentZoom - ApplicationContainer.Instance.GlobalConst.CAMERA_ZOOM_SPEED);
+            SetCameraZoomClamped(m_currentZoom + ApplicationContainer.Instance.GlobalConst.CAMERA_ZOOM_SPEED);
         }
 
         private void RestoreDefault()
