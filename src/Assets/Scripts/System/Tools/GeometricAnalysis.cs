@@ -87,8 +87,9 @@ namespace Assets.Scripts.System.Tools
         }
 
         /// <summary>
-        /// Intersects the two infinite lines, then keeps the point only if it lies on both segments
-        /// under BelongTo's exact float comparisons. Parallel lines make both denominators zero.
+        /// Intersects the two infinite lines, then keeps the point if the segments cross, or if it
+        /// lies on both segments under BelongTo's exact float comparisons (a touch at an end).
+        /// Parallel lines make both denominators zero.
         /// </summary>
         public bool IsCrossed(Vector2 Abegin, Vector2 Aend, Vector2 Bbegin, Vector2 Bend, out Vector2 cross)
         {
@@ -107,7 +108,7 @@ namespace Assets.Scripts.System.Tools
 
             cross = new Vector2(CrossX, CrossY);
 
-            return BelongTo(Abegin, Aend, cross) && BelongTo(Bbegin, Bend, cross);
+            return IsCrossed(Abegin, Aend, Bbegin, Bend) || BelongTo(Abegin, Aend, cross) && BelongTo(Bbegin, Bend, cross);
         }
 
         /// <summary>
