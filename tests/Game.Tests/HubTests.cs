@@ -64,7 +64,7 @@ namespace Game.Tests
         [Fact]
         public void ThePinOfTheChapterOpensItsLevelsAndPlayPreviewsTheNextLevel()
         {
-            ReturningPlayer(5);
+            ApplicationContainer app = ReturningPlayer(5);
             MapHubItem pin = Game.Shown<MapHubItem>();
             Assert.Equal("prolog", pin.MapPinId);
 
@@ -86,6 +86,14 @@ namespace Game.Tests
             Game.Shown<IngamePanel>().OnPlayButtonClick();
             Game.Frames(2);
             Assert.Equal(5, Game.Shown<LevelPreviewWindow>().LevelNumber);
+
+            // Closed with all windows at once (as a difficulty change's restart does), the window
+            // is kept, and the next preview shows its own level.
+            string chapterId = Game.Shown<LevelPreviewWindow>().ChapterID;
+            app.EventHolder.OnCloseAllWindows();
+            app.EventHolder.OnShowLevelPreview(3, chapterId);
+            Game.Frames(2);
+            Assert.Equal(3, Game.Shown<LevelPreviewWindow>().LevelNumber);
         }
 
         [Fact]

@@ -217,6 +217,11 @@ namespace Game.Tests
             Assert.NotNull(Game.Shown<FingerprintComparisonPanel>());
             Assert.True(Game.Until(() => Game.Shown<FingerprintComparisonPanel>() == null, 150));
             Assert.Equal(QuestStatus.Completed, app.StorylineController.GetQuestStatus("q_compare"));
+
+            // Asked for again while it is open, the panel takes the new print.
+            app.EventHolder.ShowFingerprintComparisonPanel("Emet");
+            app.EventHolder.ShowFingerprintComparisonPanel("Grayson");
+            Assert.Equal("Grayson", Game.Field<string>(Game.Shown<FingerprintComparisonPanel>(), "m_fingerprintOwner"));
         }
 
         [Fact]

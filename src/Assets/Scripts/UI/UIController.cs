@@ -878,17 +878,17 @@ namespace Assets.Scripts.UI
         }
 
         /// <summary>
-        /// The level number and chapter are set only when the window is first created; later calls
-        /// reuse the earlier values.
+        /// The level number and chapter are set on every call, also when an earlier window that
+        /// was closed without being destroyed is reused.
         /// </summary>
         private void ShowLevelPreviewWindow(int levelNumber, string chapter)
         {
             if (m_levelPreviewWindow == null)
             {
                 m_levelPreviewWindow = Instantiate(m_levelPreviewWindowPrefab, m_window.transform).GetComponent<LevelPreviewWindow>();
-                m_levelPreviewWindow.LevelNumber = levelNumber;
-                m_levelPreviewWindow.ChapterID = chapter;
             }
+            m_levelPreviewWindow.LevelNumber = levelNumber;
+            m_levelPreviewWindow.ChapterID = chapter;
             if (!m_poolWindow.Contains(m_levelPreviewWindow))
             {
                 m_poolWindow.Add(m_levelPreviewWindow);
@@ -992,16 +992,15 @@ namespace Assets.Scripts.UI
         }
 
         /// <summary>
-        /// The key is applied only on first creation; later calls show the same panel with its
-        /// first key.
+        /// The key is applied on every call, so a panel still open shows the new key's print.
         /// </summary>
         private void ShowFingerprintComparisonPanel(string key)
         {
             if (m_fingerprintConparisonPanel == null)
             {
                 m_fingerprintConparisonPanel = Instantiate(m_fingerprintComparisonPanelPrefab, m_panel.transform).GetComponent<FingerprintComparisonPanel>();
-                m_fingerprintConparisonPanel.Initialize(key);
             }
+            m_fingerprintConparisonPanel.Initialize(key);
             if (!m_poolPanel.Contains(m_fingerprintConparisonPanel))
             {
                 m_poolPanel.Add(m_fingerprintConparisonPanel);
