@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.Core.Storyline;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.Tools;
 using Assets.Scripts.UI.Panel.IngamePanel;
@@ -59,8 +60,11 @@ namespace Game.Tests
             SpriteRendererGroup built = app.StarBuildingController.Location_2[0].ProgressItems[1];
             Assert.True(Game.Until(() => Game.Field<List<SpriteRenderer>>(built, "m_inactiveElements").All(e => !e.gameObject.activeSelf)));
 
-            // Its second level, at its own price, finishes it: the reward comes with it.
+            // Its second level, at its own price, finishes it: the reward comes with it, to its own
+            // chapter even when a later one is already unlocked.
             Assert.Equal(0, app.DataBaseHolder.GameState.GetStateIntValue("puzzles_1", 0));
+            foreach (string chapter in new[] { "1", "2" })
+                app.StorylineController.ExecuteAction(new StoryAction(StoryActionType.UnlockStarbuildingChapter, chapter, null));
             Game.Type("setvariable purpleStar 4");
             book = BuildingTab();
             Assert.Equal("4", Game.Field<List<StarBuildingItem>>(book, "m_taskItems")[0].TextStarButton.text);

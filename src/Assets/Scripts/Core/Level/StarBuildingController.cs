@@ -154,15 +154,14 @@ namespace Assets.Scripts.Core.Level
             if (m_itemProgress >= m_starBuildingModels[m_locationNames[m_openedLocation]][itemIndex].StarsForLevelUp.Count - 1 
                 && m_currentPuzzleReward > 0)
             {
-                // This runs after the chapter may already be marked complete, so the puzzles go to
-                // whichever chapter GetCurrentSBChapter returns at this point. The key is PUZZLES,
-                // an underscore and that chapter number, so chapter 3 gives PUZZLES_3.
-                int currentChapter = GetCurrentSBChapter();
+                // The puzzles go to the item's own activation chapter, which may already be marked
+                // complete above. The key is PUZZLES, an underscore and that chapter number, so
+                // chapter 3 gives PUZZLES_3.
                 var currentPuzzleCount = ApplicationContainer.Instance.DataBaseHolder.GameState.GetStateIntValue(
-                                                                                ApplicationContainer.Instance.GlobalConst.PUZZLES + "_" + currentChapter, 0);
+                                                                                ApplicationContainer.Instance.GlobalConst.PUZZLES + "_" + chapterId, 0);
 
                 ApplicationContainer.Instance.DataBaseHolder.GameState.SetState(
-                                            ApplicationContainer.Instance.GlobalConst.PUZZLES + "_" + currentChapter,
+                                            ApplicationContainer.Instance.GlobalConst.PUZZLES + "_" + chapterId,
                                             currentPuzzleCount + m_currentPuzzleReward);
                 m_itemsDictionary[m_locationNames[m_openedLocation]][itemIndex].UpgradeItem(m_itemProgress, 
                                                                                             OnFinishUpgrade);
