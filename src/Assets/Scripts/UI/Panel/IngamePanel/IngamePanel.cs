@@ -160,8 +160,6 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 
 		#region Controls
 
-		[Header("Controls")]
-
 		public Image Star_1
 		{
 			get { return m_star_1; }
@@ -176,6 +174,8 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 		{
 			get { return m_star_3; }
 		}
+
+		[Header("Controls")]
 
 		// Common controls
 		[SerializeField] private Text m_watchCount;
